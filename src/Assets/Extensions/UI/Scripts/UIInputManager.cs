@@ -1,0 +1,10 @@
+using UnityEngine;
+
+namespace alrato
+{
+    [AddComponentMenu("CyroZo/UI/Input Manager")]
+    public sealed class UIInputManager : MonoBehaviour
+    {
+
+    }
+}

@@ -1,0 +1,24 @@
+using UnityEngine;
+
+namespace alrato
+{
+    public class UIOptionsOnEnableValue : MonoBehaviour
+    {
+        public delegate bool BoolDelegate();
+        public delegate float FloatDelegate();
+
+        public EventDelegate.Callback callbackVoid;
+        public BoolDelegate callbackBool;
+        public FloatDelegate callbackFloat;
+
+        private void OnEnable()
+        {
+            if (callbackVoid != null)
+                callbackVoid();
+            if (callbackBool != null)
+                callbackBool();
+            if (callbackFloat != null)
+                callbackFloat();
+        }
+    }
+}

@@ -1,0 +1,14 @@
+using UnityEngine;
+
+
+public class UIBtnIncrementAction : MonoBehaviour {
+
+	void Start () {
+	
+	}
+	
+	void Update () {
+	
+	}
+
+}
