@@ -64,3 +64,46 @@ namespace alrato
 		public PairHashSet() : base() {}
 	}
 }
+
+namespace alrato
+{
+	public static class HashCode
+	{
+		public static int GetHashCode(object a, object b)
+		{
+			return System.HashCode.Combine(a, b);
+		}
+	}
+
+	public static class Extensions
+	{
+		public static bool IsEmpty<T>(this ICollection<T> collection)
+		{
+			return collection == null || collection.Count == 0;
+		}
+
+		public static bool IsEmpty(this string text)
+		{
+			return string.IsNullOrEmpty(text);
+		}
+
+		public static V TryGetValue<K, V>(this Dictionary<K, V> dictionary, K key)
+		{
+			V value;
+			if (key != null && dictionary.TryGetValue(key, out value))
+				return value;
+
+			return default(V);
+		}
+
+		public static string GetFullName(this Transform transform)
+		{
+			return Tools.GetFullName(transform);
+		}
+
+		public static string T(this string text)
+		{
+			return Tr.T(text);
+		}
+	}
+}

@@ -1,0 +1,53 @@
+using System.Collections;
+
+using UnityEngine;
+
+namespace alrato
+{
+	/// <summary>
+	/// A coroutine that tells whether it still runs.
+	/// </summary>
+	public class Coroutine
+	{
+		private bool m_pIsInProccess = false;
+
+		public Coroutine()
+		{
+		}
+
+		private IEnumerator Run(IEnumerator target)
+		{
+			m_pIsInProccess = true;
+
+			while (target.MoveNext())
+				yield return target.Current;
+
+			m_pIsInProccess = false;
+		}
+
+		// Public methods
+		public static Coroutine StartCoroutineWithResult(object owner, IEnumerator target)
+		{
+			Coroutine coroutine = new Coroutine();
+
+			MonoBehaviour behaviour = owner as MonoBehaviour;
+			if (behaviour != null)
+			{
+				coroutine.m_pIsInProccess = true;
+				behaviour.StartCoroutine(coroutine.Run(target));
+			}
+
+			return coroutine;
+		}
+
+		public static IEnumerator WaitForRealSeconds(float time)
+		{
+			float start = Time.realtimeSinceStartup;
+			while (Time.realtimeSinceStartup < start + time)
+				yield return null;
+		}
+
+		// Fields
+		public bool isInProccess { get { return m_pIsInProccess; } }
+	}
+}
