@@ -62,11 +62,10 @@ namespace UnityEngine
 				ParameterInfo[] ps = m.GetParameters();
 				if (ps.Length == 0) { if (none == null) none = m; continue; }
 				Type pt = ps[0].ParameterType;
-				bool fits = arg == null ? (!pt.IsValueType || Nullable.GetUnderlyingType(pt) != null || !hasArg) : pt.IsInstanceOfType(arg);
+				bool fits = arg == null ? !pt.IsValueType || Nullable.GetUnderlyingType(pt) != null : pt.IsInstanceOfType(arg) || (pt.IsPrimitive && arg.GetType().IsPrimitive);
 				if (fits && one == null) one = m;
 			}
-			if (hasArg) return one ?? none;
-			return none ?? one;
+			return hasArg ? one ?? none : none;
 		}
 
 		// Calls the message on one component; true when the component has a method of that name.
@@ -76,6 +75,7 @@ namespace UnityEngine
 			MethodInfo[] candidates = Find(target.GetType(), name);
 			if (candidates.Length == 0) return false;
 			MethodInfo m = Select(candidates, arg, hasArg);
+			if (m == null && !hasArg) return false;
 			if (m == null)
 			{
 				Debug.LogError("Failed to call function " + name + " of class " + target.GetType().Name + ": no overload fits the argument", target);
@@ -88,6 +88,7 @@ namespace UnityEngine
 				Type pt = m.GetParameters()[0].ParameterType;
 				object v = arg;
 				if (v == null && pt.IsValueType) v = Activator.CreateInstance(pt);
+				else if (v != null && pt.IsPrimitive && !pt.IsInstanceOfType(v)) v = System.Convert.ChangeType(v, pt);
 				args = new object[] { v };
 			}
 			Invoke(target, m, args);
