@@ -97,13 +97,23 @@ namespace UnityEngine
 		// forgets loaded resources and the loaded level, so that a test can start afresh.
 		public static void Reset()
 		{
-			foreach (GameObject go in s_gameObjects.ToArray())
+			// OnDestroy may make new objects (a singleton created on access): destroy those too, a few rounds.
+			for (int round = 0; round < 4; round++)
 			{
-				if (!go.m_destroyed && (object)go.m_transform.m_parent == null) DestroyNow(go);
-			}
-			foreach (GameObject go in s_gameObjects.ToArray())
-			{
-				if (!go.m_destroyed) DestroyNow(go);
+				bool any = false;
+				foreach (GameObject go in s_gameObjects.ToArray())
+				{
+					if (go.m_destroyed || (object)go.m_transform.m_parent != null) continue;
+					DestroyNow(go);
+					any = true;
+				}
+				foreach (GameObject go in s_gameObjects.ToArray())
+				{
+					if (go.m_destroyed) continue;
+					DestroyNow(go);
+					any = true;
+				}
+				if (!any) break;
 			}
 			s_gameObjects.Clear();
 			s_components.Clear();

@@ -145,6 +145,11 @@ namespace UnityEngine
 			}
 		}
 
+		internal static bool IsSerializable(Type t)
+		{
+			return (t.Attributes & TypeAttributes.Serializable) != 0;
+		}
+
 		private static bool IsSystemType(Type t)
 		{
 			string asm = t.Assembly.GetName().Name;
@@ -187,12 +192,12 @@ namespace UnityEngine
 			}
 			if (t.IsValueType)
 			{
-				if (!t.IsSerializable || IsSystemType(t) || t.Namespace == "UnityEngine") return v;
+				if (!IsSerializable(t) || IsSystemType(t) || t.Namespace == "UnityEngine") return v;
 				object box = RuntimeHelpers.GetUninitializedObject(t);
 				CopyPlain(v, box, map);
 				return box;
 			}
-			if (t.IsSerializable && !IsSystemType(t))
+			if (IsSerializable(t) && !IsSystemType(t))
 			{
 				object copy;
 				try { copy = Activator.CreateInstance(t, true); }

@@ -265,6 +265,10 @@ namespace UnityEngine
 			}
 			if (v.ValueKind == JsonValueKind.Object && !typeof(Object).IsAssignableFrom(type) && !type.IsAbstract && !type.IsInterface)
 			{
+				if (!type.IsValueType && !ObjectCloner.IsSerializable(type))
+				{
+					Debug.LogWarning("Prefab " + assetPath + ": " + type.Name + " is not [Serializable]; its values are not copied by Instantiate");
+				}
 				object o;
 				try { o = Activator.CreateInstance(type, true); }
 				catch (MissingMethodException) { o = System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(type); }

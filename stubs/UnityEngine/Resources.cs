@@ -189,6 +189,7 @@ namespace UnityEngine
 			GameObject template;
 			if (s_prefabs.TryGetValue(key, out template)) return template;
 			string file = FindPrefabFile(key);
+			s_prefabs[key] = null;	// a prefab that names itself as an asset gets null, not a loop
 			template = file == null ? null : PrefabLoader.Load(file, key);
 			s_prefabs[key] = template;
 			return template;
