@@ -1,5 +1,5 @@
-// Stand-in for UnityEngine.Debug, LogType and UnityException: each log call writes one line to the output (Console.Out unless
-// the host or a test changes Debug.output) and raises Debug.onLog, so tests can read what the game logged.
+// Stand-in for UnityEngine.Debug, LogType and UnityException: each log call writes one line to Debug.output (Console.Out
+// unless the host or a test sets another, or turns Debug.echo off) and raises Debug.onLog, so tests can read what the game logged.
 using System;
 using System.IO;
 
@@ -32,8 +32,9 @@ namespace UnityEngine
 		// Called for every message, with the text and its kind.
 		public static event Action<string, LogType> onLog;
 
-		// Where the lines go; null writes nothing.
-		public static TextWriter output = Console.Out;
+		// Where the lines go (null: the current Console.Out); echo = false writes nothing (onLog is still raised).
+		public static TextWriter output;
+		public static bool echo = true;
 
 		public static bool isDebugBuild { get { return true; } }
 
@@ -46,8 +47,8 @@ namespace UnityEngine
 			message = message ?? "Null";
 			lock (s_lock)
 			{
-				TextWriter w = output;
-				if (w != null)
+				TextWriter w = output ?? Console.Out;
+				if (echo)
 				{
 					string prefix = type == LogType.Log ? "" : type.ToString() + ": ";
 					w.WriteLine(prefix + message.Replace("\r\n", "\n").Replace('\n', ' ').TrimEnd());

@@ -105,27 +105,27 @@ namespace UnityEngine
 
 		public static Object Instantiate(Object original)
 		{
-			return ObjectCloner.Instantiate(original, null, false, default(Vector3), default(Quaternion), null, false);
+			return ObjectCloner.Instantiate(original, null, false, default(Vector3), default(Quaternion), false);
 		}
 
 		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
 		{
-			return ObjectCloner.Instantiate(original, null, true, position, rotation, null, false);
+			return ObjectCloner.Instantiate(original, null, true, position, rotation, false);
 		}
 
 		public static Object Instantiate(Object original, Transform parent)
 		{
-			return ObjectCloner.Instantiate(original, parent, false, default(Vector3), default(Quaternion), null, false);
+			return ObjectCloner.Instantiate(original, parent, false, default(Vector3), default(Quaternion), false);
 		}
 
 		public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace)
 		{
-			return ObjectCloner.Instantiate(original, parent, false, default(Vector3), default(Quaternion), null, instantiateInWorldSpace);
+			return ObjectCloner.Instantiate(original, parent, false, default(Vector3), default(Quaternion), instantiateInWorldSpace);
 		}
 
 		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent)
 		{
-			return ObjectCloner.Instantiate(original, parent, true, position, rotation, null, false);
+			return ObjectCloner.Instantiate(original, parent, true, position, rotation, false);
 		}
 
 		public static T Instantiate<T>(T original) where T : Object

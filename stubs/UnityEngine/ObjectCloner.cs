@@ -19,7 +19,7 @@ namespace UnityEngine
 		private static readonly Dictionary<Type, FieldInfo[]> s_fields = new Dictionary<Type, FieldInfo[]>();
 		private static readonly MethodInfo s_memberwiseClone = typeof(object).GetMethod("MemberwiseClone", BindingFlags.Instance | BindingFlags.NonPublic);
 
-		internal static Object Instantiate(Object original, Transform parent, bool hasPose, Vector3 position, Quaternion rotation, object unused, bool worldSpace)
+		internal static Object Instantiate(Object original, Transform parent, bool hasPose, Vector3 position, Quaternion rotation, bool worldSpace)
 		{
 			if (Object.IsNull(original)) throw new ArgumentException("The Object you want to instantiate is null.");
 			GameObject source = original as GameObject;
