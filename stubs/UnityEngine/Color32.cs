@@ -1,0 +1,103 @@
+// Stand-in for UnityEngine.Color32: an RGBA colour with byte channels (0..255), convertible to and from Color.
+using System;
+
+namespace UnityEngine
+{
+	[Serializable]
+	public struct Color32 : IEquatable<Color32>
+	{
+		public byte r;
+		public byte g;
+		public byte b;
+		public byte a;
+
+		public Color32(byte r, byte g, byte b, byte a)
+		{
+			this.r = r;
+			this.g = g;
+			this.b = b;
+			this.a = a;
+		}
+
+		public byte this[int index]
+		{
+			get
+			{
+				switch (index)
+				{
+					case 0: return r;
+					case 1: return g;
+					case 2: return b;
+					case 3: return a;
+					default: throw new IndexOutOfRangeException("Invalid Color32 index " + index);
+				}
+			}
+			set
+			{
+				switch (index)
+				{
+					case 0: r = value; break;
+					case 1: g = value; break;
+					case 2: b = value; break;
+					case 3: a = value; break;
+					default: throw new IndexOutOfRangeException("Invalid Color32 index " + index);
+				}
+			}
+		}
+
+		public static Color32 Lerp(Color32 a, Color32 b, float t)
+		{
+			return LerpUnclamped(a, b, Mathf.Clamp01(t));
+		}
+
+		public static Color32 LerpUnclamped(Color32 a, Color32 b, float t)
+		{
+			return new Color32(
+				LerpByte(a.r, b.r, t),
+				LerpByte(a.g, b.g, t),
+				LerpByte(a.b, b.b, t),
+				LerpByte(a.a, b.a, t));
+		}
+
+		private static byte LerpByte(byte from, byte to, float t)
+		{
+			return (byte)Mathf.Clamp((int)(from + (to - from) * t), 0, 255);
+		}
+
+		// Each channel 0..1 to 0..255, clamped and rounded.
+		private static byte ToByte(float channel)
+		{
+			return (byte)Mathf.RoundToInt(Mathf.Clamp01(channel) * 255f);
+		}
+
+		public static implicit operator Color32(Color c)
+		{
+			return new Color32(ToByte(c.r), ToByte(c.g), ToByte(c.b), ToByte(c.a));
+		}
+
+		public static implicit operator Color(Color32 c)
+		{
+			return new Color(c.r / 255f, c.g / 255f, c.b / 255f, c.a / 255f);
+		}
+
+		public bool Equals(Color32 other)
+		{
+			return r == other.r && g == other.g && b == other.b && a == other.a;
+		}
+
+		public override bool Equals(object other)
+		{
+			return other is Color32 && Equals((Color32)other);
+		}
+
+		public override int GetHashCode()
+		{
+			return r | (g << 8) | (b << 16) | (a << 24);
+		}
+
+		public override string ToString()
+		{
+			return "RGBA(" + r + ", " + g + ", " + b + ", " + a + ")";
+		}
+	}
+}

@@ -1,0 +1,227 @@
+// Stand-in for UnityEngine.Rect: a 2D rectangle given by its x, y corner (the minimum) and its width and height.
+using System;
+using System.Globalization;
+
+namespace UnityEngine
+{
+	[Serializable]
+	public struct Rect : IEquatable<Rect>
+	{
+		private float m_XMin;
+		private float m_YMin;
+		private float m_Width;
+		private float m_Height;
+
+		public Rect(float x, float y, float width, float height)
+		{
+			m_XMin = x;
+			m_YMin = y;
+			m_Width = width;
+			m_Height = height;
+		}
+
+		public Rect(Vector2 position, Vector2 size)
+		{
+			m_XMin = position.x;
+			m_YMin = position.y;
+			m_Width = size.x;
+			m_Height = size.y;
+		}
+
+		public Rect(Rect source)
+		{
+			this = source;
+		}
+
+		public static Rect zero { get { return new Rect(0f, 0f, 0f, 0f); } }
+
+		public static Rect MinMaxRect(float xmin, float ymin, float xmax, float ymax)
+		{
+			return new Rect(xmin, ymin, xmax - xmin, ymax - ymin);
+		}
+
+		public void Set(float x, float y, float width, float height)
+		{
+			m_XMin = x;
+			m_YMin = y;
+			m_Width = width;
+			m_Height = height;
+		}
+
+		#region Properties
+
+		public float x
+		{
+			get { return m_XMin; }
+			set { m_XMin = value; }
+		}
+
+		public float y
+		{
+			get { return m_YMin; }
+			set { m_YMin = value; }
+		}
+
+		public float width
+		{
+			get { return m_Width; }
+			set { m_Width = value; }
+		}
+
+		public float height
+		{
+			get { return m_Height; }
+			set { m_Height = value; }
+		}
+
+		public Vector2 position
+		{
+			get { return new Vector2(m_XMin, m_YMin); }
+			set
+			{
+				m_XMin = value.x;
+				m_YMin = value.y;
+			}
+		}
+
+		public Vector2 size
+		{
+			get { return new Vector2(m_Width, m_Height); }
+			set
+			{
+				m_Width = value.x;
+				m_Height = value.y;
+			}
+		}
+
+		// Moving the center keeps the size.
+		public Vector2 center
+		{
+			get { return new Vector2(m_XMin + m_Width * 0.5f, m_YMin + m_Height * 0.5f); }
+			set
+			{
+				m_XMin = value.x - m_Width * 0.5f;
+				m_YMin = value.y - m_Height * 0.5f;
+			}
+		}
+
+		// Setting one edge keeps the opposite edge where it is.
+		public float xMin
+		{
+			get { return m_XMin; }
+			set
+			{
+				float oldMax = xMax;
+				m_XMin = value;
+				m_Width = oldMax - m_XMin;
+			}
+		}
+
+		public float yMin
+		{
+			get { return m_YMin; }
+			set
+			{
+				float oldMax = yMax;
+				m_YMin = value;
+				m_Height = oldMax - m_YMin;
+			}
+		}
+
+		public float xMax
+		{
+			get { return m_XMin + m_Width; }
+			set { m_Width = value - m_XMin; }
+		}
+
+		public float yMax
+		{
+			get { return m_YMin + m_Height; }
+			set { m_Height = value - m_YMin; }
+		}
+
+		public Vector2 min
+		{
+			get { return new Vector2(xMin, yMin); }
+			set
+			{
+				xMin = value.x;
+				yMin = value.y;
+			}
+		}
+
+		public Vector2 max
+		{
+			get { return new Vector2(xMax, yMax); }
+			set
+			{
+				xMax = value.x;
+				yMax = value.y;
+			}
+		}
+
+		#endregion
+
+		#region Queries
+
+		// Inclusive of the minimum edges, exclusive of the maximum ones.
+		public bool Contains(Vector2 point)
+		{
+			return point.x >= xMin && point.x < xMax && point.y >= yMin && point.y < yMax;
+		}
+
+		public bool Contains(Vector3 point)
+		{
+			return point.x >= xMin && point.x < xMax && point.y >= yMin && point.y < yMax;
+		}
+
+		public bool Overlaps(Rect other)
+		{
+			return other.xMax > xMin && other.xMin < xMax && other.yMax > yMin && other.yMin < yMax;
+		}
+
+		#endregion
+
+		#region Equality and text
+
+		public static bool operator ==(Rect a, Rect b)
+		{
+			return a.m_XMin == b.m_XMin && a.m_YMin == b.m_YMin && a.m_Width == b.m_Width && a.m_Height == b.m_Height;
+		}
+
+		public static bool operator !=(Rect a, Rect b)
+		{
+			return !(a == b);
+		}
+
+		public bool Equals(Rect other)
+		{
+			return m_XMin.Equals(other.m_XMin) && m_YMin.Equals(other.m_YMin) && m_Width.Equals(other.m_Width) && m_Height.Equals(other.m_Height);
+		}
+
+		public override bool Equals(object other)
+		{
+			return other is Rect && Equals((Rect)other);
+		}
+
+		public override int GetHashCode()
+		{
+			return m_XMin.GetHashCode() ^ (m_Width.GetHashCode() << 2) ^ (m_YMin.GetHashCode() >> 2) ^ (m_Height.GetHashCode() >> 1);
+		}
+
+		public override string ToString()
+		{
+			return ToString("F2");
+		}
+
+		public string ToString(string format)
+		{
+			return "(x:" + m_XMin.ToString(format, CultureInfo.InvariantCulture)
+				+ ", y:" + m_YMin.ToString(format, CultureInfo.InvariantCulture)
+				+ ", width:" + m_Width.ToString(format, CultureInfo.InvariantCulture)
+				+ ", height:" + m_Height.ToString(format, CultureInfo.InvariantCulture) + ")";
+		}
+
+		#endregion
+	}
+}
