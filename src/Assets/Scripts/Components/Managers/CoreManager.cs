@@ -79,7 +79,7 @@ namespace alrato
 
 		// Fields
 		public static CoreManager instance { get { return s_instance; } }
-		public override int type { get { return Manager.Core; } }
+		public override int type { get { return alrato.Manager.Core; } }
 
 		public static int frame { get { return s_frame; } }
 		public static float time { get { return s_time; } }

@@ -1,0 +1,1 @@
+namespace alrato { public enum SettingsType { Core = 0, System, Control, Video, Audio } }
