@@ -10,7 +10,7 @@ namespace alrato
             public readonly int[] m_valuesList;
             private int m_pMin;
             private int m_pMax;
-            public PossibleValues(Type enumType)
+            public PossibleValues(System.Type enumType)
             {
                 if (enumType == typeof(bool))
                 {
@@ -48,8 +48,8 @@ namespace alrato
             }
         }
 
-        private static readonly Dictionary<BothSideEnumAvailableEnums, Type> acceptableTypes =
-            new Dictionary<BothSideEnumAvailableEnums, Type>()
+        private static readonly Dictionary<BothSideEnumAvailableEnums, System.Type> acceptableTypes =
+            new Dictionary<BothSideEnumAvailableEnums, System.Type>()
             {
                 { BothSideEnumAvailableEnums.QualityType, typeof(QualityType) },
                 { BothSideEnumAvailableEnums.AntiAliasingType, typeof(AntiAliasingType) },
@@ -57,8 +57,8 @@ namespace alrato
                 { BothSideEnumAvailableEnums.Bool, typeof(bool) }
             };
 
-        private static readonly Dictionary<Type, Dictionary<int, string>> dictionaries =
-            new Dictionary<Type, Dictionary<int, string>>()
+        private static readonly Dictionary<System.Type, Dictionary<int, string>> dictionaries =
+            new Dictionary<System.Type, Dictionary<int, string>>()
             {
                 { typeof(bool), new Dictionary<int, string>() { { 0, "False" }, { 1, "True" } }},
                 { typeof(QualityType), PreferencesLayer.m_qualityTypeNames },
@@ -66,7 +66,7 @@ namespace alrato
                 { typeof(VSyncType), PreferencesLayer.m_VSyncTypeNames }
             };
 
-        private Type m_pUsedType;
+        private System.Type m_pUsedType;
         private PossibleValues m_pPossibleValues;
         private int m_pMinPos = -1;
         private int m_pMaxPos = -1;
@@ -164,7 +164,7 @@ namespace alrato
         {
             get { return m_pPossibleValues[m_pMinPos + index]; }
         }
-        public Type usedType
+        public System.Type usedType
         {
             get { return m_pUsedType; }
         }

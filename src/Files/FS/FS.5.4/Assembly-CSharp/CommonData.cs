@@ -207,7 +207,7 @@ namespace alrato
 		}
 	}
 
-	public sealed class Control : Singleton<Control>, ISerializable
+	public sealed partial class Control : Singleton<Control>, ISerializable
 	{
 		// Protected methods
 		public Value Serialize()

@@ -43,7 +43,7 @@ namespace alrato
 					{
 						if ((keyType == KeyType.KeyId || keyType == KeyType.ElectronicKeyId) && data.picklockMethod == PicklockMethod.Item)
 						{
-							Item item = data.item;
+							InventoryItem item = data.item;
 							if (item.id == lockId)
 							{
 								lockedType = LockedType.Unlocked;

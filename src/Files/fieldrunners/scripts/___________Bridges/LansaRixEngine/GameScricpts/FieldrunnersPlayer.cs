@@ -1,0 +1,24 @@
+namespace alrato
+{
+	/// <summary>
+	/// Where a saved player stands: at a world entry point ("player_position_entry") or at a position in a scene
+	/// ("player_position_scene", "player_position", "player_rotation").
+	/// </summary>
+	public enum PlayerPositionType
+	{
+		World = 0,
+		Scene = 1
+	}
+
+	/// <summary>
+	/// The player's position kinds under the name the game data uses; the same numbers as PlayerPositionType.
+	/// </summary>
+	public static class FieldrunnersPlayer
+	{
+		public enum PlayerPositionType
+		{
+			World = (int)alrato.PlayerPositionType.World,
+			Scene = (int)alrato.PlayerPositionType.Scene
+		}
+	}
+}
