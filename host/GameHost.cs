@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 
@@ -13,6 +14,7 @@ namespace Host
 	public sealed class GameHost
 	{
 		public const float FRAME_TIME = 0.02f;
+		public const int DRAG_STEPS = 10;
 
 		private readonly TextWriter m_pOutput;
 
@@ -27,6 +29,12 @@ namespace Host
 
 			// The first object of the first scene.
 			new GameObject("_Core", typeof(alrato.CoreManager));
+			new GameObject("_Managers", typeof(alrato.VideoManager), typeof(alrato.AudioManager));
+			alrato.Settings.Load();
+			alrato.Video.Apply();
+			alrato.Audio.Apply();
+			UnityEngine.Object.Instantiate(Resources.Load("ui/ui_root")).name = "UI Root";
+			UnityEngine.Object.Instantiate(Resources.Load("ui/options")).name = "Options";
 			Frame();
 		}
 
@@ -73,6 +81,17 @@ namespace Host
 				Input.SetMousePosition(new Vector3(Float(args, 1), Float(args, 2), 0.0f));
 				Frame();
 				return true;
+			case "click":
+			case "rclick":
+				Click(Rest(line), args[0] == "click" ? -1 : -2);
+				return true;
+			case "drag":
+				Drag(Paths(Rest(line)));
+				return true;
+			case "screen":
+				foreach (string text in NGUIScreen.Lines())
+					m_pOutput.WriteLine(text);
+				return true;
 			case "quit":
 				quit = true;
 				return true;
@@ -87,6 +106,77 @@ namespace Host
 			string line;
 			while (!quit && !Application.isQuitting && (line = input.ReadLine()) != null)
 				Execute(line);
+		}
+
+		// An NGUI click (button -1 left, -2 right) on the UI object at the path.
+		private void Click(string path, int button)
+		{
+			GameObject go = Find(path);
+			if (go != null && !UICamera.Click(go, button))
+				m_pOutput.WriteLine("nothing to click at " + path);
+			Frame();
+		}
+
+		// Presses on the first object, moves to the second over a few frames and lets go there.
+		private void Drag(string[] paths)
+		{
+			if (paths.Length != 2)
+			{
+				m_pOutput.WriteLine("drag needs two object paths (quote a path with spaces)");
+				return;
+			}
+
+			GameObject from = Find(paths[0]), to = Find(paths[1]);
+			if (from == null || to == null)
+				return;
+			if (!UICamera.Press(from, -1))
+			{
+				m_pOutput.WriteLine("nothing to drag at " + paths[0]);
+				return;
+			}
+
+			Frame();
+			for (int i = 1; i <= DRAG_STEPS; ++i)
+			{
+				UICamera.MoveTowards(to, (float)i / DRAG_STEPS);
+				Frame();
+			}
+			UICamera.Release(to);
+			Frame();
+		}
+
+		private GameObject Find(string path)
+		{
+			GameObject go = GameObject.Find(path);
+			if (go == null)
+				m_pOutput.WriteLine("no object at " + path);
+			return go;
+		}
+
+		// The line after the command word.
+		private static string Rest(string line)
+		{
+			line = line.Trim();
+			int space = line.IndexOfAny(new char[] { ' ', '\t' });
+			return space < 0 ? string.Empty : line.Substring(space + 1).Trim();
+		}
+
+		// Paths separated by spaces, or each in double quotes when it holds spaces.
+		private static string[] Paths(string text)
+		{
+			if (text.IndexOf('"') < 0)
+				return text.Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
+
+			List<string> paths = new List<string>();
+			string[] parts = text.Split('"');
+			for (int i = 0; i < parts.Length; ++i)
+			{
+				if (i % 2 == 1)
+					paths.Add(parts[i]);
+				else
+					paths.AddRange(parts[i].Split((char[])null, StringSplitOptions.RemoveEmptyEntries));
+			}
+			return paths.ToArray();
 		}
 
 		private static float Float(string[] args, int i)

@@ -258,7 +258,7 @@ namespace alrato
 		{
 			if (settingsType == SettingsType.Audio)
 			{
-				audio.volume = Audio.musicVolume;
+				audio.volume = alrato.Audio.musicVolume;
 			}
 			
 			foreach(UILocalManager uim in m_pLocalManagers)

@@ -62,7 +62,7 @@ namespace alrato {
 				if(m_pSlot.isInventory) (m_pSlot as UISlotInventory).selectedItem = this;
 			}
 			else {
-				if(UICamera.currentTouchID == -2 && m_pItem != null)
+				if(global::UICamera.currentTouchID == -2 && m_pItem != null)
 					SceneUIManager.instance.contextMenu.OpenMenu(m_pItem.name, new UIContextDragable(this));
 			}
 		}
@@ -88,11 +88,11 @@ namespace alrato {
 				return;
 			}
 
-			if(UICamera.hoveredObject == null) return;
+			if(global::UICamera.hoveredObject == null) return;
 			
-			s_targetSlot = UICamera.hoveredObject.GetComponent<UISlot>();
+			s_targetSlot = global::UICamera.hoveredObject.GetComponent<UISlot>();
 			if(s_targetSlot == null) {
-				UIDragableItem itm = UICamera.hoveredObject.GetComponent<UIDragableItem>();
+				UIDragableItem itm = global::UICamera.hoveredObject.GetComponent<UIDragableItem>();
 				if(itm != null) s_targetSlot = itm.slot;
 			}
 

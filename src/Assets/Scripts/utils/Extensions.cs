@@ -75,7 +75,7 @@ namespace alrato
 		}
 	}
 
-	public static class Extensions
+	public static partial class Extensions
 	{
 		public static bool IsEmpty<T>(this ICollection<T> collection)
 		{

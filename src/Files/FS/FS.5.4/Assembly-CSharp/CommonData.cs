@@ -188,6 +188,24 @@ namespace alrato
 			set { instance.SetSetting("effects_volume", new Value(Mathf.Clamp(value, 0.0f, 100.0f))); }
 		}
 
+		public static float footStepsVolume
+		{
+			get { return instance.m_pSettings.GetValue("footsteps_volume", 0.5f); }
+			set { instance.SetSetting("footsteps_volume", new Value(Mathf.Clamp01(value))); }
+		}
+
+		public static float backgroundVolume
+		{
+			get { return instance.m_pSettings.GetValue("background_volume", 0.5f); }
+			set { instance.SetSetting("background_volume", new Value(Mathf.Clamp01(value))); }
+		}
+
+		public static float musicVolume
+		{
+			get { return instance.m_pSettings.GetValue("music_volume", 0.5f); }
+			set { instance.SetSetting("music_volume", new Value(Mathf.Clamp01(value))); }
+		}
+
 		// Methods
 		// Protected methods
 		public Value Serialize()
@@ -205,19 +223,50 @@ namespace alrato
 		{
 			m_pSettings[name] = value;
 		}
+
+		// Public methods
+		public static void Apply()
+		{
+			AudioManager.instance.OnApplySettings(SettingsType.Audio, Value.invalid);
+		}
 	}
 
 	public sealed class Control : Singleton<Control>, ISerializable
 	{
+		private ValueDictionary m_pSettings = new ValueDictionary();
+
 		// Protected methods
 		public Value Serialize()
 		{
-			return new Value();
+			return new Value(m_pSettings);
 		}
 		
 		public bool Deserialize(Value value)
 		{
+			m_pSettings = value.ToDictionary() ?? new ValueDictionary();
 			return true;
+		}
+
+		// Public methods
+		/// <summary>
+		/// Keys bound to the action, primary first: names of KeyCode values from the "bindings" of the control settings.
+		/// </summary>
+		public static string[] GetKeys(string action)
+		{
+			ValueDictionary bindings = instance.m_pSettings.GetValue<ValueDictionary>("bindings", null);
+			Value keys;
+			if (bindings == null || string.IsNullOrEmpty(action) || !bindings.TryGetValue(action, out keys) || keys.ToList() == null)
+				return new string[0];
+
+			return keys.ToArray<string>();
+		}
+
+		/// <summary>
+		/// Readable name of the primary key bound to the action.
+		/// </summary>
+		public static string GetText(string action)
+		{
+			return InputManager.GetText(action);
 		}
 	}
 
@@ -235,17 +284,32 @@ namespace alrato
 	}
 
 	// Video types
+	public enum QualityType
+	{
+		Disabled = 0,
+
+		VeryLow,
+
+		Low,
+
+		Medium,
+
+		High,
+
+		VeryHigh,
+
+		Maximum
+	}
+
 	public enum AntiAliasingType
 	{
 		Disabled = 0,
 		
-		Low,
+		Low = 2,
 		
-		Medium,
+		Medium = 4,
 		
-		High,
-		
-		Maximum
+		High = 8
 	}
 
 	public enum VSyncType

@@ -54,7 +54,7 @@ namespace alrato
 		{
 			if (settingsType == SettingsType.Video)
 			{
-				Vector2i res = Video.resolution;
+				Vector2i res = alrato.Video.resolution;
 
 				if (res.x < 800 || res.y < 600)
 				{
@@ -63,14 +63,14 @@ namespace alrato
 				
 				if (Screen.width != res.x || 
 				    Screen.height != res.y || 
-				    Screen.fullScreen != Video.fullscreen)
+				    Screen.fullScreen != alrato.Video.fullscreen)
 				{
-					Screen.SetResolution(res.x, res.y, Video.fullscreen);
+					Screen.SetResolution(res.x, res.y, alrato.Video.fullscreen);
 				}
 
-				QualitySettings.SetQualityLevel((int)Video.shadowQuality);
+				QualitySettings.SetQualityLevel((int)alrato.Video.shadowQuality);
 				
-				switch (Video.shadowQuality)
+				switch (alrato.Video.shadowQuality)
 				{
 				case QualityType.Disabled:
 				default:
@@ -104,11 +104,11 @@ namespace alrato
 				}
 
 				QualitySettings.shadowProjection = ShadowProjection.CloseFit;
-				QualitySettings.antiAliasing = (int)Video.antiAliasing;
-				QualitySettings.vSyncCount = (int)Video.vsync;
-				QualitySettings.pixelLightCount = (int)Video.lightQuality;
+				QualitySettings.antiAliasing = (int)alrato.Video.antiAliasing;
+				QualitySettings.vSyncCount = (int)alrato.Video.vsync;
+				QualitySettings.pixelLightCount = (int)alrato.Video.lightQuality;
 				
-				switch (Video.textureQuality)
+				switch (alrato.Video.textureQuality)
 				{
 				case QualityType.Disabled:
 				case QualityType.VeryLow:
@@ -131,7 +131,7 @@ namespace alrato
 					break;
 				}
 
-				switch (Video.effectsQuality)
+				switch (alrato.Video.effectsQuality)
 				{
 				case QualityType.Disabled:
 				case QualityType.VeryLow:
@@ -147,7 +147,7 @@ namespace alrato
 					break;
 				}
 
-				switch (Video.animationQuality)
+				switch (alrato.Video.animationQuality)
 				{
 				case QualityType.Disabled:
 				case QualityType.VeryLow:
@@ -165,7 +165,7 @@ namespace alrato
 					break;
 				}
 
-				switch (Video.physicsQuality)
+				switch (alrato.Video.physicsQuality)
 				{
 				default:
 					QualitySettings.particleRaycastBudget = 128;
@@ -237,7 +237,7 @@ namespace alrato
 					light.cullingMask = layers;
 				}
 				
-				QualityType quality = Video.shadowQuality;
+				QualityType quality = alrato.Video.shadowQuality;
 				
 				if (quality < shadowsMinLevel)
 				{

@@ -1,0 +1,105 @@
+// Stand-in for NGUI's UIGrid: lays its (active) children out in cells of cellWidth x cellHeight, in rows or columns of
+// maxPerLine, optionally sorted by name, from its pivot. Reposition runs at Start, when asked, and when repositionNow is set.
+using System.Collections.Generic;
+using UnityEngine;
+
+public class UIGrid : MonoBehaviour
+{
+	public delegate void OnReposition();
+
+	public enum Arrangement
+	{
+		Horizontal,
+		Vertical,
+	}
+
+	public enum Sorting
+	{
+		None,
+		Alphabetic,
+		Horizontal,
+		Vertical,
+	}
+
+	public Arrangement arrangement = Arrangement.Horizontal;
+	public Sorting sorting = Sorting.None;
+	public UIWidget.Pivot pivot = UIWidget.Pivot.TopLeft;
+	public int maxPerLine = 0;
+	public float cellWidth = 200f;
+	public float cellHeight = 200f;
+	public bool hideInactive = true;
+	public bool repositionNow = false;
+	public OnReposition onReposition;
+
+	public List<Transform> GetChildList()
+	{
+		List<Transform> list = new List<Transform>();
+		for (int i = 0; i < transform.childCount; ++i)
+		{
+			Transform t = transform.GetChild(i);
+			if (!hideInactive || t.gameObject.activeSelf) list.Add(t);
+		}
+		if (sorting == Sorting.Alphabetic) list.Sort((a, b) => string.CompareOrdinal(a.name, b.name));
+		else if (sorting == Sorting.Horizontal) list.Sort((a, b) => a.localPosition.x.CompareTo(b.localPosition.x));
+		else if (sorting == Sorting.Vertical) list.Sort((a, b) => b.localPosition.y.CompareTo(a.localPosition.y));
+		return list;
+	}
+
+	void Start()
+	{
+		Reposition();
+	}
+
+	void Update()
+	{
+		if (!repositionNow) return;
+		repositionNow = false;
+		Reposition();
+	}
+
+	public void Reposition()
+	{
+		List<Transform> list = GetChildList();
+		int x = 0, y = 0, maxX = 0, maxY = 0;
+		foreach (Transform t in list)
+		{
+			float depth = t.localPosition.z;
+			t.localPosition = arrangement == Arrangement.Horizontal ?
+				new Vector3(cellWidth * x, -cellHeight * y, depth) :
+				new Vector3(cellWidth * y, -cellHeight * x, depth);
+
+			maxX = Mathf.Max(maxX, x);
+			maxY = Mathf.Max(maxY, y);
+			if (++x >= maxPerLine && maxPerLine > 0)
+			{
+				x = 0;
+				++y;
+			}
+		}
+
+		if (pivot != UIWidget.Pivot.TopLeft)
+		{
+			Vector2 po = NGUIMath.GetPivotOffset(pivot);
+			float fx, fy;
+			if (arrangement == Arrangement.Horizontal)
+			{
+				fx = Mathf.Lerp(0f, maxX * cellWidth, po.x);
+				fy = Mathf.Lerp(-maxY * cellHeight, 0f, po.y);
+			}
+			else
+			{
+				fx = Mathf.Lerp(0f, maxY * cellWidth, po.x);
+				fy = Mathf.Lerp(-maxX * cellHeight, 0f, po.y);
+			}
+			foreach (Transform t in list)
+			{
+				Vector3 pos = t.localPosition;
+				pos.x -= fx;
+				pos.y -= fy;
+				t.localPosition = pos;
+			}
+		}
+
+		if (onReposition != null) onReposition();
+	}
+}
