@@ -19,7 +19,7 @@ namespace alrato
 
 		public override int type
 		{
-			get { return Manager.Audio; }
+			get { return alrato.Manager.Audio; }
 		}
 
 		// Private methods

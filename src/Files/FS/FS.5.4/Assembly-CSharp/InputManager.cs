@@ -20,7 +20,7 @@ namespace alrato
 
 		public override int type
 		{
-			get { return Manager.Input; }
+			get { return alrato.Manager.Input; }
 		}
 
 		// Private methods

@@ -1,1 +1,0 @@
-namespace alrato { public enum SettingsType { Core = 0, System, Control, Video, Audio } }
