@@ -2,7 +2,8 @@
 // UI object below each UIRoot, in hierarchy order: "<path> (<kind>) <value>", the kind being the object's most telling part:
 //   popup "<value>", toggle on|off, slider/progress 0.00, input "<text>", button enabled|disabled,
 //   label "<text>" (new lines as \n), sprite <sprite name>[ fill 0.00], texture <texture name>|none;
-// a widget that is not fully opaque adds " alpha 0.00" (its final alpha, parents included).
+// a widget that is not fully opaque adds " alpha 0.00" (its final alpha, parents included), one drawn larger or smaller
+// " scale 0.00" (its scale below the root).
 // A last line "<path> (hovered)" names the object under the pointer, if any.
 using System.Collections.Generic;
 using System.Globalization;
@@ -81,6 +82,9 @@ public static class NGUIScreen
 
 		float alpha = widget.finalAlpha;
 		if (alpha < 0.995f) text += " alpha " + Number(alpha);
+		float scale = 1f;
+		for (Transform t = go.transform; t != null && t.GetComponent<UIRoot>() == null; t = t.parent) scale *= t.localScale.x;
+		if (Mathf.Abs(scale - 1f) > 0.005f) text += " scale " + Number(scale);
 		return text;
 	}
 }

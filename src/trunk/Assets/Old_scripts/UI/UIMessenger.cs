@@ -99,7 +99,7 @@ namespace alrato
 					m_pDisplayTimeLeft -= CoreManager.realDeltaTime;
 					yield return null;
 				}
-				else if(m_pDisplayTimeLeft < FADE_TIME)
+				else if(m_pDisplayTimeLeft <= FADE_TIME)
 				{
 					widget.alpha = m_pDisplayTimeLeft / FADE_TIME;
 					
@@ -108,7 +108,7 @@ namespace alrato
 				}
 				else
 				{
-					float waitTime = MESSAGE_DISPLAY_TIME - 2f * FADE_TIME;
+					float waitTime = m_pDisplayTimeLeft - FADE_TIME;
 					
 					m_pDisplayTimeLeft -= waitTime;
 					yield return StartCoroutine(Coroutine.WaitForRealSeconds(waitTime));
