@@ -26,7 +26,7 @@ namespace Host
 			Directory.CreateDirectory(dataPath);
 
 			// The first object of the first scene.
-			new GameObject("_Core", typeof(alrato.CoreManager));
+			new GameObject("_Core", typeof(alrato.CoreManager), typeof(alrato.InfoManager));
 			Frame();
 		}
 
