@@ -28,7 +28,7 @@ namespace Host
 			Directory.CreateDirectory(dataPath);
 
 			// The first object of the first scene.
-			new GameObject("_Core", typeof(alrato.CoreManager));
+			new GameObject("_Core", typeof(alrato.CoreManager), typeof(alrato.InfoManager));
 			new GameObject("_Managers", typeof(alrato.VideoManager), typeof(alrato.AudioManager));
 			alrato.Settings.Load();
 			alrato.Video.Apply();

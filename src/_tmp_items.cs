@@ -1,9 +1,6 @@
-// TEMPORARY until the item classes are written (InventoryItem) and the info classes are merged (ItemInfo): the members
-// UITools.SetItemTexture reads. Delete with the real classes.
-using UnityEngine;
-
+// TEMPORARY until the item classes are written: the member of InventoryItem that UITools.SetItemTexture reads.
+// Delete with the real class.
 namespace alrato
 {
 	public class InventoryItem { public ItemInfo info; }
-	public class ItemInfo { public Texture atlas; public Rect atlasCoords; }
 }

@@ -200,6 +200,28 @@ namespace Tests
 		}
 
 		[Fact]
+		public void HintWindowShowsHintsWithTheirTagsReplaced()
+		{
+			Host.GameHost host = Start(NewDataPath());
+			WindowHint hint = Child<WindowHint>("UI Root", "Hint");
+
+			Assert.True(hint.ShowHint("HINT_INVENTORY"));
+			host.Execute("wait 0.1");
+			Assert.Contains("UI Root/Hint/Caption (label) \"\\\"Inventory\\\"\"", Screen(host));
+
+			Assert.True(hint.ShowHint("Flashlight", "Hold <fs_control_tag>flashlight</fs_control_tag> to recharge." +
+				"<fs_tex_tag>manual/flashlight</fs_tex_tag>It lasts an hour."));
+			host.Execute("wait 0.1");
+			string[] screen = Screen(host);
+			Assert.Contains("UI Root/Hint/Text/Container/0_label (label) \"Hold F to recharge.\"", screen);
+			Assert.Contains("UI Root/Hint/Text/Container/44_label (label) \"It lasts an hour.\"", screen);
+
+			host.Execute("click UI Root/Hint/Close");
+			Assert.False(hint.isOpened);
+			Assert.DoesNotContain("UI Root/Hint", string.Join("\n", Screen(host)));
+		}
+
+		[Fact]
 		public void NumericSlidersFollowTheirUISlider()
 		{
 			Host.GameHost host = Start(NewDataPath());
