@@ -70,10 +70,13 @@ namespace Tests
 			host.Execute("click Options/Save");
 			Assert.True(File.Exists(Tools.SettingsFile()));
 
+			string saved = File.ReadAllText(Tools.SettingsFile());
 			host = Start(path);
 			Assert.Equal(0.5f, Audio.volume);
 			Assert.Equal("E", Control.GetText("action"));
 			Assert.Contains("Options/Audio/Volume (slider) 0.50", Screen(host));
+			host.Execute("click Options/Save");
+			Assert.Equal(saved, File.ReadAllText(Tools.SettingsFile()));
 		}
 
 		[Fact]
@@ -109,6 +112,9 @@ namespace Tests
 			host.Execute("key RightArrow");
 			Assert.Equal(0.625f, Audio.volume);
 			Assert.Equal(0.625f, AudioListener.volume);
+			host.Execute("click Options/Audio/Music");
+			host.Execute("key LeftArrow");
+			Assert.Equal(0.375f, UIManager.instance.audio.volume);
 
 			host.Execute("click Options/Video/Effects");
 			Assert.Contains("Options/Video/Effects/Drop-down List/Very High (label) \"Very High\"", Screen(host));
