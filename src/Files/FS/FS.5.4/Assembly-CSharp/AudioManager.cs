@@ -7,7 +7,7 @@ namespace alrato
 	/// linked objects; an object that links to it gets the audio settings at once.
 	/// </summary>
 	[AddComponentMenu("CyroZo/Managers/Audio Manager")]
-	public sealed class AudioManager : Manager
+	public sealed partial class AudioManager : Manager
 	{
 		private static AudioManager s_instance = null;
 
