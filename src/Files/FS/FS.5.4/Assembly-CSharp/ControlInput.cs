@@ -15,51 +15,51 @@ namespace alrato
 
 	/// <summary>
 	/// The player's input, read from UnityEngine.Input through the key bindings at the moment it is asked for.
-	/// An action is bound to key names (KeyCode names, primary first): the saved "bindings" of the control settings
+	/// An action is bound to key names (KeyCode names, primary first): the "bindings" of the control settings
 	/// (GetKeys), else the defaults below. For an action: the plain member is "held", "...Down" "pressed this frame",
 	/// "...Up"/"...End" "released this frame"; one-shot actions and toggles (weapon1, crouch, runToggle, ...) are
-	/// "pressed this frame". An axis (moveRight, moveForward, ...) is bound as two actions, "_primary" and
-	/// "_secondary", each to a positive and a negative key, and is -1..1. The forward axes follow the joystick
-	/// convention, forward is -1 (W gives moveForward -1; the callers negate them).
+	/// "pressed this frame". An axis (moveRight, moveForward, ...) is -1..1 from two actions ("move_right" +1,
+	/// "move_left" -1); the vehicle axes use the movement keys unless bound apart. The forward axes follow the
+	/// joystick convention, forward is -1 (W gives moveForward -1; the callers negate them).
 	/// </summary>
 	public sealed partial class Control
 	{
+		// the bindings of default_settings.json (what a player without saved settings has), and those it leaves out
 		private static readonly Dictionary<string, string[]> s_defaultBindings = new Dictionary<string, string[]>()
 		{
-			{ "move_right_primary",		new string[] { "D", "A" } },
-			{ "move_right_secondary",	new string[] { "RightArrow", "LeftArrow" } },
-			{ "move_forward_primary",	new string[] { "S", "W" } },
-			{ "move_forward_secondary",	new string[] { "DownArrow", "UpArrow" } },
-			{ "vehicle_right_primary",		new string[] { "D", "A" } },
-			{ "vehicle_right_secondary",	new string[] { "RightArrow", "LeftArrow" } },
-			{ "vehicle_forward_primary",	new string[] { "S", "W" } },
-			{ "vehicle_forward_secondary",	new string[] { "DownArrow", "UpArrow" } },
-			{ "aim_right_primary",		new string[] { "Keypad6", "Keypad4" } },
-			{ "aim_forward_primary",	new string[] { "Keypad2", "Keypad8" } },
-			{ "camera_rotation_primary",	new string[] { "Period", "Comma" } },
-
-			{ "action",					new string[] { "E" } },
-			{ "fire1",					new string[] { "Mouse0" } },
-			{ "reload",					new string[] { "R" } },
+			{ "move_forward",			new string[] { "W", "UpArrow" } },
+			{ "move_back",				new string[] { "S", "DownArrow" } },
+			{ "move_left",				new string[] { "A", "LeftArrow" } },
+			{ "move_right",				new string[] { "D", "RightArrow" } },
 			{ "crouch",					new string[] { "C" } },
 			{ "run",					new string[] { "LeftShift" } },
 			{ "run_toggle",				new string[] { "CapsLock" } },
-			{ "flashlight",				new string[] { "F" } },
 			{ "hearing",				new string[] { "H" } },
-			{ "unarmed",				new string[] { "Alpha3" } },
-			{ "weapon1",				new string[] { "Alpha1" } },
-			{ "weapon2",				new string[] { "Alpha2" } },
-			{ "item1",					new string[] { "Q" } },
-			{ "item2",					new string[] { "Z" } },
-			{ "use_item",				new string[] { "X" } },
+			{ "unarmed",				new string[] { "Alpha1" } },
+			{ "weapon1",				new string[] { "Alpha2" } },
+			{ "weapon2",				new string[] { "Alpha3" } },
+			{ "item1",					new string[] { "Alpha4" } },
+			{ "item2",					new string[] { "Alpha5" } },
+			{ "use_item",				new string[] { "Q" } },
 			{ "use_item_confirm",		new string[] { "Mouse0" } },
-			{ "vehicle_engine_toggle",	new string[] { "Space" } },
-			{ "camera",					new string[] { "Mouse2" } },
-			{ "camera_movement",		new string[] { "Mouse1" } },
+			{ "reload",					new string[] { "R" } },
+			{ "flashlight",				new string[] { "F" } },
+			{ "action",					new string[] { "E" } },
+			{ "fire1",					new string[] { "Mouse0" } },
+			{ "camera",					new string[] { "Mouse1" } },
 			{ "camera_up",				new string[] { "PageUp" } },
 			{ "camera_down",			new string[] { "PageDown" } },
-			{ "ui_luch",				new string[] { "Tab" } },
-			{ "ui_open_menu",			new string[] { "Escape" } }
+			{ "vehicle_engine_toggle",	new string[] { "Space" } },
+			{ "ui_luch",				new string[] { "Tab", "I" } },
+			{ "ui_open_menu",			new string[] { "Escape" } },
+
+			{ "camera_movement",		new string[] { "Mouse2" } },
+			{ "camera_rotate_left",		new string[] { "Comma" } },
+			{ "camera_rotate_right",	new string[] { "Period" } },
+			{ "aim_forward",			new string[] { "Keypad8" } },
+			{ "aim_back",				new string[] { "Keypad2" } },
+			{ "aim_left",				new string[] { "Keypad4" } },
+			{ "aim_right",				new string[] { "Keypad6" } }
 		};
 
 		private static readonly Dictionary<string, KeyCode> s_keyCodes = new Dictionary<string, KeyCode>();
@@ -91,6 +91,13 @@ namespace alrato
 			return keys ?? new string[0];
 		}
 
+		// The binding of the action, else that of the fallback action (the vehicle drives with the movement keys).
+		private static string[] GetBoundKeys(string action, string fallback)
+		{
+			string[] keys = GetBoundKeys(action);
+			return keys.Length > 0 ? keys : GetBoundKeys(fallback);
+		}
+
 		private static bool TryGetKeyCode(string name, out KeyCode code)
 		{
 			if (string.IsNullOrEmpty(name))
@@ -119,16 +126,7 @@ namespace alrato
 		// some key of the action is held
 		private static bool Held(string action)
 		{
-			KeyCode code;
-			foreach (string key in GetBoundKeys(action))
-			{
-				if (TryGetKeyCode(key, out code) && UnityEngine.Input.GetKey(code))
-				{
-					return true;
-				}
-			}
-
-			return false;
+			return AnyHeld(GetBoundKeys(action));
 		}
 
 		// some key of the action went down this frame
@@ -169,29 +167,42 @@ namespace alrato
 			return up;
 		}
 
-		// -1..1 from the positive and negative keys of the "_primary" and "_secondary" bindings
-		private static float Axis(string axis)
-		{
-			float value = AxisKeys(GetBoundKeys(axis + "_primary")) + AxisKeys(GetBoundKeys(axis + "_secondary"));
-			return Mathf.Clamp(value, -1.0f, 1.0f);
-		}
-
-		private static float AxisKeys(string[] keys)
+		// -1..1: +1 while a key of the positive action is held, -1 for the negative one (each falling back to the
+		// movement action given)
+		private static float Axis(string positive, string negative, string positiveFallback, string negativeFallback)
 		{
 			float value = 0.0f;
-			KeyCode code;
 
-			if (keys.Length > 0 && TryGetKeyCode(keys[0], out code) && UnityEngine.Input.GetKey(code))
+			if (AnyHeld(GetBoundKeys(positive, positiveFallback)))
 			{
 				value += 1.0f;
 			}
 
-			if (keys.Length > 1 && TryGetKeyCode(keys[1], out code) && UnityEngine.Input.GetKey(code))
+			if (AnyHeld(GetBoundKeys(negative, negativeFallback)))
 			{
 				value -= 1.0f;
 			}
 
 			return value;
+		}
+
+		private static float Axis(string positive, string negative)
+		{
+			return Axis(positive, negative, positive, negative);
+		}
+
+		private static bool AnyHeld(string[] keys)
+		{
+			KeyCode code;
+			foreach (string key in keys)
+			{
+				if (TryGetKeyCode(key, out code) && UnityEngine.Input.GetKey(code))
+				{
+					return true;
+				}
+			}
+
+			return false;
 		}
 
 		private static float wheel
@@ -213,8 +224,8 @@ namespace alrato
 		}
 
 		// Movement
-		public static float moveRight { get { return Axis("move_right"); } }
-		public static float moveForward { get { return Axis("move_forward"); } }
+		public static float moveRight { get { return Axis("move_right", "move_left"); } }
+		public static float moveForward { get { return Axis("move_back", "move_forward"); } }
 
 		public static bool crouch { get { return Pressed("crouch"); } }
 		public static bool run { get { return Held("run"); } }
@@ -222,8 +233,8 @@ namespace alrato
 		public static bool hearing { get { return Held("hearing"); } }
 
 		// Aim (joystick)
-		public static float aimRight { get { return Axis("aim_right"); } }
-		public static float aimForward { get { return Axis("aim_forward"); } }
+		public static float aimRight { get { return Axis("aim_right", "aim_left"); } }
+		public static float aimForward { get { return Axis("aim_back", "aim_forward"); } }
 
 		// Use
 		public static bool action { get { return Held("action"); } }
@@ -249,8 +260,8 @@ namespace alrato
 		public static bool flashlightUp { get { return Released("flashlight"); } }
 
 		// Vehicle
-		public static float vehicleRight { get { return Axis("vehicle_right"); } }
-		public static float vehicleForward { get { return Axis("vehicle_forward"); } }
+		public static float vehicleRight { get { return Axis("vehicle_right", "vehicle_left", "move_right", "move_left"); } }
+		public static float vehicleForward { get { return Axis("vehicle_back", "vehicle_forward", "move_back", "move_forward"); } }
 		public static bool vehicleEngine { get { return Pressed("vehicle_engine_toggle"); } }
 
 		// Camera: "camera" held turns it (mouse X or the rotation keys), "camera_movement" held looks ahead
@@ -264,7 +275,7 @@ namespace alrato
 			get
 			{
 				float mouse = camera ? UnityEngine.Input.GetAxis("Mouse X") : 0.0f;
-				return mouse + Axis("camera_rotation");
+				return mouse + Axis("camera_rotate_right", "camera_rotate_left");
 			}
 		}
 
