@@ -4,6 +4,14 @@ using UnityEngine;
 namespace alrato {
 	public abstract class Trigger : BaseObject {
 
+		// Trigger types (ObjectTools.GetObjectFilter; AimTrigger 1, AreaTrigger 7, TransparentTrigger 9)
+		public const int Aim				= 1;
+		public const int BuildingFloorArea	= 2;
+		public const int SceneEntryPoint	= 3;
+		public const int Event				= 4;
+		public const int Area				= 7;
+		public const int Transparent		= 9;
+
 		public CoreObject m_relatedObject;
 
 		protected Collider m_collider;

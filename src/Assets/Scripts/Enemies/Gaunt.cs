@@ -274,13 +274,13 @@ public class Gaunt : Enemy
 			{
 				if( target != null )
 				{
-					Bullet.Spawn(bullet, new TargetData(target), this, m_barrel.position);
+					alrato.Bullet.Spawn(bullet, new TargetData(target), this, m_barrel.position);
 				}
 				else
 				{
 					TargetData td = new TargetData();
 					td.SetDirectionTarget(faceDirectionForward);
-					Bullet.Spawn(bullet, td, this, m_barrel.position);
+					alrato.Bullet.Spawn(bullet, td, this, m_barrel.position);
 				}
 			}
 

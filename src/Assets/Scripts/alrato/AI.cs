@@ -121,7 +121,7 @@ namespace alrato
 		{
 			if (!isDead) {
 				if (CoreManager.FrameIsUpdatable (2)) {
-					Player player = Player.instance;
+					Player player = alrato.Player.instance;
 				
 					if (player != null) {
 						if (!m_pPhysicalControl && player.isInVehicle && !isInBuilding) {
@@ -717,7 +717,7 @@ namespace alrato
 
 		protected override void UpdateVisibility ()
 		{
-			Player other = Player.instance;
+			Player other = alrato.Player.instance;
 
 			if (other == null || Vector3.Distance (center, other.center) > VISIBILITY_DISTANCE || (m_pFloor != null && m_pFloor.level > 0 && !FloorsIntersects (other))) {
 				if (m_pVisibility != VisibilityType.Invisible) {
@@ -892,7 +892,7 @@ namespace alrato
 
 		public override void UpdateVisible ()
 		{
-			bool visible = VisibleByEntity (Player.instance);
+			bool visible = VisibleByEntity (alrato.Player.instance);
 
 			foreach (Renderer r in m_pRenderers) {
 				r.enabled = visible;
