@@ -77,7 +77,7 @@ namespace alrato {
 				return;
 			}
 
-			if(e.type != Entity.Type.Unit || e.subType != Entity.SubType.Campfire) {
+			if(e.type != alrato.Entity.Type.Unit || e.subType != alrato.Entity.SubType.Campfire) {
 				Log.Error("Entity for UIPanelCampfire.Open must be an Campfire entity! Error emmiter: " + Tools.GetFullName(transform));
 				return;
 			}
