@@ -106,6 +106,12 @@ namespace alrato
 			{
 				m_aimTrigger = GetComponentInChildren<AimTrigger>(true);
 			}
+
+			// Entities are outlined when aimed at (the player and the AI reinit it unconditionally)
+			if (m_highlightObject == null)
+			{
+				m_highlightObject = gameObject.AddComponent<Highlightable>();
+			}
 		}
 		#endregion
 
@@ -170,12 +176,6 @@ namespace alrato
 		#endregion
 
 		#region Visibility
-		protected override void SetVisible(bool v)
-		{
-			m_pVisible = v;
-			UpdateVisible();
-		}
-
 		public override void UpdateVisible()
 		{
 			bool v = m_pVisible && visibility && m_pVisibilityByFloor;
