@@ -29,6 +29,10 @@ namespace UnityEngine
 
 		public int GetInstanceID() { return m_instanceId; }
 
+		// Called when Resources makes this asset for a path (a placeholder type); an asset that has a plain description
+		// next to it (e.g. a RuntimeAnimatorController's JSON) reads it here.
+		internal virtual void OnLoadedAsResource(string path) { }
+
 		internal void NewInstanceId() { m_instanceId = s_nextId++; m_destroyed = false; m_destroying = false; }
 
 		public override int GetHashCode() { return m_instanceId; }

@@ -240,6 +240,7 @@ namespace UnityEngine
 			}
 			made.name = LastPart(path);
 			list.Add(made);
+			made.OnLoadedAsResource(key);
 			return made;
 		}
 
