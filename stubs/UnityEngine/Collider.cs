@@ -11,7 +11,7 @@ namespace UnityEngine
 	public abstract class Collider : Component
 	{
 		private PhysicMaterial m_sharedMaterial;
-		private bool m_materialInstanced;
+		[NonSerialized] private bool m_materialInstanced;
 
 		public bool isTrigger { get; set; }
 

@@ -18,7 +18,7 @@ namespace UnityEngine
 	public class Renderer : Component
 	{
 		private Material[] m_sharedMaterials = new Material[0];
-		private bool[] m_instanced = new bool[0];
+		[NonSerialized] private bool[] m_instanced = new bool[0];	// a copy's material is not this renderer's own
 
 		public bool enabled
 		{
@@ -53,7 +53,8 @@ namespace UnityEngine
 			get { return m_sharedMaterials.Length > 0 ? m_sharedMaterials[0] : null; }
 			set
 			{
-				if (m_sharedMaterials.Length == 0) { m_sharedMaterials = new Material[1]; m_instanced = new bool[1]; }
+				if (m_sharedMaterials.Length == 0) m_sharedMaterials = new Material[1];
+				Sync();
 				m_sharedMaterials[0] = value;
 				m_instanced[0] = false;
 			}
@@ -73,12 +74,13 @@ namespace UnityEngine
 		{
 			get
 			{
-				if (m_sharedMaterials.Length == 0) { m_sharedMaterials = new Material[1]; m_instanced = new bool[1]; }
+				if (m_sharedMaterials.Length == 0) m_sharedMaterials = new Material[1];
 				return Instance(0);
 			}
 			set
 			{
-				if (m_sharedMaterials.Length == 0) { m_sharedMaterials = new Material[1]; m_instanced = new bool[1]; }
+				if (m_sharedMaterials.Length == 0) m_sharedMaterials = new Material[1];
+				Sync();
 				m_sharedMaterials[0] = value;
 				m_instanced[0] = value != null;
 			}
@@ -101,9 +103,15 @@ namespace UnityEngine
 		}
 
 		// This renderer's own copy of slot i ("<name> (Instance)"); an empty slot gets a default material.
+		private void Sync()
+		{
+			if (m_instanced == null) m_instanced = new bool[0];
+			if (m_instanced.Length != m_sharedMaterials.Length) Array.Resize(ref m_instanced, m_sharedMaterials.Length);
+		}
+
 		private Material Instance(int i)
 		{
-			if (m_instanced.Length != m_sharedMaterials.Length) Array.Resize(ref m_instanced, m_sharedMaterials.Length);
+			Sync();
 			if (m_instanced[i] && m_sharedMaterials[i] != null) return m_sharedMaterials[i];
 			Material src = m_sharedMaterials[i];
 			Material copy = src != null ? new Material(src) : new Material(Shader.Find("Diffuse"));
@@ -172,7 +180,7 @@ namespace UnityEngine
 	public class MeshFilter : Component
 	{
 		private Mesh m_sharedMesh;
-		private bool m_instanced;
+		[NonSerialized] private bool m_instanced;
 
 		public Mesh sharedMesh
 		{
