@@ -58,19 +58,25 @@ namespace UnityEngine
 		public Vector3 velocity { get { return m_velocity; } }
 		public CollisionFlags collisionFlags { get { return m_flags; } }
 
+		internal override void ShapeKey(out Vector3 a, out Vector3 b)
+		{
+			a = center;
+			b = new Vector3(radius, height, 0f);
+		}
+
+		// An upright capsule whatever the rotation, as Unity's controller.
 		internal override Bounds ComputeWorldBounds()
 		{
-			Transform t = transform;
-			Vector3 s = t.lossyScale;
+			Vector3 s = m_l2w.lossyScale;
 			float r = Math.Abs(radius) * Mathf.Max(Math.Abs(s.x), Math.Abs(s.z));
 			float h = Mathf.Max(Math.Abs(height) * Math.Abs(s.y), 2f * r);
-			Vector3 c = t.position + Vector3.Scale(center, s);
+			Vector3 c = m_l2w.MultiplyPoint3x4(Vector3.zero) + Vector3.Scale(center, s);
 			return new Bounds(c, new Vector3(2f * r, h, 2f * r));
 		}
 
 		internal override bool ShapeRaycast(Vector3 origin, Vector3 direction, float maxDistance, float inflate, out float distance, out Vector3 normal)
 		{
-			Bounds b = ComputeWorldBounds();
+			Bounds b = WorldBounds;
 			b.Expand(inflate * 2f);
 			int axis;
 			float sign;
@@ -82,7 +88,7 @@ namespace UnityEngine
 
 		internal override Vector3 ShapeClosestPoint(Vector3 p, out bool inside)
 		{
-			Bounds b = ComputeWorldBounds();
+			Bounds b = WorldBounds;
 			inside = b.Contains(p);
 			return inside ? p : b.ClosestPoint(p);
 		}
@@ -103,7 +109,7 @@ namespace UnityEngine
 			Transform root = transform;
 			List<PhysicsWorld.SweepHit> hits = new List<PhysicsWorld.SweepHit>();
 			CollisionFlags flags;
-			Vector3 moved = PhysicsWorld.SweepBox(ComputeWorldBounds(), motion, stepOffset, c => detectCollisions && !c.transform.IsChildOf(root) && PhysicsWorld.MayCollide(this, c), out flags, hits);
+			Vector3 moved = PhysicsWorld.SweepBox(WorldBounds, motion, stepOffset, c => detectCollisions && !c.transform.IsChildOf(root) && PhysicsWorld.MayCollide(this, c), out flags, hits);
 			root.position = root.position + moved;
 			m_flags = flags;
 			m_velocity = dt > 0f ? moved / dt : Vector3.zero;

@@ -2,7 +2,7 @@
 // shapes the physics stand-in answers queries from. A box, capsule or mesh collider is an oriented box in its transform's
 // space (a capsule by its bounding box, a mesh by its mesh's bounds, or a unit box when the mesh has no vertices); a sphere
 // is a sphere; a terrain collider is the terrain's height field (flat unless heights were set). `bounds` is the world
-// axis-aligned box of the shape.
+// axis-aligned box of the shape. The world pose of a shape is cached until any transform or the shape's own size changes.
 using System;
 using System.Collections.Generic;
 
@@ -12,6 +12,11 @@ namespace UnityEngine
 	{
 		private PhysicMaterial m_sharedMaterial;
 		[NonSerialized] private bool m_materialInstanced;
+
+		[NonSerialized] private int m_stamp = int.MinValue;
+		[NonSerialized] private Vector3 m_keyA, m_keyB;
+		[NonSerialized] internal Matrix4x4 m_l2w, m_w2l;
+		[NonSerialized] internal Bounds m_worldBounds;
 
 		public bool isTrigger { get; set; }
 
@@ -77,7 +82,38 @@ namespace UnityEngine
 			set { m_sharedMaterial = value; m_materialInstanced = value != null; }
 		}
 
-		public Bounds bounds { get { return ComputeWorldBounds(); } }
+		public Bounds bounds { get { return WorldBounds; } }
+
+		// The world bounds, from the cache.
+		internal Bounds WorldBounds
+		{
+			get
+			{
+				Prepare();
+				return m_worldBounds;
+			}
+		}
+
+		// Brings the cached world matrices and bounds up to date.
+		internal void Prepare()
+		{
+			Vector3 a, b;
+			ShapeKey(out a, out b);
+			int stamp = Transform.s_changeStamp;
+			if (stamp == m_stamp && a.Equals(m_keyA) && b.Equals(m_keyB)) return;
+			m_stamp = stamp;
+			m_keyA = a;
+			m_keyB = b;
+			m_l2w = transform.localToWorldMatrix;
+			m_w2l = m_l2w.inverse;
+			m_worldBounds = ComputeWorldBounds();
+		}
+
+		// Two vectors that change whenever the shape's own parameters change.
+		internal virtual void ShapeKey(out Vector3 a, out Vector3 b)
+		{
+			GetLocalBox(out a, out b);
+		}
 
 		public Vector3 ClosestPointOnBounds(Vector3 position)
 		{
@@ -109,11 +145,12 @@ namespace UnityEngine
 			size = Vector3.one;
 		}
 
+		// From the cached matrices (called by Prepare).
 		internal virtual Bounds ComputeWorldBounds()
 		{
 			Vector3 c, s;
 			GetLocalBox(out c, out s);
-			Matrix4x4 m = transform.localToWorldMatrix;
+			Matrix4x4 m = m_l2w;
 			Vector3 h = s * 0.5f;
 			Vector3 wc = m.MultiplyPoint3x4(c);
 			// Half extents of the transformed box: sum of the absolute transformed axes.
@@ -130,10 +167,11 @@ namespace UnityEngine
 		// Ray against the shape grown by `inflate` (a sphere cast); false when the origin is inside the shape.
 		internal virtual bool ShapeRaycast(Vector3 origin, Vector3 direction, float maxDistance, float inflate, out float distance, out Vector3 normal)
 		{
+			Prepare();
 			Vector3 c, s;
 			GetLocalBox(out c, out s);
-			Matrix4x4 l2w = transform.localToWorldMatrix;
-			Matrix4x4 w2l = l2w.inverse;
+			Matrix4x4 l2w = m_l2w;
+			Matrix4x4 w2l = m_w2l;
 			Vector3 o = w2l.MultiplyPoint3x4(origin);
 			Vector3 d = w2l.MultiplyVector(direction);
 			Vector3 h = s * 0.5f;
@@ -158,10 +196,11 @@ namespace UnityEngine
 		// The point of the shape nearest to p (p itself when inside).
 		internal virtual Vector3 ShapeClosestPoint(Vector3 p, out bool inside)
 		{
+			Prepare();
 			Vector3 c, s;
 			GetLocalBox(out c, out s);
-			Matrix4x4 l2w = transform.localToWorldMatrix;
-			Vector3 lp = l2w.inverse.MultiplyPoint3x4(p);
+			Matrix4x4 l2w = m_l2w;
+			Vector3 lp = m_w2l.MultiplyPoint3x4(p);
 			Vector3 lo = c - s * 0.5f, hi = c + s * 0.5f;
 			Vector3 q = new Vector3(Mathf.Clamp(lp.x, lo.x, hi.x), Mathf.Clamp(lp.y, lo.y, hi.y), Mathf.Clamp(lp.z, lo.z, hi.z));
 			inside = q == lp;
@@ -195,15 +234,17 @@ namespace UnityEngine
 		public Vector3 center { get; set; } = Vector3.zero;
 		public float radius { get; set; } = 0.5f;
 
-		internal Vector3 WorldCenter { get { return transform.TransformPoint(center); } }
+		[NonSerialized] private Vector3 m_worldCenter;
+		[NonSerialized] private float m_worldRadius;
 
-		internal float WorldRadius
+		internal Vector3 WorldCenter { get { Prepare(); return m_worldCenter; } }
+
+		internal float WorldRadius { get { Prepare(); return m_worldRadius; } }
+
+		internal override void ShapeKey(out Vector3 a, out Vector3 b)
 		{
-			get
-			{
-				Vector3 s = transform.lossyScale;
-				return Math.Abs(radius) * Mathf.Max(Math.Abs(s.x), Mathf.Max(Math.Abs(s.y), Math.Abs(s.z)));
-			}
+			a = center;
+			b = new Vector3(radius, 0f, 0f);
 		}
 
 		internal override void GetLocalBox(out Vector3 c, out Vector3 s)
@@ -214,7 +255,10 @@ namespace UnityEngine
 
 		internal override Bounds ComputeWorldBounds()
 		{
-			return new Bounds(WorldCenter, Vector3.one * (WorldRadius * 2f));
+			Vector3 s = m_l2w.lossyScale;
+			m_worldCenter = m_l2w.MultiplyPoint3x4(center);
+			m_worldRadius = Math.Abs(radius) * Mathf.Max(Math.Abs(s.x), Mathf.Max(Math.Abs(s.y), Math.Abs(s.z)));
+			return new Bounds(m_worldCenter, Vector3.one * (m_worldRadius * 2f));
 		}
 
 		internal override bool ShapeRaycast(Vector3 origin, Vector3 direction, float maxDistance, float inflate, out float distance, out Vector3 normal)
@@ -255,6 +299,12 @@ namespace UnityEngine
 		public float radius { get; set; } = 0.5f;
 		public float height { get; set; } = 2f;
 		public int direction { get; set; } = 1;	// 0 = x, 1 = y, 2 = z
+
+		internal override void ShapeKey(out Vector3 a, out Vector3 b)
+		{
+			a = center;
+			b = new Vector3(radius, height, direction);
+		}
 
 		internal override void GetLocalBox(out Vector3 c, out Vector3 s)
 		{
@@ -334,7 +384,14 @@ namespace UnityEngine
 			}
 		}
 
-		internal Vector3 Origin { get { return transform.position; } }
+		internal Vector3 Origin { get { Prepare(); return m_l2w.MultiplyPoint3x4(Vector3.zero); } }
+
+		internal override void ShapeKey(out Vector3 a, out Vector3 b)
+		{
+			TerrainData d = Data;
+			a = d.size;
+			b = new Vector3(d.heightmapResolution, d.m_version, d.GetInstanceID());
+		}
 
 		// World height of the surface at x/z, or NaN outside the field.
 		internal float SurfaceHeight(float x, float z)
@@ -351,7 +408,7 @@ namespace UnityEngine
 		internal override Bounds ComputeWorldBounds()
 		{
 			TerrainData d = Data;
-			Vector3 o = Origin;
+			Vector3 o = m_l2w.MultiplyPoint3x4(Vector3.zero);
 			float lo, hi;
 			d.HeightRange(out lo, out hi);
 			Vector3 min = new Vector3(o.x, o.y + lo, o.z);
@@ -367,7 +424,7 @@ namespace UnityEngine
 			distance = 0f;
 			normal = Vector3.up;
 			Vector3 d = direction.normalized;
-			Bounds b = ComputeWorldBounds();
+			Bounds b = WorldBounds;
 			b.Expand(new Vector3(0f, 2f * inflate + 0.002f, 0f));
 			float enter, exit;
 			if (!PhysicsWorld.RayBox(origin, d, b.min, b.max, out enter, out exit)) return false;
@@ -420,7 +477,7 @@ namespace UnityEngine
 				return inside ? p : new Vector3(p.x, h, p.z);
 			}
 			inside = false;
-			return ComputeWorldBounds().ClosestPoint(p);
+			return WorldBounds.ClosestPoint(p);
 		}
 	}
 }

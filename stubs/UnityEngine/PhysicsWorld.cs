@@ -173,6 +173,22 @@ namespace UnityEngine
 			return exit >= 0f;
 		}
 
+		// Quick test of the ray against the collider's world box (grown by inflate).
+		private static bool MayHit(Collider c, Vector3 origin, Vector3 dir, float maxDistance, float inflate)
+		{
+			Bounds b = c.WorldBounds;
+			Vector3 lo = b.min, hi = b.max;
+			if (inflate > 0f)
+			{
+				Vector3 e = new Vector3(inflate, inflate, inflate) * 1.01f;
+				lo -= e;
+				hi += e;
+			}
+			float enter, exit;
+			if (!RayBox(origin, dir, lo, hi, out enter, out exit)) return false;
+			return enter <= maxDistance + 1e-4f;
+		}
+
 		internal static float ShapeDistance(Collider c, Vector3 p)
 		{
 			bool inside;
@@ -194,7 +210,7 @@ namespace UnityEngine
 			float best = maxDistance;
 			foreach (Collider c in ActiveColliders())
 			{
-				if (!InMask(c, mask)) continue;
+				if (!InMask(c, mask) || !MayHit(c, origin, dir, best, inflate)) continue;
 				float dist;
 				Vector3 normal;
 				if (!c.ShapeRaycast(origin, dir, best, inflate, out dist, out normal)) continue;
@@ -214,7 +230,7 @@ namespace UnityEngine
 			Vector3 dir = direction / len;
 			foreach (Collider c in ActiveColliders())
 			{
-				if (!InMask(c, mask)) continue;
+				if (!InMask(c, mask) || !MayHit(c, origin, dir, maxDistance, inflate)) continue;
 				float dist;
 				Vector3 normal;
 				if (!c.ShapeRaycast(origin, dir, maxDistance, inflate, out dist, out normal)) continue;
@@ -229,7 +245,7 @@ namespace UnityEngine
 			List<Collider> result = new List<Collider>();
 			foreach (Collider c in ActiveColliders())
 			{
-				if (!InMask(c, mask)) continue;
+				if (!InMask(c, mask) || c.WorldBounds.SqrDistance(center) > radius * radius) continue;
 				if (ShapeDistance(c, center) <= radius) result.Add(c);
 			}
 			return result.ToArray();
@@ -242,9 +258,12 @@ namespace UnityEngine
 			float len = (end - start).magnitude;
 			int n = radius > 0f ? Math.Min(64, (int)Math.Ceiling(len / Math.Max(radius * 0.5f, 1e-3f))) : 1;
 			if (n < 1) n = 1;
+			Bounds reach = new Bounds(start, Vector3.zero);
+			reach.Encapsulate(end);
+			reach.Expand(radius * 2f);
 			foreach (Collider c in ActiveColliders())
 			{
-				if (!InMask(c, mask)) continue;
+				if (!InMask(c, mask) || !c.WorldBounds.Intersects(reach)) continue;
 				for (int i = 0; i <= n; i++)
 				{
 					Vector3 p = Vector3.Lerp(start, end, (float)i / n);
@@ -259,7 +278,7 @@ namespace UnityEngine
 			List<Collider> result = new List<Collider>();
 			foreach (Collider c in ActiveColliders())
 			{
-				if (InMask(c, mask) && c.ComputeWorldBounds().Intersects(box)) result.Add(c);
+				if (InMask(c, mask) && c.WorldBounds.Intersects(box)) result.Add(c);
 			}
 			return result.ToArray();
 		}
@@ -296,7 +315,7 @@ namespace UnityEngine
 			foreach (Collider c in ActiveColliders())
 			{
 				if (c.isTrigger || !blocks(c)) continue;
-				Bounds b = c.ComputeWorldBounds();
+				Bounds b = c.WorldBounds;
 				if (!b.Intersects(area)) continue;
 				Obstacle o;
 				o.collider = c;
@@ -483,14 +502,19 @@ namespace UnityEngine
 		{
 			List<Collider> all = ActiveColliders();
 			int n = all.Count;
-			if (n == 0 && s_triggerPairs.Count == 0) return;
+			bool hasTrigger = false;
+			foreach (Collider c in all)
+			{
+				if (c.isTrigger) { hasTrigger = true; break; }
+			}
+			if (!hasTrigger && s_triggerPairs.Count == 0) return;
 			Bounds[] boxes = new Bounds[n];
 			bool[] dynamic = new bool[n];
 			Rigidbody[] bodies = new Rigidbody[n];
 			bool anyTrigger = false;
 			for (int i = 0; i < n; i++)
 			{
-				boxes[i] = all[i].ComputeWorldBounds();
+				boxes[i] = all[i].WorldBounds;
 				bodies[i] = all[i].attachedRigidbody;
 				dynamic[i] = all[i] is CharacterController || (object)bodies[i] != null;
 				if (all[i].isTrigger) anyTrigger = true;

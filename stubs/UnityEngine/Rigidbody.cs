@@ -293,8 +293,8 @@ namespace UnityEngine
 			List<Collider> own = detectCollisions ? OwnColliders() : null;
 			if (own != null && own.Count > 0 && delta.sqrMagnitude > 0f)
 			{
-				Bounds box = own[0].ComputeWorldBounds();
-				for (int i = 1; i < own.Count; i++) box.Encapsulate(own[i].ComputeWorldBounds());
+				Bounds box = own[0].WorldBounds;
+				for (int i = 1; i < own.Count; i++) box.Encapsulate(own[i].WorldBounds);
 				CollisionFlags flags;
 				Vector3 moved = PhysicsWorld.SweepBox(box, delta, 0f, c => !ReferenceEquals(c.attachedRigidbody, this) && BlocksAny(own, c), out flags, null);
 				if (Math.Abs(moved.x - delta.x) > 1e-6f) m_velocity.x = 0f;

@@ -21,6 +21,9 @@ namespace UnityEngine
 		private int m_alphamapResolution = 16;
 		private float[,,] m_alphamaps;	// [y, x, layer]; null = layer 0 everywhere
 		private SplatPrototype[] m_splats = new SplatPrototype[0];
+		internal int m_version;			// bumped when the heights change
+		private int m_rangeVersion = -1;
+		private float m_rangeLo, m_rangeHi;
 
 		public Vector3 size { get; set; } = new Vector3(1000f, 600f, 1000f);
 
@@ -33,6 +36,7 @@ namespace UnityEngine
 				if (r == m_heightmapResolution) return;
 				m_heightmapResolution = r;
 				m_heights = null;
+				m_version++;
 			}
 		}
 
@@ -80,6 +84,7 @@ namespace UnityEngine
 		public void SetHeights(int xBase, int yBase, float[,] heights)
 		{
 			if (heights == null) return;
+			m_version++;
 			if (m_heights == null) m_heights = new float[m_heightmapResolution, m_heightmapResolution];
 			int h = heights.GetLength(0), w = heights.GetLength(1);
 			for (int y = 0; y < h; y++)
@@ -130,19 +135,26 @@ namespace UnityEngine
 			get { return Mathf.Max(1e-3f, Mathf.Min(size.x, size.z) / (m_heightmapResolution - 1)); }
 		}
 
+		// Lowest and highest surface, in world units above the terrain's origin.
 		internal void HeightRange(out float lo, out float hi)
 		{
-			lo = hi = 0f;
-			if (m_heights == null) return;
-			lo = float.MaxValue;
-			hi = float.MinValue;
-			foreach (float h in m_heights)
+			if (m_rangeVersion != m_version)
 			{
-				if (h < lo) lo = h;
-				if (h > hi) hi = h;
+				m_rangeVersion = m_version;
+				m_rangeLo = m_rangeHi = 0f;
+				if (m_heights != null)
+				{
+					m_rangeLo = float.MaxValue;
+					m_rangeHi = float.MinValue;
+					foreach (float h in m_heights)
+					{
+						if (h < m_rangeLo) m_rangeLo = h;
+						if (h > m_rangeHi) m_rangeHi = h;
+					}
+				}
 			}
-			lo *= size.y;
-			hi *= size.y;
+			lo = m_rangeLo * size.y;
+			hi = m_rangeHi * size.y;
 		}
 
 		#endregion

@@ -20,6 +20,10 @@ namespace UnityEngine
 		internal Transform m_parent;
 		internal readonly List<Transform> m_children = new List<Transform>();
 
+		// Counts every change of any transform's local values or parent, so that caches of world poses (the physics
+		// stand-in's collider shapes) know when they are stale.
+		internal static int s_changeStamp;
+
 		internal Transform() { }
 
 		public bool hasChanged { get; set; }
@@ -47,6 +51,7 @@ namespace UnityEngine
 			Vector3 ws = lossyScale;
 			if ((object)m_parent != null) m_parent.m_children.Remove(this);
 			m_parent = parent;
+			s_changeStamp++;
 			if ((object)parent != null) parent.m_children.Add(this);
 			if (worldPositionStays)
 			{
@@ -142,19 +147,19 @@ namespace UnityEngine
 		public Vector3 localPosition
 		{
 			get { return m_localPosition; }
-			set { m_localPosition = value; hasChanged = true; }
+			set { m_localPosition = value; hasChanged = true; s_changeStamp++; }
 		}
 
 		public Quaternion localRotation
 		{
 			get { return m_localRotation; }
-			set { m_localRotation = value; hasChanged = true; }
+			set { m_localRotation = value; hasChanged = true; s_changeStamp++; }
 		}
 
 		public Vector3 localScale
 		{
 			get { return m_localScale; }
-			set { m_localScale = value; hasChanged = true; }
+			set { m_localScale = value; hasChanged = true; s_changeStamp++; }
 		}
 
 		public Vector3 localEulerAngles
