@@ -1,5 +1,5 @@
 // Stand-in for the A* Pathfinding Project's Pathfinding.Serialization.GraphSerializationContext (binary reader/writer handed to
-// the graphs and nodes, node identifiers for references) and the Pathfinding.Serialization.JsonFx attributes.
+// the graphs and nodes, node identifiers for references). The JsonFx attributes are in JsonFx.cs.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -45,35 +45,6 @@ namespace Pathfinding.Serialization
 			if (id == -1) return null;
 			if (id < 0 || id >= m_nodes.Length) throw new Exception("Invalid node identifier " + id);
 			return m_nodes[id];
-		}
-	}
-}
-
-namespace Pathfinding.Serialization.JsonFx
-{
-	[AttributeUsage(AttributeTargets.Class | AttributeTargets.Struct, AllowMultiple = false)]
-	public class JsonOptInAttribute : Attribute
-	{
-	}
-
-	[AttributeUsage(AttributeTargets.Field | AttributeTargets.Property, AllowMultiple = false)]
-	public class JsonMemberAttribute : Attribute
-	{
-	}
-
-	[AttributeUsage(AttributeTargets.Field | AttributeTargets.Property, AllowMultiple = false)]
-	public class JsonIgnoreAttribute : Attribute
-	{
-	}
-
-	[AttributeUsage(AttributeTargets.All, AllowMultiple = false)]
-	public class JsonNameAttribute : Attribute
-	{
-		public string Name { get; private set; }
-
-		public JsonNameAttribute(string name)
-		{
-			Name = name;
 		}
 	}
 }

@@ -1,9 +1,8 @@
 // Stand-in for UnityEngine.Camera, CameraClearFlags, RenderingPath, DepthTextureMode and RenderTexture: nothing is rendered;
 // a camera projects with a plain perspective (or orthographic) view from its transform, looking along its forward axis,
-// over the screen size (UnityEngine.Screen when the build has it, else 1280x720) or its target texture.
+// over the screen size (UnityEngine.Screen) or its target texture.
 using System;
 using System.Collections.Generic;
-using System.Reflection;
 
 namespace UnityEngine
 {
@@ -87,8 +86,6 @@ namespace UnityEngine
 	public class Camera : Behaviour
 	{
 		private static readonly List<Camera> s_cameras = new List<Camera>();
-		private static PropertyInfo s_screenWidth, s_screenHeight;
-		private static bool s_screenLooked;
 
 		private float m_aspect = -1f;
 
@@ -239,28 +236,9 @@ namespace UnityEngine
 
 		internal static void ScreenSize(out float w, out float h)
 		{
-			w = 1280f;
-			h = 720f;
-			if (!s_screenLooked)
-			{
-				s_screenLooked = true;
-				Type screen = typeof(Camera).Assembly.GetType("UnityEngine.Screen", false);
-				if (screen != null)
-				{
-					s_screenWidth = screen.GetProperty("width", BindingFlags.Public | BindingFlags.Static);
-					s_screenHeight = screen.GetProperty("height", BindingFlags.Public | BindingFlags.Static);
-				}
-			}
-			try
-			{
-				if (s_screenWidth != null && s_screenHeight != null)
-				{
-					float sw = Convert.ToSingle(s_screenWidth.GetValue(null));
-					float sh = Convert.ToSingle(s_screenHeight.GetValue(null));
-					if (sw > 0f && sh > 0f) { w = sw; h = sh; }
-				}
-			}
-			catch (Exception) { }
+			w = Screen.width;
+			h = Screen.height;
+			if (w <= 0f || h <= 0f) { w = 1280f; h = 720f; }
 		}
 
 		// Half the view's width and height at distance 1 (perspective) or in world units (orthographic).
