@@ -8,18 +8,15 @@ public class Highlightable : MonoBehaviour
 	[System.NonSerialized] private Color m_onceColor = Color.white;
 	[System.NonSerialized] private bool m_constantly;
 	[System.NonSerialized] private Color m_constantColor = Color.white;
-	[System.NonSerialized] private bool m_flashing;
 	[System.NonSerialized] private int m_materialsVersion;
 
 	public Color highlightColor = Color.white;
 	public bool seeThrough = true;
 
 	// Highlighted this frame (a one-frame highlight, asked for each frame) or constantly.
-	public bool isHighlighted { get { return m_constantly || m_flashing || m_onceFrame == Time.frameCount; } }
+	public bool isHighlighted { get { return m_constantly || m_onceFrame == Time.frameCount; } }
 
 	public bool isConstantly { get { return m_constantly; } }
-
-	public bool isFlashing { get { return m_flashing; } }
 
 	public Color color { get { return m_constantly ? m_constantColor : m_onceColor; } }
 
@@ -34,37 +31,11 @@ public class Highlightable : MonoBehaviour
 		m_onceColor = c;
 	}
 
-	public void On() { Highlight(); }
-
-	public void On(Color c) { Highlight(c); }
-
-	public void Off() { m_onceFrame = -1; }
-
 	public void ConstantHighlight(bool on, Color c)
 	{
 		m_constantly = on;
 		m_constantColor = c;
 	}
-
-	public void ConstantOn() { ConstantHighlight(true, highlightColor); }
-
-	public void ConstantOn(Color c) { ConstantHighlight(true, c); }
-
-	public void ConstantOff() { m_constantly = false; }
-
-	public void ConstantOnImmediate(Color c) { ConstantHighlight(true, c); }
-
-	public void ConstantOffImmediate() { m_constantly = false; }
-
-	public void FlashingOn() { m_flashing = true; }
-
-	public void FlashingOn(Color c1, Color c2) { m_flashing = true; }
-
-	public void FlashingOn(Color c1, Color c2, float freq) { m_flashing = true; }
-
-	public void FlashingOff() { m_flashing = false; }
-
-	public void FlashingSwitch() { m_flashing = !m_flashing; }
 
 	public void Reinit() { m_materialsVersion++; }
 
