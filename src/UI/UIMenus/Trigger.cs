@@ -4,7 +4,7 @@ using UnityEngine;
 namespace alrato {
 	public abstract class Trigger : BaseObject {
 
-		// Trigger types
+		// Trigger types (ObjectTools.GetObjectFilter; AimTrigger 1, AreaTrigger 7, TransparentTrigger 9)
 		public const int Aim				= 1;
 		public const int BuildingFloorArea	= 2;
 		public const int SceneEntryPoint	= 3;
