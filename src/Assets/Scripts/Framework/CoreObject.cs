@@ -151,10 +151,24 @@ namespace alrato
 
 		public void EmitSignal(int id)
 		{
-			EmitSignal(id, new Value[0]);
+			Emit(id, new Value[0]);
 		}
 
-		public void EmitSignal(int id, params Value[] args)
+		// Each argument is wrapped into a Value; a Value[] passed alone is the list of arguments itself.
+		public void EmitSignal(int id, params object[] args)
+		{
+			Value[] values = args != null && args.Length == 1 ? args[0] as Value[] : null;
+			if (values == null)
+			{
+				values = new Value[args == null ? 1 : args.Length];
+				for (int i = 0; args != null && i < args.Length; ++i)
+					values[i] = args[i] is Value ? (Value)args[i] : new Value(args[i]);
+			}
+
+			Emit(id, values);
+		}
+
+		private void Emit(int id, Value[] args)
 		{
 			List<KeyValuePair<CoreObject, SignalDelegate>> handlers;
 			if (!m_pSignals.TryGetValue(id, out handlers))
@@ -165,15 +179,6 @@ namespace alrato
 				if (pair.Key != null)
 					pair.Value(this, id, args);
 			}
-		}
-
-		public void EmitSignal(int id, params object[] args)
-		{
-			Value[] values = new Value[args == null ? 1 : args.Length];
-			for (int i = 0; args != null && i < args.Length; ++i)
-				values[i] = args[i] is Value ? (Value)args[i] : new Value(args[i]);
-
-			EmitSignal(id, values);
 		}
 
 		// Fields
