@@ -569,7 +569,7 @@ namespace alrato
       this.m_sun.color = this.m_sunColor.Evaluate(this.m_time);
       if ((UnityEngine.Object) this.m_snowSystem != (UnityEngine.Object) null)
       {
-        this.m_snowSystem.emissionRate = Mathf.Clamp(this.m_pSnowValue * ((float) Video.effectsQuality * 0.1666667f), 0.0f, this.m_pSnowValue);
+        this.m_snowSystem.emissionRate = Mathf.Clamp(this.m_pSnowValue * ((float) alrato.Video.effectsQuality * 0.1666667f), 0.0f, this.m_pSnowValue);
         if ((UnityEngine.Object) PlayerCamera.instance != (UnityEngine.Object) null)
         {
           Vector3 position = PlayerCamera.instance.position;
@@ -593,7 +593,7 @@ namespace alrato
         a = this.m_windLight.Evaluate((this.m_phase - this.m_windLightPhaseTime.x) / (this.m_windLightPhaseTime.y - this.m_windLightPhaseTime.x));
       else
         a = 0.0f;
-      float num1 = a * Audio.backgroundVolume * volumeFactor;
+      float num1 = a * alrato.Audio.backgroundVolume * volumeFactor;
       this.m_windLightSource.volume = Mathf.Lerp(this.m_windLightSource.volume, num1, CoreManager.deltaTime * 4f);
       if (this.m_windLightSource.isPlaying && (double) this.m_windLightSource.volume <= 1.0 / 1000.0)
         this.m_windLightSource.Stop();
@@ -603,7 +603,7 @@ namespace alrato
         a = this.m_windMedium.Evaluate((this.m_phase - this.m_windMediumPhaseTime.x) / (this.m_windMediumPhaseTime.y - this.m_windMediumPhaseTime.x));
       else
         a = 0.0f;
-      float num2 = a * Audio.backgroundVolume * volumeFactor;
+      float num2 = a * alrato.Audio.backgroundVolume * volumeFactor;
       this.m_windMediumSource.volume = Mathf.Lerp(this.m_windMediumSource.volume, num2, CoreManager.deltaTime * 4f);
       if (this.m_windMediumSource.isPlaying && (double) this.m_windMediumSource.volume <= 1.0 / 1000.0)
         this.m_windMediumSource.Stop();
@@ -613,7 +613,7 @@ namespace alrato
         a = this.m_windHigh.Evaluate((this.m_phase - this.m_windHighPhaseTime.x) / (this.m_windHighPhaseTime.y - this.m_windHighPhaseTime.x));
       else
         a = 0.0f;
-      float num3 = a * Audio.backgroundVolume * volumeFactor;
+      float num3 = a * alrato.Audio.backgroundVolume * volumeFactor;
       this.m_windHighSource.volume = Mathf.Lerp(this.m_windHighSource.volume, num3, CoreManager.deltaTime * 4f);
       if (this.m_windHighSource.isPlaying && (double) this.m_windHighSource.volume <= 1.0 / 1000.0)
         this.m_windHighSource.Stop();

@@ -106,7 +106,7 @@ namespace alrato
             }
         }
 
-        public void Open(InventoryItem item, EventDelegate.Callback action, CallbackBool check)
+        public void Open(InventoryItem item, EventDelegate.Callback action, CallbackBool check = null)
         {
             if (item == null)
             {

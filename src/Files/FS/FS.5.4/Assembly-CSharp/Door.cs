@@ -393,9 +393,11 @@ namespace alrato
 		}
 
 		// Properties
+		public const int C_SUBTYPE = 1;
+
 		public override int subType
 		{
-			get { return 1; }
+			get { return C_SUBTYPE; }
 		}
 
 		public override bool canHighlight

@@ -13,7 +13,7 @@ namespace alrato
         private static PathManager s_instance = null;
 
         public override int type {
-            get { return Manager.Path; }
+            get { return alrato.Manager.Path; }
         }
 
         public static PathManager instance {

@@ -156,7 +156,7 @@ namespace alrato
 
             public void CheckValues ()
             {
-                m_pMaxDecals = 64 + ( ( int )Video.effectsQuality - 3 ) * 32;
+                m_pMaxDecals = 64 + ( ( int )alrato.Video.effectsQuality - 3 ) * 32;
 
                 if ( m_pDecalsProjectors.Count > m_pMaxDecals )
                 {
@@ -247,7 +247,7 @@ namespace alrato
 
             base.Awake ();
 
-            if ( ( int )Video.effectsQuality >= 3 )
+            if ( ( int )alrato.Video.effectsQuality >= 3 )
             {
                 PrepareSystem ();
                 CheckMaxValues ();
@@ -267,7 +267,7 @@ namespace alrato
         {
             if ( settingsType == SettingsType.Video )
             {
-                if ( ( int )Video.effectsQuality < 3 )
+                if ( ( int )alrato.Video.effectsQuality < 3 )
                 {
                     ClearSystem ();
                 }
@@ -302,7 +302,7 @@ namespace alrato
 
         public static void Splat ( Entity entity, HitData hit )
         {
-            if ( ( int )Video.effectsQuality < 3 )
+            if ( ( int )alrato.Video.effectsQuality < 3 )
             {
                 return;
             }
@@ -315,7 +315,7 @@ namespace alrato
 
         public static void Splat ( MaterialType materialType, Vector3 pos, Vector3 size )
         {
-            if ( ( int )Video.effectsQuality < 3 )
+            if ( ( int )alrato.Video.effectsQuality < 3 )
             {
                 return;
             }

@@ -46,7 +46,7 @@ namespace alrato
 
             base.Awake ();
 
-            if ( ( int )Video.effectsQuality >= 3 )
+            if ( ( int )alrato.Video.effectsQuality >= 3 )
             {
                 PrepareFootPrintsSystem ();
                 CheckMaxFootPrints ();
@@ -66,7 +66,7 @@ namespace alrato
         {
             if ( settingsType == SettingsType.Video )
             {
-                if ( ( int )Video.effectsQuality < 3 )
+                if ( ( int )alrato.Video.effectsQuality < 3 )
                 {
                     ClearFootPrintsSystem ();
                 }
@@ -111,7 +111,7 @@ namespace alrato
 
         private void CheckMaxFootPrints ()
         {
-            m_pMaxFootPrints = 512 + ( ( int )Video.effectsQuality - 3 ) * 512;
+            m_pMaxFootPrints = 512 + ( ( int )alrato.Video.effectsQuality - 3 ) * 512;
 
             if ( m_pDecalProjectors.Count > m_pMaxFootPrints )
             {
@@ -166,7 +166,7 @@ namespace alrato
                     }
                 }
 
-                if ( !actor.isInBuilding && footPrint && layer == Consts.L_TERRAIN && ( int )Video.effectsQuality >= 3 && m_pDecals != null && TerrainManager.CanFootPrint ( pp ) )
+                if ( !actor.isInBuilding && footPrint && layer == Consts.L_TERRAIN && ( int )alrato.Video.effectsQuality >= 3 && m_pDecals != null && TerrainManager.CanFootPrint ( pp ) )
                 {
                     Vector3 pf = footStepTransform.forward;
                     pf.y = 0;

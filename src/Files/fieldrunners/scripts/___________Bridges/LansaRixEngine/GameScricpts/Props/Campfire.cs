@@ -295,7 +295,9 @@ namespace alrato
             return 0f;
         }
 
-        public override int subType { get { return 2; } }
+        public const int C_SUBTYPE = 2;
+
+        public override int subType { get { return C_SUBTYPE; } }
 
         public float temperatureBonus { get { return isActivated ? campfireData.temperatureBonus : 0.0f; } }
     } // ~ Campfire
