@@ -104,7 +104,7 @@ namespace alrato {
 			if(m_pBtnPickLock == null) {
 				warns.Add("\"Pin lock\" button is not set.");
 			} else {
-				m_pBtnPickLock.onClick.Add(new EventDelegate(PickLock));
+				m_pBtnPickLock.onClick.Add(new EventDelegate(PickLockWithTool));
 			}
 
 			if(m_pSlotUnlockTool == null) {
@@ -331,7 +331,7 @@ namespace alrato {
 						pickData.picklockMethod = PicklockMethod.Uid;
 						pickData.uid = m_pLabelEnterField.text;
 					} else {
-						pickData.picklockMethod = PicklockMethod.Item;
+						pickData.picklockMethod = m_pUseTool ? PicklockMethod.Picklock : PicklockMethod.Item;
 
 						if(m_pUseTool) {
 							if(m_pSlotUnlockTool.item == null) {

@@ -1,0 +1,163 @@
+using System.Collections.Generic;
+using System.IO;
+
+using alrato;
+using UnityEngine;
+using Xunit;
+
+namespace Tests
+{
+	public class PropsTests
+	{
+		private static List<string> s_log = new List<string>();
+		private Host.GameHost m_host;
+
+		private void StartGame()
+		{
+			s_log.Clear();
+			Debug.onLog -= OnLog;
+			Debug.onLog += OnLog;
+			string path = Path.Combine(Path.GetTempPath(), "frozen_state_tests", System.Guid.NewGuid().ToString());
+			m_host = new Host.GameHost(path, TextWriter.Null);
+		}
+
+		private static void OnLog(string text, LogType type)
+		{
+			if (type == LogType.Error || type == LogType.Exception || type == LogType.Warning)
+				s_log.Add(type + ": " + text);
+		}
+
+		private static T Spawn<T>(int id, Vector3 pos) where T : BaseEntity
+		{
+			return ObjectTools.SpawnBaseEntity(ObjectTools.CreateBaseEntityData(id), pos, Quaternion.identity) as T;
+		}
+
+		private static Player SpawnPlayer(Vector3 pos)
+		{
+			GameObject go = new GameObject("stas_mosin", typeof(CharacterController), typeof(StasMosin));
+			go.layer = LayerMask.NameToLayer("Player");
+			go.transform.position = pos;
+			Player player = go.GetComponent<Player>();
+			player.Spawn(ObjectTools.CreateBaseEntityData(101000));
+			player.enabled = false;
+			return player;
+		}
+
+		private static InventoryItem Give(Entity e, int id, int quantity)
+		{
+			ItemData data = ObjectTools.CreateBaseEntityData(id) as ItemData;
+			data.quantity = quantity;
+			return e.inventory.Add(data);
+		}
+
+		// The side panel of the scene UI with the given panels in its top container (the ui helper's scene UI joins them).
+		private static T OpenPanel<T>(string prefab, Entity target) where T : UIIPTopPanel
+		{
+			if (UIInteractionPanel.instance == null)
+			{
+				GameObject side = new GameObject("Interaction");
+				side.SetActive(false);
+				side.AddComponent<UIWidget>();
+				GameObject top = new GameObject("Top");
+				top.transform.parent = side.transform;
+				top.AddComponent<UIWidget>();
+				foreach (string p in new[] { "ui/panel_lock", "ui/panel_loot", "ui/panel_campfire" })
+				{
+					if (Resources.Load(p) == null) continue;
+					GameObject panel = Object.Instantiate(Resources.Load(p)) as GameObject;
+					panel.name = panel.name.Replace("(Clone)", "");
+					panel.transform.parent = top.transform;
+				}
+				UIInteractionPanel ip = side.AddComponent<UIInteractionPanel>();
+				typeof(UIInteractionPanel).GetField("m_pTopPanelsContainer", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(ip, top.GetComponent<UIWidget>());
+				side.SetActive(true);
+			}
+			T found = UIInteractionPanel.instance.GetComponentInChildren<T>(true);
+			UIInteractionPanel.instance.Open(found.panelName, target);
+			return found;
+		}
+
+		private static Door SpawnDoor(int id, LockType lockType, KeyType keyType, int lockId, string lockUid, int lockLevel)
+		{
+			DoorData data = ObjectTools.CreateBaseEntityData(id) as DoorData;
+			data.lockType = lockType;
+			data.lockedType = lockType == LockType.NoLock ? LockedType.Unlocked : LockedType.Locked;
+			data.keyType = keyType;
+			data.lockId = lockId;
+			data.lockUid = lockUid;
+			data.lockLevel = lockLevel;
+			data.range = id == 901001 ? 90.0f : -1.75f;
+			return ObjectTools.SpawnBaseEntity(data, Vector3.zero, Quaternion.identity) as Door;
+		}
+
+		// Job 2: doors open and close; locks open with the latch, the key, the code and the lock pick; a door breaks
+		[Fact]
+		public void DoorsOpenAndTheirLocksOpenWithWhatTheyAreMadeFor()
+		{
+			StartGame();
+			new WorldData(InfoManager.worldInfo).Generate();
+			Player player = SpawnPlayer(new Vector3(0, 0, -1));
+			InventoryItem picks = Give(player, 610035, 3);
+			Give(player, 609002, 1);
+
+			Door door = SpawnDoor(901001, LockType.NoLock, KeyType.None, -1, "", 0);
+			Transform leaf = door.transform.Find("Leaf");
+			Assert.True(door.Toggle());
+			Assert.Equal(DoorStatus.Opening, door.status);
+			m_host.Wait(1.1f);
+			Assert.Equal(DoorStatus.Opened, door.status);
+			Assert.Equal(90.0f, leaf.localEulerAngles.y, 1);
+			Assert.True(door.Toggle());
+			m_host.Wait(1.1f);
+			Assert.Equal(DoorStatus.Closed, door.status);
+			Assert.Equal(0.0f, leaf.localPosition.x, 3);
+
+			// a latch: refused while locked, the panel's latch slider opens it
+			Door latched = SpawnDoor(901001, LockType.Simple, KeyType.None, -1, "", 0);
+			Assert.False(latched.Toggle());
+			Assert.Equal(DoorStatus.Closed, latched.status);
+			UIPanelLock panel = OpenPanel<UIPanelLock>("ui/panel_lock", latched);
+			panel.transform.Find("Slider").GetComponent<UISlider>().value = 1.0f;
+			Assert.Equal(LockedType.Unlocked, latched.lockedType);
+			Assert.True(latched.Toggle());
+
+			// a key lock: the key found in the inventory opens it with the latch
+			Door keyed = SpawnDoor(901001, LockType.Key, KeyType.KeyId, 609002, "", 0);
+			panel = OpenPanel<UIPanelLock>("ui/panel_lock", keyed);
+			Assert.Equal(609002, panel.transform.Find("Key").GetComponent<UIDragableItem>().item.id);
+			panel.transform.Find("Slider").GetComponent<UISlider>().value = 1.0f;
+			Assert.Equal(LockedType.Unlocked, keyed.lockedType);
+
+			// a code lock: a wrong code is refused, the world's code opens it
+			Door coded = SpawnDoor(901002, LockType.Key, KeyType.Code, -1, "bunker_code", 0);
+			panel = OpenPanel<UIPanelLock>("ui/panel_lock", coded);
+			foreach (char c in "0000")
+				m_host.Execute("click Interaction/Top/Lock/Code/Keys/" + c);
+			m_host.Execute("click Interaction/Top/Lock/Code/Enter");
+			Assert.Equal(LockedType.Locked, coded.lockedType);
+			m_host.Execute("click Interaction/Top/Lock/Code/Reset");
+			foreach (char c in (string)WorldData.instance.GetWorldRandomElementValue("bunker_code"))
+				m_host.Execute("click Interaction/Top/Lock/Code/Keys/" + c);
+			m_host.Execute("click Interaction/Top/Lock/Code/Enter");
+			Assert.Equal(LockedType.Unlocked, coded.lockedType);
+			Assert.True(coded.Toggle());
+			m_host.Wait(2.1f);
+			Assert.Equal(-1.75f, coded.transform.Find("Leaf").localPosition.x, 3);
+
+			// a lock pick and the skill open a key lock without its key, using up one pick
+			Door picked = SpawnDoor(901001, LockType.Key, KeyType.KeyId, 609099, "", 2);
+			panel = OpenPanel<UIPanelLock>("ui/panel_lock", picked);
+			m_host.Execute("click Interaction/Top/Lock/PickLock");
+			Assert.Equal(LockedType.Unlocked, picked.lockedType);
+			Assert.Equal(2, picks.quantity);
+
+			// a breakable door breaks under hits
+			door.OnHit(new HitData { damage = 60.0f });
+			Assert.False(door.isBroken);
+			door.OnHit(new HitData { damage = 60.0f });
+			Assert.True(door.isBroken);
+			Assert.False(door.canUse);
+			File.WriteAllText("/tmp/props/log.txt", string.Join("\n", s_log));
+		}
+	}
+}
