@@ -159,5 +159,38 @@ namespace Tests
 			Assert.False(door.canUse);
 			File.WriteAllText("/tmp/props/log.txt", string.Join("\n", s_log));
 		}
+
+		// Job 1: a coded locker opens from the lock panel into the loot panel, which lists its inventory; all is taken
+		[Fact]
+		public void ContainerOpensIntoTheLootPanelThatListsItsInventory()
+		{
+			StartGame();
+			Player player = SpawnPlayer(new Vector3(0, 0, -1));
+			ContainerData data = ObjectTools.CreateBaseEntityData(801001) as ContainerData;
+			data.lockType = LockType.Key;
+			data.lockedType = LockedType.Locked;
+			data.keyType = KeyType.SingleKey;
+			data.lockUid = "42";
+			Container locker = ObjectTools.SpawnBaseEntity(data, Vector3.zero, Quaternion.identity) as Container;
+			Give(locker, 603001, 2);
+			Give(locker, 601001, 1);
+
+			UIPanelLock panel = OpenPanel<UIPanelLock>("ui/panel_lock", locker);
+			m_host.Execute("click Interaction/Top/Lock/Code/Keys/4");
+			m_host.Execute("click Interaction/Top/Lock/Code/Keys/2");
+			m_host.Execute("click Interaction/Top/Lock/Code/Enter");
+			Assert.Equal(LockedType.Unlocked, locker.lockedType);
+
+			UIPanelLoot loot = UIInteractionPanel.instance.GetComponentInChildren<UIPanelLoot>(true);
+			Assert.True(loot.isOpened);
+			Assert.Equal("Canned meat", GameObject.Find("Interaction/Top/Loot/List/View/Items/Item_0/Label").GetComponent<UILabel>().text);
+			Assert.Equal("2", GameObject.Find("Interaction/Top/Loot/List/View/Items/Item_0/Quantity").GetComponent<UILabel>().text);
+			Assert.Equal("Knife", GameObject.Find("Interaction/Top/Loot/List/View/Items/Item_1/Label").GetComponent<UILabel>().text);
+
+			Assert.True(player.inventory.TakeAllFrom(locker.inventory));
+			Assert.Empty(locker.inventory.items);
+			Assert.Equal(2, player.inventory.Find(603001).quantity);
+			File.WriteAllText("/tmp/props/log.txt", string.Join("\n", s_log));
+		}
 	}
 }
