@@ -192,5 +192,49 @@ namespace Tests
 			Assert.Equal(2, player.inventory.Find(603001).quantity);
 			File.WriteAllText("/tmp/props/log.txt", string.Join("\n", s_log));
 		}
+
+		// Job 3: a campfire is lit from its panel, cooks raw meat, warms the player, is recharged with firewood and burns down to ashes
+		[Fact]
+		public void CampfireCooksWarmsIsRechargedAndBurnsDown()
+		{
+			StartGame();
+			Player player = SpawnPlayer(new Vector3(0, 0, -1.5f));
+			InventoryItem wood = Give(player, 610001, 2);
+			Campfire fire = Spawn<Campfire>(802001, Vector3.zero);
+			CoreManager.logicTimeScale = 20.0f;
+
+			OpenPanel<UIPanelCampfire>("ui/panel_campfire", fire);
+			m_host.Execute("click Interaction/Top/Campfire/Toggle");
+			Assert.True(fire.isActivated);
+			Assert.Equal("Choke fire", GameObject.Find("Interaction/Top/Campfire/Toggle/Label").GetComponent<UILabel>().text);
+			m_host.Wait(0.2f);
+			Assert.True(fire.transform.Find("Fire").GetComponent<ParticleSystem>().isPlaying);
+			Assert.True(fire.audio.isPlaying);
+
+			InventoryItem raw = Give(fire, 603005, 2);
+			Assert.True(fire.EquipSlot(fire.inSlot, raw));
+			m_host.Wait(1.6f);
+			Assert.Equal(1, raw.quantity);
+			Assert.Equal(603006, fire.outSlot.inventoryItem.id);
+			Assert.Equal("Roasted meat", GameObject.Find("Interaction/Top/Campfire/Cooked/Item/Label").GetComponent<UILabel>().text);
+			m_host.Execute("click Interaction/Top/Campfire/Take");
+			Assert.NotNull(player.inventory.Find(603006));
+
+			Assert.Contains(fire.collider, Physics.OverlapSphere(player.center, 5, Consts.LM_TEMPERATURE_BONUS));
+			Assert.Equal(15.0f, fire.CalcTemperatureBonus(player), 3);
+
+			m_host.Wait(7.5f - 1.8f);
+			float before = fire.energyResource;
+			Assert.InRange(before, 0.4f, 0.6f);
+			m_host.Execute("click Interaction/Top/Campfire/Charge");
+			Assert.Equal(before + 0.5f, fire.energyResource, 2);
+			Assert.Equal(1, wood.quantity);
+			UIInteractionPanel.instance.CloseImmediately();
+
+			m_host.Wait(16.0f);
+			Assert.True(fire == null);
+			Assert.Equal(10001, Object.FindObjectOfType<ObjectEmulator>().id);
+			File.WriteAllText("/tmp/props/log.txt", string.Join("\n", s_log));
+		}
 	}
 }
