@@ -236,5 +236,46 @@ namespace Tests
 			Assert.Equal(10001, Object.FindObjectOfType<ObjectEmulator>().id);
 			File.WriteAllText("/tmp/props/log.txt", string.Join("\n", s_log));
 		}
+
+		// Job 8: a new level's spawners fill it once; on the next load the saved things come back and only EveryLoad spawns again
+		[Fact]
+		public void SpawnersFillANewLevelOnceAndTheSaveKeepsIt()
+		{
+			StartGame();
+			new GameObject("_Scene", typeof(SceneManager));
+			WorldData world = new WorldData(InfoManager.worldInfo);
+			world.Generate();
+			world.LoadScene(world.GetScene("village"));
+			Object.Instantiate(Resources.Load("prefabs/spawners/village_props"));
+			m_host.Frame();
+
+			Container locker = Assert.Single(Object.FindObjectsOfType<Container>());
+			Assert.Equal(new Vector3(3, 0, 2), locker.position);
+			Assert.Equal("village_lockers", locker.spawnerUid);
+			Assert.NotEmpty(locker.inventory.items);
+			Door door = Assert.Single(Object.FindObjectsOfType<Door>());
+			Assert.Equal(LockedType.Locked, door.lockedType);
+			Assert.Single(Object.FindObjectsOfType<RestingPlace>());
+
+			int count = locker.inventory.items.Count;
+			locker.inventory.Remove(locker.inventory.items[0]);
+			door.Picklock(new PicklockData());
+			Assert.True(world.SaveScene());
+			Assert.False(world.currentScene.isNew);
+
+			Application.LoadLevel("village");
+			m_host.Frame();
+			Assert.Empty(Object.FindObjectsOfType<Container>());
+			world.LoadScene(world.GetScene("village"));
+			Assert.True(world.DeserializeScene());
+			Object.Instantiate(Resources.Load("prefabs/spawners/village_props"));
+			m_host.Frame();
+
+			locker = Assert.Single(Object.FindObjectsOfType<Container>());
+			Assert.Equal(count - 1, locker.inventory.items.Count);
+			Assert.Equal(LockedType.Unlocked, Assert.Single(Object.FindObjectsOfType<Door>()).lockedType);
+			Assert.Single(Object.FindObjectsOfType<RestingPlace>());
+			File.WriteAllText("/tmp/props/log.txt", string.Join("\n", s_log));
+		}
 	}
 }
