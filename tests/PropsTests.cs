@@ -277,5 +277,41 @@ namespace Tests
 			Assert.Single(Object.FindObjectsOfType<RestingPlace>());
 			File.WriteAllText("/tmp/props/log.txt", string.Join("\n", s_log));
 		}
+
+		// Job 4: a radio set down from a charged radio item plays its clips and is heard, runs down and stops, and is picked up
+		[Fact]
+		public void RadioPlaysWhileChargedThenStopsAndIsPickedUp()
+		{
+			StartGame();
+			Player player = SpawnPlayer(new Vector3(0, 0, -1));
+			ItemData item = ObjectTools.CreateBaseEntityData(603004) as ItemData;
+			Radio radio = ObjectTools.SpawnBaseEntity(item.CreateOnUseData(), Vector3.zero, Quaternion.identity) as Radio;
+			Assert.True(radio.isCharged);
+
+			Assert.True(radio.Toggle(player));
+			m_host.Frame();
+			Assert.True(radio.audio.isPlaying);
+			Assert.Same(InfoManager.GetMusic("music/frozen_state_theme"), radio.audio.clip);
+			m_host.Wait(1.1f);
+			Assert.Same(InfoManager.GetMusic("music/radio_news"), radio.audio.clip);
+			NoiseData noise;
+			Assert.True(NoiseManager.TryGetNearNoiseSource(new Vector3(10, 0, 0), null, out noise));
+			Assert.Equal(15.0f, radio.noiseDistance);
+
+			CoreManager.logicTimeScale = 100.0f;
+			m_host.Wait(12.2f);
+			Assert.False(radio.isActivated);
+			Assert.False(radio.isCharged);
+			m_host.Frame();
+			Assert.False(radio.audio.isPlaying);
+			Assert.False(NoiseManager.TryGetNearNoiseSource(new Vector3(10, 0, 0), null, out noise));
+			Assert.False(radio.Toggle(player));
+
+			Assert.True(player.PickupEntity(radio));
+			m_host.Frame();
+			Assert.True(radio == null);
+			Assert.Equal(0.0f, player.inventory.Find(603004).energyResourceNormalized);
+			File.WriteAllText("/tmp/props/log.txt", string.Join("\n", s_log));
+		}
 	}
 }

@@ -37,7 +37,7 @@ namespace alrato {
 		}
 
         public override void Update() {
-            if (isDead)
+            if (isDead || radio == null)
                 return;
 
             m_pTime = radio.audio.time;
