@@ -313,5 +313,54 @@ namespace Tests
 			Assert.Equal(0.0f, player.inventory.Find(603004).energyResourceNormalized);
 			File.WriteAllText("/tmp/props/log.txt", string.Join("\n", s_log));
 		}
+
+		// Job 7: the Gaz starts with fuel, drives forward and back, stops, and lets the driver out at a free spot
+		[Fact]
+		public void GazStartsDrivesForwardAndBackAndLetsTheDriverOut()
+		{
+			StartGame();
+			GameObject ground = new GameObject("Ground", typeof(BoxCollider));
+			ground.layer = LayerMask.NameToLayer("Terrain");
+			ground.transform.position = new Vector3(0, -0.5f, 0);
+			ground.GetComponent<BoxCollider>().size = new Vector3(200, 1, 200);
+			Vehicle gaz = Spawn<Vehicle>(401001, Vector3.zero);
+			m_host.Wait(1.0f);
+			float z0 = gaz.position.z;
+
+			gaz.EngineToogle();
+			Assert.False(gaz.engineIsStarted);
+			m_host.Wait(1.1f);
+			Assert.True(gaz.engineIsStarted);
+			Assert.True(gaz.m_audio.isPlaying);
+
+			gaz.UpdateControl(new MovementData { movementDirection = Vector3.forward });
+			m_host.Wait(2.0f);
+			Assert.True(gaz.position.z > z0 + 5.0f, "forward: " + gaz.position);
+			Assert.True(gaz.speedKmH > 10.0f);
+			Assert.InRange(gaz.position.y, -0.1f, 0.5f);
+			float z1 = gaz.position.z;
+			gaz.UpdateControl(new MovementData { movementDirection = Vector3.back });
+			m_host.Wait(4.0f);
+			gaz.UpdateControl(new MovementData());
+			m_host.Wait(1.0f);
+			Assert.True(gaz.position.z < z1 - 1.0f, "back: " + gaz.position);
+			Assert.True(gaz.m_disel < 40.0f);
+
+			gaz.EngineToogle();
+			m_host.Wait(2.1f);
+			Assert.False(gaz.engineIsStarted);
+			Assert.False(gaz.m_audio.isPlaying);
+
+			Vector3 exit;
+			Assert.True(gaz.FindOutPosition(out exit));
+			Assert.Equal(0.2f, exit.y, 2);
+			Assert.True(Vector3.Distance(new Vector3(exit.x, 0, exit.z), new Vector3(gaz.position.x, 0, gaz.position.z)) > 1.0f);
+
+			gaz.m_disel = 0.0f;
+			gaz.EngineToogle();
+			m_host.Wait(1.1f);
+			Assert.False(gaz.engineIsStarted);
+			File.WriteAllText("/tmp/props/log.txt", string.Join("\n", s_log));
+		}
 	}
 }
