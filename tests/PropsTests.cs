@@ -362,5 +362,46 @@ namespace Tests
 			Assert.False(gaz.engineIsStarted);
 			File.WriteAllText("/tmp/props/log.txt", string.Join("\n", s_log));
 		}
+
+		// Job 5: the rest popup sets the hours, time runs faster and the player recovers; a hit cancels the rest
+		[Fact]
+		public void RestPopupRestsThePlayerAndAHitCancelsIt()
+		{
+			StartGame();
+			new GameObject("_Scene", typeof(SceneManager));
+			Player player = SpawnPlayer(Vector3.zero);
+			player.enabled = true;
+			GameObject popup = Object.Instantiate(Resources.Load("ui/popup_rest")) as GameObject;
+			popup.name = "PopupRest";
+			LinkProbe probe = new GameObject("Probe").AddComponent<LinkProbe>();
+			Tools.ConnectSignal(SceneManager.instance, 2, probe, probe.OnSignal);
+			Tools.ConnectSignal(SceneManager.instance, 3, probe, probe.OnSignal);
+
+			player.chrData.ReceiveDamage(40.0f);
+			PopupRest.instance.Open();
+			GameObject.Find("PopupRest/Hours").GetComponent<UISlider>().value = 3.0f / 23.0f;
+			Assert.Equal("2h", GameObject.Find("PopupRest/Hours/Current").GetComponent<UILabel>().text);
+			m_host.Execute("click PopupRest/Rest");
+			Assert.True(SceneManager.instance.isResting);
+			Assert.False(PopupRest.instance.isOpened);
+			m_host.Wait(1.5f);
+			Assert.True(CoreManager.logicTimeScale > 1000.0f);
+			m_host.Wait(1.0f);
+			Assert.False(SceneManager.instance.isResting);
+			Assert.Equal(1.0f, CoreManager.logicTimeScale);
+			Assert.Equal(new[] { "2:" }, probe.received.ToArray());
+			Assert.True(player.health > 60.0f, "health " + player.health + " fatigue " + player.playerData.fatigue);
+			System.IO.File.WriteAllText("/tmp/props/h.txt", "health " + player.health + " fatigue " + player.playerData.fatigue);
+			File.WriteAllText("/tmp/props/log.txt", string.Join("\n", s_log));
+
+			PopupRest.instance.Open();
+			m_host.Execute("click PopupRest/Rest");
+			m_host.Wait(1.5f);
+			alrato.Video.effectsQuality = QualityType.Low;
+			player.OnHit(new HitData { damage = 1.0f });
+			m_host.Wait(0.1f);
+			Assert.False(SceneManager.instance.isResting);
+			Assert.Equal(new[] { "2:", "3:" }, probe.received.ToArray());
+		}
 	}
 }
