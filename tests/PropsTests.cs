@@ -9,22 +9,12 @@ namespace Tests
 {
 	public class PropsTests
 	{
-		private static List<string> s_log = new List<string>();
 		private Host.GameHost m_host;
 
 		private void StartGame()
 		{
-			s_log.Clear();
-			Debug.onLog -= OnLog;
-			Debug.onLog += OnLog;
 			string path = Path.Combine(Path.GetTempPath(), "frozen_state_tests", System.Guid.NewGuid().ToString());
 			m_host = new Host.GameHost(path, TextWriter.Null);
-		}
-
-		private static void OnLog(string text, LogType type)
-		{
-			if (type == LogType.Error || type == LogType.Exception || type == LogType.Warning)
-				s_log.Add(type + ": " + text);
 		}
 
 		private static T Spawn<T>(int id, Vector3 pos) where T : BaseEntity
@@ -32,12 +22,15 @@ namespace Tests
 			return ObjectTools.SpawnBaseEntity(ObjectTools.CreateBaseEntityData(id), pos, Quaternion.identity) as T;
 		}
 
+		// The player as the test's own setup makes it (its prefab and frame update are the player issue's): data, inventory, body
 		private static Player SpawnPlayer(Vector3 pos)
 		{
 			GameObject go = new GameObject("stas_mosin", typeof(CharacterController), typeof(StasMosin));
 			go.layer = LayerMask.NameToLayer("Player");
 			go.transform.position = pos;
 			Player player = go.GetComponent<Player>();
+			player.m_body = new GameObject("Body").transform;
+			player.m_body.parent = go.transform;
 			player.Spawn(ObjectTools.CreateBaseEntityData(101000));
 			player.enabled = false;
 			return player;
@@ -51,7 +44,7 @@ namespace Tests
 		}
 
 		// The side panel of the scene UI with the given panels in its top container (the ui helper's scene UI joins them).
-		private static T OpenPanel<T>(string prefab, Entity target) where T : UIIPTopPanel
+		private static T OpenPanel<T>(Entity target) where T : UIIPTopPanel
 		{
 			if (UIInteractionPanel.instance == null)
 			{
@@ -63,7 +56,6 @@ namespace Tests
 				top.AddComponent<UIWidget>();
 				foreach (string p in new[] { "ui/panel_lock", "ui/panel_loot", "ui/panel_campfire" })
 				{
-					if (Resources.Load(p) == null) continue;
 					GameObject panel = Object.Instantiate(Resources.Load(p)) as GameObject;
 					panel.name = panel.name.Replace("(Clone)", "");
 					panel.transform.parent = top.transform;
@@ -116,21 +108,21 @@ namespace Tests
 			Door latched = SpawnDoor(901001, LockType.Simple, KeyType.None, -1, "", 0);
 			Assert.False(latched.Toggle());
 			Assert.Equal(DoorStatus.Closed, latched.status);
-			UIPanelLock panel = OpenPanel<UIPanelLock>("ui/panel_lock", latched);
+			UIPanelLock panel = OpenPanel<UIPanelLock>(latched);
 			panel.transform.Find("Slider").GetComponent<UISlider>().value = 1.0f;
 			Assert.Equal(LockedType.Unlocked, latched.lockedType);
 			Assert.True(latched.Toggle());
 
 			// a key lock: the key found in the inventory opens it with the latch
 			Door keyed = SpawnDoor(901001, LockType.Key, KeyType.KeyId, 609002, "", 0);
-			panel = OpenPanel<UIPanelLock>("ui/panel_lock", keyed);
+			panel = OpenPanel<UIPanelLock>(keyed);
 			Assert.Equal(609002, panel.transform.Find("Key").GetComponent<UIDragableItem>().item.id);
 			panel.transform.Find("Slider").GetComponent<UISlider>().value = 1.0f;
 			Assert.Equal(LockedType.Unlocked, keyed.lockedType);
 
 			// a code lock: a wrong code is refused, the world's code opens it
 			Door coded = SpawnDoor(901002, LockType.Key, KeyType.Code, -1, "bunker_code", 0);
-			panel = OpenPanel<UIPanelLock>("ui/panel_lock", coded);
+			panel = OpenPanel<UIPanelLock>(coded);
 			foreach (char c in "0000")
 				m_host.Execute("click Interaction/Top/Lock/Code/Keys/" + c);
 			m_host.Execute("click Interaction/Top/Lock/Code/Enter");
@@ -146,7 +138,7 @@ namespace Tests
 
 			// a lock pick and the skill open a key lock without its key, using up one pick
 			Door picked = SpawnDoor(901001, LockType.Key, KeyType.KeyId, 609099, "", 2);
-			panel = OpenPanel<UIPanelLock>("ui/panel_lock", picked);
+			panel = OpenPanel<UIPanelLock>(picked);
 			m_host.Execute("click Interaction/Top/Lock/PickLock");
 			Assert.Equal(LockedType.Unlocked, picked.lockedType);
 			Assert.Equal(2, picks.quantity);
@@ -157,7 +149,6 @@ namespace Tests
 			door.OnHit(new HitData { damage = 60.0f });
 			Assert.True(door.isBroken);
 			Assert.False(door.canUse);
-			File.WriteAllText("/tmp/props/log.txt", string.Join("\n", s_log));
 		}
 
 		// Job 1: a coded locker opens from the lock panel into the loot panel, which lists its inventory; all is taken
@@ -175,7 +166,7 @@ namespace Tests
 			Give(locker, 603001, 2);
 			Give(locker, 601001, 1);
 
-			UIPanelLock panel = OpenPanel<UIPanelLock>("ui/panel_lock", locker);
+			UIPanelLock panel = OpenPanel<UIPanelLock>(locker);
 			m_host.Execute("click Interaction/Top/Lock/Code/Keys/4");
 			m_host.Execute("click Interaction/Top/Lock/Code/Keys/2");
 			m_host.Execute("click Interaction/Top/Lock/Code/Enter");
@@ -190,7 +181,6 @@ namespace Tests
 			Assert.True(player.inventory.TakeAllFrom(locker.inventory));
 			Assert.Empty(locker.inventory.items);
 			Assert.Equal(2, player.inventory.Find(603001).quantity);
-			File.WriteAllText("/tmp/props/log.txt", string.Join("\n", s_log));
 		}
 
 		// Job 3: a campfire is lit from its panel, cooks raw meat, warms the player, is recharged with firewood and burns down to ashes
@@ -203,7 +193,7 @@ namespace Tests
 			Campfire fire = Spawn<Campfire>(802001, Vector3.zero);
 			CoreManager.logicTimeScale = 20.0f;
 
-			OpenPanel<UIPanelCampfire>("ui/panel_campfire", fire);
+			OpenPanel<UIPanelCampfire>(fire);
 			m_host.Execute("click Interaction/Top/Campfire/Toggle");
 			Assert.True(fire.isActivated);
 			Assert.Equal("Choke fire", GameObject.Find("Interaction/Top/Campfire/Toggle/Label").GetComponent<UILabel>().text);
@@ -234,7 +224,6 @@ namespace Tests
 			m_host.Wait(16.0f);
 			Assert.True(fire == null);
 			Assert.Equal(10001, Object.FindObjectOfType<ObjectEmulator>().id);
-			File.WriteAllText("/tmp/props/log.txt", string.Join("\n", s_log));
 		}
 
 		// Job 8: a new level's spawners fill it once; on the next load the saved things come back and only EveryLoad spawns again
@@ -275,7 +264,6 @@ namespace Tests
 			Assert.Equal(count - 1, locker.inventory.items.Count);
 			Assert.Equal(LockedType.Unlocked, Assert.Single(Object.FindObjectsOfType<Door>()).lockedType);
 			Assert.Single(Object.FindObjectsOfType<RestingPlace>());
-			File.WriteAllText("/tmp/props/log.txt", string.Join("\n", s_log));
 		}
 
 		// Job 4: a radio set down from a charged radio item plays its clips and is heard, runs down and stops, and is picked up
@@ -311,7 +299,6 @@ namespace Tests
 			m_host.Frame();
 			Assert.True(radio == null);
 			Assert.Equal(0.0f, player.inventory.Find(603004).energyResourceNormalized);
-			File.WriteAllText("/tmp/props/log.txt", string.Join("\n", s_log));
 		}
 
 		// Job 7: the Gaz starts with fuel, drives forward and back, stops, and lets the driver out at a free spot
@@ -360,7 +347,6 @@ namespace Tests
 			gaz.EngineToogle();
 			m_host.Wait(1.1f);
 			Assert.False(gaz.engineIsStarted);
-			File.WriteAllText("/tmp/props/log.txt", string.Join("\n", s_log));
 		}
 
 		// Job 5: the rest popup sets the hours, time runs faster and the player recovers; a hit cancels the rest
@@ -391,8 +377,6 @@ namespace Tests
 			Assert.Equal(1.0f, CoreManager.logicTimeScale);
 			Assert.Equal(new[] { "2:" }, probe.received.ToArray());
 			Assert.True(player.health > 60.0f, "health " + player.health + " fatigue " + player.playerData.fatigue);
-			System.IO.File.WriteAllText("/tmp/props/h.txt", "health " + player.health + " fatigue " + player.playerData.fatigue);
-			File.WriteAllText("/tmp/props/log.txt", string.Join("\n", s_log));
 
 			PopupRest.instance.Open();
 			m_host.Execute("click PopupRest/Rest");
@@ -402,6 +386,33 @@ namespace Tests
 			m_host.Wait(0.1f);
 			Assert.False(SceneManager.instance.isResting);
 			Assert.Equal(new[] { "2:", "3:" }, probe.received.ToArray());
+		}
+
+		// Job 6: the player hides in a wardrobe, where an enemy in sight does not see him, and leaves it
+		[Fact]
+		public void HiddenPlayerIsNotSeenByEnemies()
+		{
+			StartGame();
+			Player player = SpawnPlayer(new Vector3(0, 0, 2));
+			HiddenPlace wardrobe = Spawn<HiddenPlace>(804001, new Vector3(0, 0, 3));
+			GameObject go = new GameObject("gaunt", typeof(CharacterController), typeof(Gaunt));
+			go.layer = LayerMask.NameToLayer("AI");
+			go.transform.position = new Vector3(0, 0, -3);
+			Gaunt gaunt = go.GetComponent<Gaunt>();
+			gaunt.Spawn(ObjectTools.CreateBaseEntityData(301001));
+			gaunt.enabled = false;
+			Assert.True(ChrTools.CheckVisibility(gaunt, player, Consts.LM_AI_VISIBLE_OBSTACLES));
+
+			player.ToEntity(wardrobe);
+			Assert.True(player.isHidden);
+			Assert.Equal(wardrobe.center, player.position);
+			Assert.False(ChrTools.CheckVisibility(gaunt, player, Consts.LM_AI_VISIBLE_OBSTACLES));
+
+			// what the Use key does inside an entity
+			typeof(Player).GetMethod("FromEntity", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(player, null);
+			Assert.False(player.isHidden);
+			Assert.Equal(new Vector3(0, 0, 2), player.position);
+			Assert.True(ChrTools.CheckVisibility(gaunt, player, Consts.LM_AI_VISIBLE_OBSTACLES));
 		}
 	}
 }
