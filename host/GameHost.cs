@@ -27,14 +27,9 @@ namespace Host
 			Application.persistentDataPath = dataPath;
 			Directory.CreateDirectory(dataPath);
 
-			// The first object of the first scene.
-			new GameObject("_Core", typeof(alrato.CoreManager), typeof(alrato.InfoManager));
-			new GameObject("_Managers", typeof(alrato.VideoManager), typeof(alrato.AudioManager));
-			alrato.Settings.Load();
-			alrato.Video.Apply();
-			alrato.Audio.Apply();
-			UnityEngine.Object.Instantiate(Resources.Load("ui/ui_root")).name = "UI Root";
-			UnityEngine.Object.Instantiate(Resources.Load("ui/options")).name = "Options";
+			// The first object of the first scene: the game's loader, which makes the rest and shows the main menu.
+			new GameObject("_Loader", typeof(alrato.LoadManager));
+			Frame();
 			Frame();
 		}
 
@@ -92,6 +87,12 @@ namespace Host
 				foreach (string text in NGUIScreen.Lines())
 					m_pOutput.WriteLine(text);
 				return true;
+			case "spawn":
+				Spawn(args);
+				return true;
+			case "place":
+				Place(args);
+				return true;
 			case "quit":
 				quit = true;
 				return true;
@@ -106,6 +107,35 @@ namespace Host
 			string line;
 			while (!quit && !Application.isQuitting && (line = input.ReadLine()) != null)
 				Execute(line);
+		}
+
+		// An entity of the object id, spawned through the game's own code as its spawners do.
+		private void Spawn(string[] args)
+		{
+			int id = int.Parse(args[1], CultureInfo.InvariantCulture);
+			alrato.BaseEntityData data = alrato.ObjectTools.CreateBaseEntityData(id);
+			if (data == null || alrato.ObjectTools.SpawnBaseEntity(data, Position(args, 2), Quaternion.identity) == null)
+				m_pOutput.WriteLine("nothing spawned for " + id);
+			Frame();
+		}
+
+		// A prefab instance of the level, as a loaded scene holds it.
+		private void Place(string[] args)
+		{
+			GameObject prefab = Resources.Load(args[1]) as GameObject;
+			if (prefab == null)
+			{
+				m_pOutput.WriteLine("no prefab at " + args[1]);
+				return;
+			}
+			GameObject go = UnityEngine.Object.Instantiate(prefab, Position(args, 2), prefab.transform.rotation) as GameObject;
+			go.name = prefab.name;
+			Frame();
+		}
+
+		private static Vector3 Position(string[] args, int i)
+		{
+			return new Vector3(Float(args, i), Float(args, i + 1), Float(args, i + 2));
 		}
 
 		// An NGUI click (button -1 left, -2 right) on the UI object at the path.

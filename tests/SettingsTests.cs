@@ -30,9 +30,12 @@ namespace Tests
 			return path;
 		}
 
+		// Starts the game and opens the options screen from the main menu.
 		private Host.GameHost Start(string path)
 		{
-			return new Host.GameHost(path, m_pOutput);
+			Host.GameHost host = new Host.GameHost(path, m_pOutput);
+			host.Execute("click _Scene/_MainMenu/Options");
+			return host;
 		}
 
 		// The lines the screen command prints.
@@ -161,10 +164,10 @@ namespace Tests
 			host.Execute("wait 1.01");
 
 			string[] screen = Screen(host);
-			Assert.InRange(Alpha(screen, "UI Root/Loading/Label (label) \"Loading\""), 0.6f, 0.7f);
-			Assert.InRange(Alpha(screen, "UI Root/Loading/Dots (label) \"..\""), 0.6f, 0.7f);
+			Assert.InRange(Alpha(screen, "_Game/LoadingUI/Loading/Label (label) \"Loading\""), 0.6f, 0.7f);
+			Assert.InRange(Alpha(screen, "_Game/LoadingUI/Loading/Dots (label) \"..\""), 0.6f, 0.7f);
 			host.Execute("wait 2.2");
-			Assert.InRange(Alpha(Screen(host), "UI Root/Loading/Dots (label) \".\""), 0.7f, 0.8f);
+			Assert.InRange(Alpha(Screen(host), "_Game/LoadingUI/Loading/Dots (label) \".\""), 0.7f, 0.8f);
 		}
 
 		[Fact]
@@ -186,11 +189,11 @@ namespace Tests
 
 			messenger.ShowMessage("Settings saved", LogType.Warning);
 			host.Execute("wait 0.2");
-			Assert.InRange(Alpha(Screen(host), "UI Root/Messenger/Label (label) \"Settings saved\""), 0.4f, 0.6f);
+			Assert.InRange(Alpha(Screen(host), "_Scene/UI Root/Messenger/Label (label) \"Settings saved\""), 0.4f, 0.6f);
 			host.Execute("wait 2");
-			Assert.Contains("UI Root/Messenger/Label (label) \"Settings saved\"", Screen(host));
+			Assert.Contains("_Scene/UI Root/Messenger/Label (label) \"Settings saved\"", Screen(host));
 			host.Execute("wait 2.5");
-			Assert.DoesNotContain("UI Root/Messenger/Label (label) \"Settings saved\"", string.Join("\n", Screen(host)));
+			Assert.DoesNotContain("_Scene/UI Root/Messenger/Label (label) \"Settings saved\"", string.Join("\n", Screen(host)));
 		}
 
 		[Fact]
@@ -213,18 +216,18 @@ namespace Tests
 
 			Assert.True(hint.ShowHint("HINT_INVENTORY"));
 			host.Execute("wait 0.1");
-			Assert.Contains("UI Root/Hint/Caption (label) \"\\\"Inventory\\\"\"", Screen(host));
+			Assert.Contains("_Scene/UI Root/Hint/Caption (label) \"\\\"Inventory\\\"\"", Screen(host));
 
 			Assert.True(hint.ShowHint("Flashlight", "Hold <fs_control_tag>flashlight</fs_control_tag> to recharge." +
 				"<fs_tex_tag>manual/flashlight</fs_tex_tag>It lasts an hour."));
 			host.Execute("wait 0.1");
 			string[] screen = Screen(host);
-			Assert.Contains("UI Root/Hint/Text/Container/0_label (label) \"Hold F to recharge.\"", screen);
-			Assert.Contains("UI Root/Hint/Text/Container/44_label (label) \"It lasts an hour.\"", screen);
+			Assert.Contains("_Scene/UI Root/Hint/Text/Container/0_label (label) \"Hold F to recharge.\"", screen);
+			Assert.Contains("_Scene/UI Root/Hint/Text/Container/44_label (label) \"It lasts an hour.\"", screen);
 
 			host.Execute("click UI Root/Hint/Close");
 			Assert.False(hint.isOpened);
-			Assert.DoesNotContain("UI Root/Hint", string.Join("\n", Screen(host)));
+			Assert.DoesNotContain("_Scene/UI Root/Hint", string.Join("\n", Screen(host)));
 		}
 
 		[Fact]

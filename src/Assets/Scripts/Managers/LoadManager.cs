@@ -1,4 +1,4 @@
-using System;
+using System.Collections;
 
 using UnityEngine;
 
@@ -17,6 +17,8 @@ namespace alrato
 
 		private static LoadManager s_instance = null;
 
+		private bool m_pIsLoading = false;
+
 		#region Instance
 		protected override void Awake()
 		{
@@ -31,6 +33,25 @@ namespace alrato
 			s_instance = this;
 
 			DontDestroyOnLoad(gameObject);
+
+			// the core objects, kept across loads
+			CreateCore(Consts.P_GAME, Consts.N_GAME);
+			CreateCore(Consts.P_WEATHER, Consts.N_WEATHER);
+			CreateCore(Consts.P_CAMERA, Consts.N_CAMERA);
+			CreateCore(Consts.P_SCENE, Consts.N_SCENE);
+
+			Settings.Load();
+			alrato.Video.Apply();
+			alrato.Audio.Apply();
+		}
+
+		protected override void Start()
+		{
+			base.Start();
+
+			// the main scene: the menu once the scene UI has started
+			m_pIsLoading = true;
+			StartCoroutine(MainSceneProcess(false));
 		}
 
 		protected override void OnDestroy()
@@ -48,13 +69,164 @@ namespace alrato
 		// Loads the scene of the data and puts the player at its entry (or the saved position).
 		public bool StartLoadWorldScene(LoadSceneData data)
 		{
-			throw new NotImplementedException("LoadManager.StartLoadWorldScene: the loader (issue #6)");
+			if (m_pIsLoading || data == null || data.scene == null)
+			{
+				return false;
+			}
+
+			m_pIsLoading = true;
+			StartCoroutine(WorldSceneProcess(data));
+			return true;
 		}
 
 		// Leaves the game for the main menu scene.
 		public bool StartLoadMainScene()
 		{
-			throw new NotImplementedException("LoadManager.StartLoadMainScene: the loader (issue #6)");
+			if (m_pIsLoading)
+			{
+				return false;
+			}
+
+			m_pIsLoading = true;
+			StartCoroutine(MainSceneProcess(true));
+			return true;
+		}
+
+		private IEnumerator WorldSceneProcess(LoadSceneData data)
+		{
+			UIManager.instance.ActivateLoadingScreen(true);
+
+			// a scene change: the game is saved with the player at the entry of the next scene
+			PlayerProfile profile = PlayerProfile.instance;
+			if (!data.firstLoad && profile != null)
+			{
+				profile.Save(GetPlayerPosition(data.scene.id));
+				WorldData.instance.LoadScene(data.scene);
+			}
+
+			ResetManagers();
+			Application.LoadLevel(data.scene.id);
+			yield return null;
+
+			PrepareManagers();
+			WorldData.instance.DeserializeScene();
+
+			// the player: at a spawn point of the entry if the level holds it, else at the saved position
+			Spawn spawn = data.entry != null ? SceneManager.instance.GetEntrySpawn(data.entry) : null;
+			Vector3 position = Vector3.zero;
+			Quaternion rotation = Quaternion.identity;
+			if (spawn != null)
+			{
+				position = spawn.position;
+				rotation = spawn.rotation;
+			}
+			else if (profile.data.loadedPlayerPosition != null)
+			{
+				position = profile.data.loadedPlayerPosition["player_position"];
+				rotation = Quaternion.Euler(profile.data.loadedPlayerPosition["player_rotation"]);
+			}
+
+			Player player = Player.instance;
+			if (player == null)
+			{
+				player = Player.Spawn(profile.player, position, rotation);
+				if (player != null && profile.data.loadedPlayerData != null)
+				{
+					player.Deserialize(profile.data.loadedPlayerData);
+				}
+			}
+			else
+			{
+				player.position = position;
+				player.rotation = rotation;
+			}
+
+			yield return null;
+
+			UIManager.instance.ActivateLoadingScreen(false);
+			m_pIsLoading = false;
+			EmitSignal(ON_LOAD_SCENE_COMPLETED);
+		}
+
+		private IEnumerator MainSceneProcess(bool leave)
+		{
+			if (leave)
+			{
+				UIManager.instance.ActivateLoadingScreen(true);
+
+				// leaving a game: it is saved where the player stands
+				PlayerProfile profile = PlayerProfile.instance;
+				WorldData world = WorldData.instance;
+				if (profile != null && Player.instance != null && !Player.instance.isDead && world != null && world.currentScene != null)
+				{
+					profile.Save(GetPlayerPosition(world.currentScene.id));
+				}
+
+				if (Player.instance != null)
+				{
+					Player.instance.Despawn();
+				}
+				PlayerProfile.Deactivate();
+
+				ResetManagers();
+				Application.LoadLevel(Consts.S_MAIN);
+			}
+
+			// the scene UI starts on the first frame
+			yield return null;
+
+			if (SceneUIManager.instance != null)
+			{
+				SceneUIManager.instance.OpenMainMenu();
+			}
+
+			UIManager.instance.ActivateLoadingScreen(false);
+			m_pIsLoading = false;
+			EmitSignal(ON_LOAD_SCENE_COMPLETED);
+		}
+
+		// The position the game data keeps: where the player stands, in the scene.
+		private static ValueDictionary GetPlayerPosition(string scene)
+		{
+			Player player = Player.instance;
+
+			ValueDictionary position = new ValueDictionary();
+			position["player_position_type"] = (int)PlayerPositionType.World;
+			position["player_position_entry"] = string.Empty;
+			position["player_position_scene"] = scene;
+			position["player_position"] = player != null ? player.position : Vector3.zero;
+			position["player_rotation"] = player != null ? player.rotation.eulerAngles : Vector3.zero;
+
+			return position;
+		}
+
+		private void CreateCore(string path, string name)
+		{
+			GameObject go = Instantiate(Resources.Load(path)) as GameObject;
+			if (go == null)
+			{
+				Log.Error("Core object '" + path + "' not created!");
+				return;
+			}
+
+			go.name = name;
+			DontDestroyOnLoad(go);
+		}
+
+		private static void ResetManagers()
+		{
+			foreach (Manager manager in FindObjectsOfType<Manager>())
+			{
+				manager.Reset();
+			}
+		}
+
+		private static void PrepareManagers()
+		{
+			foreach (Manager manager in FindObjectsOfType<Manager>())
+			{
+				manager.Prepare();
+			}
 		}
 		#endregion
 

@@ -28,6 +28,17 @@ namespace alrato
 				m_spawnPoints.AddRange(GetComponentsInChildren<Spawn>(true));
 			}
 		}
+
+		// the scene's entries are collected when it is prepared; one that comes later joins then
+		protected override void Start()
+		{
+			base.Start();
+
+			if (SceneManager.instance != null)
+			{
+				SceneManager.instance.ManageEntry(this);
+			}
+		}
 		#endregion
 
 		#region BaseObject
