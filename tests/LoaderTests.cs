@@ -67,7 +67,7 @@ namespace Tests
 			Assert.Equal(0.5f, AudioListener.volume);
 			Assert.NotNull(WeatherManager.instance);
 			Assert.NotNull(PlayerCamera.instance);
-			Assert.Null(Player.instance);
+			Assert.True(Player.instance == null);
 			Assert.Empty(m_pExceptions);
 
 			host.Execute("click _Scene/_MainMenu/Leave");

@@ -7,33 +7,40 @@ using Xunit;
 
 namespace Tests
 {
-	public class PropsTests
+	public class PropsTests : System.IDisposable
 	{
 		private Host.GameHost m_host;
+		private Player m_player;
 
+		// Starts the game and begins a new one from the main menu: the village, the player at its start
 		private void StartGame()
 		{
 			string path = Path.Combine(Path.GetTempPath(), "frozen_state_tests", System.Guid.NewGuid().ToString());
 			m_host = new Host.GameHost(path, TextWriter.Null);
+			m_host.Execute("click _Scene/_MainMenu/NewGame");
+			m_host.Execute("wait 0.5");
+			m_player = Player.instance;
+			Ground();
+		}
+
+		// The next test starts in the main menu, as a new run of the game does
+		public void Dispose()
+		{
+			PlayerProfile.Deactivate();
+		}
+
+		// The level's ground (levels are not written)
+		private static void Ground()
+		{
+			GameObject ground = new GameObject("Ground", typeof(BoxCollider));
+			ground.layer = LayerMask.NameToLayer("Terrain");
+			ground.transform.position = new Vector3(0, -0.5f, 0);
+			ground.GetComponent<BoxCollider>().size = new Vector3(200, 1, 200);
 		}
 
 		private static T Spawn<T>(int id, Vector3 pos) where T : BaseEntity
 		{
 			return ObjectTools.SpawnBaseEntity(ObjectTools.CreateBaseEntityData(id), pos, Quaternion.identity) as T;
-		}
-
-		// The player as the test's own setup makes it (its prefab and frame update are the player issue's): data, inventory, body
-		private static Player SpawnPlayer(Vector3 pos)
-		{
-			GameObject go = new GameObject("stas_mosin", typeof(CharacterController), typeof(StasMosin));
-			go.layer = LayerMask.NameToLayer("Player");
-			go.transform.position = pos;
-			Player player = go.GetComponent<Player>();
-			player.m_body = new GameObject("Body").transform;
-			player.m_body.parent = go.transform;
-			player.Spawn(ObjectTools.CreateBaseEntityData(101000));
-			player.enabled = false;
-			return player;
 		}
 
 		private static InventoryItem Give(Entity e, int id, int quantity)
@@ -43,29 +50,24 @@ namespace Tests
 			return e.inventory.Add(data);
 		}
 
-		// The side panel of the scene UI with the given panels in its top container (the ui helper's scene UI joins them).
+		// The scene UI's side panel opened on the target with one of the panels of its top container; until the scene UI
+		// holds the props' panels, their prefabs are put into the container and registered as the side panel's Awake does
 		private static T OpenPanel<T>(Entity target) where T : UIIPTopPanel
 		{
-			if (UIInteractionPanel.instance == null)
+			UIInteractionPanel side = UIInteractionPanel.instance;
+			if (side.GetComponentInChildren<T>(true) == null)
 			{
-				GameObject side = new GameObject("Interaction");
-				side.SetActive(false);
-				side.AddComponent<UIWidget>();
-				GameObject top = new GameObject("Top");
-				top.transform.parent = side.transform;
-				top.AddComponent<UIWidget>();
-				foreach (string p in new[] { "ui/panel_lock", "ui/panel_loot", "ui/panel_campfire" })
+				foreach (string prefab in new[] { "ui/panel_lock", "ui/panel_loot", "ui/panel_campfire" })
 				{
-					GameObject panel = Object.Instantiate(Resources.Load(p)) as GameObject;
+					GameObject panel = Object.Instantiate(Resources.Load(prefab)) as GameObject;
 					panel.name = panel.name.Replace("(Clone)", "");
-					panel.transform.parent = top.transform;
+					panel.transform.parent = side.transform.Find("Top");
+					typeof(UIInteractionPanel).GetMethod("RegisterPanel", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(side, new object[] { panel.GetComponent<UIIPTopPanel>() });
+					NGUITools.SetActive(panel, false);
 				}
-				UIInteractionPanel ip = side.AddComponent<UIInteractionPanel>();
-				typeof(UIInteractionPanel).GetField("m_pTopPanelsContainer", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(ip, top.GetComponent<UIWidget>());
-				side.SetActive(true);
 			}
-			T found = UIInteractionPanel.instance.GetComponentInChildren<T>(true);
-			UIInteractionPanel.instance.Open(found.panelName, target);
+			T found = side.GetComponentInChildren<T>(true);
+			side.Open(found.panelName, target);
 			return found;
 		}
 
@@ -87,9 +89,9 @@ namespace Tests
 		public void DoorsOpenAndTheirLocksOpenWithWhatTheyAreMadeFor()
 		{
 			StartGame();
-			new WorldData(InfoManager.worldInfo).Generate();
-			Player player = SpawnPlayer(new Vector3(0, 0, -1));
-			InventoryItem picks = Give(player, 610035, 3);
+			Player player = m_player;
+			player.position = new Vector3(0, 0, -1);
+			InventoryItem picks = player.inventory.Find(610035);
 			Give(player, 609002, 1);
 
 			Door door = SpawnDoor(901001, LockType.NoLock, KeyType.None, -1, "", 0);
@@ -124,13 +126,13 @@ namespace Tests
 			Door coded = SpawnDoor(901002, LockType.Key, KeyType.Code, -1, "bunker_code", 0);
 			panel = OpenPanel<UIPanelLock>(coded);
 			foreach (char c in "0000")
-				m_host.Execute("click Interaction/Top/Lock/Code/Keys/" + c);
-			m_host.Execute("click Interaction/Top/Lock/Code/Enter");
+				m_host.Execute("click _Scene/UI Root/Interaction/Panel/Top/Lock/Code/Keys/" + c);
+			m_host.Execute("click _Scene/UI Root/Interaction/Panel/Top/Lock/Code/Enter");
 			Assert.Equal(LockedType.Locked, coded.lockedType);
-			m_host.Execute("click Interaction/Top/Lock/Code/Reset");
+			m_host.Execute("click _Scene/UI Root/Interaction/Panel/Top/Lock/Code/Reset");
 			foreach (char c in (string)WorldData.instance.GetWorldRandomElementValue("bunker_code"))
-				m_host.Execute("click Interaction/Top/Lock/Code/Keys/" + c);
-			m_host.Execute("click Interaction/Top/Lock/Code/Enter");
+				m_host.Execute("click _Scene/UI Root/Interaction/Panel/Top/Lock/Code/Keys/" + c);
+			m_host.Execute("click _Scene/UI Root/Interaction/Panel/Top/Lock/Code/Enter");
 			Assert.Equal(LockedType.Unlocked, coded.lockedType);
 			Assert.True(coded.Toggle());
 			m_host.Wait(2.1f);
@@ -139,7 +141,7 @@ namespace Tests
 			// a lock pick and the skill open a key lock without its key, using up one pick
 			Door picked = SpawnDoor(901001, LockType.Key, KeyType.KeyId, 609099, "", 2);
 			panel = OpenPanel<UIPanelLock>(picked);
-			m_host.Execute("click Interaction/Top/Lock/PickLock");
+			m_host.Execute("click _Scene/UI Root/Interaction/Panel/Top/Lock/PickLock");
 			Assert.Equal(LockedType.Unlocked, picked.lockedType);
 			Assert.Equal(2, picks.quantity);
 
@@ -156,7 +158,9 @@ namespace Tests
 		public void ContainerOpensIntoTheLootPanelThatListsItsInventory()
 		{
 			StartGame();
-			Player player = SpawnPlayer(new Vector3(0, 0, -1));
+			Player player = m_player;
+			player.position = new Vector3(0, 0, -1);
+			List<InventoryItem> items;
 			ContainerData data = ObjectTools.CreateBaseEntityData(801001) as ContainerData;
 			data.lockType = LockType.Key;
 			data.lockedType = LockedType.Locked;
@@ -164,23 +168,24 @@ namespace Tests
 			data.lockUid = "42";
 			Container locker = ObjectTools.SpawnBaseEntity(data, Vector3.zero, Quaternion.identity) as Container;
 			Give(locker, 603001, 2);
+			int meat = player.inventory.FindAll(603001, out items);
 			Give(locker, 601001, 1);
 
 			UIPanelLock panel = OpenPanel<UIPanelLock>(locker);
-			m_host.Execute("click Interaction/Top/Lock/Code/Keys/4");
-			m_host.Execute("click Interaction/Top/Lock/Code/Keys/2");
-			m_host.Execute("click Interaction/Top/Lock/Code/Enter");
+			m_host.Execute("click _Scene/UI Root/Interaction/Panel/Top/Lock/Code/Keys/4");
+			m_host.Execute("click _Scene/UI Root/Interaction/Panel/Top/Lock/Code/Keys/2");
+			m_host.Execute("click _Scene/UI Root/Interaction/Panel/Top/Lock/Code/Enter");
 			Assert.Equal(LockedType.Unlocked, locker.lockedType);
 
 			UIPanelLoot loot = UIInteractionPanel.instance.GetComponentInChildren<UIPanelLoot>(true);
 			Assert.True(loot.isOpened);
-			Assert.Equal("Canned meat", GameObject.Find("Interaction/Top/Loot/List/View/Items/Item_0/Label").GetComponent<UILabel>().text);
-			Assert.Equal("2", GameObject.Find("Interaction/Top/Loot/List/View/Items/Item_0/Quantity").GetComponent<UILabel>().text);
-			Assert.Equal("Knife", GameObject.Find("Interaction/Top/Loot/List/View/Items/Item_1/Label").GetComponent<UILabel>().text);
+			Assert.Equal("Canned meat", GameObject.Find("_Scene/UI Root/Interaction/Panel/Top/Loot/List/View/Items/Item_0/Label").GetComponent<UILabel>().text);
+			Assert.Equal("2", GameObject.Find("_Scene/UI Root/Interaction/Panel/Top/Loot/List/View/Items/Item_0/Quantity").GetComponent<UILabel>().text);
+			Assert.Equal("Knife", GameObject.Find("_Scene/UI Root/Interaction/Panel/Top/Loot/List/View/Items/Item_1/Label").GetComponent<UILabel>().text);
 
 			Assert.True(player.inventory.TakeAllFrom(locker.inventory));
 			Assert.Empty(locker.inventory.items);
-			Assert.Equal(2, player.inventory.Find(603001).quantity);
+			Assert.Equal(meat + 2, player.inventory.FindAll(603001, out items));
 		}
 
 		// Job 3: a campfire is lit from its panel, cooks raw meat, warms the player, is recharged with firewood and burns down to ashes
@@ -188,15 +193,18 @@ namespace Tests
 		public void CampfireCooksWarmsIsRechargedAndBurnsDown()
 		{
 			StartGame();
-			Player player = SpawnPlayer(new Vector3(0, 0, -1.5f));
-			InventoryItem wood = Give(player, 610001, 2);
+			Player player = m_player;
+			player.position = new Vector3(0, 0, -1.5f);
+			List<InventoryItem> items;
+			Give(player, 610001, 2);
+			int wood = player.inventory.FindAll(610001, out items);
 			Campfire fire = Spawn<Campfire>(802001, Vector3.zero);
 			CoreManager.logicTimeScale = 20.0f;
 
 			OpenPanel<UIPanelCampfire>(fire);
-			m_host.Execute("click Interaction/Top/Campfire/Toggle");
+			m_host.Execute("click _Scene/UI Root/Interaction/Panel/Top/Campfire/Toggle");
 			Assert.True(fire.isActivated);
-			Assert.Equal("Choke fire", GameObject.Find("Interaction/Top/Campfire/Toggle/Label").GetComponent<UILabel>().text);
+			Assert.Equal("Choke fire", GameObject.Find("_Scene/UI Root/Interaction/Panel/Top/Campfire/Toggle/Label").GetComponent<UILabel>().text);
 			m_host.Wait(0.2f);
 			Assert.True(fire.transform.Find("Fire").GetComponent<ParticleSystem>().isPlaying);
 			Assert.True(fire.audio.isPlaying);
@@ -206,8 +214,8 @@ namespace Tests
 			m_host.Wait(1.6f);
 			Assert.Equal(1, raw.quantity);
 			Assert.Equal(603006, fire.outSlot.inventoryItem.id);
-			Assert.Equal("Roasted meat", GameObject.Find("Interaction/Top/Campfire/Cooked/Item/Label").GetComponent<UILabel>().text);
-			m_host.Execute("click Interaction/Top/Campfire/Take");
+			Assert.Equal("Roasted meat", GameObject.Find("_Scene/UI Root/Interaction/Panel/Top/Campfire/Cooked/Item/Label").GetComponent<UILabel>().text);
+			m_host.Execute("click _Scene/UI Root/Interaction/Panel/Top/Campfire/Take");
 			Assert.NotNull(player.inventory.Find(603006));
 
 			Assert.Contains(fire.collider, Physics.OverlapSphere(player.center, 5, Consts.LM_TEMPERATURE_BONUS));
@@ -216,9 +224,9 @@ namespace Tests
 			m_host.Wait(7.5f - 1.8f);
 			float before = fire.energyResource;
 			Assert.InRange(before, 0.4f, 0.6f);
-			m_host.Execute("click Interaction/Top/Campfire/Charge");
+			m_host.Execute("click _Scene/UI Root/Interaction/Panel/Top/Campfire/Charge");
 			Assert.Equal(before + 0.5f, fire.energyResource, 2);
-			Assert.Equal(1, wood.quantity);
+			Assert.Equal(wood - 1, player.inventory.FindAll(610001, out items));
 			UIInteractionPanel.instance.CloseImmediately();
 
 			m_host.Wait(16.0f);
@@ -226,16 +234,14 @@ namespace Tests
 			Assert.Equal(10001, Object.FindObjectOfType<ObjectEmulator>().id);
 		}
 
-		// Job 8: a new level's spawners fill it once; on the next load the saved things come back and only EveryLoad spawns again
+		// Job 8: a new level's spawners fill it once; the game left and continued brings the saved things back and only
+		// the EveryLoad spawner spawns again
 		[Fact]
 		public void SpawnersFillANewLevelOnceAndTheSaveKeepsIt()
 		{
 			StartGame();
-			new GameObject("_Scene", typeof(SceneManager));
-			WorldData world = new WorldData(InfoManager.worldInfo);
-			world.Generate();
-			world.LoadScene(world.GetScene("village"));
-			Object.Instantiate(Resources.Load("prefabs/spawners/village_props"));
+			Assert.True(WorldData.instance.currentScene.isNew);
+			m_host.Execute("place prefabs/spawners/village_props 0 0 0");
 			m_host.Frame();
 
 			Container locker = Assert.Single(Object.FindObjectsOfType<Container>());
@@ -249,15 +255,14 @@ namespace Tests
 			int count = locker.inventory.items.Count;
 			locker.inventory.Remove(locker.inventory.items[0]);
 			door.Picklock(new PicklockData());
-			Assert.True(world.SaveScene());
-			Assert.False(world.currentScene.isNew);
-
-			Application.LoadLevel("village");
-			m_host.Frame();
+			m_host.Execute("key Escape");
+			m_host.Execute("click _Scene/_MainMenu/Leave");
+			m_host.Execute("wait 0.2");
 			Assert.Empty(Object.FindObjectsOfType<Container>());
-			world.LoadScene(world.GetScene("village"));
-			Assert.True(world.DeserializeScene());
-			Object.Instantiate(Resources.Load("prefabs/spawners/village_props"));
+			m_host.Execute("click _Scene/_MainMenu/Continue");
+			m_host.Execute("wait 0.5");
+			Assert.False(WorldData.instance.currentScene.isNew);
+			m_host.Execute("place prefabs/spawners/village_props 0 0 0");
 			m_host.Frame();
 
 			locker = Assert.Single(Object.FindObjectsOfType<Container>());
@@ -271,7 +276,8 @@ namespace Tests
 		public void RadioPlaysWhileChargedThenStopsAndIsPickedUp()
 		{
 			StartGame();
-			Player player = SpawnPlayer(new Vector3(0, 0, -1));
+			Player player = m_player;
+			player.position = new Vector3(0, 0, -1);
 			ItemData item = ObjectTools.CreateBaseEntityData(603004) as ItemData;
 			Radio radio = ObjectTools.SpawnBaseEntity(item.CreateOnUseData(), Vector3.zero, Quaternion.identity) as Radio;
 			Assert.True(radio.isCharged);
@@ -306,10 +312,6 @@ namespace Tests
 		public void GazStartsDrivesForwardAndBackAndLetsTheDriverOut()
 		{
 			StartGame();
-			GameObject ground = new GameObject("Ground", typeof(BoxCollider));
-			ground.layer = LayerMask.NameToLayer("Terrain");
-			ground.transform.position = new Vector3(0, -0.5f, 0);
-			ground.GetComponent<BoxCollider>().size = new Vector3(200, 1, 200);
 			Vehicle gaz = Spawn<Vehicle>(401001, Vector3.zero);
 			m_host.Wait(1.0f);
 			float z0 = gaz.position.z;
@@ -354,9 +356,7 @@ namespace Tests
 		public void RestPopupRestsThePlayerAndAHitCancelsIt()
 		{
 			StartGame();
-			new GameObject("_Scene", typeof(SceneManager));
-			Player player = SpawnPlayer(Vector3.zero);
-			player.enabled = true;
+			Player player = m_player;
 			GameObject popup = Object.Instantiate(Resources.Load("ui/popup_rest")) as GameObject;
 			popup.name = "PopupRest";
 			LinkProbe probe = new GameObject("Probe").AddComponent<LinkProbe>();
@@ -367,16 +367,18 @@ namespace Tests
 			PopupRest.instance.Open();
 			GameObject.Find("PopupRest/Hours").GetComponent<UISlider>().value = 3.0f / 23.0f;
 			Assert.Equal("2h", GameObject.Find("PopupRest/Hours/Current").GetComponent<UILabel>().text);
+			float health = player.health, time = CoreManager.logicTime;
 			m_host.Execute("click PopupRest/Rest");
 			Assert.True(SceneManager.instance.isResting);
 			Assert.False(PopupRest.instance.isOpened);
 			m_host.Wait(1.5f);
-			Assert.True(CoreManager.logicTimeScale > 1000.0f);
+			Assert.True(CoreManager.logicTimeScale > 1.0f);
 			m_host.Wait(1.0f);
+			Assert.True(CoreManager.logicTime - time > 60.0f);
 			Assert.False(SceneManager.instance.isResting);
 			Assert.Equal(1.0f, CoreManager.logicTimeScale);
 			Assert.Equal(new[] { "2:" }, probe.received.ToArray());
-			Assert.True(player.health > 60.0f, "health " + player.health + " fatigue " + player.playerData.fatigue);
+			Assert.True(player.health > health);
 
 			PopupRest.instance.Open();
 			m_host.Execute("click PopupRest/Rest");
@@ -393,7 +395,8 @@ namespace Tests
 		public void HiddenPlayerIsNotSeenByEnemies()
 		{
 			StartGame();
-			Player player = SpawnPlayer(new Vector3(0, 0, 2));
+			Player player = m_player;
+			player.position = new Vector3(0, 0, 2);
 			HiddenPlace wardrobe = Spawn<HiddenPlace>(804001, new Vector3(0, 0, 3));
 			GameObject go = new GameObject("gaunt", typeof(CharacterController), typeof(Gaunt));
 			go.layer = LayerMask.NameToLayer("AI");

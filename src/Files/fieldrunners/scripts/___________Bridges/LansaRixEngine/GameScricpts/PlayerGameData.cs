@@ -184,6 +184,7 @@ namespace alrato
             d["version"] = 1;
             d["player"] = playerData;
 
+            m_pWorldData.SaveScene();
             d["world"] = m_pWorldData.Serialize();
             d["awt"] = WeatherManager.instance != null ? WeatherManager.instance.Serialize() : 
                        m_pLoadedAWTData != null ? m_pLoadedAWTData.ToValue() : Value.invalid;
@@ -191,7 +192,6 @@ namespace alrato
 
             JSON.Save(path + "game_data.dat", d);
 
-            m_pWorldData.SaveScene();
             m_pLoadedWorldData = (ValueDictionary)m_pWorldData.Serialize(); 
             return true;
         }
