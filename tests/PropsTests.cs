@@ -383,7 +383,7 @@ namespace Tests
 			PopupRest.instance.Open();
 			m_host.Execute("click PopupRest/Rest");
 			m_host.Wait(1.5f);
-			alrato.Video.effectsQuality = QualityType.Low;
+			alrato.Video.effectsQuality = QualityType.Low;	// no blood decals: the decal manager is not among the core objects yet
 			player.OnHit(new HitData { damage = 1.0f });
 			m_host.Wait(0.1f);
 			Assert.False(SceneManager.instance.isResting);
