@@ -200,6 +200,8 @@ namespace Tests
 			int wood = player.inventory.FindAll(610001, out items);
 			Campfire fire = Spawn<Campfire>(802001, Vector3.zero);
 			CoreManager.logicTimeScale = 20.0f;
+			m_host.Wait(1.0f);
+			float cold = player.playerData.temperatureMultiplier;
 
 			OpenPanel<UIPanelCampfire>(fire);
 			m_host.Execute("click _Scene/UI Root/Interaction/Panel/Top/Campfire/Toggle");
@@ -218,8 +220,8 @@ namespace Tests
 			m_host.Execute("click _Scene/UI Root/Interaction/Panel/Top/Campfire/Take");
 			Assert.NotNull(player.inventory.Find(603006));
 
-			Assert.Contains(fire.collider, Physics.OverlapSphere(player.center, 5, Consts.LM_TEMPERATURE_BONUS));
 			Assert.Equal(15.0f, fire.CalcTemperatureBonus(player), 3);
+			Assert.True(player.playerData.temperatureMultiplier > cold + 5.0f, cold + " -> " + player.playerData.temperatureMultiplier);
 
 			m_host.Wait(7.5f - 1.8f);
 			float before = fire.energyResource;
