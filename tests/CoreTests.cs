@@ -85,20 +85,30 @@ namespace Tests
 			Assert.False(b.IsLinked(a));
 		}
 
+		// Starts a new game from the main menu (the menu keeps the game clock paused).
+		private static Host.GameHost NewGame()
+		{
+			Host.GameHost host = new Host.GameHost(NewDataPath(), TextWriter.Null);
+			host.Execute("click _Scene/_MainMenu/NewGame");
+			host.Execute("wait 0.1");
+			return host;
+		}
+
 		[Fact]
 		public void PauseStopsGameTimeAndSignals()
 		{
-			Host.GameHost host = new Host.GameHost(NewDataPath(), TextWriter.Null);
+			Host.GameHost host = NewGame();
+			float start = CoreManager.time;
 			LinkProbe probe = new GameObject("probe").AddComponent<LinkProbe>();
 			Tools.ConnectSignal(CoreManager.instance, 100, probe, probe.OnSignal);
 			Tools.ConnectSignal(CoreManager.instance, 101, probe, probe.OnSignal);
 
 			host.Execute("wait 1");
-			Assert.InRange(CoreManager.time, 0.95f, 1.05f);
+			Assert.InRange(CoreManager.time - start, 0.95f, 1.05f);
 
 			CoreManager.Pause();
 			host.Execute("wait 1");
-			Assert.InRange(CoreManager.time, 0.95f, 1.05f);
+			Assert.InRange(CoreManager.time - start, 0.95f, 1.05f);
 			Assert.Equal(0.0f, CoreManager.deltaTime);
 
 			CoreManager.Resume();
@@ -112,7 +122,7 @@ namespace Tests
 		[Fact]
 		public void UpdatableTimerSignalsAfterItsDuration()
 		{
-			Host.GameHost host = new Host.GameHost(NewDataPath(), TextWriter.Null);
+			Host.GameHost host = NewGame();
 			UpdatableTimer timer = new UpdatableTimer(0.5f);
 			int signaled = 0;
 			for (int i = 0; i < 60; ++i)

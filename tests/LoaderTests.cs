@@ -39,11 +39,12 @@ namespace Tests
 			return m_pOutput.ToString();
 		}
 
-		// Starts the game and begins a new one from the main menu.
+		// Starts the game and begins a new one from the main menu, in a level with ground.
 		private Host.GameHost NewGame(string path)
 		{
 			Host.GameHost host = Start(path);
 			host.Execute("click _Scene/_MainMenu/NewGame");
+			host.Execute("place prefabs/world/ground 0 0 0");
 			host.Execute("wait 0.5");
 			return host;
 		}
@@ -67,7 +68,7 @@ namespace Tests
 			Assert.Equal(0.5f, AudioListener.volume);
 			Assert.NotNull(WeatherManager.instance);
 			Assert.NotNull(PlayerCamera.instance);
-			Assert.Null(Player.instance);
+			Assert.True(Player.instance == null);
 			Assert.Empty(m_pExceptions);
 
 			host.Execute("click _Scene/_MainMenu/Leave");
@@ -98,6 +99,61 @@ namespace Tests
 			Assert.Contains("_Scene/HUD/HUDRoot/HealthLabel (label) \"100\"", screen);
 			Assert.DoesNotContain("_Scene/_MainMenu", screen);
 			Assert.Empty(m_pExceptions);
+		}
+	
+		[Fact]
+		public void LeavingSavesAndContinueRestoresThePlayerAndTheLevel()
+		{
+			string path = NewDataPath();
+			Host.GameHost host = NewGame(path);
+			host.Execute("hold W");
+			host.Execute("wait 0.5");
+			host.Execute("release W");
+			host.Execute("spawn 603001 2 0 3");
+			Player player = Player.instance;
+			Assert.True(player.EquipSlot(player.item1Slot, player.playerData.inventory.Find(603002), true));
+			host.Execute("wait 1");
+
+			Vector3 position = player.position;
+			float hunger = player.playerData.hunger, temperature = player.playerData.temperature;
+			string inventory = Inventory(player);
+			Assert.True(position.z > 1.0f);
+			Assert.True(hunger < 1.0f);
+
+			host.Execute("key Escape");
+			host.Execute("click _Scene/_MainMenu/Leave");
+			host.Execute("wait 0.5");
+			Assert.True(Player.instance == null);
+			Assert.Null(PlayerProfile.instance);
+			Assert.True(File.Exists(Path.Combine(path, "profiles", PlayerProfile.C_DEFAULT_PROFILE_ID, "game_data.dat")));
+			Assert.Contains("_Scene/_MainMenu/Continue (button) enabled", Screen(host));
+
+			host.Execute("click _Scene/_MainMenu/Continue");
+			host.Execute("place prefabs/world/ground 0 0 0");
+			host.Execute("wait 0.1");
+			player = Player.instance;
+			Assert.NotNull(player);
+			Assert.True(Vector3.Distance(position, player.position) < 0.01f, position + " " + player.position);
+			Assert.Equal(hunger, player.playerData.hunger, 4);
+			Assert.Equal(temperature, player.playerData.temperature, 4);
+			Assert.Equal(inventory, Inventory(player));
+			Assert.Equal(603002, player.item1Slot.inventoryItem.id);
+			Item dropped = System.Array.Find(Object.FindObjectsOfType<Item>(), item => !item.isEquiped);
+			Assert.Equal(603001, dropped.entityData.id);
+			Assert.True(Vector3.Distance(new Vector3(2, 0, 3), dropped.position) < 0.01f);
+			host.Execute("wait 0.5");
+			Assert.Contains("_Scene/HUD/HUDRoot/HealthLabel (label) \"100\"", Screen(host));
+			Assert.Empty(m_pExceptions);
+		}
+
+		// The items and their quantities, in order.
+		private static string Inventory(Player player)
+		{
+			List<InventoryItem> items;
+			System.Text.StringBuilder text = new System.Text.StringBuilder();
+			foreach (int id in new int[] { 601001, 601002, 603001, 603002, 604001, 607001, 610035 })
+				text.Append(id).Append('x').Append(player.playerData.inventory.FindAll(id, out items)).Append(' ');
+			return text.ToString();
 		}
 	}
 }

@@ -194,15 +194,15 @@ namespace alrato {
 			m_pIntelligence = (byte)valueDict["intelligence"].ToInt();
 
 			valueDict = (ValueDictionary)playerValueDict["condition"];
-			valueDict["bleeding"] = m_pBleeding;
-			valueDict["temperature"] = m_pTemperature;
-			valueDict["burns"] = m_pBurns;
-			valueDict["fractures"] = m_pFractures;
-			valueDict["hunger"] = m_pHunger;
-			valueDict["dehydration"] = m_pDehydration;
-			valueDict["fatigue"] = m_pFatigue;
-			valueDict["temperature_multiplier"] = m_pTemperatureMultiplier;
-			valueDict["otb"] = m_pOTB;
+			m_pBleeding = valueDict["bleeding"];
+			m_pTemperature = valueDict["temperature"];
+			m_pBurns = valueDict["burns"];
+			m_pFractures = valueDict["fractures"];
+			m_pHunger = valueDict["hunger"];
+			m_pDehydration = valueDict["dehydration"];
+			m_pFatigue = valueDict["fatigue"];
+			m_pTemperatureMultiplier = valueDict["temperature_multiplier"];
+			m_pOTB = valueDict["otb"];
 
 			foreach(int id in playerValueDict["learned_craft_recipes"].ToList().ToList<int>()) {
 				CraftingRecipe recipe = InfoManager.GetCraftingRecipe(id);

@@ -164,7 +164,7 @@ namespace alrato
 		// a game is running (the menu is the pause screen)
 		private static bool isInGame
 		{
-			get { return PlayerProfile.instance != null; }
+			get { return PlayerProfile.instance != null && Player.instance != null; }
 		}
 		#endregion
 	}

@@ -94,6 +94,8 @@ namespace alrato
 
 		private IEnumerator WorldSceneProcess(LoadSceneData data)
 		{
+			// the game stands still until the scene is ready (SceneManager resumes it on ON_LOAD_SCENE_COMPLETED)
+			CoreManager.Pause();
 			UIManager.instance.ActivateLoadingScreen(true);
 
 			// a scene change: the game is saved with the player at the entry of the next scene
@@ -152,6 +154,7 @@ namespace alrato
 		{
 			if (leave)
 			{
+				CoreManager.Pause();
 				UIManager.instance.ActivateLoadingScreen(true);
 
 				// leaving a game: it is saved where the player stands
@@ -175,14 +178,14 @@ namespace alrato
 			// the scene UI starts on the first frame
 			yield return null;
 
+			UIManager.instance.ActivateLoadingScreen(false);
+			m_pIsLoading = false;
+			EmitSignal(ON_LOAD_SCENE_COMPLETED);
+
 			if (SceneUIManager.instance != null)
 			{
 				SceneUIManager.instance.OpenMainMenu();
 			}
-
-			UIManager.instance.ActivateLoadingScreen(false);
-			m_pIsLoading = false;
-			EmitSignal(ON_LOAD_SCENE_COMPLETED);
 		}
 
 		// The position the game data keeps: where the player stands, in the scene.

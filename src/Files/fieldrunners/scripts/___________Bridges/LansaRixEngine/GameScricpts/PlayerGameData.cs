@@ -84,6 +84,7 @@ namespace alrato
                 {
                     for (int i = 0; i < cnt; ++i)
                     {
+                        if (i > 0) d = ObjectTools.CreateBaseEntityData(id) as ItemData;
                         if (!Probability.Occurrence(probability)) continue;
 
                         if (item.TryGetValue("max_resource", out data))
@@ -184,6 +185,7 @@ namespace alrato
             d["version"] = 1;
             d["player"] = playerData;
 
+            m_pWorldData.SaveScene();
             d["world"] = m_pWorldData.Serialize();
             d["awt"] = WeatherManager.instance != null ? WeatherManager.instance.Serialize() : 
                        m_pLoadedAWTData != null ? m_pLoadedAWTData.ToValue() : Value.invalid;
@@ -191,7 +193,6 @@ namespace alrato
 
             JSON.Save(path + "game_data.dat", d);
 
-            m_pWorldData.SaveScene();
             m_pLoadedWorldData = (ValueDictionary)m_pWorldData.Serialize(); 
             return true;
         }
