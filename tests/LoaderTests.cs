@@ -146,6 +146,34 @@ namespace Tests
 			Assert.Empty(m_pExceptions);
 		}
 
+		[Fact]
+		public void EntriesTeleportWithinTheSceneOrSaveItAndLoadTheOther()
+		{
+			string path = NewDataPath();
+			Host.GameHost host = NewGame(path);
+			Player player = Player.instance;
+			host.Execute("place prefabs/entries/village_start 0 0 10");
+			host.Execute("place prefabs/entries/village_portal 0 0 0");
+			host.Execute("wait 1");
+			Assert.True(Vector3.Distance(new Vector3(0, 0, 10), player.position) < 0.01f);
+			Assert.Equal("village", Application.loadedLevelName);
+
+			host.Execute("spawn 603001 2 0 10");
+			host.Execute("place prefabs/entries/village_to_bunker 0 0 10");
+			host.Execute("wait 0.5");
+			Assert.Equal("bunker", Application.loadedLevelName);
+			Assert.Equal("bunker", WorldData.instance.currentScene.id);
+			Assert.Same(player, Player.instance);
+			Assert.False(CoreManager.isPaused);
+			Assert.False(SceneManager.instance.isInAction);
+			Assert.Empty(Object.FindObjectsOfType<EntryArea>());
+			string village = File.ReadAllText(Path.Combine(path, "profiles", PlayerProfile.C_DEFAULT_PROFILE_ID, "world", "village.dat"));
+			Assert.Contains("603001", village);
+			Assert.Contains("\"bunker\"", File.ReadAllText(Path.Combine(path, "profiles", PlayerProfile.C_DEFAULT_PROFILE_ID, "game_data.dat")));
+			Assert.Contains("_Scene/HUD/HUDRoot/HealthLabel (label) \"100\"", Screen(host));
+			Assert.Empty(m_pExceptions);
+		}
+
 		// The items and their quantities, in order.
 		private static string Inventory(Player player)
 		{
