@@ -174,6 +174,37 @@ namespace Tests
 			Assert.Empty(m_pExceptions);
 		}
 
+		[Fact]
+		public void DeathFadesRemovesTheProfileAndReturnsToTheMenu()
+		{
+			string path = NewDataPath();
+			Host.GameHost host = NewGame(path);
+			host.Execute("key Escape");
+			host.Execute("click _Scene/_MainMenu/Leave");
+			host.Execute("click _Scene/_MainMenu/Continue");
+			host.Execute("place prefabs/world/ground 0 0 0");
+			host.Execute("wait 0.5");
+			string profile = Path.Combine(path, "profiles", PlayerProfile.C_DEFAULT_PROFILE_ID);
+			Assert.True(Directory.Exists(profile));
+
+			Player.instance.playerData.ReceiveDamage(1000.0f);
+			host.Execute("wait 3.5");
+			Assert.True(Player.instance.isDead);
+			Assert.Matches("_Game/LoadingUI/Fade \\(sprite\\) black alpha 0\\.[3-6]", Screen(host));
+			Assert.True(Directory.Exists(profile));
+
+			host.Execute("wait 3");
+			Assert.True(Player.instance == null);
+			Assert.Null(PlayerProfile.instance);
+			Assert.False(Directory.Exists(profile));
+			Assert.Equal("main", Application.loadedLevelName);
+			string screen = Screen(host);
+			Assert.Contains("_Scene/_MainMenu/NewGame (button) enabled", screen);
+			Assert.DoesNotContain("_Scene/_MainMenu/Continue", screen);
+			Assert.DoesNotContain("Fade", screen);
+			Assert.Empty(m_pExceptions);
+		}
+
 		// The items and their quantities, in order.
 		private static string Inventory(Player player)
 		{

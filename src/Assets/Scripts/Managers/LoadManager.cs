@@ -178,6 +178,7 @@ namespace alrato
 			// the scene UI starts on the first frame
 			yield return null;
 
+			UIManager.instance.ActivateFade(false, 0.0f);
 			UIManager.instance.ActivateLoadingScreen(false);
 			m_pIsLoading = false;
 			EmitSignal(ON_LOAD_SCENE_COMPLETED);
