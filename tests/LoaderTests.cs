@@ -205,6 +205,33 @@ namespace Tests
 			Assert.Empty(m_pExceptions);
 		}
 
+		[Fact]
+		public void NewGameGivesEachStoredSeparatelyItemItsOwnData()
+		{
+			Start(NewDataPath());
+			ValueDictionary pistol = (ValueDictionary)InfoManager.GetPlayerDefaults(101000)["inventory"]["601002"];
+			Value quantity = pistol["quantity"];
+			ValueList two = new ValueList(), half = new ValueList();
+			two.Add(new Value(2));
+			half.Add(new Value(0.5f));
+			pistol["quantity"] = two;
+			pistol["max_resource"] = half;
+
+			PlayerGameData game = new PlayerGameData();
+			ValueDictionary data = new ValueDictionary();
+			data["player"] = new ValueDictionary();
+			game.Create(data);
+			pistol["quantity"] = quantity;
+			pistol.Remove("max_resource");
+
+			List<InventoryItem> items;
+			Assert.Equal(2, game.player.inventory.FindAll(601002, out items));
+			Assert.Equal(2, items.Count);
+			Assert.Equal(50, items[0].data.maxResource);
+			Assert.Equal(50, items[1].data.maxResource);
+			Assert.Equal(50, items[0].data.resource);
+		}
+
 		// The items and their quantities, in order.
 		private static string Inventory(Player player)
 		{
