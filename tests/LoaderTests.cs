@@ -78,7 +78,8 @@ namespace Tests
 		[Fact]
 		public void NewGameStandsThePlayerAtTheStartWithTheDefaultInventory()
 		{
-			Host.GameHost host = NewGame(NewDataPath());
+			string path = NewDataPath();
+			Host.GameHost host = NewGame(path);
 
 			Player player = Player.instance;
 			Assert.NotNull(player);
@@ -88,17 +89,23 @@ namespace Tests
 			Assert.Equal("village_start", (string)PlayerGameData.instance.loadedPlayerPosition["player_position_entry"]);
 			Assert.False(CoreManager.isPaused);
 
-			Inventory inventory = player.playerData.inventory;
-			Assert.NotNull(inventory.Find(601002));
-			List<InventoryItem> lockpicks;
-			Assert.Equal(3, inventory.FindAll(610035, out lockpicks));
-			List<InventoryItem> food;
-			Assert.InRange(inventory.FindAll(604001, out food), 8, 16);
+			string inventory = Inventory(player);
+			Assert.Contains("601002x1 ", inventory);
+			Assert.Contains("610035x3 ", inventory);
+			List<InventoryItem> rounds;
+			Assert.InRange(player.playerData.inventory.FindAll(604001, out rounds), 8, 16);
 
 			string screen = Screen(host);
 			Assert.Contains("_Scene/HUD/HUDRoot/HealthLabel (label) \"100\"", screen);
 			Assert.DoesNotContain("_Scene/_MainMenu", screen);
 			Assert.Empty(m_pExceptions);
+
+			// the new profile is written at once: a restart can continue it
+			host = Start(path);
+			host.Execute("click _Scene/_MainMenu/Continue");
+			host.Execute("wait 0.1");
+			Assert.Equal("village", Application.loadedLevelName);
+			Assert.Equal(inventory, Inventory(Player.instance));
 		}
 	
 		[Fact]

@@ -27,7 +27,6 @@ namespace alrato
 
             PlayerProfile profile = new PlayerProfile();
             profile.m_pUid = newUid;
-            profile.Save(false);
 
             return profile;
         }
@@ -111,7 +110,7 @@ namespace alrato
             m_pData = new PlayerGameData();
             m_pData.Create(data);
 
-            return true;
+            return Save(new ValueDictionary());
         }
 
         // Сохранить информацию о профиле
