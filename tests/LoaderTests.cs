@@ -118,7 +118,7 @@ namespace Tests
 			host.Execute("release W");
 			host.Execute("spawn 603001 2 0 3");
 			Player player = Player.instance;
-			Assert.True(player.EquipSlot(player.item1Slot, player.playerData.inventory.Find(603002), true));
+			Assert.True(player.EquipSlot(player.item1Slot, player.playerData.inventory.Find(603001), true));
 			host.Execute("wait 1");
 
 			Vector3 position = player.position;
@@ -144,7 +144,7 @@ namespace Tests
 			Assert.Equal(hunger, player.playerData.hunger, 4);
 			Assert.Equal(temperature, player.playerData.temperature, 4);
 			Assert.Equal(inventory, Inventory(player));
-			Assert.Equal(603002, player.item1Slot.inventoryItem.id);
+			Assert.Equal(603001, player.item1Slot.inventoryItem.id);
 			Item dropped = System.Array.Find(Object.FindObjectsOfType<Item>(), item => !item.isEquiped);
 			Assert.Equal(603001, dropped.entityData.id);
 			Assert.True(Vector3.Distance(new Vector3(2, 0, 3), dropped.position) < 0.01f);
