@@ -84,6 +84,7 @@ namespace alrato
                 {
                     for (int i = 0; i < cnt; ++i)
                     {
+                        if (i > 0) d = ObjectTools.CreateBaseEntityData(id) as ItemData;
                         if (!Probability.Occurrence(probability)) continue;
 
                         if (item.TryGetValue("max_resource", out data))
