@@ -20,22 +20,13 @@ namespace Tests
 			m_host.Execute("click _Scene/_MainMenu/NewGame");
 			m_host.Execute("wait 0.5");
 			m_player = Player.instance;
-			Ground();
+			m_host.Execute("place prefabs/world/ground 0 0 0");
 		}
 
 		// The next test starts in the main menu, as a new run of the game does
 		public void Dispose()
 		{
 			PlayerProfile.Deactivate();
-		}
-
-		// The level's ground (levels are not written)
-		private static void Ground()
-		{
-			GameObject ground = new GameObject("Ground", typeof(BoxCollider));
-			ground.layer = LayerMask.NameToLayer("Terrain");
-			ground.transform.position = new Vector3(0, -0.5f, 0);
-			ground.GetComponent<BoxCollider>().size = new Vector3(200, 1, 200);
 		}
 
 		private static T Spawn<T>(int id, Vector3 pos) where T : BaseEntity
@@ -291,7 +282,8 @@ namespace Tests
 			m_host.Wait(1.1f);
 			Assert.Same(InfoManager.GetMusic("music/radio_news"), radio.audio.clip);
 			NoiseData noise;
-			Assert.True(NoiseManager.TryGetNearNoiseSource(new Vector3(10, 0, 0), null, out noise));
+			List<INoiseSource> others = new List<INoiseSource> { player };
+			Assert.True(NoiseManager.TryGetNearNoiseSource(new Vector3(10, 0, 0), others, out noise));
 			Assert.Equal(15.0f, radio.noiseDistance);
 
 			CoreManager.logicTimeScale = 100.0f;
@@ -300,7 +292,7 @@ namespace Tests
 			Assert.False(radio.isCharged);
 			m_host.Frame();
 			Assert.False(radio.audio.isPlaying);
-			Assert.False(NoiseManager.TryGetNearNoiseSource(new Vector3(10, 0, 0), null, out noise));
+			Assert.False(NoiseManager.TryGetNearNoiseSource(new Vector3(10, 0, 0), others, out noise));
 			Assert.False(radio.Toggle(player));
 
 			Assert.True(player.PickupEntity(radio));
