@@ -18,9 +18,10 @@ namespace Tests
 			string path = Path.Combine(Path.GetTempPath(), "frozen_state_tests", System.Guid.NewGuid().ToString());
 			m_host = new Host.GameHost(path, TextWriter.Null);
 			m_host.Execute("click _Scene/_MainMenu/NewGame");
+			m_host.Execute("wait 0.02");
+			m_host.Execute("place prefabs/world/ground 0 0 0");
 			m_host.Execute("wait 0.5");
 			m_player = Player.instance;
-			m_host.Execute("place prefabs/world/ground 0 0 0");
 		}
 
 		// The next test starts in the main menu, as a new run of the game does
@@ -71,7 +72,6 @@ namespace Tests
 			data.lockId = lockId;
 			data.lockUid = lockUid;
 			data.lockLevel = lockLevel;
-			data.range = id == 901001 ? 90.0f : -1.75f;
 			return ObjectTools.SpawnBaseEntity(data, Vector3.zero, Quaternion.identity) as Door;
 		}
 

@@ -23,6 +23,8 @@ namespace alrato {
 		public DoorData(DoorInfo info) : base(info) {
 			m_pMaxHealth = info == null ? 100.0f : info.maxHealth;
 			health = m_pMaxHealth;
+			// the spawners' defaults: a hinged door turns 90 degrees, a sliding one slides 1.75 m
+			range = info != null && info.doorType != 0 ? -1.75f : 90.0f;
 		}
 
 		public override Value Serialize() {
