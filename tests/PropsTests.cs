@@ -244,6 +244,7 @@ namespace Tests
 			Door door = Assert.Single(Object.FindObjectsOfType<Door>());
 			Assert.Equal(LockedType.Locked, door.lockedType);
 			Assert.Single(Object.FindObjectsOfType<RestingPlace>());
+			Vector3 radio = Assert.Single(Object.FindObjectsOfType<Radio>()).position;
 
 			int count = locker.inventory.items.Count;
 			locker.inventory.Remove(locker.inventory.items[0]);
@@ -262,6 +263,7 @@ namespace Tests
 			Assert.Equal(count - 1, locker.inventory.items.Count);
 			Assert.Equal(LockedType.Unlocked, Assert.Single(Object.FindObjectsOfType<Door>()).lockedType);
 			Assert.Single(Object.FindObjectsOfType<RestingPlace>());
+			Assert.Equal(radio, Assert.Single(Object.FindObjectsOfType<Radio>()).position);
 		}
 
 		// Job 4: a radio set down from a charged radio item plays its clips and is heard, runs down and stops, and is picked up
