@@ -144,6 +144,40 @@ namespace Tests
 			Assert.False(door.canUse);
 		}
 
+		// Locks refuse the wrong key, a tool of the wrong kind and too little skill; an electronic tool spends its charge
+		[Fact]
+		public void LocksRefuseWrongKeysToolsAndSkill()
+		{
+			StartGame();
+			InventoryItem pick = m_player.inventory.Find(610035);
+			InventoryItem tool = Give(m_player, 610036, 1);
+			InventoryItem key = Give(m_player, 609002, 1);
+
+			Door keyed = SpawnDoor(901001, LockType.Key, KeyType.KeyId, 609099, "", 2);
+			Assert.False(keyed.Picklock(new PicklockData { picklockMethod = PicklockMethod.Item, item = key }));
+			Assert.False(keyed.Picklock(new PicklockData { picklockMethod = PicklockMethod.Picklock, item = pick, level = 1 }));
+			Assert.False(keyed.Picklock(new PicklockData { picklockMethod = PicklockMethod.Picklock, item = tool, level = 2 }));
+			Assert.Equal(LockedType.Locked, keyed.lockedType);
+			Assert.False(keyed.Toggle());
+
+			Door electronic = SpawnDoor(901002, LockType.Key, KeyType.ElectronicKeyId, 609099, "", 0);
+			Assert.False(electronic.Picklock(new PicklockData { picklockMethod = PicklockMethod.Picklock, item = pick }));
+			Assert.True(electronic.Picklock(new PicklockData { picklockMethod = PicklockMethod.Picklock, item = tool }));
+			Assert.Equal(9, tool.resource);
+
+			ContainerData data = ObjectTools.CreateBaseEntityData(801001) as ContainerData;
+			data.lockType = LockType.Key;
+			data.lockedType = LockedType.Locked;
+			data.lockUid = "42";
+			Container locker = ObjectTools.SpawnBaseEntity(data, Vector3.zero, Quaternion.identity) as Container;
+			Assert.False(locker.Picklock(new PicklockData { picklockMethod = PicklockMethod.Uid, uid = "24" }));
+			Assert.True(locker.isBlocked);
+
+			Door broken = SpawnDoor(901001, LockType.Broken, KeyType.None, -1, "", 0);
+			Assert.Equal(LockableCause.BrokenLock, broken.lockableCause);
+			Assert.False(broken.Toggle());
+		}
+
 		// Job 1: a coded locker opens from the lock panel into the loot panel, which lists its inventory; all is taken
 		[Fact]
 		public void ContainerOpensIntoTheLootPanelThatListsItsInventory()
