@@ -1,0 +1,139 @@
+using System.Collections.Generic;
+using System.IO;
+
+using alrato;
+using UnityEngine;
+using Xunit;
+
+namespace Tests
+{
+	public class SceneUITests
+	{
+		private const string LUCH = "SceneUI/UI/LUCH/";
+		private const string CRAFT = LUCH + "Crafting/RecipeInfo/";
+
+		private readonly StringWriter m_screen = new StringWriter();
+		private Host.GameHost m_host;
+		private Player m_player;
+
+		// The scene UI and a player with an inventory, as a level would hold them
+		private void Start(params int[] items)
+		{
+			string path = Path.Combine(Path.GetTempPath(), "frozen_state_tests", System.Guid.NewGuid().ToString());
+			m_host = new Host.GameHost(path, m_screen);
+			Object.Instantiate(Resources.Load("ui/scene_ui")).name = "SceneUI";
+			m_host.Frame();
+
+			m_player = new GameObject("Player").AddComponent<StasMosin>();
+			m_player.Spawn(ObjectTools.CreateBaseEntityData(101000));
+			m_player.enabled = false; // no camera yet to aim with
+			foreach (int id in items)
+				m_player.inventory.AddImmediately(ObjectTools.CreateBaseEntityData(id) as ItemData);
+			m_host.Frame();
+		}
+
+		// Runs the commands and returns what the last screen shows of the path
+		private List<string> Run(params string[] commands)
+		{
+			m_screen.GetStringBuilder().Clear();
+			foreach (string cmd in commands)
+				m_host.Execute(cmd);
+			m_screen.GetStringBuilder().Clear();
+			m_host.Execute("screen");
+			return new List<string>(m_screen.ToString().Split('\n', System.StringSplitOptions.RemoveEmptyEntries));
+		}
+
+		private static bool Shows(List<string> lines, string start)
+		{
+			return lines.Exists(l => l.StartsWith(start));
+		}
+
+		[Fact]
+		public void LuchOpensWithInventoryAndInfoAndTabsSwitchPanels()
+		{
+			Start(601001, 603002, 610002, 610002);
+
+			List<string> s = Run("key Tab", "wait 0.1");
+			Assert.Contains(LUCH + "Inventory/Weight (label) \"Kg 0/20\"", s);
+			Assert.Contains(LUCH + "Inventory/Money (label) \"Ф 0\"", s);
+			Assert.Contains(LUCH + "Inventory/Items/List/Items/Item_0/Label (label) \"Knife\"", s);
+			Assert.Contains(LUCH + "Inventory/Items/List/Items/Item_2/Quantity (label) \"2\"", s);
+			Assert.Contains(LUCH + "Info/Health/Label (label) \"Health\"", s);
+			Assert.Contains(LUCH + "Info/Health/Value (label) \"100\"", s);
+			Assert.Contains(LUCH + "Info/Captions/Primary (label) \"Primary\"", s);
+			Assert.True(Shows(s, LUCH + "Info/Head/Item "));
+			Assert.False(Shows(s, "SceneUI/UI/HUD/"));
+
+			s = Run("click " + LUCH + "Inventory/Items/List/Items/Item_1");
+			Assert.Contains(LUCH + "Inventory/ItemInfo/Name (label) \"Bandage\"", s);
+			Assert.Contains(LUCH + "Inventory/ItemInfo/Description (label) \"Stops bleeding.\"", s);
+
+			s = Run("click " + LUCH + "Tabs/Crafting");
+			Assert.False(Shows(s, LUCH + "Info/"));
+			Assert.True(Shows(s, LUCH + "Crafting/"));
+			Assert.True(Shows(s, LUCH + "Inventory/"));
+			s = Run("click " + LUCH + "Tabs/Info");
+			Assert.True(Shows(s, LUCH + "Info/"));
+			Assert.False(Shows(s, LUCH + "Crafting/"));
+		}
+
+		[Fact]
+		public void CraftingMakesItemsFromIngredients()
+		{
+			Start(610002, 610002, 610002, 610002, 610002, 610036);
+
+			List<string> s = Run("key Tab", "click " + LUCH + "Tabs/Crafting");
+			Assert.Contains(LUCH + "Crafting/Recipes/Table/00/Name (label) \"Medicine\"", s);
+			Assert.Contains(LUCH + "Crafting/Recipes/Table/00/Recipes/00/Label (label) \"Bandage\"", s);
+			Assert.Contains(LUCH + "Crafting/Recipes/Table/01/Recipes/00/Label (label) \"Campfire kit\" alpha 0.15", s);
+
+			s = Run("click " + LUCH + "Crafting/Recipes/Table/00/Recipes/00");
+			Assert.Contains(CRAFT + "Ingredients/00/Name (label) \"Cloth\"", s);
+			Assert.Contains(CRAFT + "Ingredients/00/Required (label) \"2/\"", s);
+			Assert.Contains(CRAFT + "Ingredients/00/Available (label) \"5\"", s);
+
+			s = Run("click " + CRAFT + "Max");
+			Assert.Contains(CRAFT + "Amount/Value (label) \"2\"", s);
+			Assert.Contains(CRAFT + "Ingredients/00/Required (label) \"4/\"", s);
+
+			s = Run("click " + CRAFT + "Create");
+			Assert.Contains("SceneUI/UI/Messenger/Label (label) \"Items crafted!\"", s.ConvertAll(l => l.Split(" alpha")[0]));
+			Assert.Contains(CRAFT + "Ingredients/00/Available (label) \"1\"", s);
+			Assert.Equal(4, m_player.inventory.Find(603002).quantity);
+			Assert.Equal(1, m_player.inventory.Find(610002).quantity);
+
+			s = Run("click " + LUCH + "Crafting/Recipes/Table/01/Recipes/00", "click " + CRAFT + "Max");
+			Assert.Contains("SceneUI/UI/Messenger/Label (label) \"Not enough resources\"", s.ConvertAll(l => l.Split(" alpha")[0]));
+			Assert.Contains(CRAFT + "Create (button) disabled", s);
+		}
+
+		[Fact]
+		public void LuchAndMenuPauseTheGameAndHideTheHud()
+		{
+			Start();
+
+			List<string> s = Run("key Tab", "wait 0.1");
+			Assert.True(CoreManager.isPaused);
+			Assert.Equal(UIState.FullScreenMenu, SceneUIManager.state);
+			Assert.False(Shows(s, "SceneUI/UI/HUD/"));
+
+			s = Run("click " + LUCH + "OnOff", "wait 0.5");
+			Assert.False(CoreManager.isPaused);
+			Assert.Equal(UIState.InGame, SceneUIManager.state);
+			Assert.Contains("SceneUI/UI/HUD/HealthLabel (label) \"100\"", s);
+			Assert.False(Shows(s, LUCH));
+
+			s = Run("key Escape");
+			Assert.True(CoreManager.isPaused);
+			Assert.Contains("SceneUI/_MainMenu/Resume (button) enabled", s);
+			Assert.False(Shows(s, "SceneUI/UI/HUD/"));
+			s = Run("key Tab");
+			Assert.False(Shows(s, LUCH));
+
+			s = Run("click SceneUI/_MainMenu/Resume");
+			Assert.False(CoreManager.isPaused);
+			Assert.False(Shows(s, "SceneUI/_MainMenu/"));
+			Assert.True(Shows(s, "SceneUI/UI/HUD/"));
+		}
+	}
+}
