@@ -135,5 +135,56 @@ namespace Tests
 			Assert.False(Shows(s, "SceneUI/_MainMenu/"));
 			Assert.True(Shows(s, "SceneUI/UI/HUD/"));
 		}
+	
+		[Fact]
+		public void HudFollowsThePlayersSignals()
+		{
+			Start(603001, 603001, 603001, 603001, 603001, 603001, 603002, 603002);
+
+			List<string> s = Run("wait 0.1");
+			Assert.Contains("SceneUI/UI/HUD/HealthLabel (label) \"100\"", s);
+			Assert.Contains("SceneUI/UI/HUD/WeaponGroup/UnarmedIcon (sprite) unarmed", s);
+			Assert.False(Shows(s, "SceneUI/UI/HUD/Conditions/"));
+			Assert.False(Shows(s, "SceneUI/UI/HUD/OverloadIcon"));
+
+			// canned meat makes thirsty: dehydration 0.7 is a green condition
+			for (int i = 0; i < 6; ++i)
+				m_player.playerData.UseItem(m_player.inventory.Find(603001));
+			s = Run("wait 0.1");
+			Assert.Contains("SceneUI/UI/HUD/Conditions/DehydrationIcon (sprite) dehydration", s);
+			Assert.Equal(SceneUIConsts.C_GREEN, GameObject.Find("SceneUI/UI/HUD/Conditions/DehydrationIcon").GetComponent<UISprite>().color);
+
+			Assert.True(m_player.EquipSlot(m_player.item1Slot, m_player.inventory.Find(603002)));
+			s = Run("wait 0.1");
+			Assert.Contains("SceneUI/UI/HUD/ItemGroup/ItemLabel (label) \"2\"", s);
+
+			for (int i = 0; i < 26; ++i)
+				m_player.inventory.AddImmediately(ObjectTools.CreateBaseEntityData(610001) as ItemData);
+			s = Run("wait 0.1");
+			Assert.True(m_player.isOverload);
+			Assert.Contains("SceneUI/UI/HUD/OverloadIcon (sprite) overload", s);
+		}
+
+		[Fact]
+		public void Probe()
+		{
+			StringWriter log = new StringWriter();
+			Debug.output = log;
+			try {
+			Start(603001, 603001, 603001, 603001, 603001, 603001, 601002, 604001, 604001);
+			List<string> all = new List<string>();
+			all.AddRange(Run("wait 0.1"));
+			for (int i = 0; i < 6; ++i) m_player.playerData.UseItem(m_player.inventory.Find(603001));
+			all.Add("---");
+			all.AddRange(Run("wait 0.1"));
+			InventoryItem gun = m_player.inventory.Find(601002);
+			all.Add("equip " + m_player.EquipSlot(m_player.weapon1Slot, gun));
+			all.Add("active " + m_player.activeWeapon);
+			all.AddRange(Run("wait 0.1"));
+			File.WriteAllLines("/tmp/uiscratch/screen.txt", all);
+			} catch (System.Exception e) { log.WriteLine(e.ToString()); }
+			File.WriteAllText("/tmp/uiscratch/log.txt", log.ToString());
+			Debug.output = null;
+		}
 	}
 }
