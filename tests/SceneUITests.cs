@@ -11,6 +11,7 @@ namespace Tests
 	{
 		private const string LUCH = "SceneUI/UI/LUCH/";
 		private const string CRAFT = LUCH + "Crafting/RecipeInfo/";
+		private const string SIDE = "SceneUI/UI/Interaction/Panel/";
 
 		private readonly StringWriter m_screen = new StringWriter();
 		private Host.GameHost m_host;
@@ -165,26 +166,90 @@ namespace Tests
 			Assert.Contains("SceneUI/UI/HUD/OverloadIcon (sprite) overload", s);
 		}
 
-		[Fact]
-		public void Probe()
+		// A locker the player has just used (short use): what the player's use handling does before it signals
+		private Container UseLocker(params int[] items)
 		{
-			StringWriter log = new StringWriter();
-			Debug.output = log;
-			try {
-			Start(603001, 603001, 603001, 603001, 603001, 603001, 601002, 604001, 604001);
-			List<string> all = new List<string>();
-			all.AddRange(Run("wait 0.1"));
-			for (int i = 0; i < 6; ++i) m_player.playerData.UseItem(m_player.inventory.Find(603001));
-			all.Add("---");
-			all.AddRange(Run("wait 0.1"));
-			InventoryItem gun = m_player.inventory.Find(601002);
-			all.Add("equip " + m_player.EquipSlot(m_player.weapon1Slot, gun));
-			all.Add("active " + m_player.activeWeapon);
-			all.AddRange(Run("wait 0.1"));
-			File.WriteAllLines("/tmp/uiscratch/screen.txt", all);
-			} catch (System.Exception e) { log.WriteLine(e.ToString()); }
-			File.WriteAllText("/tmp/uiscratch/log.txt", log.ToString());
-			Debug.output = null;
+			Container box = new GameObject("Locker").AddComponent<Container>();
+			box.Spawn(ObjectTools.CreateBaseEntityData(801001));
+			foreach (int id in items)
+				box.inventory.AddImmediately(ObjectTools.CreateBaseEntityData(id) as ItemData);
+			typeof(Player).GetField("m_pUseTarget", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(m_player, box);
+			m_player.EmitSignal(Player.ON_CHANGE_USE_TARGET, box, false);
+			return box;
+		}
+
+		[Fact]
+		public void DragAndDropAndContextMenuMoveItems()
+		{
+			Start(601001, 603002, 603002, 603002);
+
+			// inventory -> equipment slot
+			List<string> s = Run("key Tab", "drag " + LUCH + "Inventory/Items/List/Items/Item_0 " + LUCH + "Info/Primary");
+			Assert.Contains(LUCH + "Info/Primary/Item/Label (label) \"Knife\"", s);
+			Assert.Contains(LUCH + "Inventory/Items/List/Items/Item_0/Equiped (sprite) equip_mark", s);
+			Assert.Equal(m_player.weapon1Slot, m_player.inventory.Find(601001).slot);
+
+			// right click: use, unequip
+			s = Run("rclick " + LUCH + "Inventory/Items/List/Items/Item_1");
+			Assert.Contains("SceneUI/UI/ContextMenu/Caption (label) \"Bandage\"", s);
+			Assert.Contains("SceneUI/UI/ContextMenu/Button_0/Label (label) \"Use\"", s);
+			Assert.Contains("SceneUI/UI/ContextMenu/Button_1/Label (label) \"Drop\"", s);
+			s = Run("click SceneUI/UI/ContextMenu/Button_0");
+			Assert.Contains(LUCH + "Inventory/Items/List/Items/Item_1/Quantity (label) \"2\"", s);
+			Assert.False(Shows(s, "SceneUI/UI/ContextMenu/Button_"));
+			Assert.Contains("SceneUI/UI/ContextMenu/Button_0/Label (label) \"Unequip\"", Run("rclick " + LUCH + "Info/Primary/Item"));
+			s = Run("click SceneUI/UI/ContextMenu/Button_0");
+			Assert.Contains(LUCH + "Info/Primary/Item/Label (label) \"\"", s);
+			Assert.Null(m_player.inventory.Find(601001).slot);
+
+			// between inventories: a stack asks how many
+			s = Run("click " + LUCH + "OnOff", "wait 0.5");
+			Container box = UseLocker(603001, 603001, 603001);
+			s = Run("wait 0.5", "drag " + SIDE + "Top/Loot/Items/List/Items/Item_0 " + SIDE + "Player/Items");
+			Assert.Contains("SceneUI/UI/AmountSelector/Slider/Max (label) \"3\"", s);
+			UISlider slider = GameObject.Find("SceneUI/UI/AmountSelector/Slider").GetComponent<UISlider>();
+			slider.value = 0.5f;
+			s = Run("click SceneUI/UI/AmountSelector/Ok");
+			Assert.Contains(SIDE + "Top/Loot/Items/List/Items/Item_0/Quantity (label) \"1\"", s);
+			Assert.Contains(SIDE + "Player/Items/List/Items/Item_2/Label (label) \"Canned meat\"", s);
+			Assert.Contains(SIDE + "Player/Items/List/Items/Item_2/Quantity (label) \"2\"", s);
+			Assert.Equal(1, box.inventory.Find(603001).quantity);
+		}
+
+		[Fact]
+		public void UseOpensTheSidePanelAndJournalShowsTopics()
+		{
+			Start();
+
+			List<string> s = Run("wait 0.1");
+			UseLocker(603001);
+			s = Run("wait 0.5");
+			Assert.Equal(UIState.SidePanel, SceneUIManager.state);
+			Assert.Contains(SIDE + "Top/Loot/Name (label) \"Locker\"", s);
+			Assert.Contains(SIDE + "Top/Loot/Items/List/Items/Item_0/Label (label) \"Canned meat\"", s);
+			s = Run("click " + SIDE + "Top/Loot/TakeAll");
+			Assert.Contains(SIDE + "Player/Items/List/Items/Item_0/Label (label) \"Canned meat\"", s);
+			s = Run("click " + SIDE + "Exit", "wait 0.6");
+			Assert.Equal(UIState.InGame, SceneUIManager.state);
+			Assert.False(Shows(s, SIDE));
+			Assert.Null(m_player.useTarget);
+
+			s = Run("key Tab", "click " + LUCH + "Tabs/Journal");
+			Assert.True(Shows(s, LUCH + "Journal/Text"));
+			Assert.False(Shows(s, LUCH + "Info/"));
+
+			ValueDictionary sub = new ValueDictionary();
+			sub["name"] = "Fire";
+			sub["text"] = "Feed the fire with firewood.";
+			sub["topics"] = new ValueDictionary();
+			ValueDictionary topics = new ValueDictionary();
+			topics["fire"] = sub;
+			GameObject go = NGUITools.AddChild(GameObject.Find(LUCH + "Journal/Topics"), Resources.Load("ui/manual_topic") as GameObject);
+			go.GetComponent<UIManualTopic>().Init("Survival", string.Empty, topics);
+			s = Run("click " + LUCH + "Journal/Topics/Topic(Clone)", "click " + LUCH + "Journal/Topics/Topic(Clone)/Topics/01");
+			Assert.Contains(LUCH + "Journal/Topics/Topic(Clone) (label) \"Survival\"", s);
+			Assert.Contains(LUCH + "Journal/Topics/Topic(Clone)/Topics/01 (label) \"Fire\"", s);
+			Assert.Equal("Feed the fire with firewood.", UIManualTopic.selected.text);
 		}
 	}
 }
