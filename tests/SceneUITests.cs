@@ -159,6 +159,14 @@ namespace Tests
 			s = Run("wait 0.1");
 			Assert.Contains("SceneUI/UI/HUD/ItemGroup/ItemLabel (label) \"2\"", s);
 
+			// aiming at a locker: its name and what the action key does
+			Container box = new GameObject("Locker").AddComponent<Container>();
+			box.Spawn(ObjectTools.CreateBaseEntityData(801001));
+			typeof(Player).GetField("m_pAimTarget", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(m_player, box);
+			m_player.EmitSignal(Player.ON_CHANGE_AIM_TARGET, box);
+			s = Run("wait 0.1");
+			Assert.Contains("SceneUI/UI/HUD/ActionLabel (label) \"Locker\\nPress \\\"E\\\": Search\"", s);
+
 			for (int i = 0; i < 26; ++i)
 				m_player.inventory.AddImmediately(ObjectTools.CreateBaseEntityData(610001) as ItemData);
 			s = Run("wait 0.1");
