@@ -135,6 +135,18 @@ namespace Tests
 			Assert.False(CoreManager.isPaused);
 			Assert.False(Shows(s, "SceneUI/_MainMenu/"));
 			Assert.True(Shows(s, "SceneUI/UI/HUD/"));
+
+			// a bed asks how long to rest; the game goes on behind the popup
+			Use<RestingPlace>(803001, false);
+			s = Run("wait 0.1");
+			Assert.Equal(UIState.PopupWindow, SceneUIManager.state);
+			Assert.False(CoreManager.isPaused);
+			Assert.Contains("SceneUI/UI/PopupRest/Slider/Current (label) \"6h\"", s);
+			Assert.True(Shows(s, "SceneUI/UI/HUD/"));
+			s = Run("click SceneUI/UI/PopupRest/Cancel");
+			Assert.Equal(UIState.InGame, SceneUIManager.state);
+			Assert.False(Shows(s, "SceneUI/UI/PopupRest"));
+			Assert.Null(m_player.useTarget);
 		}
 	
 		[Fact]
@@ -174,16 +186,18 @@ namespace Tests
 			Assert.Contains("SceneUI/UI/HUD/OverloadIcon (sprite) overload", s);
 		}
 
-		// A locker the player has just used (short use): what the player's use handling does before it signals
-		private Container UseLocker(params int[] items)
+		// A thing of the world the player has just used (short or long): what the player's use handling does before it signals
+		private T Use<T>(int id, bool isLong, params int[] items) where T : Entity
 		{
-			Container box = new GameObject("Locker").AddComponent<Container>();
-			box.Spawn(ObjectTools.CreateBaseEntityData(801001));
-			foreach (int id in items)
-				box.inventory.AddImmediately(ObjectTools.CreateBaseEntityData(id) as ItemData);
-			typeof(Player).GetField("m_pUseTarget", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(m_player, box);
-			m_player.EmitSignal(Player.ON_CHANGE_USE_TARGET, box, false);
-			return box;
+			T e = new GameObject(typeof(T).Name).AddComponent<T>();
+			e.Spawn(ObjectTools.CreateBaseEntityData(id));
+			foreach (int item in items)
+				e.inventory.AddImmediately(ObjectTools.CreateBaseEntityData(item) as ItemData);
+			System.Reflection.BindingFlags flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
+			typeof(Player).GetField("m_pUseTarget", flags).SetValue(m_player, e);
+			typeof(Player).GetField("m_pUseTargetLong", flags).SetValue(m_player, isLong ? e : null);
+			m_player.EmitSignal(Player.ON_CHANGE_USE_TARGET, e, isLong);
+			return e;
 		}
 
 		[Fact]
@@ -212,7 +226,7 @@ namespace Tests
 
 			// between inventories: a stack asks how many
 			s = Run("click " + LUCH + "OnOff", "wait 0.5");
-			Container box = UseLocker(603001, 603001, 603001);
+			Container box = Use<Container>(801001, false, 603001, 603001, 603001);
 			s = Run("wait 0.5", "drag " + SIDE + "Top/Loot/Items/List/Items/Item_0 " + SIDE + "Player/Items");
 			Assert.Contains("SceneUI/UI/AmountSelector/Slider/Max (label) \"3\"", s);
 			UISlider slider = GameObject.Find("SceneUI/UI/AmountSelector/Slider").GetComponent<UISlider>();
@@ -230,7 +244,7 @@ namespace Tests
 			Start();
 
 			List<string> s = Run("wait 0.1");
-			UseLocker(603001);
+			Use<Container>(801001, false, 603001);
 			s = Run("wait 0.5");
 			Assert.Equal(UIState.SidePanel, SceneUIManager.state);
 			Assert.Contains(SIDE + "Top/Loot/Name (label) \"Locker\"", s);
