@@ -9,25 +9,25 @@ namespace Tests
 {
 	public class SceneUITests
 	{
-		private const string LUCH = "SceneUI/UI/LUCH/";
+		private const string LUCH = "_Scene/UI Root/LUCH/";
 		private const string CRAFT = LUCH + "Crafting/RecipeInfo/";
-		private const string SIDE = "SceneUI/UI/Interaction/Panel/";
+		private const string SIDE = "_Scene/UI Root/Interaction/Panel/";
 
 		private readonly StringWriter m_screen = new StringWriter();
 		private Host.GameHost m_host;
 		private Player m_player;
 
-		// The scene UI and a player with an inventory, as a level would hold them
+		// A new game from the main menu, the player carrying the items
 		private void Start(params int[] items)
 		{
 			string path = Path.Combine(Path.GetTempPath(), "frozen_state_tests", System.Guid.NewGuid().ToString());
+			PlayerProfile.Deactivate(); // a game of an earlier test
 			m_host = new Host.GameHost(path, m_screen);
-			Object.Instantiate(Resources.Load("ui/scene_ui")).name = "SceneUI";
-			m_host.Frame();
+			m_host.Execute("click _Scene/_MainMenu/NewGame");
+			m_host.Execute("wait 0.5");
 
-			m_player = new GameObject("Player").AddComponent<StasMosin>();
-			m_player.Spawn(ObjectTools.CreateBaseEntityData(101000));
-			m_player.enabled = false; // no camera yet to aim with
+			m_player = Player.instance;
+			m_player.inventory.Clear();
 			foreach (int id in items)
 				m_player.inventory.AddImmediately(ObjectTools.CreateBaseEntityData(id) as ItemData);
 			m_host.Frame();
@@ -63,7 +63,7 @@ namespace Tests
 			Assert.Contains(LUCH + "Info/Health/Value (label) \"100\"", s);
 			Assert.Contains(LUCH + "Info/Captions/Primary (label) \"Primary\"", s);
 			Assert.True(Shows(s, LUCH + "Info/Head/Item "));
-			Assert.False(Shows(s, "SceneUI/UI/HUD/"));
+			Assert.False(Shows(s, "_Scene/HUD/HUDRoot/"));
 
 			s = Run("click " + LUCH + "Inventory/Items/List/Items/Item_1");
 			Assert.Contains(LUCH + "Inventory/ItemInfo/Name (label) \"Bandage\"", s);
@@ -98,13 +98,13 @@ namespace Tests
 			Assert.Contains(CRAFT + "Ingredients/00/Required (label) \"4/\"", s);
 
 			s = Run("click " + CRAFT + "Create");
-			Assert.Contains("SceneUI/UI/Messenger/Label (label) \"Items crafted!\"", s.ConvertAll(l => l.Split(" alpha")[0]));
+			Assert.Contains("_Scene/UI Root/Messenger/Label (label) \"Items crafted!\"", s.ConvertAll(l => l.Split(" alpha")[0]));
 			Assert.Contains(CRAFT + "Ingredients/00/Available (label) \"1\"", s);
 			Assert.Equal(4, m_player.inventory.Find(603002).quantity);
 			Assert.Equal(1, m_player.inventory.Find(610002).quantity);
 
 			s = Run("click " + LUCH + "Crafting/Recipes/Table/01/Recipes/00", "click " + CRAFT + "Max");
-			Assert.Contains("SceneUI/UI/Messenger/Label (label) \"Not enough resources\"", s.ConvertAll(l => l.Split(" alpha")[0]));
+			Assert.Contains("_Scene/UI Root/Messenger/Label (label) \"Not enough resources\"", s.ConvertAll(l => l.Split(" alpha")[0]));
 			Assert.Contains(CRAFT + "Create (button) disabled", s);
 		}
 
@@ -116,36 +116,36 @@ namespace Tests
 			List<string> s = Run("key Tab", "wait 0.1");
 			Assert.True(CoreManager.isPaused);
 			Assert.Equal(UIState.FullScreenMenu, SceneUIManager.state);
-			Assert.False(Shows(s, "SceneUI/UI/HUD/"));
+			Assert.False(Shows(s, "_Scene/HUD/HUDRoot/"));
 
 			s = Run("click " + LUCH + "OnOff", "wait 0.5");
 			Assert.False(CoreManager.isPaused);
 			Assert.Equal(UIState.InGame, SceneUIManager.state);
-			Assert.Contains("SceneUI/UI/HUD/HealthLabel (label) \"100\"", s);
+			Assert.Contains("_Scene/HUD/HUDRoot/HealthLabel (label) \"100\"", s);
 			Assert.False(Shows(s, LUCH));
 
 			s = Run("key Escape");
 			Assert.True(CoreManager.isPaused);
-			Assert.Contains("SceneUI/_MainMenu/Resume (button) enabled", s);
-			Assert.False(Shows(s, "SceneUI/UI/HUD/"));
+			Assert.Contains("_Scene/_MainMenu/Resume (button) enabled", s);
+			Assert.False(Shows(s, "_Scene/HUD/HUDRoot/"));
 			s = Run("key Tab");
 			Assert.False(Shows(s, LUCH));
 
-			s = Run("click SceneUI/_MainMenu/Resume");
+			s = Run("click _Scene/_MainMenu/Resume");
 			Assert.False(CoreManager.isPaused);
-			Assert.False(Shows(s, "SceneUI/_MainMenu/"));
-			Assert.True(Shows(s, "SceneUI/UI/HUD/"));
+			Assert.False(Shows(s, "_Scene/_MainMenu/"));
+			Assert.True(Shows(s, "_Scene/HUD/HUDRoot/"));
 
 			// a bed asks how long to rest; the game goes on behind the popup
 			Use<RestingPlace>(803001, false);
 			s = Run("wait 0.1");
 			Assert.Equal(UIState.PopupWindow, SceneUIManager.state);
 			Assert.False(CoreManager.isPaused);
-			Assert.Contains("SceneUI/UI/PopupRest/Slider/Current (label) \"6h\"", s);
-			Assert.True(Shows(s, "SceneUI/UI/HUD/"));
-			s = Run("click SceneUI/UI/PopupRest/Cancel");
+			Assert.Contains("_Scene/UI Root/PopupRest/Slider/Current (label) \"6h\"", s);
+			Assert.True(Shows(s, "_Scene/HUD/HUDRoot/"));
+			s = Run("click _Scene/UI Root/PopupRest/Cancel");
 			Assert.Equal(UIState.InGame, SceneUIManager.state);
-			Assert.False(Shows(s, "SceneUI/UI/PopupRest"));
+			Assert.False(Shows(s, "_Scene/UI Root/PopupRest"));
 			Assert.Null(m_player.useTarget);
 		}
 	
@@ -155,35 +155,35 @@ namespace Tests
 			Start(603001, 603001, 603001, 603001, 603001, 603001, 603002, 603002);
 
 			List<string> s = Run("wait 0.1");
-			Assert.Contains("SceneUI/UI/HUD/HealthLabel (label) \"100\"", s);
-			Assert.Contains("SceneUI/UI/HUD/WeaponGroup/UnarmedIcon (sprite) unarmed", s);
-			Assert.False(Shows(s, "SceneUI/UI/HUD/Conditions/"));
-			Assert.False(Shows(s, "SceneUI/UI/HUD/OverloadIcon"));
+			Assert.Contains("_Scene/HUD/HUDRoot/HealthLabel (label) \"100\"", s);
+			Assert.Contains("_Scene/HUD/HUDRoot/WeaponGroup/UnarmedIcon (sprite) unarmed", s);
+			Assert.False(Shows(s, "_Scene/HUD/HUDRoot/Conditions/"));
+			Assert.False(Shows(s, "_Scene/HUD/HUDRoot/OverloadIcon"));
 
 			// canned meat makes thirsty: dehydration 0.7 is a green condition
 			for (int i = 0; i < 6; ++i)
 				m_player.playerData.UseItem(m_player.inventory.Find(603001));
 			s = Run("wait 0.1");
-			Assert.Contains("SceneUI/UI/HUD/Conditions/DehydrationIcon (sprite) dehydration", s);
-			Assert.Equal(SceneUIConsts.C_GREEN, GameObject.Find("SceneUI/UI/HUD/Conditions/DehydrationIcon").GetComponent<UISprite>().color);
+			Assert.Contains("_Scene/HUD/HUDRoot/Conditions/DehydrationIcon (sprite) dehydration", s);
+			Assert.Equal(SceneUIConsts.C_GREEN, GameObject.Find("_Scene/HUD/HUDRoot/Conditions/DehydrationIcon").GetComponent<UISprite>().color);
 
 			Assert.True(m_player.EquipSlot(m_player.item1Slot, m_player.inventory.Find(603002)));
 			s = Run("wait 0.1");
-			Assert.Contains("SceneUI/UI/HUD/ItemGroup/ItemLabel (label) \"2\"", s);
+			Assert.Contains("_Scene/HUD/HUDRoot/ItemGroup/ItemLabel (label) \"2\"", s);
 
 			// aiming at a locker: its name and what the action key does
 			Container box = new GameObject("Locker").AddComponent<Container>();
 			box.Spawn(ObjectTools.CreateBaseEntityData(801001));
 			typeof(Player).GetField("m_pAimTarget", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(m_player, box);
 			m_player.EmitSignal(Player.ON_CHANGE_AIM_TARGET, box);
-			s = Run("wait 0.1");
-			Assert.Contains("SceneUI/UI/HUD/ActionLabel (label) \"Locker\\nPress \\\"E\\\": Search\"", s);
+			s = Run();
+			Assert.Contains("_Scene/HUD/HUDRoot/ActionLabel (label) \"Locker\\nPress \\\"E\\\": Search\"", s);
 
 			for (int i = 0; i < 26; ++i)
 				m_player.inventory.AddImmediately(ObjectTools.CreateBaseEntityData(610001) as ItemData);
 			s = Run("wait 0.1");
 			Assert.True(m_player.isOverload);
-			Assert.Contains("SceneUI/UI/HUD/OverloadIcon (sprite) overload", s);
+			Assert.Contains("_Scene/HUD/HUDRoot/OverloadIcon (sprite) overload", s);
 		}
 
 		// A thing of the world the player has just used (short or long): what the player's use handling does before it signals
@@ -191,6 +191,8 @@ namespace Tests
 		{
 			T e = new GameObject(typeof(T).Name).AddComponent<T>();
 			e.Spawn(ObjectTools.CreateBaseEntityData(id));
+			e.transform.parent = m_player.transform; // within reach: there is no ground to stand on
+			e.transform.localPosition = Vector3.zero;
 			foreach (int item in items)
 				e.inventory.AddImmediately(ObjectTools.CreateBaseEntityData(item) as ItemData);
 			System.Reflection.BindingFlags flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
@@ -206,32 +208,32 @@ namespace Tests
 			Start(601001, 603002, 603002, 603002);
 
 			// inventory -> equipment slot
-			List<string> s = Run("key Tab", "drag " + LUCH + "Inventory/Items/List/Items/Item_0 " + LUCH + "Info/Primary");
+			List<string> s = Run("key Tab", "drag \"" + LUCH + "Inventory/Items/List/Items/Item_0\" \"" + LUCH + "Info/Primary\"");
 			Assert.Contains(LUCH + "Info/Primary/Item/Label (label) \"Knife\"", s);
 			Assert.Contains(LUCH + "Inventory/Items/List/Items/Item_0/Equiped (sprite) equip_mark", s);
 			Assert.Equal(m_player.weapon1Slot, m_player.inventory.Find(601001).slot);
 
 			// right click: use, unequip
 			s = Run("rclick " + LUCH + "Inventory/Items/List/Items/Item_1");
-			Assert.Contains("SceneUI/UI/ContextMenu/Caption (label) \"Bandage\"", s);
-			Assert.Contains("SceneUI/UI/ContextMenu/Button_0/Label (label) \"Use\"", s);
-			Assert.Contains("SceneUI/UI/ContextMenu/Button_1/Label (label) \"Drop\"", s);
-			s = Run("click SceneUI/UI/ContextMenu/Button_0");
+			Assert.Contains("_Scene/UI Root/ContextMenu/Caption (label) \"Bandage\"", s);
+			Assert.Contains("_Scene/UI Root/ContextMenu/Button_0/Label (label) \"Use\"", s);
+			Assert.Contains("_Scene/UI Root/ContextMenu/Button_1/Label (label) \"Drop\"", s);
+			s = Run("click _Scene/UI Root/ContextMenu/Button_0");
 			Assert.Contains(LUCH + "Inventory/Items/List/Items/Item_1/Quantity (label) \"2\"", s);
-			Assert.False(Shows(s, "SceneUI/UI/ContextMenu/Button_"));
-			Assert.Contains("SceneUI/UI/ContextMenu/Button_0/Label (label) \"Unequip\"", Run("rclick " + LUCH + "Info/Primary/Item"));
-			s = Run("click SceneUI/UI/ContextMenu/Button_0");
+			Assert.False(Shows(s, "_Scene/UI Root/ContextMenu/Button_"));
+			Assert.Contains("_Scene/UI Root/ContextMenu/Button_0/Label (label) \"Unequip\"", Run("rclick " + LUCH + "Info/Primary/Item"));
+			s = Run("click _Scene/UI Root/ContextMenu/Button_0");
 			Assert.Contains(LUCH + "Info/Primary/Item/Label (label) \"\"", s);
 			Assert.Null(m_player.inventory.Find(601001).slot);
 
 			// between inventories: a stack asks how many
 			s = Run("click " + LUCH + "OnOff", "wait 0.5");
 			Container box = Use<Container>(801001, false, 603001, 603001, 603001);
-			s = Run("wait 0.5", "drag " + SIDE + "Top/Loot/Items/List/Items/Item_0 " + SIDE + "Player/Items");
-			Assert.Contains("SceneUI/UI/AmountSelector/Slider/Max (label) \"3\"", s);
-			UISlider slider = GameObject.Find("SceneUI/UI/AmountSelector/Slider").GetComponent<UISlider>();
+			s = Run("wait 0.5", "drag \"" + SIDE + "Top/Loot/Items/List/Items/Item_0\" \"" + SIDE + "Player/Items\"");
+			Assert.Contains("_Scene/UI Root/AmountSelector/Slider/Max (label) \"3\"", s);
+			UISlider slider = GameObject.Find("_Scene/UI Root/AmountSelector/Slider").GetComponent<UISlider>();
 			slider.value = 0.5f;
-			s = Run("click SceneUI/UI/AmountSelector/Ok");
+			s = Run("click _Scene/UI Root/AmountSelector/Ok");
 			Assert.Contains(SIDE + "Top/Loot/Items/List/Items/Item_0/Quantity (label) \"1\"", s);
 			Assert.Contains(SIDE + "Player/Items/List/Items/Item_2/Label (label) \"Canned meat\"", s);
 			Assert.Contains(SIDE + "Player/Items/List/Items/Item_2/Quantity (label) \"2\"", s);
