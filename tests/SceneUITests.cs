@@ -152,7 +152,7 @@ namespace Tests
 		[Fact]
 		public void HudFollowsThePlayersSignals()
 		{
-			Start(603001, 603001, 603001, 603001, 603001, 603001, 603002, 603002);
+			Start(603001, 603001, 603001, 603001, 603001, 603001, 603002, 603002, 603002);
 
 			List<string> s = Run("wait 0.1");
 			Assert.Contains("_Scene/HUD/HUDRoot/HealthLabel (label) \"100\"", s);
@@ -166,6 +166,10 @@ namespace Tests
 			s = Run("wait 0.1");
 			Assert.Contains("_Scene/HUD/HUDRoot/Conditions/DehydrationIcon (sprite) dehydration", s);
 			Assert.Equal(SceneUIConsts.C_GREEN, GameObject.Find("_Scene/HUD/HUDRoot/Conditions/DehydrationIcon").GetComponent<UISprite>().color);
+
+			// a bandage stops bleeding, it does not start it
+			m_player.playerData.UseItem(m_player.inventory.Find(603002));
+			Assert.False(Shows(Run("wait 0.1"), "_Scene/HUD/HUDRoot/Conditions/BleedingIcon"));
 
 			Assert.True(m_player.EquipSlot(m_player.item1Slot, m_player.inventory.Find(603002)));
 			s = Run("wait 0.1");
