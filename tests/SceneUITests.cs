@@ -209,7 +209,7 @@ namespace Tests
 		[Fact]
 		public void DragAndDropAndContextMenuMoveItems()
 		{
-			Start(601001, 603002, 603002, 603002);
+			Start(601001, 603002, 603002, 603002, 603001, 603001, 603001);
 
 			// inventory -> equipment slot
 			List<string> s = Run("key Tab", "drag \"" + LUCH + "Inventory/Items/List/Items/Item_0\" \"" + LUCH + "Info/Primary\"");
@@ -230,6 +230,14 @@ namespace Tests
 			Assert.Contains(LUCH + "Info/Primary/Item/Label (label) \"\"", s);
 			Assert.Null(m_player.inventory.Find(601001).slot);
 
+			// drop one can of three: the amount selector, then the can lies in the world
+			s = Run("rclick " + LUCH + "Inventory/Items/List/Items/Item_2", "click _Scene/UI Root/ContextMenu/Button_1");
+			Assert.Contains("_Scene/UI Root/AmountSelector/Slider/Max (label) \"3\"", s);
+			GameObject.Find("_Scene/UI Root/AmountSelector/Slider").GetComponent<UISlider>().value = 0.0f;
+			s = Run("click _Scene/UI Root/AmountSelector/Ok");
+			Assert.Contains(LUCH + "Inventory/Items/List/Items/Item_2/Quantity (label) \"2\"", s);
+			Assert.Contains(Object.FindObjectsOfType<Item>(), i => i.inventoryItem != null && i.inventoryItem.id == 603001 && i.inventoryItem.inventory == null);
+
 			// between inventories: a stack asks how many
 			s = Run("click " + LUCH + "OnOff", "wait 0.5");
 			Container box = Use<Container>(801001, false, 603001, 603001, 603001);
@@ -240,7 +248,7 @@ namespace Tests
 			s = Run("click _Scene/UI Root/AmountSelector/Ok");
 			Assert.Contains(SIDE + "Top/Loot/Items/List/Items/Item_0/Quantity (label) \"1\"", s);
 			Assert.Contains(SIDE + "Player/Items/List/Items/Item_2/Label (label) \"Canned meat\"", s);
-			Assert.Contains(SIDE + "Player/Items/List/Items/Item_2/Quantity (label) \"2\"", s);
+			Assert.Contains(SIDE + "Player/Items/List/Items/Item_2/Quantity (label) \"4\"", s);
 			Assert.Equal(1, box.inventory.Find(603001).quantity);
 		}
 
