@@ -270,6 +270,12 @@ namespace Tests
 			Assert.False(Shows(s, SIDE));
 			Assert.Null(m_player.useTarget);
 
+			// a wardrobe hides the player; the HUD tells how to come out
+			HiddenPlace wardrobe = Use<HiddenPlace>(804001, false);
+			s = Run("wait 0.2");
+			Assert.Equal(wardrobe, m_player.parentEntity);
+			Assert.Contains("_Scene/HUD/HUDRoot/ActionLabel (label) \"Wardrobe\\nPress \\\"E\\\": Unhide\"", s);
+
 			s = Run("key Tab", "click " + LUCH + "Tabs/Journal");
 			Assert.True(Shows(s, LUCH + "Journal/Text"));
 			Assert.False(Shows(s, LUCH + "Info/"));
