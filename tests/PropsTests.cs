@@ -9,6 +9,9 @@ namespace Tests
 {
 	public class PropsTests : System.IDisposable
 	{
+		private const string SIDE = "_Scene/UI Root/Interaction/Panel/Top/";
+		private const string REST = "_Scene/UI Root/PopupRest/";
+
 		private Host.GameHost m_host;
 		private Player m_player;
 
@@ -42,25 +45,14 @@ namespace Tests
 			return e.inventory.Add(data);
 		}
 
-		// The scene UI's side panel opened on the target with one of the panels of its top container; until the scene UI
-		// holds the props' panels, their prefabs are put into the container and registered as the side panel's Awake does
-		private static T OpenPanel<T>(Entity target) where T : UIIPTopPanel
+		// The player has just used the thing (short or long), as the player's use handling signals it to the scene UI
+		private void Use(Entity e, bool isLong)
 		{
-			UIInteractionPanel side = UIInteractionPanel.instance;
-			if (side.GetComponentInChildren<T>(true) == null)
-			{
-				foreach (string prefab in new[] { "ui/panel_lock", "ui/panel_loot", "ui/panel_campfire" })
-				{
-					GameObject panel = Object.Instantiate(Resources.Load(prefab)) as GameObject;
-					panel.name = panel.name.Replace("(Clone)", "");
-					panel.transform.parent = side.transform.Find("Top");
-					typeof(UIInteractionPanel).GetMethod("RegisterPanel", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(side, new object[] { panel.GetComponent<UIIPTopPanel>() });
-					NGUITools.SetActive(panel, false);
-				}
-			}
-			T found = side.GetComponentInChildren<T>(true);
-			side.Open(found.panelName, target);
-			return found;
+			System.Reflection.BindingFlags flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
+			typeof(Player).GetField("m_pUseTarget", flags).SetValue(m_player, e);
+			typeof(Player).GetField("m_pUseTargetLong", flags).SetValue(m_player, isLong ? e : null);
+			m_player.EmitSignal(Player.ON_CHANGE_USE_TARGET, e, isLong);
+			m_host.Frame();
 		}
 
 		private static Door SpawnDoor(int id, LockType lockType, KeyType keyType, int lockId, string lockUid, int lockLevel)
@@ -87,52 +79,56 @@ namespace Tests
 
 			Door door = SpawnDoor(901001, LockType.NoLock, KeyType.None, -1, "", 0);
 			Transform leaf = door.transform.Find("Leaf");
-			Assert.True(door.Toggle());
+			Use(door, false);
 			Assert.Equal(DoorStatus.Opening, door.status);
 			m_host.Wait(1.1f);
 			Assert.Equal(DoorStatus.Opened, door.status);
 			Assert.Equal(90.0f, leaf.localEulerAngles.y, 1);
-			Assert.True(door.Toggle());
+			Use(door, false);
 			m_host.Wait(1.1f);
 			Assert.Equal(DoorStatus.Closed, door.status);
 			Assert.Equal(0.0f, leaf.localPosition.x, 3);
 
 			// a latch: refused while locked, the panel's latch slider opens it
 			Door latched = SpawnDoor(901001, LockType.Simple, KeyType.None, -1, "", 0);
-			Assert.False(latched.Toggle());
+			Use(latched, false);
 			Assert.Equal(DoorStatus.Closed, latched.status);
-			UIPanelLock panel = OpenPanel<UIPanelLock>(latched);
-			panel.transform.Find("Slider").GetComponent<UISlider>().value = 1.0f;
+			Use(latched, true);
+			GameObject.Find(SIDE + "Lock/Latch").GetComponent<UISlider>().value = 1.0f;
 			Assert.Equal(LockedType.Unlocked, latched.lockedType);
-			Assert.True(latched.Toggle());
+			m_host.Wait(1.0f);
+			Use(latched, false);
+			Assert.Equal(DoorStatus.Opening, latched.status);
 
 			// a key lock: the key found in the inventory opens it with the latch
 			Door keyed = SpawnDoor(901001, LockType.Key, KeyType.KeyId, 609002, "", 0);
-			panel = OpenPanel<UIPanelLock>(keyed);
-			Assert.Equal(609002, panel.transform.Find("Key").GetComponent<UIDragableItem>().item.id);
-			panel.transform.Find("Slider").GetComponent<UISlider>().value = 1.0f;
+			Use(keyed, true);
+			Assert.Equal(609002, GameObject.Find(SIDE + "Lock/Key").GetComponent<UIDragableItem>().item.id);
+			GameObject.Find(SIDE + "Lock/Latch").GetComponent<UISlider>().value = 1.0f;
 			Assert.Equal(LockedType.Unlocked, keyed.lockedType);
 
 			// a code lock: a wrong code is refused, the world's code opens it
 			Door coded = SpawnDoor(901002, LockType.Key, KeyType.Code, -1, "bunker_code", 0);
-			panel = OpenPanel<UIPanelLock>(coded);
+			m_host.Wait(1.0f);
+			Use(coded, true);
 			foreach (char c in "0000")
-				m_host.Execute("click _Scene/UI Root/Interaction/Panel/Top/Lock/Code/Keys/" + c);
-			m_host.Execute("click _Scene/UI Root/Interaction/Panel/Top/Lock/Code/Enter");
+				m_host.Execute("click " + SIDE + "Lock/Code/Keys/" + c);
+			m_host.Execute("click " + SIDE + "Lock/Code/Enter");
 			Assert.Equal(LockedType.Locked, coded.lockedType);
-			m_host.Execute("click _Scene/UI Root/Interaction/Panel/Top/Lock/Code/Reset");
+			m_host.Execute("click " + SIDE + "Lock/Code/Reset");
 			foreach (char c in (string)WorldData.instance.GetWorldRandomElementValue("bunker_code"))
-				m_host.Execute("click _Scene/UI Root/Interaction/Panel/Top/Lock/Code/Keys/" + c);
-			m_host.Execute("click _Scene/UI Root/Interaction/Panel/Top/Lock/Code/Enter");
+				m_host.Execute("click " + SIDE + "Lock/Code/Keys/" + c);
+			m_host.Execute("click " + SIDE + "Lock/Code/Enter");
 			Assert.Equal(LockedType.Unlocked, coded.lockedType);
-			Assert.True(coded.Toggle());
+			m_host.Wait(1.0f);
+			Use(coded, false);
 			m_host.Wait(2.1f);
 			Assert.Equal(-1.75f, coded.transform.Find("Leaf").localPosition.x, 3);
 
 			// a lock pick and the skill open a key lock without its key, using up one pick
 			Door picked = SpawnDoor(901001, LockType.Key, KeyType.KeyId, 609099, "", 2);
-			panel = OpenPanel<UIPanelLock>(picked);
-			m_host.Execute("click _Scene/UI Root/Interaction/Panel/Top/Lock/PickLock");
+			Use(picked, true);
+			m_host.Execute("click " + SIDE + "Lock/PickLock");
 			Assert.Equal(LockedType.Unlocked, picked.lockedType);
 			Assert.Equal(2, picks.quantity);
 
@@ -196,19 +192,23 @@ namespace Tests
 			int meat = player.inventory.FindAll(603001, out items);
 			Give(locker, 601001, 1);
 
-			UIPanelLock panel = OpenPanel<UIPanelLock>(locker);
-			m_host.Execute("click _Scene/UI Root/Interaction/Panel/Top/Lock/Code/Keys/4");
-			m_host.Execute("click _Scene/UI Root/Interaction/Panel/Top/Lock/Code/Keys/2");
-			m_host.Execute("click _Scene/UI Root/Interaction/Panel/Top/Lock/Code/Enter");
+			Use(locker, false);
+			m_host.Execute("click " + SIDE + "Lock/Code/Keys/4");
+			m_host.Execute("click " + SIDE + "Lock/Code/Keys/2");
+			m_host.Execute("click " + SIDE + "Lock/Code/Enter");
 			Assert.Equal(LockedType.Unlocked, locker.lockedType);
 
 			UIPanelLoot loot = UIInteractionPanel.instance.GetComponentInChildren<UIPanelLoot>(true);
 			Assert.True(loot.isOpened);
-			Assert.Equal("Canned meat", GameObject.Find("_Scene/UI Root/Interaction/Panel/Top/Loot/List/View/Items/Item_0/Label").GetComponent<UILabel>().text);
-			Assert.Equal("2", GameObject.Find("_Scene/UI Root/Interaction/Panel/Top/Loot/List/View/Items/Item_0/Quantity").GetComponent<UILabel>().text);
-			Assert.Equal("Knife", GameObject.Find("_Scene/UI Root/Interaction/Panel/Top/Loot/List/View/Items/Item_1/Label").GetComponent<UILabel>().text);
+			Assert.Equal("Canned meat", GameObject.Find(SIDE + "Loot/Items/List/Items/Item_0/Label").GetComponent<UILabel>().text);
+			Assert.Equal("2", GameObject.Find(SIDE + "Loot/Items/List/Items/Item_0/Quantity").GetComponent<UILabel>().text);
+			Assert.Equal("Knife", GameObject.Find(SIDE + "Loot/Items/List/Items/Item_1/Label").GetComponent<UILabel>().text);
 
-			Assert.True(player.inventory.TakeAllFrom(locker.inventory));
+			// one item dragged into the player's inventory, then all the rest
+			m_host.Execute("drag \"" + SIDE + "Loot/Items/List/Items/Item_1\" \"_Scene/UI Root/Interaction/Panel/Player/Items\"");
+			Assert.NotNull(player.inventory.Find(601001));
+			Assert.Single(locker.inventory.items);
+			m_host.Execute("click " + SIDE + "Loot/TakeAll");
 			Assert.Empty(locker.inventory.items);
 			Assert.Equal(meat + 2, player.inventory.FindAll(603001, out items));
 		}
@@ -228,10 +228,10 @@ namespace Tests
 			m_host.Wait(1.0f);
 			float cold = player.playerData.temperatureMultiplier;
 
-			OpenPanel<UIPanelCampfire>(fire);
-			m_host.Execute("click _Scene/UI Root/Interaction/Panel/Top/Campfire/Toggle");
+			Use(fire, true);
+			m_host.Execute("click " + SIDE + "Campfire/Toggle");
 			Assert.True(fire.isActivated);
-			Assert.Equal("Choke fire", GameObject.Find("_Scene/UI Root/Interaction/Panel/Top/Campfire/Toggle/Label").GetComponent<UILabel>().text);
+			Assert.Equal("Choke fire", GameObject.Find(SIDE + "Campfire/Toggle/Label").GetComponent<UILabel>().text);
 			m_host.Wait(0.2f);
 			Assert.True(fire.transform.Find("Fire").GetComponent<ParticleSystem>().isPlaying);
 			Assert.True(fire.audio.isPlaying);
@@ -241,22 +241,24 @@ namespace Tests
 			m_host.Wait(1.6f);
 			Assert.Equal(1, raw.quantity);
 			Assert.Equal(603006, fire.outSlot.inventoryItem.id);
-			Assert.Equal("Roasted meat", GameObject.Find("_Scene/UI Root/Interaction/Panel/Top/Campfire/Cooked/Item/Label").GetComponent<UILabel>().text);
-			m_host.Execute("click _Scene/UI Root/Interaction/Panel/Top/Campfire/Take");
+			Assert.Equal("Roasted meat", GameObject.Find(SIDE + "Campfire/Cooked/Item/Label").GetComponent<UILabel>().text);
+			m_host.Execute("click " + SIDE + "Campfire/Take");
 			Assert.NotNull(player.inventory.Find(603006));
-
-			Assert.Equal(15.0f, fire.CalcTemperatureBonus(player), 3);
-			Assert.True(player.playerData.temperatureMultiplier > cold + 5.0f, cold + " -> " + player.playerData.temperatureMultiplier);
 
 			m_host.Wait(7.5f - 1.8f);
 			float before = fire.energyResource;
 			Assert.InRange(before, 0.4f, 0.6f);
-			m_host.Execute("click _Scene/UI Root/Interaction/Panel/Top/Campfire/Charge");
+			m_host.Execute("click " + SIDE + "Campfire/Charge");
 			Assert.Equal(before + 0.5f, fire.energyResource, 2);
 			Assert.Equal(wood - 1, player.inventory.FindAll(610001, out items));
 			UIInteractionPanel.instance.CloseImmediately();
 
-			m_host.Wait(16.0f);
+			// the warmth, with the side panel closed (its colliders stand in the world while it is open)
+			m_host.Wait(0.5f);
+			Assert.Equal(15.0f, fire.CalcTemperatureBonus(player), 3);
+			Assert.True(player.playerData.temperatureMultiplier > cold + 5.0f, cold + " -> " + player.playerData.temperatureMultiplier);
+
+			m_host.Wait(15.5f);
 			Assert.True(fire == null);
 			Assert.Equal(10001, Object.FindObjectOfType<ObjectEmulator>().id);
 		}
@@ -387,18 +389,18 @@ namespace Tests
 		{
 			StartGame();
 			Player player = m_player;
-			GameObject popup = Object.Instantiate(Resources.Load("ui/popup_rest")) as GameObject;
-			popup.name = "PopupRest";
+			RestingPlace bed = Spawn<RestingPlace>(803001, new Vector3(1, 0, 0));
 			LinkProbe probe = new GameObject("Probe").AddComponent<LinkProbe>();
 			Tools.ConnectSignal(SceneManager.instance, 2, probe, probe.OnSignal);
 			Tools.ConnectSignal(SceneManager.instance, 3, probe, probe.OnSignal);
 
 			player.chrData.ReceiveDamage(40.0f);
-			PopupRest.instance.Open();
-			GameObject.Find("PopupRest/Hours").GetComponent<UISlider>().value = 3.0f / 23.0f;
-			Assert.Equal("2h", GameObject.Find("PopupRest/Hours/Current").GetComponent<UILabel>().text);
+			Use(bed, false);
+			Assert.True(PopupRest.instance.isOpened);
+			GameObject.Find(REST + "Slider").GetComponent<UISlider>().value = 3.0f / 23.0f;
+			Assert.Equal("2h", GameObject.Find(REST + "Slider/Current").GetComponent<UILabel>().text);
 			float health = player.health, time = CoreManager.logicTime;
-			m_host.Execute("click PopupRest/Rest");
+			m_host.Execute("click " + REST + "Rest");
 			Assert.True(SceneManager.instance.isResting);
 			Assert.False(PopupRest.instance.isOpened);
 			m_host.Wait(1.5f);
@@ -410,8 +412,8 @@ namespace Tests
 			Assert.Equal(new[] { "2:" }, probe.received.ToArray());
 			Assert.True(player.health > health);
 
-			PopupRest.instance.Open();
-			m_host.Execute("click PopupRest/Rest");
+			Use(bed, false);
+			m_host.Execute("click " + REST + "Rest");
 			m_host.Wait(1.5f);
 			alrato.Video.effectsQuality = QualityType.Low;	// no blood decals: the decal manager is not among the core objects yet
 			player.OnHit(new HitData { damage = 1.0f });
