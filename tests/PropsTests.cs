@@ -438,13 +438,12 @@ namespace Tests
 			gaunt.enabled = false;
 			Assert.True(ChrTools.CheckVisibility(gaunt, player, Consts.LM_AI_VISIBLE_OBSTACLES));
 
-			player.ToEntity(wardrobe);
+			Use(wardrobe, false);
 			Assert.True(player.isHidden);
 			Assert.Equal(wardrobe.center, player.position);
 			Assert.False(ChrTools.CheckVisibility(gaunt, player, Consts.LM_AI_VISIBLE_OBSTACLES));
 
-			// what the Use key does inside an entity
-			typeof(Player).GetMethod("FromEntity", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(player, null);
+			m_host.Execute("key E");
 			Assert.False(player.isHidden);
 			Assert.Equal(new Vector3(0, 0, 2), player.position);
 			Assert.True(ChrTools.CheckVisibility(gaunt, player, Consts.LM_AI_VISIBLE_OBSTACLES));
