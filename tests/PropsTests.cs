@@ -236,10 +236,20 @@ namespace Tests
 			Assert.True(fire.transform.Find("Fire").GetComponent<ParticleSystem>().isPlaying);
 			Assert.True(fire.audio.isPlaying);
 
-			InventoryItem raw = Give(fire, 603005, 2);
-			Assert.True(fire.EquipSlot(fire.inSlot, raw));
+			// two pieces of raw meat dragged from the player's inventory onto the fire
+			Give(player, 603005, 2);
+			UIInteractionPanel.instance.UpdateAllSlots();
+			string meat = null;
+			foreach (UIDragableItem item in UIInteractionPanel.instance.transform.Find("Player").GetComponentsInChildren<UIDragableItem>())
+				if (item.item != null && item.item.id == 603005)
+					meat = Tools.GetFullName(item.transform);
+			m_host.Execute("drag \"" + meat + "\" \"" + SIDE + "Campfire/Raw\"");
+			m_host.Execute("click _Scene/UI Root/AmountSelector/Ok");
+			InventoryItem raw = fire.inSlot.inventoryItem;
+			Assert.Equal(603005, raw.id);
+			int pieces = raw.quantity;
 			m_host.Wait(1.6f);
-			Assert.Equal(1, raw.quantity);
+			Assert.Equal(pieces - 1, raw.quantity);
 			Assert.Equal(603006, fire.outSlot.inventoryItem.id);
 			Assert.Equal("Roasted meat", GameObject.Find(SIDE + "Campfire/Cooked/Item/Label").GetComponent<UILabel>().text);
 			m_host.Execute("click " + SIDE + "Campfire/Take");
