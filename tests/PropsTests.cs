@@ -323,7 +323,8 @@ namespace Tests
 			Radio radio = ObjectTools.SpawnBaseEntity(item.CreateOnUseData(), Vector3.zero, Quaternion.identity) as Radio;
 			Assert.True(radio.isCharged);
 
-			Assert.True(radio.Toggle(player));
+			Use(radio, false);
+			Assert.True(radio.isActivated);
 			m_host.Frame();
 			Assert.True(radio.audio.isPlaying);
 			Assert.Same(InfoManager.GetMusic("music/frozen_state_theme"), radio.audio.clip);
@@ -341,10 +342,10 @@ namespace Tests
 			m_host.Frame();
 			Assert.False(radio.audio.isPlaying);
 			Assert.False(NoiseManager.TryGetNearNoiseSource(new Vector3(10, 0, 0), others, out noise));
-			Assert.False(radio.Toggle(player));
+			Use(radio, false);
+			Assert.False(radio.isActivated);
 
-			Assert.True(player.PickupEntity(radio));
-			m_host.Frame();
+			Use(radio, true);
 			Assert.True(radio == null);
 			Assert.Equal(0.0f, player.inventory.Find(603004).energyResourceNormalized);
 		}
