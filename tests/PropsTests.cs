@@ -355,38 +355,43 @@ namespace Tests
 		public void GazStartsDrivesForwardAndBackAndLetsTheDriverOut()
 		{
 			StartGame();
-			Vehicle gaz = Spawn<Vehicle>(401001, Vector3.zero);
+			Vehicle gaz = Spawn<Vehicle>(401001, new Vector3(3, 0, 0));
 			m_host.Wait(1.0f);
 			float z0 = gaz.position.z;
 
-			gaz.EngineToogle();
+			// the driver gets in and starts the engine
+			Use(gaz, false);
+			Assert.Same(gaz, m_player.parentEntity);
+			m_host.Execute("key Space");
 			Assert.False(gaz.engineIsStarted);
 			m_host.Wait(1.1f);
 			Assert.True(gaz.engineIsStarted);
 			Assert.True(gaz.m_audio.isPlaying);
 
-			gaz.UpdateControl(new MovementData { movementDirection = Vector3.forward });
+			m_host.Execute("hold W");
 			m_host.Wait(2.0f);
+			m_host.Execute("release W");
 			Assert.True(gaz.position.z > z0 + 5.0f, "forward: " + gaz.position);
 			Assert.True(gaz.speedKmH > 10.0f);
 			Assert.InRange(gaz.position.y, -0.1f, 0.5f);
 			float z1 = gaz.position.z;
-			gaz.UpdateControl(new MovementData { movementDirection = Vector3.back });
+			m_host.Execute("hold S");
 			m_host.Wait(4.0f);
-			gaz.UpdateControl(new MovementData());
+			m_host.Execute("release S");
 			m_host.Wait(1.0f);
 			Assert.True(gaz.position.z < z1 - 1.0f, "back: " + gaz.position);
 			Assert.True(gaz.m_disel < 40.0f);
 
-			gaz.EngineToogle();
+			m_host.Execute("key Space");
 			m_host.Wait(2.1f);
 			Assert.False(gaz.engineIsStarted);
 			Assert.False(gaz.m_audio.isPlaying);
 
-			Vector3 exit;
-			Assert.True(gaz.FindOutPosition(out exit));
-			Assert.Equal(0.2f, exit.y, 2);
-			Assert.True(Vector3.Distance(new Vector3(exit.x, 0, exit.z), new Vector3(gaz.position.x, 0, gaz.position.z)) > 1.0f);
+			// out at a free spot beside the car
+			m_host.Execute("key E");
+			Assert.True(m_player.parentEntity == null);
+			Assert.InRange(m_player.position.y, -0.05f, 0.25f);
+			Assert.True(Vector3.Distance(new Vector3(m_player.position.x, 0, m_player.position.z), new Vector3(gaz.position.x, 0, gaz.position.z)) > 1.0f);
 
 			gaz.m_disel = 0.0f;
 			gaz.EngineToogle();
