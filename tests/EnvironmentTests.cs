@@ -1,0 +1,158 @@
+using System.IO;
+
+using alrato;
+using UnityEngine;
+using Xunit;
+
+namespace Tests
+{
+	public class AreaProbe : BaseObject
+	{
+	}
+
+	public class EnvironmentTests
+	{
+		private static Host.GameHost Start()
+		{
+			string path = Path.Combine(Path.GetTempPath(), "frozen_state_tests", System.Guid.NewGuid().ToString());
+			return new Host.GameHost(path, TextWriter.Null);
+		}
+
+		private static T Place<T>(Host.GameHost host, string prefab, Vector3 position) where T : Component
+		{
+			GameObject go = (GameObject)Object.Instantiate(Resources.Load(prefab), position, Quaternion.identity);
+			host.Frame();
+			return go.GetComponentInChildren<T>();
+		}
+
+		private static void SetEffects(Host.GameHost host, string quality)
+		{
+			host.Execute("click Options/Video/Effects");
+			host.Execute("click Options/Video/Effects/Drop-down List/" + quality);
+		}
+
+		[Fact]
+		public void WeatherRunsWithTheGameTimeAndSaves()
+		{
+			Host.GameHost host = Start();
+			WeatherManager weather = Place<WeatherManager>(host, "core/_Weather", Vector3.zero);
+			weather.Prepare();
+
+			// game time and day length: 0.35 of the day (8:24), the sun up
+			float time = weather.m_time;
+			host.Execute("wait 60");
+			Assert.Equal(time + 60.0f / WeatherManager.dayLength, weather.m_time, 3);
+			Assert.Equal(60.0f / WeatherManager.dayLength, WeatherManager.gameTime, 3);
+			Assert.True(weather.m_sun.enabled);
+			Assert.True(weather.m_sun.intensity > 0.0f);
+
+			// a phase scheme runs: snow and wind follow the phase, temperature the time and the phase
+			ValueDictionary state = weather.Serialize().ToDictionary();
+			Assert.True((int)state["current_phase_scheme"] >= 1);
+			Assert.True(weather.m_snowSystem.emissionRate > 0.0f);
+			Assert.True(weather.m_windLightSource.isPlaying || weather.m_windMediumSource.isPlaying || weather.m_windHighSource.isPlaying);
+			Assert.InRange(WeatherManager.temperature, -20.0f, 5.0f);
+			Assert.InRange(WeatherManager.visibility, 0.05f, 1.0f);
+
+			// pause stops it
+			CoreManager.Pause();
+			time = weather.m_time;
+			host.Execute("wait 5");
+			Assert.Equal(time, weather.m_time);
+			Assert.False(weather.m_windLightSource.isPlaying || weather.m_windMediumSource.isPlaying || weather.m_windHighSource.isPlaying);
+			CoreManager.Resume();
+
+			// night: the sun is down, the ambient dark
+			weather.m_time = 0.95f;
+			host.Execute("wait 1");
+			Assert.False(weather.m_sun.enabled);
+
+			// saved with the game and loaded back
+			string file = Path.Combine(Application.persistentDataPath, "weather.dat");
+			JSON.Save(file, weather.Serialize());
+			float savedTime = weather.m_time, savedGameTime = WeatherManager.gameTime, savedPhase = weather.phase;
+			host.Execute("wait 30");
+			Assert.True(weather.Deserialize(JSON.Load(file)));
+			Assert.Equal(savedTime, weather.m_time, 3);
+			Assert.Equal(savedGameTime, WeatherManager.gameTime, 3);
+			Assert.Equal(savedPhase, weather.phase);
+		}
+
+		[Fact]
+		public void HitsSplatBloodWithinTheQualityLimit()
+		{
+			Host.GameHost host = Start();
+			Place<TerrainManager>(host, "world/terrain", new Vector3(-500.0f, 0.0f, -500.0f));
+			DecalManager decals = new GameObject("_Decals", typeof(DecalManager)).GetComponent<DecalManager>();
+
+			// medium effects: up to 64 splats (the newest is drawn before the oldest goes)
+			for (int i = 0; i < 70; ++i)
+				DecalManager.Splat(MaterialType.Blood, new Vector3(i * 0.1f, 0.25f, 0.0f), new Vector3(1.0f, 1.5f, 1.0f));
+			DS_Decals blood = decals.transform.Find("blood_splatter(Clone)").GetComponent<DS_Decals>();
+			Assert.Equal(65, blood.DecalCount);
+			Assert.Equal(65 * 4, blood.DecalsMeshRenderers[0].MeshFilter.sharedMesh.vertices.Length);
+			DecalManager.Splat(MaterialType.AlienOrganic, Vector3.zero, Vector3.one);
+			Assert.Equal(1, decals.transform.Find("alien_organic_splatter(Clone)").GetComponent<DS_Decals>().DecalCount);
+
+			// low effects clear them and splat nothing
+			SetEffects(host, "Low");
+			host.Frame();
+			Assert.Equal(0, decals.transform.childCount);
+			DecalManager.Splat(MaterialType.Blood, Vector3.zero, Vector3.one);
+
+			// high effects prepare them again, up to 96
+			SetEffects(host, "High");
+			for (int i = 0; i < 100; ++i)
+				DecalManager.Splat(MaterialType.Blood, new Vector3(i * 0.1f, 0.25f, 0.0f), new Vector3(1.0f, 1.5f, 1.0f));
+			Assert.Equal(97, decals.transform.Find("blood_splatter(Clone)").GetComponent<DS_Decals>().DecalCount);
+		}
+
+		[Fact]
+		public void TriggersTrackAreasAndFadeWalls()
+		{
+			Host.GameHost host = Start();
+
+			// an area trigger tracks what enters and leaves
+			AreaTrigger area = Place<AreaTrigger>(host, "world/area_trigger", new Vector3(0.0f, 1.5f, 0.0f));
+			GameObject mover = new GameObject("Mover", typeof(BoxCollider), typeof(Rigidbody), typeof(AreaProbe));
+			mover.GetComponent<Rigidbody>().isKinematic = true;
+			mover.transform.position = new Vector3(10.0f, 1.0f, 0.0f);
+			host.Execute("wait 0.1");
+			Assert.Empty(area.objects);
+			mover.transform.position = new Vector3(0.5f, 1.0f, 0.0f);
+			host.Execute("wait 0.1");
+			Assert.Contains(mover.GetComponent<AreaProbe>(), area.objects);
+			mover.transform.position = new Vector3(10.0f, 1.0f, 0.0f);
+			host.Execute("wait 0.1");
+			Assert.Empty(area.objects);
+
+			// a see-through wall fades to 0.35 with the transparent shader and back
+			TransparentTrigger wall = Place<TransparentTrigger>(host, "world/transparent_wall", new Vector3(0.0f, 1.5f, 5.0f));
+			Material material = wall.transform.parent.GetComponent<Renderer>().material;
+			Shader normal = material.shader;
+			wall.Activate(ActivationType.Activation);
+			host.Frame();
+			Assert.Equal("transparent_diffuse", material.shader.name);
+			Assert.InRange(material.color.a, 0.36f, 0.99f);
+			host.Execute("wait 0.5");
+			Assert.Equal(0.35f, material.color.a);
+			wall.Activate(ActivationType.Deactivation);
+			host.Execute("wait 0.5");
+			Assert.Equal(1.0f, material.color.a);
+			Assert.Same(normal, material.shader);
+
+			// the tiled texture plays 4 x 2 frames at 8 a second, twice, then hides
+			TiledTextureAnimation tiled = Place<TiledTextureAnimation>(host, "world/tiled_texture", Vector3.zero);
+			Material frames = tiled.GetComponent<Renderer>().sharedMaterial;
+			Assert.True(tiled.isPlaying);
+			Assert.Equal(new Vector2(0.25f, 0.5f), frames.GetTextureScale("_MainTex"));
+			host.Execute("wait 0.3");
+			Assert.Equal(new Vector2(0.5f, 0.5f), frames.GetTextureOffset("_MainTex"));
+			host.Execute("wait 0.5");
+			Assert.Equal(new Vector2(0.5f, 0.0f), frames.GetTextureOffset("_MainTex"));
+			host.Execute("wait 1.5");
+			Assert.False(tiled.isPlaying);
+			Assert.False(tiled.GetComponent<Renderer>().enabled);
+		}
+	}
+}
