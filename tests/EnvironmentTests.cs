@@ -25,6 +25,23 @@ namespace Tests
 			return go.GetComponentInChildren<T>();
 		}
 
+		// The player's camera with the effects it drives (no player to follow: it stays where it is put).
+		private static PlayerCamera Camera(Host.GameHost host)
+		{
+			GameObject go = new GameObject("_Camera");
+			go.SetActive(false);
+			go.AddComponent<UnityEngine.Camera>();
+			go.AddComponent<Vignetting>();
+			go.AddComponent<HearingEffect>();
+			go.AddComponent<FrostEffect>();
+			GameObject hearing = new GameObject("HearingCamera", typeof(UnityEngine.Camera));
+			hearing.transform.parent = go.transform;
+			go.AddComponent<PlayerCamera>().m_hearingCamera = hearing.GetComponent<UnityEngine.Camera>();
+			go.SetActive(true);
+			host.Frame();
+			return go.GetComponent<PlayerCamera>();
+		}
+
 		private static void SetEffects(Host.GameHost host, string quality)
 		{
 			host.Execute("click Options/Video/Effects");
@@ -153,6 +170,38 @@ namespace Tests
 			host.Execute("wait 1.5");
 			Assert.False(tiled.isPlaying);
 			Assert.False(tiled.GetComponent<Renderer>().enabled);
+		}
+
+		[Fact]
+		public void SnowDustFollowsTheCameraAndQuality()
+		{
+			Host.GameHost host = Start();
+			Place<WeatherManager>(host, "core/_Weather", Vector3.zero).Prepare();
+			Vector3 eye = Camera(host).position;
+
+			// the near area's edge 12.5 m from the camera, the other one 72.5 m
+			SnowDustManager dust = Place<SnowDustManager>(host, "weather/snow_dust", new Vector3(eye.x + 17.5f, 0.0f, eye.z));
+			GameObject near = dust.transform.Find("Area 1").gameObject, far = dust.transform.Find("Area 2").gameObject;
+
+			// medium effects: on within 13 m of the camera, emitting by the weather's phase
+			host.Execute("wait 0.5");
+			Assert.True(near.activeSelf);
+			Assert.False(far.activeSelf);
+			ParticleSystem particles = near.GetComponent<ParticleSystem>();
+			Assert.True(particles.isPlaying);
+			float rate = near.GetComponent<SnowDustArea>().m_emissionRate.Evaluate(WeatherManager.instance.phase) * 0.5f;
+			Assert.InRange(particles.emissionRate, rate - 0.2f, rate + 0.2f);
+
+			// low effects: within 12 m only
+			SetEffects(host, "Low");
+			host.Execute("wait 0.5");
+			Assert.False(near.activeSelf);
+
+			// high effects: within 14 m
+			SetEffects(host, "High");
+			host.Execute("wait 0.5");
+			Assert.True(near.activeSelf);
+			Assert.False(far.activeSelf);
 		}
 	}
 }
