@@ -10,6 +10,14 @@ namespace Tests
 	{
 	}
 
+	public class StepProbe : Chr
+	{
+		public void Walk()
+		{
+			m_pMovementType = MovementType.Walk;
+		}
+	}
+
 	public class EnvironmentTests
 	{
 		private static Host.GameHost Start()
@@ -202,6 +210,50 @@ namespace Tests
 			host.Execute("wait 0.5");
 			Assert.True(near.activeSelf);
 			Assert.False(far.activeSelf);
+		}
+
+		[Fact]
+		public void FootstepsSoundNearTheListenerAndPrintTheTerrain()
+		{
+			Host.GameHost host = Start();
+			Place<TerrainManager>(host, "world/terrain", new Vector3(-500.0f, 0.0f, -500.0f));
+			FootStepManager steps = new GameObject("_FootSteps", typeof(FootStepManager)).GetComponent<FootStepManager>();
+			DS_Decals prints = steps.GetComponentInChildren<DS_Decals>();
+
+			GameObject go = new GameObject("Walker");
+			go.SetActive(false);
+			AudioSource source = go.AddComponent<AudioSource>();
+			StepProbe walker = go.AddComponent<StepProbe>();
+			walker.m_footStepsAudioSource = source;
+			foreach (string leg in new[] { "Left", "Right" })
+			{
+				GameObject foot = new GameObject(leg);
+				foot.transform.parent = go.transform;
+				walker.m_legsPivots.Add(foot.transform);
+			}
+			go.SetActive(true);
+			walker.Walk();
+			go.transform.position = new Vector3(2.0f, 0.0f, 0.0f);
+
+			// a step on the snowy terrain near the listener sounds; a character's own step leaves no print
+			walker.OnFootStep(0);
+			Assert.True(source.isPlaying);
+			Assert.Equal(0, prints.DecalCount);
+
+			// the player's steps print the terrain (the leg's uv rectangle), also out of hearing
+			source.Stop();
+			go.transform.position = new Vector3(20.0f, 0.0f, 0.0f);
+			FootStepManager.FootStep(walker, 1, true, true);
+			Assert.False(source.isPlaying);
+			Assert.Equal(1, prints.DecalCount);
+			Assert.Equal(prints.uvRectangles[1].lowerLeftUV, prints.DecalsMeshRenderers[0].MeshFilter.sharedMesh.uv[0]);
+
+			// low effects: no prints
+			SetEffects(host, "Low");
+			host.Frame();
+			Assert.Null(steps.GetComponentInChildren<DS_Decals>());
+			FootStepManager.FootStep(walker, 0, true, true);
+			Assert.Null(steps.GetComponentInChildren<DS_Decals>());
 		}
 	}
 }
