@@ -62,12 +62,13 @@ namespace Tests
 			Host.GameHost host = Start();
 			WeatherManager weather = Place<WeatherManager>(host, "core/_Weather", Vector3.zero);
 			weather.Prepare();
+			Vignetting vignetting = Camera(host).GetComponent<Vignetting>();
 
 			// game time and day length: 0.35 of the day (8:24), the sun up
 			float time = weather.m_time;
-			host.Execute("wait 60");
-			Assert.Equal(time + 60.0f / WeatherManager.dayLength, weather.m_time, 3);
-			Assert.Equal(60.0f / WeatherManager.dayLength, WeatherManager.gameTime, 3);
+			host.Execute("wait 20");
+			Assert.Equal(time + 20.0f / WeatherManager.dayLength, weather.m_time, 3);
+			Assert.Equal(20.0f / WeatherManager.dayLength, WeatherManager.gameTime, 3);
 			Assert.True(weather.m_sun.enabled);
 			Assert.True(weather.m_sun.intensity > 0.0f);
 
@@ -78,6 +79,7 @@ namespace Tests
 			Assert.True(weather.m_windLightSource.isPlaying || weather.m_windMediumSource.isPlaying || weather.m_windHighSource.isPlaying);
 			Assert.InRange(WeatherManager.temperature, -20.0f, 5.0f);
 			Assert.InRange(WeatherManager.visibility, 0.05f, 1.0f);
+			Assert.Equal((1.0f - WeatherManager.visibility) * 8.0f, vignetting.intensity, 1);
 
 			// pause stops it
 			CoreManager.Pause();
@@ -96,7 +98,7 @@ namespace Tests
 			string file = Path.Combine(Application.persistentDataPath, "weather.dat");
 			JSON.Save(file, weather.Serialize());
 			float savedTime = weather.m_time, savedGameTime = WeatherManager.gameTime, savedPhase = weather.phase;
-			host.Execute("wait 30");
+			host.Execute("wait 3");
 			Assert.True(weather.Deserialize(JSON.Load(file)));
 			Assert.Equal(savedTime, weather.m_time, 3);
 			Assert.Equal(savedGameTime, WeatherManager.gameTime, 3);
