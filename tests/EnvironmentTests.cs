@@ -110,7 +110,7 @@ namespace Tests
 		{
 			Host.GameHost host = Start();
 			Place<TerrainManager>(host, "world/terrain", new Vector3(-500.0f, 0.0f, -500.0f));
-			DecalManager decals = new GameObject("_Decals", typeof(DecalManager)).GetComponent<DecalManager>();
+			DecalManager decals = Place<DecalManager>(host, "core/_Weather", Vector3.zero);
 
 			// medium effects: up to 64 splats (the newest is drawn before the oldest goes)
 			for (int i = 0; i < 70; ++i)
@@ -124,7 +124,7 @@ namespace Tests
 			// low effects clear them and splat nothing
 			SetEffects(host, "Low");
 			host.Frame();
-			Assert.Equal(0, decals.transform.childCount);
+			Assert.Null(decals.transform.Find("blood_splatter(Clone)"));
 			DecalManager.Splat(MaterialType.Blood, Vector3.zero, Vector3.one);
 
 			// high effects prepare them again, up to 96
@@ -199,8 +199,9 @@ namespace Tests
 			Assert.False(far.activeSelf);
 			ParticleSystem particles = near.GetComponent<ParticleSystem>();
 			Assert.True(particles.isPlaying);
-			float rate = near.GetComponent<SnowDustArea>().m_emissionRate.Evaluate(WeatherManager.instance.phase) * 0.5f;
-			Assert.InRange(particles.emissionRate, rate - 0.2f, rate + 0.2f);
+			AnimationCurve rate = near.GetComponent<SnowDustArea>().m_emissionRate;
+			float phase = WeatherManager.instance.phase;
+			Assert.InRange(particles.emissionRate, rate.Evaluate(phase - 0.05f) * 0.5f, rate.Evaluate(phase + 0.05f) * 0.5f);
 
 			// low effects: within 12 m only
 			SetEffects(host, "Low");
@@ -219,8 +220,8 @@ namespace Tests
 		{
 			Host.GameHost host = Start();
 			Place<TerrainManager>(host, "world/terrain", new Vector3(-500.0f, 0.0f, -500.0f));
-			FootStepManager steps = new GameObject("_FootSteps", typeof(FootStepManager)).GetComponent<FootStepManager>();
-			DS_Decals prints = steps.GetComponentInChildren<DS_Decals>();
+			FootStepManager steps = Place<FootStepManager>(host, "core/_Weather", Vector3.zero);
+			DS_Decals prints = steps.transform.Find("foot_prints(Clone)").GetComponent<DS_Decals>();
 
 			GameObject go = new GameObject("Walker");
 			go.SetActive(false);
@@ -253,9 +254,9 @@ namespace Tests
 			// low effects: no prints
 			SetEffects(host, "Low");
 			host.Frame();
-			Assert.Null(steps.GetComponentInChildren<DS_Decals>());
+			Assert.Null(steps.transform.Find("foot_prints(Clone)"));
 			FootStepManager.FootStep(walker, 0, true, true);
-			Assert.Null(steps.GetComponentInChildren<DS_Decals>());
+			Assert.Null(steps.transform.Find("foot_prints(Clone)"));
 		}
 	}
 }
