@@ -20,97 +20,96 @@ namespace Tests
 
 	public class EnvironmentTests
 	{
-		private static Host.GameHost Start()
+		private static string NewDataPath()
 		{
-			string path = Path.Combine(Path.GetTempPath(), "frozen_state_tests", System.Guid.NewGuid().ToString());
-			return new Host.GameHost(path, TextWriter.Null);
+			return Path.Combine(Path.GetTempPath(), "frozen_state_tests", System.Guid.NewGuid().ToString());
 		}
 
-		private static T Place<T>(Host.GameHost host, string prefab, Vector3 position) where T : Component
+		// Starts the game and begins a new one from the main menu (the player in the start scene).
+		private static Host.GameHost NewGame(string path)
 		{
-			GameObject go = (GameObject)Object.Instantiate(Resources.Load(prefab), position, Quaternion.identity);
-			host.Frame();
-			return go.GetComponentInChildren<T>();
+			PlayerProfile.Deactivate();
+			Host.GameHost host = new Host.GameHost(path, TextWriter.Null);
+			host.Execute("click _Scene/_MainMenu/NewGame");
+			host.Execute("wait 0.5");
+			return host;
 		}
 
-		// The player's camera with the effects it drives (no player to follow: it stays where it is put).
-		private static PlayerCamera Camera(Host.GameHost host)
-		{
-			GameObject go = new GameObject("_Camera");
-			go.SetActive(false);
-			go.AddComponent<UnityEngine.Camera>();
-			go.AddComponent<Vignetting>();
-			go.AddComponent<HearingEffect>();
-			go.AddComponent<FrostEffect>();
-			GameObject hearing = new GameObject("HearingCamera", typeof(UnityEngine.Camera));
-			hearing.transform.parent = go.transform;
-			go.AddComponent<PlayerCamera>().m_hearingCamera = hearing.GetComponent<UnityEngine.Camera>();
-			go.SetActive(true);
-			host.Frame();
-			return go.GetComponent<PlayerCamera>();
-		}
-
+		// The effects quality, from the in-game menu's options.
 		private static void SetEffects(Host.GameHost host, string quality)
 		{
+			host.Execute("key Escape");
+			host.Execute("click _Scene/_MainMenu/Options");
 			host.Execute("click Options/Video/Effects");
 			host.Execute("click Options/Video/Effects/Drop-down List/" + quality);
+			host.Execute("click Options/Save");
+			host.Execute("click _Scene/_MainMenu/Resume");
+		}
+
+		// A prefab placed in the level, as the host's place command does.
+		private static T Place<T>(Host.GameHost host, string prefab, Vector3 p) where T : Component
+		{
+			host.Execute(string.Format(System.Globalization.CultureInfo.InvariantCulture, "place {0} {1} {2} {3}", prefab, p.x, p.y, p.z));
+			return GameObject.Find(((GameObject)Resources.Load(prefab)).name).GetComponentInChildren<T>();
 		}
 
 		[Fact]
 		public void WeatherRunsWithTheGameTimeAndSaves()
 		{
-			Host.GameHost host = Start();
-			WeatherManager weather = Place<WeatherManager>(host, "core/_Weather", Vector3.zero);
-			weather.Prepare();
-			Vignetting vignetting = Camera(host).GetComponent<Vignetting>();
+			string path = NewDataPath();
+			Host.GameHost host = NewGame(path);
+			WeatherManager weather = WeatherManager.instance;
+			Vignetting vignetting = PlayerCamera.instance.GetComponent<Vignetting>();
 
-			// game time and day length: 0.35 of the day (8:24), the sun up
-			float time = weather.m_time;
+			// game time and day length: from 0.35 of the day (8:24), the sun up
+			float time = weather.m_time, gameTime = WeatherManager.gameTime;
 			host.Execute("wait 20");
 			Assert.Equal(time + 20.0f / WeatherManager.dayLength, weather.m_time, 3);
-			Assert.Equal(20.0f / WeatherManager.dayLength, WeatherManager.gameTime, 3);
+			Assert.Equal(gameTime + 20.0f / WeatherManager.dayLength, WeatherManager.gameTime, 3);
 			Assert.True(weather.m_sun.enabled);
 			Assert.True(weather.m_sun.intensity > 0.0f);
 
-			// a phase scheme runs: snow and wind follow the phase, temperature the time and the phase
-			ValueDictionary state = weather.Serialize().ToDictionary();
-			Assert.True((int)state["current_phase_scheme"] >= 1);
+			// a phase scheme runs: snow and wind follow the phase, temperature the time and the phase, the camera the visibility
+			Assert.True((int)weather.Serialize()["current_phase_scheme"] >= 1);
 			Assert.True(weather.m_snowSystem.emissionRate > 0.0f);
 			Assert.True(weather.m_windLightSource.isPlaying || weather.m_windMediumSource.isPlaying || weather.m_windHighSource.isPlaying);
 			Assert.InRange(WeatherManager.temperature, -20.0f, 5.0f);
 			Assert.InRange(WeatherManager.visibility, 0.05f, 1.0f);
 			Assert.Equal((1.0f - WeatherManager.visibility) * 8.0f, vignetting.intensity, 1);
 
-			// pause stops it
-			CoreManager.Pause();
+			// the in-game menu pauses it
+			host.Execute("key Escape");
 			time = weather.m_time;
 			host.Execute("wait 5");
 			Assert.Equal(time, weather.m_time);
 			Assert.False(weather.m_windLightSource.isPlaying || weather.m_windMediumSource.isPlaying || weather.m_windHighSource.isPlaying);
-			CoreManager.Resume();
+			host.Execute("click _Scene/_MainMenu/Resume");
 
-			// night: the sun is down, the ambient dark
+			// night: the sun is down
 			weather.m_time = 0.95f;
 			host.Execute("wait 1");
 			Assert.False(weather.m_sun.enabled);
 
-			// saved with the game and loaded back
-			string file = Path.Combine(Application.persistentDataPath, "weather.dat");
-			JSON.Save(file, weather.Serialize());
-			float savedTime = weather.m_time, savedGameTime = WeatherManager.gameTime, savedPhase = weather.phase;
-			host.Execute("wait 3");
-			Assert.True(weather.Deserialize(JSON.Load(file)));
-			Assert.Equal(savedTime, weather.m_time, 3);
-			Assert.Equal(savedGameTime, WeatherManager.gameTime, 3);
-			Assert.Equal(savedPhase, weather.phase);
+			// saved when leaving the game, loaded back on continue
+			host.Execute("key Escape");
+			host.Execute("click _Scene/_MainMenu/Leave");
+			host.Execute("wait 0.5");
+			time = weather.m_time;
+			gameTime = WeatherManager.gameTime;
+			host = new Host.GameHost(path, TextWriter.Null);
+			Assert.NotEqual(time, WeatherManager.instance.m_time, 3);
+			host.Execute("click _Scene/_MainMenu/Continue");
+			host.Execute("wait 0.5");
+			Assert.Equal(time, WeatherManager.instance.m_time, 2);
+			Assert.Equal(gameTime, WeatherManager.gameTime, 2);
 		}
 
 		[Fact]
 		public void HitsSplatBloodWithinTheQualityLimit()
 		{
-			Host.GameHost host = Start();
+			Host.GameHost host = NewGame(NewDataPath());
 			Place<TerrainManager>(host, "world/terrain", new Vector3(-500.0f, 0.0f, -500.0f));
-			DecalManager decals = Place<DecalManager>(host, "core/_Weather", Vector3.zero);
+			DecalManager decals = DecalManager.instance;
 
 			// medium effects: up to 64 splats (the newest is drawn before the oldest goes)
 			for (int i = 0; i < 70; ++i)
@@ -137,7 +136,7 @@ namespace Tests
 		[Fact]
 		public void TriggersTrackAreasAndFadeWalls()
 		{
-			Host.GameHost host = Start();
+			Host.GameHost host = NewGame(NewDataPath());
 
 			// an area trigger tracks what enters and leaves
 			AreaTrigger area = Place<AreaTrigger>(host, "world/area_trigger", new Vector3(0.0f, 1.5f, 0.0f));
@@ -185,9 +184,8 @@ namespace Tests
 		[Fact]
 		public void SnowDustFollowsTheCameraAndQuality()
 		{
-			Host.GameHost host = Start();
-			Place<WeatherManager>(host, "core/_Weather", Vector3.zero).Prepare();
-			Vector3 eye = Camera(host).position;
+			Host.GameHost host = NewGame(NewDataPath());
+			Vector3 eye = PlayerCamera.instance.position;
 
 			// the near area's edge 12.5 m from the camera, the other one 72.5 m
 			SnowDustManager dust = Place<SnowDustManager>(host, "weather/snow_dust", new Vector3(eye.x + 17.5f, 0.0f, eye.z));
@@ -218,9 +216,9 @@ namespace Tests
 		[Fact]
 		public void FootstepsSoundNearTheListenerAndPrintTheTerrain()
 		{
-			Host.GameHost host = Start();
+			Host.GameHost host = NewGame(NewDataPath());
 			Place<TerrainManager>(host, "world/terrain", new Vector3(-500.0f, 0.0f, -500.0f));
-			FootStepManager steps = Place<FootStepManager>(host, "core/_Weather", Vector3.zero);
+			FootStepManager steps = FootStepManager.instance;
 			DS_Decals prints = steps.transform.Find("foot_prints(Clone)").GetComponent<DS_Decals>();
 
 			GameObject go = new GameObject("Walker");

@@ -111,6 +111,12 @@ namespace alrato
 			PrepareManagers();
 			WorldData.instance.DeserializeScene();
 
+			// the weather of the saved game
+			if (WeatherManager.instance != null && profile.data.loadedAWTData != null)
+			{
+				WeatherManager.instance.Deserialize(profile.data.loadedAWTData.ToValue());
+			}
+
 			// the player: at a spawn point of the entry if the level holds it, else at the saved position
 			Spawn spawn = data.entry != null ? SceneManager.instance.GetEntrySpawn(data.entry) : null;
 			Vector3 position = Vector3.zero;
