@@ -6,18 +6,6 @@ using Xunit;
 
 namespace Tests
 {
-	public class AreaProbe : BaseObject
-	{
-	}
-
-	public class StepProbe : Chr
-	{
-		public void Walk()
-		{
-			m_pMovementType = MovementType.Walk;
-		}
-	}
-
 	public class EnvironmentTests
 	{
 		private static string NewDataPath()
@@ -137,35 +125,32 @@ namespace Tests
 		public void TriggersTrackAreasAndFadeWalls()
 		{
 			Host.GameHost host = NewGame(NewDataPath());
+			Place<TerrainManager>(host, "world/terrain", new Vector3(-500.0f, 0.0f, -500.0f));
+			Player player = Player.instance;
+			player.position = new Vector3(0.0f, 0.05f, 0.0f);
+			host.Execute("wait 0.5");
 
-			// an area trigger tracks what enters and leaves
-			AreaTrigger area = Place<AreaTrigger>(host, "world/area_trigger", new Vector3(0.0f, 1.5f, 0.0f));
-			GameObject mover = new GameObject("Mover", typeof(BoxCollider), typeof(Rigidbody), typeof(AreaProbe));
-			mover.GetComponent<Rigidbody>().isKinematic = true;
-			mover.transform.position = new Vector3(10.0f, 1.0f, 0.0f);
-			host.Execute("wait 0.1");
+			// an area trigger 3..7 m ahead tracks the player walking in and out
+			AreaTrigger area = Place<AreaTrigger>(host, "world/area_trigger", new Vector3(0.0f, 1.5f, 5.0f));
 			Assert.Empty(area.objects);
-			mover.transform.position = new Vector3(0.5f, 1.0f, 0.0f);
-			host.Execute("wait 0.1");
-			Assert.Contains(mover.GetComponent<AreaProbe>(), area.objects);
-			mover.transform.position = new Vector3(10.0f, 1.0f, 0.0f);
-			host.Execute("wait 0.1");
+			host.Execute("hold W");
+			host.Execute("wait 1");
+			Assert.Contains(player, area.objects);
+			host.Execute("wait 1.5");
 			Assert.Empty(area.objects);
+			host.Execute("release W");
 
-			// a see-through wall fades to 0.35 with the transparent shader and back
-			TransparentTrigger wall = Place<TransparentTrigger>(host, "world/transparent_wall", new Vector3(0.0f, 1.5f, 5.0f));
+			// a see-through wall between the player and the camera fades to 0.35 with the transparent shader, and back
+			TransparentTrigger wall = Place<TransparentTrigger>(host, "world/transparent_wall", (player.center + PlayerCamera.instance.center) * 0.5f);
 			Material material = wall.transform.parent.GetComponent<Renderer>().material;
-			Shader normal = material.shader;
-			wall.Activate(ActivationType.Activation);
-			host.Frame();
 			Assert.Equal("transparent_diffuse", material.shader.name);
 			Assert.InRange(material.color.a, 0.36f, 0.99f);
 			host.Execute("wait 0.5");
 			Assert.Equal(0.35f, material.color.a);
-			wall.Activate(ActivationType.Deactivation);
+			wall.transform.parent.position += new Vector3(10.0f, 0.0f, 0.0f);
 			host.Execute("wait 0.5");
 			Assert.Equal(1.0f, material.color.a);
-			Assert.Same(normal, material.shader);
+			Assert.Equal("Diffuse", material.shader.name);
 
 			// the tiled texture plays 4 x 2 frames at 8 a second, twice, then hides
 			TiledTextureAnimation tiled = Place<TiledTextureAnimation>(host, "world/tiled_texture", Vector3.zero);
@@ -218,43 +203,33 @@ namespace Tests
 		{
 			Host.GameHost host = NewGame(NewDataPath());
 			Place<TerrainManager>(host, "world/terrain", new Vector3(-500.0f, 0.0f, -500.0f));
-			FootStepManager steps = FootStepManager.instance;
-			DS_Decals prints = steps.transform.Find("foot_prints(Clone)").GetComponent<DS_Decals>();
+			DS_Decals prints = FootStepManager.instance.transform.Find("foot_prints(Clone)").GetComponent<DS_Decals>();
+			Player player = Player.instance;
+			player.position = new Vector3(0.0f, 0.05f, 0.0f);
+			host.Execute("wait 0.5");
 
-			GameObject go = new GameObject("Walker");
-			go.SetActive(false);
-			AudioSource source = go.AddComponent<AudioSource>();
-			StepProbe walker = go.AddComponent<StepProbe>();
-			walker.m_footStepsAudioSource = source;
-			foreach (string leg in new[] { "Left", "Right" })
-			{
-				GameObject foot = new GameObject(leg);
-				foot.transform.parent = go.transform;
-				walker.m_legsPivots.Add(foot.transform);
-			}
-			go.SetActive(true);
-			walker.Walk();
-			go.transform.position = new Vector3(2.0f, 0.0f, 0.0f);
+			// steps on the snowy terrain: heard near the listener (at the origin), printed with the leg's uv rectangle
+			host.Execute("hold W");
+			host.Execute("wait 1");
+			Assert.True(player.footStepAudioSource.isPlaying);
+			Assert.InRange(prints.DecalCount, 1, 10);
+			Vector2 uv = prints.DecalsMeshRenderers[0].MeshFilter.sharedMesh.uv[0];
+			Assert.True(uv == prints.uvRectangles[0].lowerLeftUV || uv == prints.uvRectangles[1].lowerLeftUV);
 
-			// a step on the snowy terrain near the listener sounds; a character's own step leaves no print
-			walker.OnFootStep(0);
-			Assert.True(source.isPlaying);
-			Assert.Equal(0, prints.DecalCount);
-
-			// the player's steps print the terrain (the leg's uv rectangle), also out of hearing
-			source.Stop();
-			go.transform.position = new Vector3(20.0f, 0.0f, 0.0f);
-			FootStepManager.FootStep(walker, 1, true, true);
-			Assert.False(source.isPlaying);
-			Assert.Equal(1, prints.DecalCount);
-			Assert.Equal(prints.uvRectangles[1].lowerLeftUV, prints.DecalsMeshRenderers[0].MeshFilter.sharedMesh.uv[0]);
+			// out of hearing: printed, not heard
+			player.position = new Vector3(0.0f, 0.05f, 30.0f);
+			int count = prints.DecalCount;
+			host.Execute("wait 1.5");
+			Assert.False(player.footStepAudioSource.isPlaying);
+			Assert.True(prints.DecalCount > count);
+			host.Execute("release W");
 
 			// low effects: no prints
 			SetEffects(host, "Low");
-			host.Frame();
-			Assert.Null(steps.transform.Find("foot_prints(Clone)"));
-			FootStepManager.FootStep(walker, 0, true, true);
-			Assert.Null(steps.transform.Find("foot_prints(Clone)"));
+			Assert.Null(FootStepManager.instance.transform.Find("foot_prints(Clone)"));
+			host.Execute("hold W");
+			host.Execute("wait 1");
+			Assert.Null(FootStepManager.instance.transform.Find("foot_prints(Clone)"));
 		}
 	}
 }

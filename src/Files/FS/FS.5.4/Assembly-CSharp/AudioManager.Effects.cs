@@ -96,6 +96,8 @@ namespace alrato
 				return false;
 			}
 
+			// a character's idle sources are disabled (Chr.UpdateAudio): a step wakes its source
+			source.enabled = true;
 			SetupDistance(source, audibleDistance);
 			source.PlayOneShot(clip, volume * footStepsVolume);
 			return true;
