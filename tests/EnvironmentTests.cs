@@ -6,8 +6,14 @@ using Xunit;
 
 namespace Tests
 {
-	public class EnvironmentTests
+	public class EnvironmentTests : System.IDisposable
 	{
+		// no game left active for the next test's start
+		public void Dispose()
+		{
+			PlayerProfile.Deactivate();
+		}
+
 		private static string NewDataPath()
 		{
 			return Path.Combine(Path.GetTempPath(), "frozen_state_tests", System.Guid.NewGuid().ToString());
