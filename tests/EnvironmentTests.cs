@@ -79,6 +79,18 @@ namespace Tests
 			Assert.False(weather.m_windLightSource.isPlaying || weather.m_windMediumSource.isPlaying || weather.m_windHighSource.isPlaying);
 			host.Execute("click _Scene/_MainMenu/Resume");
 
+			// in a house: the light of its floor, less of the wind
+			Place<TerrainManager>(host, "prefabs/world/terrain", new Vector3(-500.0f, 0.0f, -500.0f));
+			Player.instance.position = new Vector3(0.0f, 0.05f, 0.0f);
+			BuildingFloor floor = Place<BuildingFloor>(host, "prefabs/world/house", Vector3.zero);
+			host.Execute("wait 2");
+			Assert.True(Player.instance.isInBuilding);
+			Color ambient = weather.m_ambient.Evaluate(weather.m_time) * floor.GetAmbient(weather.m_time);
+			Assert.Equal(ambient.r, RenderSettings.ambientLight.r, 2);
+			Assert.Equal(ambient.b, RenderSettings.ambientLight.b, 2);
+			float wind = Mathf.Max(weather.m_windLightSource.volume, weather.m_windMediumSource.volume, weather.m_windHighSource.volume);
+			Assert.InRange(wind, 0.0f, 0.3f * Audio.backgroundVolume);
+
 			// night: the sun is down
 			weather.m_time = 0.95f;
 			host.Execute("wait 1");
@@ -102,7 +114,7 @@ namespace Tests
 		public void HitsSplatBloodWithinTheQualityLimit()
 		{
 			Host.GameHost host = NewGame(NewDataPath());
-			Place<TerrainManager>(host, "world/terrain", new Vector3(-500.0f, 0.0f, -500.0f));
+			Place<TerrainManager>(host, "prefabs/world/terrain", new Vector3(-500.0f, 0.0f, -500.0f));
 			DecalManager decals = DecalManager.instance;
 
 			// medium effects: up to 64 splats (the newest is drawn before the oldest goes)
@@ -131,13 +143,13 @@ namespace Tests
 		public void TriggersTrackAreasAndFadeWalls()
 		{
 			Host.GameHost host = NewGame(NewDataPath());
-			Place<TerrainManager>(host, "world/terrain", new Vector3(-500.0f, 0.0f, -500.0f));
+			Place<TerrainManager>(host, "prefabs/world/terrain", new Vector3(-500.0f, 0.0f, -500.0f));
 			Player player = Player.instance;
 			player.position = new Vector3(0.0f, 0.05f, 0.0f);
 			host.Execute("wait 0.5");
 
 			// an area trigger 3..7 m ahead tracks the player walking in and out
-			AreaTrigger area = Place<AreaTrigger>(host, "world/area_trigger", new Vector3(0.0f, 1.5f, 5.0f));
+			AreaTrigger area = Place<AreaTrigger>(host, "prefabs/world/area_trigger", new Vector3(0.0f, 1.5f, 5.0f));
 			Assert.Empty(area.objects);
 			host.Execute("hold W");
 			host.Execute("wait 1");
@@ -147,7 +159,7 @@ namespace Tests
 			host.Execute("release W");
 
 			// a see-through wall between the player and the camera fades to 0.35 with the transparent shader, and back
-			TransparentTrigger wall = Place<TransparentTrigger>(host, "world/transparent_wall", (player.center + PlayerCamera.instance.center) * 0.5f);
+			TransparentTrigger wall = Place<TransparentTrigger>(host, "prefabs/world/transparent_wall", (player.center + PlayerCamera.instance.center) * 0.5f);
 			Material material = wall.transform.parent.GetComponent<Renderer>().material;
 			Assert.Equal("transparent_diffuse", material.shader.name);
 			Assert.InRange(material.color.a, 0.36f, 0.99f);
@@ -159,7 +171,7 @@ namespace Tests
 			Assert.Equal("Diffuse", material.shader.name);
 
 			// the tiled texture plays 4 x 2 frames at 8 a second, twice, then hides
-			TiledTextureAnimation tiled = Place<TiledTextureAnimation>(host, "world/tiled_texture", Vector3.zero);
+			TiledTextureAnimation tiled = Place<TiledTextureAnimation>(host, "prefabs/world/tiled_texture", Vector3.zero);
 			Material frames = tiled.GetComponent<Renderer>().sharedMaterial;
 			Assert.True(tiled.isPlaying);
 			Assert.Equal(new Vector2(0.25f, 0.5f), frames.GetTextureScale("_MainTex"));
@@ -179,7 +191,7 @@ namespace Tests
 			Vector3 eye = PlayerCamera.instance.position;
 
 			// the near area's edge 12.5 m from the camera, the other one 72.5 m
-			SnowDustManager dust = Place<SnowDustManager>(host, "weather/snow_dust", new Vector3(eye.x + 17.5f, 0.0f, eye.z));
+			SnowDustManager dust = Place<SnowDustManager>(host, "prefabs/world/snow_dust", new Vector3(eye.x + 17.5f, 0.0f, eye.z));
 			GameObject near = dust.transform.Find("Area 1").gameObject, far = dust.transform.Find("Area 2").gameObject;
 
 			// medium effects: on within 13 m of the camera, emitting by the weather's phase
@@ -208,7 +220,7 @@ namespace Tests
 		public void FootstepsSoundNearTheListenerAndPrintTheTerrain()
 		{
 			Host.GameHost host = NewGame(NewDataPath());
-			Place<TerrainManager>(host, "world/terrain", new Vector3(-500.0f, 0.0f, -500.0f));
+			Place<TerrainManager>(host, "prefabs/world/terrain", new Vector3(-500.0f, 0.0f, -500.0f));
 			DS_Decals prints = FootStepManager.instance.transform.Find("foot_prints(Clone)").GetComponent<DS_Decals>();
 			Player player = Player.instance;
 			player.position = new Vector3(0.0f, 0.05f, 0.0f);
