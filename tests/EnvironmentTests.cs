@@ -126,6 +126,15 @@ namespace Tests
 			DecalManager.Splat(MaterialType.AlienOrganic, Vector3.zero, Vector3.one);
 			Assert.Equal(1, decals.transform.Find("alien_organic_splatter(Clone)").GetComponent<DS_Decals>().DecalCount);
 
+			// in a building the floor keeps its own splats, shown and hidden with it
+			BuildingFloor floor = Place<BuildingFloor>(host, "prefabs/world/house", new Vector3(20.0f, 0.0f, 0.0f));
+			DecalManager.Splat(MaterialType.Blood, new Vector3(20.0f, 0.25f, 0.0f), new Vector3(1.0f, 1.5f, 1.0f));
+			DS_Decals inside = floor.transform.Find("blood_splatter(Clone)").GetComponent<DS_Decals>();
+			Assert.Equal(1, inside.DecalCount);
+			Assert.Equal(65, blood.DecalCount);
+			floor.visible = false;
+			Assert.False(inside.DecalsMeshRenderers[0].gameObject.activeSelf);
+
 			// low effects clear them and splat nothing
 			SetEffects(host, "Low");
 			host.Frame();
