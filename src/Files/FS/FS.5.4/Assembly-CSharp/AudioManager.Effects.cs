@@ -96,9 +96,8 @@ namespace alrato
 				return false;
 			}
 
-			// a character's idle sources are disabled (Chr.UpdateAudio): a step wakes its source
-			source.enabled = true;
 			SetupDistance(source, audibleDistance);
+			source.enabled = true;
 			source.PlayOneShot(clip, volume * footStepsVolume);
 			return true;
 		}
