@@ -71,6 +71,8 @@ public abstract class Enemy : AI
 		    base.Spawn( data );
 
 			NoiseManager.ManageListener(this);
+
+			SetActiveState(FSMStateType.Init);
 		}
 		
 		public static bool Despawn( Enemy enemy )

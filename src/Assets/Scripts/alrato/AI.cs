@@ -149,7 +149,7 @@ namespace alrato
 			FinishAttack ();
 
 			m_pAction = ActionType.Idle;
-			m_pLastActionTime = 0f;
+			m_pLastActionTime = CoreManager.time;
 		}
 
 		protected void FinishAttack ()

@@ -84,6 +84,7 @@ namespace alrato
 			}
 
 			SetupDistance(source, info.audibleDistance);
+			source.enabled = true;
 			source.PlayOneShot(clip, info.volume);
 			return true;
 		}
@@ -97,6 +98,7 @@ namespace alrato
 			}
 
 			SetupDistance(source, audibleDistance);
+			source.enabled = true;
 			source.PlayOneShot(clip, volume * footStepsVolume);
 			return true;
 		}
