@@ -148,5 +148,91 @@ namespace Tests
 			Assert.NotNull(gaunt.chrData.inventory.Find(603005));
 
 		}
+	
+		[Fact]
+		public void GauntGoesToLookWhereItHearsANoise()
+		{
+			World(new Vector3(50, 0, 30));
+			Gaunt gaunt = SpawnGaunt(new Vector3(50, 0, 50), 180);
+			Assert.True(WaitFor(() => gaunt.activeState == FSMStateType.Idle, 0.2f));
+
+			// A shot behind it (out of sight): it goes to the place and looks round.
+			NoiseManager.NoiseEvent(new NoiseData(new Vector3(55, 0, 58), 15.0f));
+			Assert.Equal(FSMStateType.SeekNoise, gaunt.activeState);
+			Assert.True(WaitFor(() => gaunt.activeState != FSMStateType.SeekNoise, 15.0f));
+			Assert.True(Vector3.Distance(gaunt.position, new Vector3(55, 0, 58)) < 1.5f);
+
+			// A radio playing (a lasting source the manager lets it search for): it goes to it.
+			GameObject go = new GameObject("Radio");
+			go.SetActive(false);
+			go.layer = Consts.L_ENTITY;
+			go.AddComponent<AudioSource>();
+			go.AddComponent<BoxCollider>().size = new Vector3(0.4f, 0.5f, 0.3f);
+			Radio radio = go.AddComponent<Radio>();
+			go.transform.position = new Vector3(50, 0.25f, 52);
+			go.SetActive(true);
+			radio.Spawn(ObjectTools.CreateBaseEntityData(805001));
+			radio.radioData.Recharge(1.0f);
+			radio.radioData.Activate(true, null);
+			Assert.True(WaitFor(() => gaunt.activeState == FSMStateType.SeekNoise, 1.0f));
+			Assert.True(WaitFor(() => Vector3.Distance(gaunt.position, radio.position) < 1.5f, 15.0f));
+			radio.Despawn();
+		}
+
+		[Fact]
+		public void GauntSpitsAtThePlayerAtRange()
+		{
+			Player player = World(new Vector3(50, 0, 58));
+			Gaunt gaunt = SpawnGaunt(new Vector3(50, 0, 50), 180);
+
+			// Shots make it angry: it spits more readily.
+			for (int i = 0; i < 4; i++)
+			{
+				BulletData bullet = ObjectTools.CreateBaseEntityData(701001) as BulletData;
+				bullet.damage = 1.0f;
+				bullet.range = 25.0f;
+				bullet.speed = 300.0f;
+				Bullet.Spawn(bullet, new TargetData(gaunt), player, player.center);
+				m_host.Frame();
+			}
+
+			Bullet spit = null;
+			Assert.True(WaitFor(() => (spit = System.Array.Find(Object.FindObjectsOfType<Bullet>(), b => b.owner == gaunt)) != null, 10.0f));
+			Assert.Equal(701002, spit.bulletData.id);
+			Assert.Equal(FSMStateType.RangedAttack, gaunt.activeState);
+			Assert.True(ObjectTools.Distance(gaunt, player) >= 4.0f);
+			Assert.True(WaitFor(() => player.health < player.maxHealth, 2.0f));
+		}
+
+		[Fact]
+		public void GauntFadesInWhenRevealedAndOutWhenNot()
+		{
+			Player player = World(new Vector3(50, 0, 24));
+			Gaunt gaunt = SpawnGaunt(new Vector3(50, 0, 50), 90);
+			Renderer body = gaunt.m_rootRenderer;
+
+			m_host.Frame();
+			Assert.False(gaunt.visibility);
+			Assert.False(body.enabled);
+			Assert.False(gaunt.canAim);
+
+			// The player comes close enough to see it: it fades in, then shows with the visible shader.
+			player.transform.position = new Vector3(50, 0, 44);
+			m_host.Frame();
+			m_host.Frame();
+			Assert.True(gaunt.visibility);
+			Assert.True(body.enabled);
+			Assert.Same(gaunt.m_invisibleShader, body.material.shader);
+			Assert.InRange(body.material.color.a, 0.01f, 0.99f);
+			Assert.True(WaitFor(() => body.material.shader == gaunt.m_visibleShader, 0.5f));
+			Assert.True(gaunt.canAim);
+
+			// The player turns away: it fades out and is hidden.
+			player.transform.rotation = Quaternion.Euler(0, 180, 0);
+			m_host.Frame();
+			Assert.False(gaunt.visibility);
+			Assert.True(WaitFor(() => !body.enabled, 0.5f));
+			Assert.Equal(0.0f, body.material.color.a);
+		}
 	}
 }
