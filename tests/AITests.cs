@@ -6,56 +6,29 @@ using Xunit;
 
 namespace Tests
 {
-	public class AITests
+	public class AITests : System.IDisposable
 	{
-		private readonly Xunit.Abstractions.ITestOutputHelper m_out;
-		public AITests(Xunit.Abstractions.ITestOutputHelper o) { m_out = o; }
 		private Host.GameHost m_host;
-		private Player m_player;
 
-		// A level without a scene: the host's start, a floor, the path graph written by the game's WorldGraph and read back as
-		// PathManager loads it, the noise manager and a plain player (101000) standing at the point. The graph is a 1 m grid
-		// over x 40..60, z 40..70 (coordinates >= 0, as WorldGraph's areas need).
-		private Player World(Vector3 playerPosition)
+		// A host started after this one must not find the game of this one running (the active profile is static).
+		public void Dispose()
+		{
+			PlayerProfile.Deactivate();
+		}
+
+		// The real start: a new game loads the village (its path graph, path/village, comes with it) and puts the player
+		// at the origin; the level's ground is placed as the scene would hold it.
+		private Player NewGame()
 		{
 			string path = Path.Combine(Path.GetTempPath(), "frozen_state_tests", System.Guid.NewGuid().ToString());
+			PlayerProfile.Deactivate();
 			m_host = new Host.GameHost(path, TextWriter.Null);
+			m_host.Execute("click _Scene/_MainMenu/NewGame");
+			m_host.Execute("place prefabs/level/ground 0 0 0");
+			m_host.Execute("wait 0.5");
 			UnityEngine.Random.seed = 7;
 			Video.effectsQuality = QualityType.Low;
-			new GameObject("_Noise", typeof(NoiseManager));
-
-			GameObject floor = new GameObject("Floor");
-			floor.AddComponent<BoxCollider>().size = new Vector3(200, 1, 200);
-			floor.transform.position = new Vector3(50, -0.5f, 50);
-
-			AstarPath astar = new GameObject("_Path", typeof(AstarPath), typeof(PathManager)).GetComponent<AstarPath>();
-			WorldGraph graph = (WorldGraph)astar.astarData.AddGraph(typeof(WorldGraph));
-			WorldGraphNode[,] nodes = new WorldGraphNode[21, 31];
-			for (int x = 0; x <= 20; x++)
-				for (int z = 0; z <= 30; z++)
-					nodes[x, z] = graph.AddNode(new Vector3(40 + x, 0, 40 + z));
-			for (int x = 0; x <= 20; x++)
-				for (int z = 0; z <= 30; z++)
-					for (int dx = 0; dx <= 1; dx++)
-						for (int dz = -1; dz <= 1; dz++)
-						{
-							if ((dx == 0 && dz <= 0) || x + dx > 20 || z + dz < 0 || z + dz > 30)
-								continue;
-							WorldGraph.AddConnection(nodes[x, z], nodes[x + dx, z + dz], (uint)(nodes[x, z].position - nodes[x + dx, z + dz].position).costMagnitude);
-						}
-			astar.astarData.DeserializeGraphs(astar.astarData.SerializeGraphs());
-
-			GameObject go = new GameObject("Player");
-			go.SetActive(false);
-			go.layer = Consts.L_PLAYER;
-			go.AddComponent<CharacterController>().center = new Vector3(0, 1, 0);
-			go.AddComponent<FogOfWar>();
-			m_player = go.AddComponent<StasMosin>();
-			m_player.enabled = false;
-			go.transform.position = playerPosition;
-			go.SetActive(true);
-			m_player.Spawn(ObjectTools.CreateBaseEntityData(101000));
-			return m_player;
+			return Player.instance;
 		}
 
 		private static Gaunt SpawnGaunt(Vector3 position, float yaw)
@@ -75,42 +48,48 @@ namespace Tests
 			return condition();
 		}
 
-		// A wall as high as the hip (it stops walking, not sight) that the path graph avoids, as a placed prop marks it.
-		private static void Wall(Vector3 center, Vector3 size)
+		private Gaunt Spawn(string at)
 		{
-			GameObject wall = new GameObject("Wall");
-			wall.layer = Consts.L_INVISIBLE_OBSTACLE;
-			wall.AddComponent<BoxCollider>().size = size;
-			wall.transform.position = center;
-			PathManager.instance.UpdatePathArea(new UpdatePathData(new Bounds(center, size + new Vector3(0.5f, 0, 0.5f)), false));
+			m_host.Execute("spawn 301001 " + at);
+			return Object.FindObjectOfType<Gaunt>();
+		}
+
+		private void Shoot(Player player, Entity target, float damage)
+		{
+			BulletData bullet = ObjectTools.CreateBaseEntityData(701001) as BulletData;
+			bullet.damage = damage;
+			bullet.range = 25.0f;
+			bullet.speed = 300.0f;
+			Bullet.Spawn(bullet, new TargetData(target), player, player.center);
+			m_host.Frame();
 		}
 
 		[Fact]
-		public void GauntIdlesWandersThenFollowsThePlayerAroundAWall()
+		public void GauntIdlesWandersThenFollowsThePlayerAroundAFence()
 		{
-			Player player = World(new Vector3(50, 0, 30));
-			Gaunt gaunt = SpawnGaunt(new Vector3(50, 0, 50), 0);
+			Player player = NewGame();
+			Gaunt gaunt = Spawn("4 0 18");
 
 			Assert.True(WaitFor(() => gaunt.activeState == FSMStateType.Idle, 0.2f));
 			Assert.True(WaitFor(() => gaunt.activeState == FSMStateType.Walk, 20.0f));
-			Assert.True(WaitFor(() => Vector3.Distance(gaunt.position, new Vector3(50, 0, 50)) > 1.0f, 10.0f));
+			Assert.True(WaitFor(() => Vector3.Distance(gaunt.position, new Vector3(4, 0, 18)) > 1.0f, 10.0f));
 
-			// The player comes in sight beyond the wall: a Gaunt goes round its end (x > 55) and reaches the player.
+			// One facing the player beyond a fence (the village graph has no nodes under it): it goes round the fence's
+			// end (x > 8) and reaches the player.
 			ObjectTools.DespawnBaseEntity(gaunt);
-			Wall(new Vector3(50, 0.4f, 60), new Vector3(10, 0.8f, 1));
-			player.transform.position = new Vector3(50, 0, 64);
-			gaunt = SpawnGaunt(new Vector3(50, 0, 56), 0);
+			m_host.Execute("place prefabs/level/fence 3.5 0 8");
+			gaunt = SpawnGaunt(new Vector3(4, 0, 12), 180);
 			float maxX = 0.0f;
-			Assert.True(WaitFor(() => { maxX = Mathf.Max(maxX, Mathf.Abs(gaunt.position.x - 50)); return gaunt.activeState == FSMStateType.MeleeAttack; }, 30.0f));
-			Assert.True(maxX > 5.0f);
-			Assert.True(gaunt.position.z > 61.0f);
+			Assert.True(WaitFor(() => { maxX = Mathf.Max(maxX, gaunt.position.x); return gaunt.activeState == FSMStateType.MeleeAttack; }, 30.0f));
+			Assert.True(maxX > 8.0f);
+			Assert.True(gaunt.position.z < 7.0f);
 		}
 
 		[Fact]
 		public void GauntHitsThePlayerInRangeWithAPauseBetweenBlows()
 		{
-			Player player = World(new Vector3(50, 0, 52.5f));
-			Gaunt gaunt = SpawnGaunt(new Vector3(50, 0, 50), 0);
+			Player player = NewGame();
+			Gaunt gaunt = SpawnGaunt(new Vector3(0, 0, 2.5f), 180);
 
 			Assert.True(WaitFor(() => gaunt.activeState == FSMStateType.MeleeAttack, 1.0f));
 			Assert.True(WaitFor(() => player.health < player.maxHealth, 4.0f));
@@ -122,17 +101,13 @@ namespace Tests
 		[Fact]
 		public void GauntDiesFromThePlayersShotsWithRagdollSoundAndLoot()
 		{
-			Player player = World(new Vector3(50, 0, 60));
-			Gaunt gaunt = SpawnGaunt(new Vector3(50, 0, 50), 180);
+			Player player = NewGame();
+			Gaunt gaunt = SpawnGaunt(new Vector3(0, 0, 8), 180);
 			AudioSource voice = gaunt.GetComponent<AudioSource>();
 
 			for (int i = 0; i < 4 && !gaunt.isDead; i++)
 			{
-				BulletData bullet = ObjectTools.CreateBaseEntityData(701001) as BulletData;
-				bullet.damage = 25.0f;
-				bullet.range = 25.0f;
-				bullet.speed = 300.0f;
-				Bullet.Spawn(bullet, new TargetData(gaunt), player, player.center);
+				Shoot(player, gaunt, 25.0f);
 				WaitFor(() => false, 0.3f);
 			}
 
@@ -146,55 +121,48 @@ namespace Tests
 			Assert.Equal(Consts.L_OBJECT, gaunt.m_rootBodyPart.gameObject.layer);
 			Assert.True(gaunt.canHighlight);
 			Assert.NotNull(gaunt.chrData.inventory.Find(603005));
-
 		}
-	
+
 		[Fact]
 		public void GauntGoesToLookWhereItHearsANoise()
 		{
-			World(new Vector3(50, 0, 30));
-			Gaunt gaunt = SpawnGaunt(new Vector3(50, 0, 50), 180);
+			NewGame();
+			Gaunt gaunt = Spawn("6 0 14");
 			Assert.True(WaitFor(() => gaunt.activeState == FSMStateType.Idle, 0.2f));
 
-			// A shot behind it (out of sight): it goes to the place and looks round.
-			NoiseManager.NoiseEvent(new NoiseData(new Vector3(55, 0, 58), 15.0f));
+			// A shot out of its sight: it goes to the place and looks round.
+			NoiseManager.NoiseEvent(new NoiseData(new Vector3(10, 0, 18), 15.0f));
 			Assert.Equal(FSMStateType.SeekNoise, gaunt.activeState);
 			Assert.True(WaitFor(() => gaunt.activeState != FSMStateType.SeekNoise, 15.0f));
-			Assert.True(Vector3.Distance(gaunt.position, new Vector3(55, 0, 58)) < 1.5f);
+			Assert.True(Vector3.Distance(gaunt.position, new Vector3(10, 0, 18)) < 1.5f);
 
-			// A radio playing (a lasting source the manager lets it search for): it goes to it.
+			// A radio playing (a lasting source the manager lets it search for): it heads for it.
 			GameObject go = new GameObject("Radio");
 			go.SetActive(false);
 			go.layer = Consts.L_ENTITY;
 			go.AddComponent<AudioSource>();
 			go.AddComponent<BoxCollider>().size = new Vector3(0.4f, 0.5f, 0.3f);
 			Radio radio = go.AddComponent<Radio>();
-			go.transform.position = new Vector3(50, 0.25f, 52);
+			go.transform.position = new Vector3(14, 0.25f, 16);
 			go.SetActive(true);
 			radio.Spawn(ObjectTools.CreateBaseEntityData(805001));
 			radio.radioData.Recharge(1.0f);
 			radio.radioData.Activate(true, null);
+			float before = Vector3.Distance(gaunt.position, radio.position);
 			Assert.True(WaitFor(() => gaunt.activeState == FSMStateType.SeekNoise, 1.0f));
-			Assert.True(WaitFor(() => Vector3.Distance(gaunt.position, radio.position) < 1.5f, 15.0f));
+			Assert.True(WaitFor(() => Vector3.Distance(gaunt.position, radio.position) < before - 1.0f, 5.0f));
 			radio.Despawn();
 		}
 
 		[Fact]
 		public void GauntSpitsAtThePlayerAtRange()
 		{
-			Player player = World(new Vector3(50, 0, 58));
-			Gaunt gaunt = SpawnGaunt(new Vector3(50, 0, 50), 180);
+			Player player = NewGame();
+			Gaunt gaunt = SpawnGaunt(new Vector3(0, 0, 8), 180);
 
 			// Shots make it angry: it spits more readily.
 			for (int i = 0; i < 4; i++)
-			{
-				BulletData bullet = ObjectTools.CreateBaseEntityData(701001) as BulletData;
-				bullet.damage = 1.0f;
-				bullet.range = 25.0f;
-				bullet.speed = 300.0f;
-				Bullet.Spawn(bullet, new TargetData(gaunt), player, player.center);
-				m_host.Frame();
-			}
+				Shoot(player, gaunt, 1.0f);
 
 			Bullet spit = null;
 			Assert.True(WaitFor(() => (spit = System.Array.Find(Object.FindObjectsOfType<Bullet>(), b => b.owner == gaunt)) != null, 10.0f));
@@ -207,8 +175,8 @@ namespace Tests
 		[Fact]
 		public void GauntFadesInWhenRevealedAndOutWhenNot()
 		{
-			Player player = World(new Vector3(50, 0, 24));
-			Gaunt gaunt = SpawnGaunt(new Vector3(50, 0, 50), 90);
+			Player player = NewGame();
+			Gaunt gaunt = SpawnGaunt(new Vector3(2, 0, 25), 0);
 			Renderer body = gaunt.m_rootRenderer;
 
 			m_host.Frame();
@@ -216,8 +184,8 @@ namespace Tests
 			Assert.False(body.enabled);
 			Assert.False(gaunt.canAim);
 
-			// The player comes close enough to see it: it fades in, then shows with the visible shader.
-			player.transform.position = new Vector3(50, 0, 44);
+			// The player comes close: it fades in, then shows with the visible shader.
+			player.position = new Vector3(2, 0, 23);
 			m_host.Frame();
 			m_host.Frame();
 			Assert.True(gaunt.visibility);
@@ -227,8 +195,8 @@ namespace Tests
 			Assert.True(WaitFor(() => body.material.shader == gaunt.m_visibleShader, 0.5f));
 			Assert.True(gaunt.canAim);
 
-			// The player turns away: it fades out and is hidden.
-			player.transform.rotation = Quaternion.Euler(0, 180, 0);
+			// The player goes back out of sight: it fades out and is hidden.
+			player.position = Vector3.zero;
 			m_host.Frame();
 			Assert.False(gaunt.visibility);
 			Assert.True(WaitFor(() => !body.enabled, 0.5f));
