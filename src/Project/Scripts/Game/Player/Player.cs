@@ -2152,7 +2152,7 @@ namespace alrato
 			if(isInEntity) return;
 
 			//---------------------------- определение скорости
-			m_pVelocity = (m_pTransform.position - m_pLastPosition) / CoreManager.deltaTime;
+			m_pVelocity = (m_pTransform.position - m_pLastPosition) / Time.fixedDeltaTime;
 			m_pLocalVelocity = m_pTransform.InverseTransformDirection(m_pVelocity);
 			m_pLocalVelocity.y = 0;
 
