@@ -431,7 +431,6 @@ namespace Tests
 			Use(bed, false);
 			m_host.Execute("click " + REST + "Rest");
 			m_host.Wait(1.5f);
-			alrato.Video.effectsQuality = QualityType.Low;	// no blood decals: the decal manager is not among the core objects yet
 			player.OnHit(new HitData { damage = 1.0f });
 			m_host.Wait(0.1f);
 			Assert.False(SceneManager.instance.isResting);
@@ -446,12 +445,7 @@ namespace Tests
 			Player player = m_player;
 			player.position = new Vector3(0, 0, 2);
 			HiddenPlace wardrobe = Spawn<HiddenPlace>(804001, new Vector3(0, 0, 3));
-			GameObject go = new GameObject("gaunt", typeof(CharacterController), typeof(Gaunt));
-			go.layer = LayerMask.NameToLayer("AI");
-			go.transform.position = new Vector3(0, 0, -3);
-			Gaunt gaunt = go.GetComponent<Gaunt>();
-			gaunt.Spawn(ObjectTools.CreateBaseEntityData(301001));
-			gaunt.enabled = false;
+			Gaunt gaunt = Spawn<Gaunt>(301001, new Vector3(0, 0, -3));
 			Assert.True(ChrTools.CheckVisibility(gaunt, player, Consts.LM_AI_VISIBLE_OBSTACLES));
 
 			Use(wardrobe, false);
