@@ -7,6 +7,23 @@ using Xunit;
 
 namespace Tests
 {
+	public class SignalProbe : CoreObject
+	{
+		public List<string> received = new List<string>();
+
+		public Value OnSignal(CoreObject sender, int type, params Value[] data)
+		{
+			string s = type.ToString();
+			foreach (Value v in data)
+			{
+				object o = v.ToObject();
+				s += " " + (o is Object ? ((Object)o).name : "" + o);
+			}
+			received.Add(s);
+			return Value.invalid;
+		}
+	}
+
 	public class PlayerTests
 	{
 		// The game started and a player stood in a level: the host, the managers a level holds, the camera, a floor
@@ -65,6 +82,43 @@ namespace Tests
 			host.Execute("wait 1");
 			System.Console.WriteLine("face " + player.faceDirectionForward + " " + right);
 			Assert.True(player.faceDirectionForward.x > 0.9f);
+		}
+
+		private static BaseEntity Spawn(int id, Vector3 pos)
+		{
+			return ObjectTools.SpawnBaseEntity(ObjectTools.CreateBaseEntityData(id), pos, Quaternion.identity);
+		}
+
+		private static string MouseAt(Vector3 world)
+		{
+			Vector3 p = PlayerCamera.instance.camera.WorldToScreenPoint(world);
+			return "mouse " + p.x + " " + p.y;
+		}
+
+		// Job 2: the cursor on an item in reach makes it the aim target; a short press uses it, a hold of 1 s the long use
+		[Fact]
+		public void AimAndUseShortAndLong()
+		{
+			Player player;
+			Host.GameHost host = Start(out player);
+			SignalProbe probe = new GameObject("Probe").AddComponent<SignalProbe>();
+			Tools.ConnectSignal(player, Player.ON_CHANGE_AIM_TARGET, probe, probe.OnSignal);
+			Tools.ConnectSignal(player, Player.ON_CHANGE_USE_TARGET, probe, probe.OnSignal);
+			Tools.ConnectSignal(player, Player.ON_ACTION_COMPLETED, probe, probe.OnSignal);
+			BaseEntity meat = Spawn(603001, new Vector3(0.0f, 0.0f, 0.7f));
+
+			host.Execute(MouseAt(meat.position));
+			host.Execute("wait 0.5");
+			Assert.Equal(meat, player.aimTarget);
+			host.Execute("key E");
+			Assert.Equal(meat, player.useTarget);
+			player.FinishUse();
+			host.Execute("wait 0.1");
+			host.Execute("hold E");
+			host.Execute("wait 1.2");
+			host.Execute("release E");
+			Assert.Equal(meat, player.useTarget);
+			Assert.Equal("207 canned_meat|213 0 True|208 canned_meat True|208  False|207 |208  False|207 canned_meat|213 0 False|208 canned_meat False", string.Join("|", probe.received));
 		}
 	}
 }
