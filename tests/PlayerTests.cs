@@ -24,6 +24,11 @@ namespace Tests
 		}
 	}
 
+	// A door as a level holds one (the doors' own prefabs are another part's)
+	public class PlainDoor : Door
+	{
+	}
+
 	public class PlayerTests
 	{
 		// The game started and a player stood in a level: the host, the managers a level holds, the camera, a floor
@@ -119,6 +124,63 @@ namespace Tests
 			host.Execute("release E");
 			Assert.Equal(meat, player.useTarget);
 			Assert.Equal("207 canned_meat|213 0 True|208 canned_meat True|208  False|207 |208  False|207 canned_meat|213 0 False|208 canned_meat False", string.Join("|", probe.received));
+		}
+
+		private static InventoryItem Give(Player player, int id, int quantity)
+		{
+			ItemData data = ObjectTools.CreateBaseEntityData(id) as ItemData;
+			data.quantity = quantity;
+			return player.inventory.Add(data);
+		}
+
+		private static Door PlaceDoor(Vector3 pos)
+		{
+			GameObject go = new GameObject("Door");
+			go.layer = LayerMask.NameToLayer("Entity");
+			go.transform.position = pos;
+			BoxCollider box = go.AddComponent<BoxCollider>();
+			box.center = new Vector3(0.0f, 1.0f, 0.0f);
+			box.size = new Vector3(1.0f, 2.0f, 0.1f);
+			Door door = go.AddComponent<PlainDoor>();
+			door.Spawn(ObjectTools.CreateBaseEntityData(901001));
+			return door;
+		}
+
+		// Job 3: switch to the knife and strike the door, switch to the pistol, reload from the rounds carried, fire
+		[Fact]
+		public void SwitchWeaponsMeleeFireAndReload()
+		{
+			Player player;
+			Host.GameHost host = Start(out player);
+			PlayerData data = player.playerData;
+			player.EquipSlot(data.weapon1Slot, Give(player, 601001, 1));
+			player.EquipSlot(data.weapon2Slot, Give(player, 601002, 1));
+			InventoryItem rounds = Give(player, 604001, 20);
+			Door door = PlaceDoor(new Vector3(0.0f, 0.0f, 1.0f));
+			float health = door.health;
+			host.Execute(MouseAt(door.center));
+
+			host.Execute("key Alpha2");
+			host.Execute("wait 0.5");
+			Assert.Equal(data.weapon1Slot, data.activeWeapon);
+			host.Execute("key Mouse0");
+			host.Execute("wait 1");
+			Assert.True(door.health < health);
+			health = door.health;
+
+			host.Execute("key Alpha3");
+			host.Execute("wait 0.5");
+			Assert.Equal(data.weapon2Slot, data.activeWeapon);
+			WeaponItemData pistol = data.weapon2Slot.inventoryItem.data as WeaponItemData;
+			Assert.Equal(0, pistol.ammoCounter);
+			host.Execute("key R");
+			host.Execute("wait 2.5");
+			Assert.Equal(8, pistol.ammoCounter);
+			Assert.Equal(12, rounds.quantity);
+			host.Execute("key Mouse0");
+			host.Execute("wait 0.5");
+			Assert.Equal(7, pistol.ammoCounter);
+			Assert.True(door.health < health);
 		}
 	}
 }
