@@ -182,5 +182,33 @@ namespace Tests
 			Assert.Equal(7, pistol.ammoCounter);
 			Assert.True(door.health < health);
 		}
+
+		// Job 5: the conditions run down with time (and the cold), a quick item eaten and a bandage used bring them back
+		[Fact]
+		public void ConsumeItemsAndConditionsOverTime()
+		{
+			Player player;
+			Host.GameHost host = Start(out player);
+			PlayerData data = player.playerData;
+			SignalProbe probe = new GameObject("Probe").AddComponent<SignalProbe>();
+			Tools.ConnectSignal(player, Player.ON_CHANGE_CONDITION, probe, probe.OnSignal);
+						CoreManager.logicTimeScale = 3600.0f;
+			host.Execute("wait 8");
+			CoreManager.logicTimeScale = 1.0f;
+			Assert.True(data.hunger < 0.75f && data.dehydration < 0.5f && data.fatigue < 0.75f && data.temperature < 0.75f);
+			Assert.Equal(new string[] { "200 dehydration", "200 fatigue", "200 temperature", "200 dehydration", "200 hunger" }, probe.received);
+			probe.received.Clear();
+
+			player.EquipSlot(data.item1Slot, Give(player, 603001, 2));
+			player.EquipSlot(data.item2Slot, Give(player, 603002, 1));
+			float hunger = data.hunger;
+			host.Execute("key Alpha4");
+			host.Execute("key Q");
+			host.Execute("key Alpha5");
+			host.Execute("key Q");
+			Assert.True(data.hunger > hunger + 0.3f);
+			Assert.Equal(1, data.item1Slot.inventoryItem.quantity);
+			Assert.Equal(new string[] { "200 dehydration", "200 hunger", "200 bleeding" }, probe.received);
+		}
 	}
 }
