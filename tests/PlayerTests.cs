@@ -36,6 +36,7 @@ namespace Tests
 		{
 			string path = Path.Combine(Path.GetTempPath(), "frozen_state_tests", System.Guid.NewGuid().ToString());
 			Host.GameHost host = new Host.GameHost(path, TextWriter.Null);
+			alrato.Video.effectsQuality = QualityType.Low; // no blood decals (their art is another part's)
 			new GameObject("_Scene", typeof(LoadManager), typeof(SceneManager), typeof(NoiseManager), typeof(HearingManager));
 			// The weather holds still: clear sky, the temperature given
 			WeatherManager weather = new GameObject("_Weather").AddComponent<WeatherManager>();
@@ -209,6 +210,32 @@ namespace Tests
 			Assert.True(data.hunger > hunger + 0.3f);
 			Assert.Equal(1, data.item1Slot.inventoryItem.quantity);
 			Assert.Equal(new string[] { "200 dehydration", "200 hunger", "200 bleeding" }, probe.received);
+		}
+
+		// Job 8: hits take health; the last one kills: the death signal, the dead layer, then the death sequence despawns the player
+		[Fact]
+		public void DamageAndDeath()
+		{
+			Player player;
+			Host.GameHost host = Start(out player);
+			SignalProbe probe = new GameObject("Probe").AddComponent<SignalProbe>();
+			Tools.ConnectSignal(player, Chr.ON_DIE, probe, probe.OnSignal);
+			HitData hit = new HitData();
+			hit.type = HitType.Damage;
+			hit.damage = 30.0f;
+			hit.point = player.center;
+			player.OnHit(hit);
+			host.Execute("wait 0.1");
+			Assert.True(player.health < 100.0f && !player.isDead);
+
+			hit.damage = 200.0f;
+			player.OnHit(hit);
+			host.Execute("wait 0.5");
+			Assert.True(player.isDead);
+			Assert.Equal(new string[] { "100" }, probe.received);
+			Assert.True(player.m_animator.GetCurrentAnimatorStateInfo(4).IsTag("dead"));
+			host.Execute("wait 7");
+			Assert.True(Player.instance == null);
 		}
 	}
 }
