@@ -237,5 +237,52 @@ namespace Tests
 			host.Execute("wait 7");
 			Assert.True(Player.instance == null);
 		}
+
+		// Job 6: equipment: a weapon in the hand, armour (defence), a bag (capacity), the flashlight (toggled with a
+		// press, recharged from the batteries carried with a hold), a quick item
+		[Fact]
+		public void EquipmentSlotsFlashlightAndCapacity()
+		{
+			Player player;
+			Host.GameHost host = Start(out player);
+			PlayerData data = player.playerData;
+			float defence = data.defence;
+			int capacity = player.maxCarriedWeight;
+
+			Assert.True(player.EquipSlot(data.weapon1Slot, Give(player, 601001, 1)));
+			Assert.True(player.EquipSlot(data.armorBodySlot, Give(player, 605001, 1)));
+			Assert.True(player.EquipSlot(data.bag1Slot, Give(player, 606001, 1)));
+			Assert.True(player.EquipSlot(data.item1Slot, Give(player, 603001, 1)));
+			InventoryItem flashlight = Give(player, 607001, 1);
+			flashlight.data.energyResource = 0.2f;
+			Assert.True(player.EquipSlot(data.gadget1Slot, flashlight));
+			InventoryItem batteries = Give(player, 610003, 2);
+			host.Execute("wait 0.1");
+			Assert.Equal(player.m_rightHandPivot, data.weapon1Slot.item.transform.parent);
+			Assert.Equal(player.m_flashligthPivot, data.gadget1Slot.item.transform.parent);
+			Assert.True(data.defence > defence);
+			Assert.Equal(capacity + 15000, player.maxCarriedWeight);
+
+			host.Execute("key Alpha2");
+			host.Execute("key Alpha4");
+			host.Execute("wait 0.5");
+			Assert.Equal(data.weapon1Slot, data.activeWeapon);
+			Assert.Equal(data.item1Slot, data.activeItem);
+			Assert.True(data.weapon1Slot.item.visible);
+
+			FlashlightItem light = data.gadget1Slot.flashlight;
+			host.Execute("key F");
+			Assert.True(light.isActivated && light.light.enabled);
+			host.Execute("key F");
+			Assert.False(light.isActivated);
+			host.Execute("hold F");
+			host.Execute("wait 1.1");
+			host.Execute("release F");
+			Assert.Equal(0.7f, flashlight.energyResource, 3);
+			Assert.Equal(1, batteries.quantity);
+
+			player.EquipSlot(data.bag1Slot, null);
+			Assert.Equal(capacity, player.maxCarriedWeight);
+		}
 	}
 }
