@@ -284,5 +284,68 @@ namespace Tests
 			player.EquipSlot(data.bag1Slot, null);
 			Assert.Equal(capacity, player.maxCarriedWeight);
 		}
+
+		private static GameObject Box(string name, string layer, Vector3 pos, Vector3 size, bool trigger)
+		{
+			GameObject go = new GameObject(name);
+			go.layer = LayerMask.NameToLayer(layer);
+			go.transform.position = pos;
+			BoxCollider box = go.AddComponent<BoxCollider>();
+			box.size = size;
+			box.isTrigger = trigger;
+			return go;
+		}
+
+		// Job 9: the camera follows, zooms, turns, keeps out of walls; vignetting from the weather, frost from the
+		// cold; a wall between the camera and the player turns see-through; the fog of war follows the weather
+		[Fact]
+		public void CameraEffectsSeeThroughWallsAndFogOfWar()
+		{
+			Player player;
+			Host.GameHost host = Start(out player);
+			PlayerCamera camera = PlayerCamera.instance;
+			host.Execute("hold W");
+			host.Execute("wait 1");
+			host.Execute("release W");
+			host.Execute("wait 2");
+			Assert.Equal(9.0f, Vector3.Distance(camera.position, player.center), 1);
+			Assert.Equal(player.center.z - 4.5f, camera.position.z, 1);
+
+			host.Execute("key PageUp");
+			host.Execute("wait 3");
+			Assert.Equal(10.0f, Vector3.Distance(camera.position, player.center), 1);
+
+			GameObject wall = Box("Wall", "CameraObstacle", player.center + new Vector3(0.0f, 3.0f, -2.0f), new Vector3(4.0f, 0.2f, 4.0f), false);
+			host.Execute("wait 0.1");
+			Assert.True(camera.position.z - player.center.z > -2.0f); // pulled in front of the wall, at its height
+			Object.Destroy(wall);
+
+			GameObject seeThrough = Box("SeeThrough", "Trigger", player.center + new Vector3(0.0f, 3.0f, -2.0f), new Vector3(4.0f, 0.2f, 4.0f), true);
+			GameObject roof = new GameObject("Roof");
+			roof.transform.parent = seeThrough.transform;
+			Renderer renderer = roof.AddComponent<MeshRenderer>();
+			renderer.material = new Material(Shader.Find("Diffuse"));
+			seeThrough.AddComponent<TransparentTrigger>();
+			host.Execute("wait 1");
+			Assert.Equal(0.35f, renderer.material.color.a, 2);
+
+			SetWeather(0.5f, -0.5f);
+			CoreManager.logicTimeScale = 3600.0f;
+			host.Execute("wait 3");
+			CoreManager.logicTimeScale = 1.0f;
+			Assert.Equal(4.0f, camera.GetComponent<Vignetting>().intensity, 1);
+			Assert.True(camera.GetComponent<FrostEffect>().FrostAmount > 0.1f);
+			Assert.Equal(15.0f, FogOfWar.instance.viewDistance, 2);
+
+			host.Execute("mouse 500 500");
+			host.Execute("hold Mouse1");
+			host.Execute("mouse 600 500");
+			host.Execute("release Mouse1");
+			host.Execute("wait 2");
+			Assert.Equal(50.0f, camera.transform.eulerAngles.y, 0);
+			seeThrough.transform.position += new Vector3(20.0f, 0.0f, 0.0f);
+			host.Execute("wait 1");
+			Assert.Equal(1.0f, renderer.material.color.a, 2);
+		}
 	}
 }
