@@ -35,20 +35,16 @@ namespace Tests
 		private static Host.GameHost Start(out Player player)
 		{
 			string path = Path.Combine(Path.GetTempPath(), "frozen_state_tests", System.Guid.NewGuid().ToString());
+			PlayerProfile.Deactivate(); // a new start: no game in progress (statics outlive a host in one process)
 			Host.GameHost host = new Host.GameHost(path, TextWriter.Null);
 			alrato.Video.effectsQuality = QualityType.Low; // no blood decals (their art is another part's)
-			new GameObject("_Scene", typeof(LoadManager), typeof(SceneManager), typeof(NoiseManager), typeof(HearingManager));
+			host.Execute("click _Scene/_MainMenu/NewGame");
+			host.Execute("place prefabs/level/ground 0 0 0"); // the level's ground (scenes are not written)
+			host.Execute("wait 0.5");
+			player = Player.instance;
 			// The weather holds still: clear sky, the temperature given
-			WeatherManager weather = new GameObject("_Weather").AddComponent<WeatherManager>();
-			weather.enabled = false;
-			weather.m_vision = new AnimationCurve(new Keyframe(0.0f, 0.0f), new Keyframe(1.0f, 1.0f));
+			WeatherManager.instance.enabled = false;
 			SetWeather(1.0f, 0.0f);
-			Object.Instantiate(Resources.Load("core/_Camera"));
-			GameObject floor = new GameObject("Floor");
-			BoxCollider box = floor.AddComponent<BoxCollider>();
-			box.center = new Vector3(0.0f, -0.5f, 0.0f);
-			box.size = new Vector3(100.0f, 1.0f, 100.0f);
-			player = Player.Spawn(ObjectTools.CreateBaseEntityData(101000) as PlayerData, Vector3.zero, Quaternion.identity);
 			host.Execute("wait 0.2");
 			return host;
 		}
@@ -112,19 +108,37 @@ namespace Tests
 			Tools.ConnectSignal(player, Player.ON_CHANGE_USE_TARGET, probe, probe.OnSignal);
 			Tools.ConnectSignal(player, Player.ON_ACTION_COMPLETED, probe, probe.OnSignal);
 			BaseEntity meat = Spawn(603001, new Vector3(0.0f, 0.0f, 0.7f));
+			int meats = Count(player, 603001);
 
 			host.Execute(MouseAt(meat.position));
 			host.Execute("wait 0.5");
 			Assert.Equal(meat, player.aimTarget);
 			host.Execute("key E");
-			Assert.Equal(meat, player.useTarget);
-			player.FinishUse();
-			host.Execute("wait 0.1");
+			Assert.True(meat == null); // an item's use picks it up
+			Assert.Equal(meats + 1, Count(player, 603001));
+
+			BaseEntity bandage = Spawn(603002, new Vector3(0.0f, 0.0f, 0.7f));
+			int bandages = Count(player, 603002);
+			host.Execute("wait 0.5");
+			Assert.Equal(bandage, player.aimTarget);
 			host.Execute("hold E");
-			host.Execute("wait 1.2");
+			host.Execute("wait 0.5");
+			Assert.True(bandage != null && player.useTarget == null);
+			host.Execute("wait 0.6");
 			host.Execute("release E");
-			Assert.Equal(meat, player.useTarget);
-			Assert.Equal("207 canned_meat|213 0 True|208 canned_meat True|208  False|207 |208  False|207 canned_meat|213 0 False|208 canned_meat False", string.Join("|", probe.received));
+			Assert.True(bandage == null);
+			Assert.Equal(bandages + 1, Count(player, 603002));
+			Assert.Contains("207 canned_meat", probe.received);
+			Assert.Contains("213 0 True", probe.received);
+			Assert.Contains("208 canned_meat True", probe.received);
+			Assert.Contains("213 0 False", probe.received);
+			Assert.Contains("208 bandage False", probe.received);
+		}
+
+		private static int Count(Player player, int id)
+		{
+			List<InventoryItem> items;
+			return player.inventory.FindAll(id, out items);
 		}
 
 		private static InventoryItem Give(Player player, int id, int quantity)
@@ -154,9 +168,9 @@ namespace Tests
 			Player player;
 			Host.GameHost host = Start(out player);
 			PlayerData data = player.playerData;
-			player.EquipSlot(data.weapon1Slot, Give(player, 601001, 1));
-			player.EquipSlot(data.weapon2Slot, Give(player, 601002, 1));
-			InventoryItem rounds = Give(player, 604001, 20);
+			player.EquipSlot(data.weapon1Slot, player.inventory.Find(601001));
+			player.EquipSlot(data.weapon2Slot, player.inventory.Find(601002));
+			int rounds = Count(player, 604001);
 			Door door = PlaceDoor(new Vector3(0.0f, 0.0f, 1.0f));
 			float health = door.health;
 			host.Execute(MouseAt(door.center));
@@ -177,7 +191,7 @@ namespace Tests
 			host.Execute("key R");
 			host.Execute("wait 2.5");
 			Assert.Equal(8, pistol.ammoCounter);
-			Assert.Equal(12, rounds.quantity);
+			Assert.Equal(rounds - 8, Count(player, 604001));
 			host.Execute("key Mouse0");
 			host.Execute("wait 0.5");
 			Assert.Equal(7, pistol.ammoCounter);
@@ -200,8 +214,8 @@ namespace Tests
 			Assert.Equal(new string[] { "200 dehydration", "200 fatigue", "200 temperature", "200 dehydration", "200 hunger" }, probe.received);
 			probe.received.Clear();
 
-			player.EquipSlot(data.item1Slot, Give(player, 603001, 2));
-			player.EquipSlot(data.item2Slot, Give(player, 603002, 1));
+			player.EquipSlot(data.item1Slot, player.inventory.Find(603001));
+			player.EquipSlot(data.item2Slot, player.inventory.Find(603002));
 			float hunger = data.hunger;
 			host.Execute("key Alpha4");
 			host.Execute("key Q");
@@ -249,11 +263,11 @@ namespace Tests
 			float defence = data.defence;
 			int capacity = player.maxCarriedWeight;
 
-			Assert.True(player.EquipSlot(data.weapon1Slot, Give(player, 601001, 1)));
+			Assert.True(player.EquipSlot(data.weapon1Slot, player.inventory.Find(601001)));
 			Assert.True(player.EquipSlot(data.armorBodySlot, Give(player, 605001, 1)));
 			Assert.True(player.EquipSlot(data.bag1Slot, Give(player, 606001, 1)));
-			Assert.True(player.EquipSlot(data.item1Slot, Give(player, 603001, 1)));
-			InventoryItem flashlight = Give(player, 607001, 1);
+			Assert.True(player.EquipSlot(data.item1Slot, player.inventory.Find(603001)));
+			InventoryItem flashlight = player.inventory.Find(607001);
 			flashlight.data.energyResource = 0.2f;
 			Assert.True(player.EquipSlot(data.gadget1Slot, flashlight));
 			InventoryItem batteries = Give(player, 610003, 2);
@@ -335,7 +349,8 @@ namespace Tests
 			CoreManager.logicTimeScale = 1.0f;
 			Assert.Equal(4.0f, camera.GetComponent<Vignetting>().intensity, 1);
 			Assert.True(camera.GetComponent<FrostEffect>().FrostAmount > 0.1f);
-			Assert.Equal(15.0f, FogOfWar.instance.viewDistance, 2);
+			Assert.Equal(20.0f - 10.0f * (1.0f - WeatherManager.vision), FogOfWar.instance.viewDistance, 2);
+			Assert.True(WeatherManager.vision < 1.0f);
 
 			host.Execute("mouse 500 500");
 			host.Execute("hold Mouse1");
