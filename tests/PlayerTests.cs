@@ -362,5 +362,38 @@ namespace Tests
 			host.Execute("wait 1");
 			Assert.Equal(1.0f, renderer.material.color.a, 2);
 		}
+
+		// Job 4: a throwable in the weapon slot: the press shows the arc to the cursor, the release throws it there
+		[Fact]
+		public void ThrowAlongTheArc()
+		{
+			Player player;
+			Host.GameHost host = Start(out player);
+			PlayerData data = player.playerData;
+			player.EquipSlot(data.weapon1Slot, Give(player, 610004, 2));
+			host.Execute("key Alpha2");
+			Vector3 target = player.position + new Vector3(0.0f, 0.0f, 6.0f);
+			host.Execute(MouseAt(target));
+			host.Execute("wait 0.5");
+
+			LineRenderer arc = player.GetComponent<LineRenderer>();
+			host.Execute("hold Mouse0");
+			host.Execute("wait 0.2");
+			Assert.True(arc.enabled && arc.positionCount > 10);
+			host.Execute("release Mouse0");
+			// the bottle flies the arc and comes down at the cursor
+			float nearest = float.MaxValue;
+			for (int f = 0; f < 100; ++f)
+			{
+				host.Frame();
+				foreach (Item item in Object.FindObjectsOfType<Item>())
+				{
+					if (item.id == 610004 && !item.isEquiped) nearest = Mathf.Min(nearest, Vector3.Distance(item.position, target));
+				}
+			}
+			Assert.False(arc.enabled);
+			Assert.True(nearest < 0.3f);
+			Assert.Equal(1, Count(player, 610004));
+		}
 	}
 }
