@@ -75,7 +75,6 @@ namespace Tests
 			float crouchNoise = player.noiseDistance;
 			host.Execute("release W");
 			host.Execute("wait 1");
-			System.Console.WriteLine("run " + run + " " + runNoise + " walk " + walk + " " + walkNoise + " crouch " + crouchNoise + " idle " + player.noiseDistance + " " + player.movementType);
 			Assert.True(run > 3.0f && walk > 1.0f && walk < 3.0f);
 			Assert.True(runNoise > walkNoise && walkNoise > crouchNoise && crouchNoise > player.noiseDistance);
 

@@ -2153,7 +2153,7 @@ namespace alrato
 			if(isInEntity) return;
 
 			//---------------------------- определение скорости
-			m_pVelocity = (m_pTransform.position - m_pLastPosition) / CoreManager.deltaTime;
+			m_pVelocity = (m_pTransform.position - m_pLastPosition) / CoreManager.fixedDeltaTime;
 			m_pLocalVelocity = m_pTransform.InverseTransformDirection(m_pVelocity);
 			m_pLocalVelocity.y = 0;
 
