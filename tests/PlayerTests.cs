@@ -394,5 +394,66 @@ namespace Tests
 			Assert.True(nearest < 0.3f);
 			Assert.Equal(1, Count(player, 610004));
 		}
+
+		// A hidden place or a car as a level holds one (their own prefabs are another part's): a body and an aim trigger
+		private static T PlaceEntity<T>(int id, Vector3 pos, Vector3 size) where T : Entity
+		{
+			GameObject go = Box(typeof(T).Name, "Entity", pos, size, false);
+			go.GetComponent<BoxCollider>().center = new Vector3(0.0f, size.y * 0.5f, 0.0f);
+			if (typeof(Vehicle).IsAssignableFrom(typeof(T)))
+			{
+				go.AddComponent<Rigidbody>();
+				go.AddComponent<AudioSource>();
+			}
+			T entity = go.AddComponent<T>();
+			GameObject aim = Box("Aim", "Aim", pos, size, true);
+			aim.GetComponent<BoxCollider>().center = new Vector3(0.0f, size.y * 0.5f, 0.0f);
+			aim.transform.parent = go.transform;
+			aim.AddComponent<AimTrigger>();
+			return entity;
+		}
+
+		// Job 7: hide in a wardrobe and come out; get into the car, start the engine, drive, get out
+		[Fact]
+		public void HideAndDrive()
+		{
+			Player player;
+			Host.GameHost host = Start(out player);
+			HiddenPlace wardrobe = PlaceEntity<HiddenPlace>(804001, new Vector3(0.0f, 0.0f, 1.0f), new Vector3(1.2f, 2.0f, 0.6f));
+			wardrobe.Spawn(ObjectTools.CreateBaseEntityData(804001));
+			host.Execute(MouseAt(wardrobe.center));
+			host.Execute("wait 0.5");
+			Assert.Equal(wardrobe, player.aimTarget);
+			host.Execute("key E");
+			Assert.Equal(wardrobe, player.parentEntity);
+			Assert.True(player.isHidden);
+			host.Execute("key E");
+			Assert.False(player.isInEntity);
+			Assert.True(Vector3.Distance(player.position, Vector3.zero) < 0.1f);
+			Object.Destroy(wardrobe.gameObject);
+
+			Gaz gaz = PlaceEntity<Gaz>(401001, new Vector3(0.0f, 0.0f, 3.0f), new Vector3(1.8f, 1.5f, 4.5f));
+			gaz.m_audio = gaz.GetComponent<AudioSource>();
+			gaz.m_doors = new Vector3[] { new Vector3(-1.6f, 0.0f, 0.0f) };
+			gaz.m_hoverPoints = new GameObject[0];
+			gaz.m_disel = gaz.m_diselTank = 60.0f;
+			gaz.m_fuelRate = 0.001f;
+			gaz.Spawn(ObjectTools.CreateBaseEntityData(401001));
+			host.Execute("wait 0.5");
+			Assert.Equal(gaz, player.aimTarget);
+			host.Execute("key E");
+			Assert.Equal(gaz, player.parentVehicle);
+			host.Execute("key Space");
+			host.Execute("wait 1.5");
+			Assert.True(gaz.engineIsStarted);
+			float z = gaz.position.z;
+			host.Execute("hold W");
+			host.Execute("wait 2");
+			host.Execute("release W");
+			Assert.True(gaz.position.z > z + 1.0f);
+			host.Execute("key E");
+			Assert.False(player.isInEntity);
+			Assert.True(Vector3.Distance(player.position, gaz.position) < 3.0f);
+		}
 	}
 }
