@@ -81,7 +81,6 @@ namespace Tests
 			Vector3 right = camera.WorldToScreenPoint(player.position + new Vector3(5.0f, 0.0f, 0.0f));
 			host.Execute("mouse " + right.x + " " + right.y);
 			host.Execute("wait 1");
-			System.Console.WriteLine("face " + player.faceDirectionForward + " " + right);
 			Assert.True(player.faceDirectionForward.x > 0.9f);
 		}
 
