@@ -39,7 +39,7 @@ namespace Tests
 			Host.GameHost host = new Host.GameHost(path, TextWriter.Null);
 			alrato.Video.effectsQuality = QualityType.Low; // no blood decals (their art is another part's)
 			host.Execute("click _Scene/_MainMenu/NewGame");
-			host.Execute("place prefabs/level/ground 0 0 0"); // the level's ground (scenes are not written)
+			host.Execute("place prefabs/world/ground 0 0 0"); // the level's ground (scenes are not written)
 			host.Execute("wait 0.5");
 			player = Player.instance;
 			// The weather holds still: clear sky, the temperature given
