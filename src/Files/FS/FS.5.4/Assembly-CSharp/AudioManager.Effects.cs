@@ -97,6 +97,7 @@ namespace alrato
 			}
 
 			SetupDistance(source, audibleDistance);
+			source.enabled = true;
 			source.PlayOneShot(clip, volume * footStepsVolume);
 			return true;
 		}
