@@ -1502,7 +1502,6 @@ namespace alrato
 						else if(m_pUseTarget == null && m_pUseTargetLong != null && m_pUseTargetLong == m_pAimTarget) {
 							if((CoreManager.time - m_pUseTargetTime) >= C_IN_ATTACK_TIME && (Control.action || Control.actionUp)) {
 								m_pUseTarget = m_pUseTargetLong;
-								m_pUseTargetLong = null;
 								m_pUseTargetAlternativeUse = false;
 								m_pUseTargetTime = 0.0f;
 								Tools.CreateLink(this, m_pUseTarget);
@@ -1521,7 +1520,7 @@ namespace alrato
 
 						}
 						else if(m_pUseTargetLong != null) {
-							ReleaseLink(m_pUseTargetLong);
+							if(m_pUseTargetLong != m_pUseTarget) ReleaseLink(m_pUseTargetLong);
 							m_pUseTargetLong = null;
 							m_pUseTargetAlternativeUse = false;
 							m_pUseTargetTime = 0.0f;
@@ -1529,7 +1528,7 @@ namespace alrato
 					}
 					else {
 						if(m_pUseTargetLong != null) {
-							ReleaseLink(m_pUseTargetLong);
+							if(m_pUseTargetLong != m_pUseTarget) ReleaseLink(m_pUseTargetLong);
 							m_pUseTargetLong = null;
 						}
 						m_pUseTargetAlternativeUse = false;
