@@ -84,6 +84,7 @@ namespace alrato
 			}
 
 			SetupDistance(source, info.audibleDistance);
+			source.enabled = true;
 			source.PlayOneShot(clip, info.volume);
 			return true;
 		}

@@ -1,0 +1,206 @@
+using System.IO;
+
+using alrato;
+using UnityEngine;
+using Xunit;
+
+namespace Tests
+{
+	public class AITests : System.IDisposable
+	{
+		private Host.GameHost m_host;
+
+		// A host started after this one must not find the game of this one running (the active profile is static).
+		public void Dispose()
+		{
+			PlayerProfile.Deactivate();
+		}
+
+		// The real start: a new game loads the village (its path graph, path/village, comes with it) and puts the player
+		// at the origin; the level's ground is placed as the scene would hold it.
+		private Player NewGame()
+		{
+			string path = Path.Combine(Path.GetTempPath(), "frozen_state_tests", System.Guid.NewGuid().ToString());
+			PlayerProfile.Deactivate();
+			m_host = new Host.GameHost(path, TextWriter.Null);
+			m_host.Execute("click _Scene/_MainMenu/NewGame");
+			m_host.Execute("place prefabs/level/ground 0 0 0");
+			m_host.Execute("wait 0.5");
+			UnityEngine.Random.seed = 7;
+			Video.effectsQuality = QualityType.Low;
+			return Player.instance;
+		}
+
+		private static Gaunt SpawnGaunt(Vector3 position, float yaw)
+		{
+			return (Gaunt)ObjectTools.SpawnBaseEntity(ObjectTools.CreateBaseEntityData(301001), position, Quaternion.Euler(0, yaw, 0));
+		}
+
+		// Runs frames until the condition holds (false when the time is up).
+		private bool WaitFor(System.Func<bool> condition, float seconds)
+		{
+			for (float t = 0.0f; t < seconds; t += Host.GameHost.FRAME_TIME)
+			{
+				if (condition())
+					return true;
+				m_host.Frame();
+			}
+			return condition();
+		}
+
+		private Gaunt Spawn(string at)
+		{
+			m_host.Execute("spawn 301001 " + at);
+			return Object.FindObjectOfType<Gaunt>();
+		}
+
+		private void Shoot(Player player, Entity target, float damage)
+		{
+			BulletData bullet = ObjectTools.CreateBaseEntityData(701001) as BulletData;
+			bullet.damage = damage;
+			bullet.range = 25.0f;
+			bullet.speed = 300.0f;
+			Bullet.Spawn(bullet, new TargetData(target), player, player.center);
+			m_host.Frame();
+		}
+
+		[Fact]
+		public void GauntIdlesWandersThenFollowsThePlayerAroundAFence()
+		{
+			Player player = NewGame();
+			Gaunt gaunt = Spawn("4 0 18");
+
+			Assert.True(WaitFor(() => gaunt.activeState == FSMStateType.Idle, 0.2f));
+			Assert.True(WaitFor(() => gaunt.activeState == FSMStateType.Walk, 20.0f));
+			Assert.True(WaitFor(() => Vector3.Distance(gaunt.position, new Vector3(4, 0, 18)) > 1.0f, 10.0f));
+
+			// One facing the player beyond a fence (the village graph has no nodes under it): it goes round the fence's
+			// end (x > 8) and reaches the player.
+			ObjectTools.DespawnBaseEntity(gaunt);
+			m_host.Execute("place prefabs/level/fence 3.5 0 8");
+			gaunt = SpawnGaunt(new Vector3(4, 0, 12), 180);
+			float maxX = 0.0f;
+			Assert.True(WaitFor(() => { maxX = Mathf.Max(maxX, gaunt.position.x); return gaunt.activeState == FSMStateType.MeleeAttack; }, 30.0f));
+			Assert.True(maxX > 8.0f);
+			Assert.True(gaunt.position.z < 7.0f);
+		}
+
+		[Fact]
+		public void GauntHitsThePlayerInRangeWithAPauseBetweenBlows()
+		{
+			Player player = NewGame();
+			Gaunt gaunt = SpawnGaunt(new Vector3(0, 0, 2.5f), 180);
+
+			Assert.True(WaitFor(() => gaunt.activeState == FSMStateType.MeleeAttack, 1.0f));
+			Assert.True(WaitFor(() => player.health < player.maxHealth, 4.0f));
+			float first = CoreManager.time, health = player.health;
+			Assert.True(WaitFor(() => player.health < health, 5.0f));
+			Assert.True(CoreManager.time - first >= 2.0f);
+		}
+
+		[Fact]
+		public void GauntDiesFromThePlayersShotsWithRagdollSoundAndLoot()
+		{
+			Player player = NewGame();
+			Gaunt gaunt = SpawnGaunt(new Vector3(0, 0, 8), 180);
+			AudioSource voice = gaunt.GetComponent<AudioSource>();
+
+			for (int i = 0; i < 4 && !gaunt.isDead; i++)
+			{
+				Shoot(player, gaunt, 25.0f);
+				WaitFor(() => false, 0.3f);
+			}
+
+			Assert.True(gaunt.isDead);
+			Assert.Equal(FSMStateType.Dead, gaunt.activeState);
+			Assert.True(voice.isPlaying);
+			Assert.False(gaunt.GetComponent<Animator>().enabled);
+			foreach (Rigidbody body in gaunt.m_ragdollBodies)
+				Assert.False(body.isKinematic);
+			Assert.NotNull(gaunt.m_ragdollJoints[0].connectedBody);
+			Assert.Equal(Consts.L_OBJECT, gaunt.m_rootBodyPart.gameObject.layer);
+			Assert.True(gaunt.canHighlight);
+			Assert.NotNull(gaunt.chrData.inventory.Find(603005));
+		}
+
+		[Fact]
+		public void GauntGoesToLookWhereItHearsANoise()
+		{
+			NewGame();
+			Gaunt gaunt = Spawn("6 0 14");
+			Assert.True(WaitFor(() => gaunt.activeState == FSMStateType.Idle, 0.2f));
+
+			// A shot out of its sight: it goes to the place and looks round.
+			NoiseManager.NoiseEvent(new NoiseData(new Vector3(10, 0, 18), 15.0f));
+			Assert.Equal(FSMStateType.SeekNoise, gaunt.activeState);
+			Assert.True(WaitFor(() => gaunt.activeState != FSMStateType.SeekNoise, 15.0f));
+			Assert.True(Vector3.Distance(gaunt.position, new Vector3(10, 0, 18)) < 1.5f);
+
+			// A radio playing (a lasting source the manager lets it search for): it heads for it.
+			GameObject go = new GameObject("Radio");
+			go.SetActive(false);
+			go.layer = Consts.L_ENTITY;
+			go.AddComponent<AudioSource>();
+			go.AddComponent<BoxCollider>().size = new Vector3(0.4f, 0.5f, 0.3f);
+			Radio radio = go.AddComponent<Radio>();
+			go.transform.position = new Vector3(14, 0.25f, 16);
+			go.SetActive(true);
+			radio.Spawn(ObjectTools.CreateBaseEntityData(805001));
+			radio.radioData.Recharge(1.0f);
+			radio.radioData.Activate(true, null);
+			float before = Vector3.Distance(gaunt.position, radio.position);
+			Assert.True(WaitFor(() => gaunt.activeState == FSMStateType.SeekNoise, 1.0f));
+			Assert.True(WaitFor(() => Vector3.Distance(gaunt.position, radio.position) < before - 1.0f, 5.0f));
+			radio.Despawn();
+		}
+
+		[Fact]
+		public void GauntSpitsAtThePlayerAtRange()
+		{
+			Player player = NewGame();
+			Gaunt gaunt = SpawnGaunt(new Vector3(0, 0, 8), 180);
+
+			// Shots make it angry: it spits more readily.
+			for (int i = 0; i < 4; i++)
+				Shoot(player, gaunt, 1.0f);
+
+			Bullet spit = null;
+			Assert.True(WaitFor(() => (spit = System.Array.Find(Object.FindObjectsOfType<Bullet>(), b => b.owner == gaunt)) != null, 10.0f));
+			Assert.Equal(701002, spit.bulletData.id);
+			Assert.Equal(FSMStateType.RangedAttack, gaunt.activeState);
+			Assert.True(ObjectTools.Distance(gaunt, player) >= 4.0f);
+			Assert.True(WaitFor(() => player.health < player.maxHealth, 2.0f));
+		}
+
+		[Fact]
+		public void GauntFadesInWhenRevealedAndOutWhenNot()
+		{
+			Player player = NewGame();
+			Gaunt gaunt = SpawnGaunt(new Vector3(2, 0, 25), 0);
+			Renderer body = gaunt.m_rootRenderer;
+
+			m_host.Frame();
+			Assert.False(gaunt.visibility);
+			Assert.False(body.enabled);
+			Assert.False(gaunt.canAim);
+
+			// The player comes close: it fades in, then shows with the visible shader.
+			player.position = new Vector3(2, 0, 23);
+			m_host.Frame();
+			m_host.Frame();
+			Assert.True(gaunt.visibility);
+			Assert.True(body.enabled);
+			Assert.Same(gaunt.m_invisibleShader, body.material.shader);
+			Assert.InRange(body.material.color.a, 0.01f, 0.99f);
+			Assert.True(WaitFor(() => body.material.shader == gaunt.m_visibleShader, 0.5f));
+			Assert.True(gaunt.canAim);
+
+			// The player goes back out of sight: it fades out and is hidden.
+			player.position = Vector3.zero;
+			m_host.Frame();
+			Assert.False(gaunt.visibility);
+			Assert.True(WaitFor(() => !body.enabled, 0.5f));
+			Assert.Equal(0.0f, body.material.color.a);
+		}
+	}
+}
