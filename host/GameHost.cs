@@ -22,7 +22,9 @@ namespace Host
 		{
 			m_pOutput = output;
 
+			// A new start: no objects and no active profile left from a game run earlier in this process.
 			EngineLoop.Reset();
+			alrato.PlayerProfile.Deactivate();
 			Application.dataPath = AppContext.BaseDirectory.TrimEnd('/', '\\');
 			Application.persistentDataPath = dataPath;
 			Directory.CreateDirectory(dataPath);
