@@ -459,13 +459,6 @@ namespace Tests
 		[Fact]
 		public void PlaceACampfire()
 		{
-			// the props' campfire (with an aim trigger) while their own prefab is not merged
-			string prefab = Path.Combine(System.AppContext.BaseDirectory, "Resources", "prefabs", "props", "campfire.prefab.json");
-			if (!File.Exists(prefab))
-			{
-				Directory.CreateDirectory(Path.GetDirectoryName(prefab));
-				File.WriteAllText(prefab, "{\"name\":\"campfire\",\"layer\":\"Entity\",\"components\":[{\"type\":\"BoxCollider\",\"fields\":{\"center\":[0,0.2,0],\"size\":[0.8,0.4,0.8]}},{\"type\":\"AudioSource\",\"fields\":{\"loop\":true,\"clip\":{\"asset\":\"sounds/campfire_loop\"}}},{\"type\":\"alrato.Campfire\",\"fields\":{\"m_fireSystem\":{\"ref\":\"Fire\"},\"m_smokeSystem\":{\"ref\":\"Smoke\"},\"m_light\":{\"ref\":\"Light\"},\"m_lightYPosition\":{\"keys\":[[0,0.5],[1,0.6]]},\"m_lightRange\":{\"keys\":[[0,6],[1,7]]},\"m_lightIntensity\":{\"keys\":[[0,1],[1,1.2]]},\"m_lightShadowStrength\":{\"keys\":[[0,1],[1,1]]},\"m_lightColor\":{},\"m_materialType\":\"Wood\"}}],\"children\":[{\"name\":\"Fire\",\"components\":[{\"type\":\"ParticleSystem\",\"fields\":{\"duration\":2,\"emissionRate\":20,\"startLifetime\":1,\"maxParticles\":40,\"playOnAwake\":false}},{\"type\":\"ParticleSystemRenderer\"}]},{\"name\":\"Smoke\",\"components\":[{\"type\":\"ParticleSystem\",\"fields\":{\"duration\":4,\"emissionRate\":5,\"startLifetime\":3,\"maxParticles\":20,\"playOnAwake\":false}},{\"type\":\"ParticleSystemRenderer\"}]},{\"name\":\"Aim\",\"layer\":\"Aim\",\"components\":[{\"type\":\"BoxCollider\",\"fields\":{\"center\":[0,0.2,0],\"size\":[0.8,0.4,0.8],\"isTrigger\":true}},{\"type\":\"alrato.AimTrigger\"}]},{\"name\":\"Light\",\"position\":[0,0.5,0],\"components\":[{\"type\":\"Light\",\"fields\":{\"type\":\"Point\",\"range\":6}}]}]}");
-			}
 			Player player;
 			Host.GameHost host = Start(out player);
 			PlayerData data = player.playerData;
