@@ -209,7 +209,7 @@ namespace Tests
 		[Fact]
 		public void DragAndDropAndContextMenuMoveItems()
 		{
-			Start(601001, 603002, 603002, 603002, 603001, 603001, 603001);
+			Start(601001, 603002, 603002, 603002, 603001, 603001, 603001, 605001);
 
 			// inventory -> equipment slot
 			List<string> s = Run("key Tab", "drag \"" + LUCH + "Inventory/Items/List/Items/Item_0\" \"" + LUCH + "Info/Primary\"");
@@ -237,6 +237,13 @@ namespace Tests
 			s = Run("click _Scene/UI Root/AmountSelector/Ok");
 			Assert.Contains(LUCH + "Inventory/Items/List/Items/Item_2/Quantity (label) \"2\"", s);
 			Assert.Contains(Object.FindObjectsOfType<Item>(), i => i.inventoryItem != null && i.inventoryItem.id == 603001 && i.inventoryItem.inventory == null);
+
+			// break: the jacket comes apart into its cloth
+			s = Run("rclick " + LUCH + "Inventory/Items/List/Items/Item_3");
+			Assert.Contains("_Scene/UI Root/ContextMenu/Button_0/Label (label) \"Break\"", s);
+			Run("click _Scene/UI Root/ContextMenu/Button_0");
+			Assert.Null(m_player.inventory.Find(605001));
+			Assert.Equal(3, m_player.inventory.Find(610002).quantity);
 
 			// between inventories: a stack asks how many
 			s = Run("click " + LUCH + "OnOff", "wait 0.5");
