@@ -202,5 +202,22 @@ namespace Tests
 			Assert.True(WaitFor(() => !body.enabled, 0.5f));
 			Assert.Equal(0.0f, body.material.color.a);
 		}
+
+		[Fact]
+		public void GauntBreaksAClosedDoorOnItsPath()
+		{
+			NewGame();
+			Gaunt gaunt = SpawnGaunt(new Vector3(0.3f, 0, 7), 180);
+			Assert.True(WaitFor(() => gaunt.activeState == FSMStateType.Follow, 1.0f));
+
+			// A closed wooden door across its way to the player: it hits the door till it breaks, then goes on through.
+			m_host.Execute("spawn 901001 -0.5 0 4");
+			Door door = Object.FindObjectOfType<Door>();
+			Assert.True(WaitFor(() => gaunt.activeState == FSMStateType.PathObstacle, 1.0f));
+			Assert.True(WaitFor(() => door.health < door.maxHealth, 3.0f));
+			Assert.True(WaitFor(() => door.isBroken, 15.0f));
+			Assert.False(door.isOpened);
+			Assert.True(WaitFor(() => gaunt.position.z < 3.0f, 5.0f));
+		}
 	}
 }

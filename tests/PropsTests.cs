@@ -78,7 +78,7 @@ namespace Tests
 			Give(player, 609002, 1);
 
 			Door door = SpawnDoor(901001, LockType.NoLock, KeyType.None, -1, "", 0);
-			Transform leaf = door.transform.Find("Leaf");
+			Transform leaf = door.transform;
 			Use(door, false);
 			Assert.Equal(DoorStatus.Opening, door.status);
 			m_host.Wait(1.1f);
