@@ -22,9 +22,11 @@ namespace Host
 		{
 			m_pOutput = output;
 
-			// A new start: no objects and no active profile left from a game run earlier in this process.
+			// A new start: no objects and no active profile left from a game run earlier in this process, and the same
+			// random sequence on every start, so that a run repeats for the same input.
 			EngineLoop.Reset();
 			alrato.PlayerProfile.Deactivate();
+			UnityEngine.Random.seed = 0;
 			Application.dataPath = AppContext.BaseDirectory.TrimEnd('/', '\\');
 			Application.persistentDataPath = dataPath;
 			Directory.CreateDirectory(dataPath);
