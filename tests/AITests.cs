@@ -24,7 +24,7 @@ namespace Tests
 			PlayerProfile.Deactivate();
 			m_host = new Host.GameHost(path, TextWriter.Null);
 			m_host.Execute("click _Scene/_MainMenu/NewGame");
-			m_host.Execute("place prefabs/level/ground 0 0 0");
+			m_host.Execute("place prefabs/world/ground 0 0 0");
 			m_host.Execute("wait 0.5");
 			UnityEngine.Random.seed = 7;
 			Video.effectsQuality = QualityType.Low;
@@ -77,7 +77,7 @@ namespace Tests
 			// One facing the player beyond a fence (the village graph has no nodes under it): it goes round the fence's
 			// end (x > 8) and reaches the player.
 			ObjectTools.DespawnBaseEntity(gaunt);
-			m_host.Execute("place prefabs/level/fence 3.5 0 8");
+			m_host.Execute("place prefabs/world/fence 3.5 0 8");
 			gaunt = SpawnGaunt(new Vector3(4, 0, 12), 180);
 			float maxX = 0.0f;
 			Assert.True(WaitFor(() => { maxX = Mathf.Max(maxX, gaunt.position.x); return gaunt.activeState == FSMStateType.MeleeAttack; }, 30.0f));
