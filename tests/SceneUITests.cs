@@ -65,6 +65,10 @@ namespace Tests
 			Assert.True(Shows(s, LUCH + "Info/Head/Item "));
 			Assert.False(Shows(s, "_Scene/HUD/HUDRoot/"));
 
+			// the panel's help button opens its hint
+			s = Run("click " + LUCH + "Inventory/Help");
+			Assert.Contains("_Scene/UI Root/Hint/Caption (label) \"\\\"Inventory\\\"\"", s);
+
 			s = Run("click " + LUCH + "Inventory/Items/List/Items/Item_1");
 			Assert.Contains(LUCH + "Inventory/ItemInfo/Name (label) \"Bandage\"", s);
 			Assert.Contains(LUCH + "Inventory/ItemInfo/Description (label) \"Stops bleeding.\"", s);
