@@ -136,7 +136,7 @@ namespace Tests
 			Assert.True(WaitFor(() => gaunt.activeState != FSMStateType.SeekNoise, 15.0f));
 			Assert.True(Vector3.Distance(gaunt.position, new Vector3(10, 0, 18)) < 1.5f);
 
-			// A radio playing (a lasting source the manager lets it search for): it heads for it.
+			// A radio playing (a lasting source the manager lets it search for): it goes up to it.
 			GameObject go = new GameObject("Radio");
 			go.SetActive(false);
 			go.layer = Consts.L_ENTITY;
@@ -150,7 +150,7 @@ namespace Tests
 			radio.radioData.Activate(true, null);
 			float before = Vector3.Distance(gaunt.position, radio.position);
 			Assert.True(WaitFor(() => gaunt.activeState == FSMStateType.SeekNoise, 1.0f));
-			Assert.True(WaitFor(() => Vector3.Distance(gaunt.position, radio.position) < before - 1.0f, 5.0f));
+			Assert.True(WaitFor(() => Vector3.Distance(gaunt.position, radio.position) < 2.0f, 15.0f), "dist " + Vector3.Distance(gaunt.position, radio.position) + " state " + gaunt.activeState);
 			radio.Despawn();
 		}
 

@@ -74,6 +74,12 @@ namespace Tests
 			Assert.Contains(b, a.created);
 			Assert.Contains(a, b.created);
 
+			// a link made twice stays until it is released twice
+			Tools.CreateLink(a, b);
+			a.ReleaseLink(b);
+			Assert.True(b.IsLinked(a));
+			Assert.Empty(b.destroyed);
+
 			Tools.ConnectSignal(a, 7, b, b.OnSignal);
 			a.EmitSignal(7, "hello");
 			a.EmitSignal(8, "nobody");

@@ -40,6 +40,7 @@ namespace alrato
 		protected Transform m_pTransform;
 
 		private List<ILinkable> m_pLinks = new List<ILinkable>();
+		private Dictionary<ILinkable, int> m_pLinkCounts = new Dictionary<ILinkable, int>();
 		private Dictionary<int, List<KeyValuePair<CoreObject, SignalDelegate>>> m_pSignals = new Dictionary<int, List<KeyValuePair<CoreObject, SignalDelegate>>>();
 		private bool m_pEnable = true;
 		private string m_pUid;
@@ -61,9 +62,16 @@ namespace alrato
 		}
 
 		// Links
+		// A link is counted: each CreateLink of a pair is undone by one DestroyLink.
 		public void CreateLink(ILinkable another)
 		{
-			if (another == null || (object)another == this || m_pLinks.Contains(another))
+			if (another == null || (object)another == this)
+				return;
+
+			int count;
+			m_pLinkCounts.TryGetValue(another, out count);
+			m_pLinkCounts[another] = count + 1;
+			if (count > 0)
 				return;
 
 			m_pLinks.Add(another);
@@ -72,8 +80,22 @@ namespace alrato
 
 		public void DestroyLink(ILinkable another)
 		{
+			int count;
+			if (another == null || !m_pLinkCounts.TryGetValue(another, out count))
+				return;
+
+			if (count > 1)
+				m_pLinkCounts[another] = count - 1;
+			else
+				DropLink(another);
+		}
+
+		private void DropLink(ILinkable another)
+		{
 			if (m_pLinks.Remove(another))
 			{
+				m_pLinkCounts.Remove(another);
+
 				CoreObject core = another as CoreObject;
 				if ((object)core != null)
 					DisconnectSignals(core);
@@ -91,9 +113,16 @@ namespace alrato
 		{
 			List<ILinkable> links = new List<ILinkable>(m_pLinks);
 			m_pLinks.Clear();
+			m_pLinkCounts.Clear();
 
 			foreach (ILinkable another in links)
-				another.DestroyLink(this);
+			{
+				CoreObject core = another as CoreObject;
+				if ((object)core != null)
+					core.DropLink(this);
+				else
+					another.DestroyLink(this);
+			}
 
 			if (links.Count > 0)
 				OnDestroyLinks(links);

@@ -1520,7 +1520,7 @@ namespace alrato
 
 						}
 						else if(m_pUseTargetLong != null) {
-							if(m_pUseTargetLong != m_pUseTarget) ReleaseLink(m_pUseTargetLong);
+							ReleaseLink(m_pUseTargetLong);
 							m_pUseTargetLong = null;
 							m_pUseTargetAlternativeUse = false;
 							m_pUseTargetTime = 0.0f;
@@ -1528,7 +1528,7 @@ namespace alrato
 					}
 					else {
 						if(m_pUseTargetLong != null) {
-							if(m_pUseTargetLong != m_pUseTarget) ReleaseLink(m_pUseTargetLong);
+							ReleaseLink(m_pUseTargetLong);
 							m_pUseTargetLong = null;
 						}
 						m_pUseTargetAlternativeUse = false;
