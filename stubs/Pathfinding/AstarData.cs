@@ -1,9 +1,9 @@
 // Stand-in for the A* Pathfinding Project's Pathfinding.AstarData: the graphs of an AstarPath object and their serialization.
 //
-// The bytes (SerializeGraphs writes them, DeserializeGraphs reads them; a plain format of the stand-in's own, not A*'s zip):
+// The bytes (DeserializeGraphs reads them; a plain format of the stand-in's own, not A*'s zip):
 //   "APG1", int32 version (1), int32 graph count, then per graph:
-//     string graph type (full name), string name, uint32 initialPenalty, int32 n + n bytes: the graph's SerializeExtraInfo;
-//   then per graph: int32 node count, per node (in the graph's GetNodes order): int32 n + n bytes: SerializeReferences.
+//     string graph type (full name), string name, uint32 initialPenalty, int32 n + n bytes: the graph's extra info (DeserializeExtraInfo);
+//   then per graph: int32 node count, per node (in the graph's GetNodes order): int32 n + n bytes: the node's references (DeserializeReferences).
 // Node identifiers (GraphSerializationContext.GetNodeIdentifier) are positions in the list of all nodes of all graphs in
 // GetNodes order, which reading rebuilds after every graph's DeserializeExtraInfo has made its nodes.
 using System;
@@ -29,70 +29,7 @@ namespace Pathfinding
 
 		private AstarPath Owner { get { return active != null ? active : AstarPath.active; } }
 
-		public byte[] GetData() { return data; }
-
-		public void SetData(byte[] bytes) { data = bytes; }
-
 		#region graphs
-
-		public Type[] graphTypes
-		{
-			get
-			{
-				List<Type> result = new List<Type>();
-				foreach (System.Reflection.Assembly a in AppDomain.CurrentDomain.GetAssemblies())
-				{
-					Type[] types;
-					try { types = a.GetTypes(); }
-					catch (System.Reflection.ReflectionTypeLoadException e) { types = e.Types; }
-					foreach (Type t in types)
-					{
-						if (t != null && !t.IsAbstract && typeof(NavGraph).IsAssignableFrom(t)) result.Add(t);
-					}
-				}
-				return result.ToArray();
-			}
-		}
-
-		public NavGraph AddGraph(Type type)
-		{
-			if (type == null || !typeof(NavGraph).IsAssignableFrom(type) || type.IsAbstract)
-			{
-				Debug.LogError("No NavGraph of type '" + type + "' could be found");
-				return null;
-			}
-			return AddGraph((NavGraph)Activator.CreateInstance(type, true));
-		}
-
-		public NavGraph AddGraph(string type)
-		{
-			return AddGraph(FindType(type));
-		}
-
-		public NavGraph AddGraph(NavGraph graph)
-		{
-			if (graph == null) return null;
-			graph.active = Owner;
-			graph.graphIndex = (uint)graphs.Length;
-			NavGraph[] next = new NavGraph[graphs.Length + 1];
-			Array.Copy(graphs, next, graphs.Length);
-			next[graphs.Length] = graph;
-			graphs = next;
-			graph.Awake();
-			return graph;
-		}
-
-		public bool RemoveGraph(NavGraph graph)
-		{
-			int i = Array.IndexOf(graphs, graph);
-			if (i < 0) return false;
-			graph.OnDestroy();
-			List<NavGraph> list = new List<NavGraph>(graphs);
-			list.RemoveAt(i);
-			graphs = list.ToArray();
-			for (int j = 0; j < graphs.Length; j++) graphs[j].graphIndex = (uint)j;
-			return true;
-		}
 
 		public void ClearGraphs()
 		{
@@ -101,37 +38,6 @@ namespace Pathfinding
 				if (g != null) g.OnDestroy();
 			}
 			graphs = new NavGraph[0];
-		}
-
-		public NavGraph FindGraphOfType(Type type)
-		{
-			foreach (NavGraph g in graphs)
-			{
-				if (g != null && type.IsInstanceOfType(g)) return g;
-			}
-			return null;
-		}
-
-		public IEnumerable<NavGraph> FindGraphsOfType(Type type)
-		{
-			foreach (NavGraph g in graphs)
-			{
-				if (g != null && type.IsInstanceOfType(g)) yield return g;
-			}
-		}
-
-		public int GetGraphIndex(NavGraph graph)
-		{
-			return Array.IndexOf(graphs, graph);
-		}
-
-		public static NavGraph GetGraph(GraphNode node)
-		{
-			AstarPath a = AstarPath.active;
-			if (node == null || a == null) return null;
-			NavGraph[] gs = a.astarData.graphs;
-			uint i = node.GraphIndex;
-			return i < gs.Length ? gs[i] : null;
 		}
 
 		private static Type FindType(string name)
@@ -161,65 +67,6 @@ namespace Pathfinding
 		#endregion
 
 		#region serialization
-
-		public byte[] SerializeGraphs()
-		{
-			List<List<GraphNode>> nodes = NodesByGraph();
-			Dictionary<GraphNode, int> ids = new Dictionary<GraphNode, int>();
-			foreach (List<GraphNode> list in nodes)
-			{
-				foreach (GraphNode n in list)
-				{
-					if (!ids.ContainsKey(n)) ids[n] = ids.Count;
-				}
-			}
-			using (MemoryStream ms = new MemoryStream())
-			using (BinaryWriter w = new BinaryWriter(ms, Encoding.UTF8))
-			{
-				w.Write(Encoding.ASCII.GetBytes(C_MAGIC));
-				w.Write(C_VERSION);
-				w.Write(graphs.Length);
-				for (int gi = 0; gi < graphs.Length; gi++)
-				{
-					NavGraph g = graphs[gi];
-					w.Write(g == null ? "" : g.GetType().FullName);
-					w.Write(g == null ? "" : g.name ?? "");
-					w.Write(g == null ? 0u : g.initialPenalty);
-					byte[] extra = new byte[0];
-					if (g != null)
-					{
-						using (MemoryStream gs = new MemoryStream())
-						using (BinaryWriter gw = new BinaryWriter(gs, Encoding.UTF8))
-						{
-							g.SerializeExtraInfo(new GraphSerializationContext(gw, gi, ids));
-							gw.Flush();
-							extra = gs.ToArray();
-						}
-					}
-					w.Write(extra.Length);
-					w.Write(extra);
-				}
-				for (int gi = 0; gi < graphs.Length; gi++)
-				{
-					w.Write(nodes[gi].Count);
-					foreach (GraphNode n in nodes[gi])
-					{
-						using (MemoryStream ns = new MemoryStream())
-						using (BinaryWriter nw = new BinaryWriter(ns, Encoding.UTF8))
-						{
-							n.SerializeReferences(new GraphSerializationContext(nw, gi, ids));
-							nw.Flush();
-							byte[] refs = ns.ToArray();
-							w.Write(refs.Length);
-							w.Write(refs);
-						}
-					}
-				}
-				w.Flush();
-				data = ms.ToArray();
-				return data;
-			}
-		}
 
 		public void DeserializeGraphs()
 		{
