@@ -19,16 +19,13 @@ namespace UnityEngine
 		public static float Tan(float f) { return (float)Math.Tan(f); }
 		public static float Asin(float f) { return (float)Math.Asin(f); }
 		public static float Acos(float f) { return (float)Math.Acos(f); }
-		public static float Atan(float f) { return (float)Math.Atan(f); }
 		public static float Atan2(float y, float x) { return (float)Math.Atan2(y, x); }
 		public static float Sqrt(float f) { return (float)Math.Sqrt(f); }
 		public static float Abs(float f) { return Math.Abs(f); }
 		public static int Abs(int value) { return Math.Abs(value); }
 		public static float Pow(float f, float p) { return (float)Math.Pow(f, p); }
-		public static float Exp(float power) { return (float)Math.Exp(power); }
 		public static float Log(float f) { return (float)Math.Log(f); }
 		public static float Log(float f, float p) { return (float)Math.Log(f, p); }
-		public static float Log10(float f) { return (float)Math.Log10(f); }
 
 		public static float Min(float a, float b) { return a < b ? a : b; }
 		public static int Min(int a, int b) { return a < b ? a : b; }
@@ -85,7 +82,6 @@ namespace UnityEngine
 
 		// Round half to even, as System.Math.Round does by default (and as Unity does).
 		public static float Round(float f) { return (float)Math.Round(f); }
-		public static float Ceil(float f) { return (float)Math.Ceiling(f); }
 		public static float Floor(float f) { return (float)Math.Floor(f); }
 		public static int RoundToInt(float f) { return (int)Math.Round(f); }
 		public static int CeilToInt(float f) { return (int)Math.Ceiling(f); }
@@ -150,21 +146,6 @@ namespace UnityEngine
 			return current + Sign(target - current) * maxDelta;
 		}
 
-		// Hermite ease between from and to.
-		public static float SmoothStep(float from, float to, float t)
-		{
-			t = Clamp01(t);
-			t = t * t * (3f - 2f * t);
-			return from + (to - from) * t;
-		}
-
-		// Equal within a few units of float precision relative to the larger magnitude.
-		public static bool Approximately(float a, float b)
-		{
-			float scale = Math.Max(Math.Abs(a), Math.Abs(b));
-			return Math.Abs(b - a) < Math.Max(1e-6f * scale, float.Epsilon * 8f);
-		}
-
 		#endregion
 
 		#region Repetition and angles
@@ -173,13 +154,6 @@ namespace UnityEngine
 		public static float Repeat(float t, float length)
 		{
 			return Clamp(t - Floor(t / length) * length, 0f, length);
-		}
-
-		// t bouncing between 0 and length.
-		public static float PingPong(float t, float length)
-		{
-			t = Repeat(t, length * 2f);
-			return length - Math.Abs(t - length);
 		}
 
 		// Shortest signed difference from current to target, in degrees (-180..180].
@@ -194,14 +168,6 @@ namespace UnityEngine
 		public static float LerpAngle(float a, float b, float t)
 		{
 			return a + DeltaAngle(a, b) * Clamp01(t);
-		}
-
-		public static float MoveTowardsAngle(float current, float target, float maxDelta)
-		{
-			float delta = DeltaAngle(current, target);
-			if (-maxDelta < delta && delta < maxDelta)
-				return target;
-			return MoveTowards(current, current + delta, maxDelta);
 		}
 
 		#endregion
@@ -235,112 +201,6 @@ namespace UnityEngine
 				currentVelocity = 0f;
 			}
 			return result;
-		}
-
-		public static float SmoothDampAngle(float current, float target, ref float currentVelocity, float smoothTime, float maxSpeed, float deltaTime)
-		{
-			target = current + DeltaAngle(current, target);
-			return SmoothDamp(current, target, ref currentVelocity, smoothTime, maxSpeed, deltaTime);
-		}
-
-		#endregion
-
-		#region Powers of two
-
-		public static bool IsPowerOfTwo(int value)
-		{
-			return value > 0 && (value & (value - 1)) == 0;
-		}
-
-		public static int NextPowerOfTwo(int value)
-		{
-			if (value <= 0)
-				return 0;
-			int p = 1;
-			while (p < value && p < (1 << 30))
-				p <<= 1;
-			return p;
-		}
-
-		public static int ClosestPowerOfTwo(int value)
-		{
-			if (value <= 0)
-				return 0;
-			int upper = NextPowerOfTwo(value);
-			int lower = upper > 1 ? upper >> 1 : 1;
-			return (value - lower) < (upper - value) ? lower : upper;
-		}
-
-		#endregion
-
-		#region Noise
-
-		private static readonly int[] s_pPermutation = BuildPermutation();
-
-		private static int[] BuildPermutation()
-		{
-			// A fixed shuffle of 0..255 (a small linear congruential generator), doubled to avoid wrapping.
-			int[] p = new int[256];
-			for (int i = 0; i < 256; i++)
-				p[i] = i;
-			uint state = 0x2545F491u;
-			for (int i = 255; i > 0; i--)
-			{
-				state = state * 1664525u + 1013904223u;
-				int j = (int)((state >> 8) % (uint)(i + 1));
-				int tmp = p[i];
-				p[i] = p[j];
-				p[j] = tmp;
-			}
-			int[] result = new int[512];
-			for (int i = 0; i < 512; i++)
-				result[i] = p[i & 255];
-			return result;
-		}
-
-		private static float NoiseFade(float t)
-		{
-			return t * t * t * (t * (t * 6f - 15f) + 10f);
-		}
-
-		// Dot product of one of eight unit-ish gradient directions with (x, y).
-		private static float NoiseGradient(int hash, float x, float y)
-		{
-			switch (hash & 7)
-			{
-				case 0: return x + y;
-				case 1: return -x + y;
-				case 2: return x - y;
-				case 3: return -x - y;
-				case 4: return x;
-				case 5: return -x;
-				case 6: return y;
-				default: return -y;
-			}
-		}
-
-		// Smooth 2D gradient noise, roughly in 0..1, equal to 0.5 on integer lattice points.
-		public static float PerlinNoise(float x, float y)
-		{
-			double fx = Math.Floor(x);
-			double fy = Math.Floor(y);
-			int xi = (int)((long)fx & 255);
-			int yi = (int)((long)fy & 255);
-			float xf = (float)(x - fx);
-			float yf = (float)(y - fy);
-
-			int[] p = s_pPermutation;
-			int aa = p[p[xi] + yi];
-			int ab = p[p[xi] + yi + 1];
-			int ba = p[p[xi + 1] + yi];
-			int bb = p[p[xi + 1] + yi + 1];
-
-			float u = NoiseFade(xf);
-			float v = NoiseFade(yf);
-			float x1 = LerpUnclamped(NoiseGradient(aa, xf, yf), NoiseGradient(ba, xf - 1f, yf), u);
-			float x2 = LerpUnclamped(NoiseGradient(ab, xf, yf - 1f), NoiseGradient(bb, xf - 1f, yf - 1f), u);
-			float n = LerpUnclamped(x1, x2, v);
-			return Clamp01(0.5f + n * 0.5f);
 		}
 
 		#endregion
