@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Animator, AnimatorStateInfo, AnimatorTransitionInfo, AnimatorCullingMode, AnimatorUpdateMode and
+// Stand-in for UnityEngine.Animator, AnimatorStateInfo, AnimatorUpdateMode and
 // RuntimeAnimatorController. Nothing is posed; the state machine runs for real from a plain description: each layer has a
 // current state whose time advances once a frame after Update (Time.deltaTime x Animator.speed x the state's speed); a
 // state that does not loop goes to its "next" state at its end; transitions fire on parameter values; animation events are
@@ -107,18 +107,9 @@ namespace UnityEngine
 
 	#endregion
 
-	public enum AnimatorCullingMode
-	{
-		AlwaysAnimate = 0,
-		BasedOnRenderers = 1,
-		CullUpdateTransforms = 1,
-		CullCompletely = 2
-	}
-
 	public enum AnimatorUpdateMode
 	{
 		Normal = 0,
-		AnimatePhysics = 1,
 		UnscaledTime = 2
 	}
 
@@ -133,23 +124,10 @@ namespace UnityEngine
 		internal float m_Speed;
 		internal string m_Name;
 
-		public int nameHash { get { return m_FullPath; } }
-		public int fullPathHash { get { return m_FullPath; } }
-		public int shortNameHash { get { return m_ShortName; } }
-		public int tagHash { get { return m_Tag; } }
 		public float length { get { return m_Length; } }
 		public float normalizedTime { get { return m_NormalizedTime; } }
 		public bool loop { get { return m_Loop; } }
 		public float speed { get { return m_Speed; } }
-		public float speedMultiplier { get { return 1f; } }
-
-		// The state's short name or its "Layer.State" path.
-		public bool IsName(string name)
-		{
-			if (m_Name == null) return false;
-			int h = Animator.StringToHash(name);
-			return h == m_FullPath || h == m_ShortName;
-		}
 
 		public bool IsTag(string tag)
 		{
@@ -157,19 +135,6 @@ namespace UnityEngine
 		}
 
 		public override string ToString() { return m_Name ?? "(none)"; }
-	}
-
-	public struct AnimatorTransitionInfo
-	{
-		internal int m_Name;
-		internal int m_UserName;
-		internal float m_NormalizedTime;
-
-		public int nameHash { get { return m_Name; } }
-		public int userNameHash { get { return m_UserName; } }
-		public float normalizedTime { get { return m_NormalizedTime; } }
-		public bool IsName(string name) { return Animator.StringToHash(name) == m_Name; }
-		public bool IsUserName(string name) { return Animator.StringToHash(name) == m_UserName; }
 	}
 
 	// An animator controller asset: the plain description of layers and parameters (see Animator above).
@@ -281,27 +246,9 @@ namespace UnityEngine
 
 		public RuntimeAnimatorController runtimeAnimatorController { get; set; }
 		public float speed { get; set; } = 1f;
-		public bool applyRootMotion { get; set; }
-		public AnimatorCullingMode cullingMode { get; set; }
 		public AnimatorUpdateMode updateMode { get; set; }
-		public bool animatePhysics { get { return updateMode == AnimatorUpdateMode.AnimatePhysics; } set { updateMode = value ? AnimatorUpdateMode.AnimatePhysics : AnimatorUpdateMode.Normal; } }
 		public bool fireEvents { get; set; } = true;
-		public bool logWarnings { get; set; } = true;
-		public bool stabilizeFeet { get; set; }
-		public float feetPivotActive { get; set; }
-		public bool isHuman { get { return false; } }
-		public bool hasRootMotion { get { return false; } }
-		public bool isOptimizable { get { return false; } }
-		public float humanScale { get { return 1f; } }
-		public Vector3 deltaPosition { get { return Vector3.zero; } }
 		public Quaternion deltaRotation { get { return Quaternion.identity; } }
-		public Vector3 rootPosition { get { return transform.position; } set { } }
-		public Quaternion rootRotation { get { return transform.rotation; } set { } }
-		public Vector3 pivotPosition { get { return transform.position; } }
-		public float pivotWeight { get { return 0.5f; } }
-		public bool isInitialized { get { return m_layers != null; } }
-
-		public int layerCount { get { return Layers().Count; } }
 
 		#endregion
 
@@ -497,21 +444,9 @@ namespace UnityEngine
 
 		public void SetInteger(string name, int value) { GetParam(StringToHash(name), name, ParamType.Int, true).value = value; }
 		public void SetInteger(int id, int value) { GetParam(id, null, ParamType.Int, true).value = value; }
-		public int GetInteger(string name) { return GetInteger(StringToHash(name)); }
-		public int GetInteger(int id) { Param p = GetParam(id, null, ParamType.Int, false); return p == null ? 0 : (int)Math.Round(p.value); }
 
 		public void SetBool(string name, bool value) { GetParam(StringToHash(name), name, ParamType.Bool, true).value = value ? 1f : 0f; }
 		public void SetBool(int id, bool value) { GetParam(id, null, ParamType.Bool, true).value = value ? 1f : 0f; }
-		public bool GetBool(string name) { return GetBool(StringToHash(name)); }
-		public bool GetBool(int id) { Param p = GetParam(id, null, ParamType.Bool, false); return p != null && p.value != 0f; }
-
-		public void SetTrigger(string name) { GetParam(StringToHash(name), name, ParamType.Trigger, true).value = 1f; }
-		public void SetTrigger(int id) { GetParam(id, null, ParamType.Trigger, true).value = 1f; }
-		public void ResetTrigger(string name) { ResetTrigger(StringToHash(name)); }
-		public void ResetTrigger(int id) { Param p = GetParam(id, null, ParamType.Trigger, false); if (p != null) p.value = 0f; }
-
-		public bool IsParameterControlledByCurve(string name) { return false; }
-		public bool IsParameterControlledByCurve(int id) { return false; }
 
 		#endregion
 
@@ -524,18 +459,6 @@ namespace UnityEngine
 			if (m_warnedLayers == null) m_warnedLayers = new HashSet<int>();
 			if (m_warnedLayers.Add(index)) Debug.LogWarning("Animator." + caller + ": invalid layer index " + index + " on " + name + " (" + ls.Count + " layers described)", this);
 			return null;
-		}
-
-		public string GetLayerName(int layerIndex)
-		{
-			LayerRt l = Layer(layerIndex, "GetLayerName");
-			return l == null ? "" : l.name;
-		}
-
-		public float GetLayerWeight(int layerIndex)
-		{
-			LayerRt l = Layer(layerIndex, "GetLayerWeight");
-			return l == null ? 0f : l.weight;
 		}
 
 		public void SetLayerWeight(int layerIndex, float weight)
@@ -563,22 +486,6 @@ namespace UnityEngine
 		{
 			LayerRt l = Layer(layerIndex, "GetCurrentAnimatorStateInfo");
 			return l == null ? default(AnimatorStateInfo) : Info(l.current, l.time);
-		}
-
-		public AnimatorStateInfo GetNextAnimatorStateInfo(int layerIndex)
-		{
-			LayerRt l = Layer(layerIndex, "GetNextAnimatorStateInfo");
-			return l == null || l.next == null ? default(AnimatorStateInfo) : Info(l.next, l.nextTime);
-		}
-
-		public AnimatorTransitionInfo GetAnimatorTransitionInfo(int layerIndex)
-		{
-			LayerRt l = Layer(layerIndex, "GetAnimatorTransitionInfo");
-			AnimatorTransitionInfo info = default(AnimatorTransitionInfo);
-			if (l == null || l.next == null) return info;
-			info.m_Name = l.fadeHash;
-			info.m_NormalizedTime = l.fadeDuration > 0f ? l.fadeElapsed / l.fadeDuration : 1f;
-			return info;
 		}
 
 		public bool IsInTransition(int layerIndex)
@@ -637,13 +544,6 @@ namespace UnityEngine
 			l.next = null;
 		}
 
-		public void CrossFade(string stateName, float transitionDuration) { CrossFade(StringToHash(stateName), transitionDuration, -1, float.NegativeInfinity, stateName); }
-		public void CrossFade(string stateName, float transitionDuration, int layer) { CrossFade(StringToHash(stateName), transitionDuration, layer, float.NegativeInfinity, stateName); }
-		public void CrossFade(string stateName, float transitionDuration, int layer, float normalizedTime) { CrossFade(StringToHash(stateName), transitionDuration, layer, normalizedTime, stateName); }
-		public void CrossFade(int stateNameHash, float transitionDuration) { CrossFade(stateNameHash, transitionDuration, -1, float.NegativeInfinity, null); }
-		public void CrossFade(int stateNameHash, float transitionDuration, int layer) { CrossFade(stateNameHash, transitionDuration, layer, float.NegativeInfinity, null); }
-		public void CrossFade(int stateNameHash, float transitionDuration, int layer, float normalizedTime) { CrossFade(stateNameHash, transitionDuration, layer, normalizedTime, null); }
-
 		// transitionDuration is normalized to the current state's length, as in Unity.
 		private void CrossFade(int hash, float duration, int layer, float normalizedTime, string stateName)
 		{
@@ -655,33 +555,11 @@ namespace UnityEngine
 			Enter(l, s, start, seconds);
 		}
 
-		public void Rebind()
-		{
-			if (m_layers == null) Build();
-			else ResetStates();
-		}
-
 		// Advances this animator by deltaTime seconds at once (Unity's manual update).
 		public void Update(float deltaTime)
 		{
 			Advance(deltaTime);
 		}
-
-		public void StopPlayback() { }
-		public void StartPlayback() { }
-		public void StartRecording(int frameCount) { }
-		public void StopRecording() { }
-		public float playbackTime { get; set; }
-
-		public Transform GetBoneTransform(int humanBoneId) { return null; }
-		public void MatchTarget(Vector3 matchPosition, Quaternion matchRotation, int targetBodyPart, object weightMask, float startNormalizedTime) { }
-		public void InterruptMatchTarget() { }
-		public void SetLookAtPosition(Vector3 lookAtPosition) { }
-		public void SetLookAtWeight(float weight) { }
-		public void SetIKPosition(int goal, Vector3 goalPosition) { }
-		public void SetIKPositionWeight(int goal, float value) { }
-		public void SetIKRotation(int goal, Quaternion goalRotation) { }
-		public void SetIKRotationWeight(int goal, float value) { }
 
 		#endregion
 
