@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Camera, CameraClearFlags, RenderingPath, DepthTextureMode and RenderTexture: nothing is rendered;
+// Stand-in for UnityEngine.Camera, CameraClearFlags and RenderTexture: nothing is rendered;
 // a camera projects with a plain perspective (or orthographic) view from its transform, looking along its forward axis,
 // over the screen size (UnityEngine.Screen) or its target texture.
 using System;
@@ -10,39 +10,15 @@ namespace UnityEngine
 	{
 		Skybox = 1,
 		Color = 2,
-		SolidColor = 2,
-		Depth = 3,
 		Nothing = 4
-	}
-
-	public enum RenderingPath
-	{
-		UsePlayerSettings = -1,
-		VertexLit = 0,
-		Forward = 1,
-		DeferredLighting = 2
-	}
-
-	[Flags]
-	public enum DepthTextureMode
-	{
-		None = 0,
-		Depth = 1,
-		DepthNormals = 2
 	}
 
 	public enum RenderTextureFormat
 	{
 		ARGB32 = 0,
-		Depth = 1,
-		ARGBHalf = 2,
 		RGB565 = 4,
 		ARGB4444 = 5,
-		ARGB1555 = 6,
-		Default = 7,
-		DefaultHDR = 9,
-		RFloat = 14,
-		RHalf = 15
+		Default = 7
 	}
 
 	public class RenderTexture : Texture
@@ -51,8 +27,6 @@ namespace UnityEngine
 
 		public int depth { get; set; }
 		public RenderTextureFormat format { get; set; }
-		public bool isPowerOfTwo { get; set; }
-		public bool useMipMap { get; set; }
 		public int antiAliasing { get; set; } = 1;
 		public bool isCreated { get; private set; }
 
@@ -74,13 +48,6 @@ namespace UnityEngine
 
 		public bool Create() { isCreated = true; return true; }
 		public void Release() { isCreated = false; }
-		public bool IsCreated() { return isCreated; }
-		public void DiscardContents() { }
-
-		public static RenderTexture GetTemporary(int width, int height) { return new RenderTexture(width, height, 0); }
-		public static RenderTexture GetTemporary(int width, int height, int depthBuffer) { return new RenderTexture(width, height, depthBuffer); }
-		public static RenderTexture GetTemporary(int width, int height, int depthBuffer, RenderTextureFormat format) { return new RenderTexture(width, height, depthBuffer, format); }
-		public static void ReleaseTemporary(RenderTexture temp) { }
 	}
 
 	public class Camera : Behaviour
@@ -101,21 +68,12 @@ namespace UnityEngine
 		public float farClipPlane { get; set; } = 1000f;
 		public float depth { get; set; }
 		public int cullingMask { get; set; } = -1;
-		public int eventMask { get; set; } = -1;
 		public CameraClearFlags clearFlags { get; set; } = CameraClearFlags.Skybox;
 		public Color backgroundColor { get; set; } = new Color(0.19f, 0.3f, 0.47f, 0f);
 		public bool orthographic { get; set; }
 		public float orthographicSize { get; set; } = 5f;
-		public bool isOrthoGraphic { get { return orthographic; } set { orthographic = value; } }
 		public Rect rect { get; set; } = new Rect(0f, 0f, 1f, 1f);
 		public RenderTexture targetTexture { get; set; }
-		public RenderingPath renderingPath { get; set; } = RenderingPath.UsePlayerSettings;
-		public RenderingPath actualRenderingPath { get { return renderingPath == RenderingPath.UsePlayerSettings ? RenderingPath.Forward : renderingPath; } }
-		public bool hdr { get; set; }
-		public bool useOcclusionCulling { get; set; } = true;
-		public DepthTextureMode depthTextureMode { get; set; }
-		public float[] layerCullDistances { get; set; } = new float[32];
-		public bool layerCullSpherical { get; set; }
 		public Vector3 velocity { get { return Vector3.zero; } }
 
 		public float aspect
@@ -128,8 +86,6 @@ namespace UnityEngine
 			}
 			set { m_aspect = value; }
 		}
-
-		public void ResetAspect() { m_aspect = -1f; }
 
 		public Rect pixelRect
 		{
@@ -151,30 +107,6 @@ namespace UnityEngine
 		public float pixelWidth { get { return pixelRect.width; } }
 		public float pixelHeight { get { return pixelRect.height; } }
 
-		public Matrix4x4 worldToCameraMatrix
-		{
-			get { return Matrix4x4.Scale(new Vector3(1f, 1f, -1f)) * Matrix4x4.TRS(transform.position, transform.rotation, Vector3.one).inverse; }
-		}
-
-		public Matrix4x4 cameraToWorldMatrix { get { return worldToCameraMatrix.inverse; } }
-
-		public Matrix4x4 projectionMatrix
-		{
-			get
-			{
-				if (orthographic)
-				{
-					float hw = orthographicSize * aspect;
-					return Matrix4x4.Ortho(-hw, hw, -orthographicSize, orthographicSize, nearClipPlane, farClipPlane);
-				}
-				return Matrix4x4.Perspective(fieldOfView, aspect, nearClipPlane, farClipPlane);
-			}
-			set { }
-		}
-
-		public void ResetProjectionMatrix() { }
-		public void ResetWorldToCameraMatrix() { }
-
 		#endregion
 
 		#region cameras
@@ -193,21 +125,6 @@ namespace UnityEngine
 		}
 
 		public static Camera current { get { return null; } }
-
-		public static Camera[] allCameras
-		{
-			get
-			{
-				List<Camera> result = new List<Camera>();
-				foreach (Camera c in Live())
-				{
-					if (c.m_enabled) result.Add(c);
-				}
-				return result.ToArray();
-			}
-		}
-
-		public static int allCamerasCount { get { return allCameras.Length; } }
 
 		private static IEnumerable<Camera> Live()
 		{
@@ -282,11 +199,6 @@ namespace UnityEngine
 			return ViewportToScreenPoint(WorldToViewportPoint(position));
 		}
 
-		public Vector3 ScreenToWorldPoint(Vector3 position)
-		{
-			return ViewportToWorldPoint(ScreenToViewportPoint(position));
-		}
-
 		public Vector3 ViewportToScreenPoint(Vector3 position)
 		{
 			Rect r = pixelRect;
@@ -317,11 +229,6 @@ namespace UnityEngine
 
 		#region rendering (nothing is drawn)
 
-		public void Render() { }
-		public void RenderWithShader(Shader shader, string replacementTag) { }
-		public void SetReplacementShader(Shader shader, string replacementTag) { }
-		public void ResetReplacementShader() { }
-		public bool RenderToCubemap(Texture cubemap) { return false; }
 		public void CopyFrom(Camera other)
 		{
 			if (other == null) return;
