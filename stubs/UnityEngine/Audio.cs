@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.AudioSource, AudioListener, AudioRolloffMode and AudioVelocityUpdateMode: nothing is heard.
+// Stand-in for UnityEngine.AudioSource, AudioListener and AudioRolloffMode: nothing is heard.
 // A source plays its clip for the clip's length divided by the pitch, in the real time the host passes to each frame (so
 // it goes on while the game's time scale is 0), then stops unless it loops; PlayOneShot clips count as playing too.
 // playOnAwake plays when the source becomes enabled on an active object; disabling it stops it. AudioListener.pause
@@ -10,16 +10,7 @@ namespace UnityEngine
 {
 	public enum AudioRolloffMode
 	{
-		Logarithmic = 0,
-		Linear = 1,
-		Custom = 2
-	}
-
-	public enum AudioVelocityUpdateMode
-	{
-		Auto = 0,
-		Fixed = 1,
-		Dynamic = 2
+		Linear = 1
 	}
 
 	public class AudioSource : Behaviour
@@ -60,30 +51,15 @@ namespace UnityEngine
 
 		public float volume { get; set; } = 1f;
 
-		public float pitch
-		{
-			get { return m_pitch; }
-			set { m_pitch = value; }
-		}
-
 		public bool loop { get; set; }
 		public bool mute { get; set; }
 		public bool playOnAwake { get; set; } = true;
 		public int priority { get; set; } = 128;
-		public float panLevel { get; set; } = 1f;
-		public float pan { get; set; }
-		public float spatialBlend { get; set; } = 1f;
 		public float spread { get; set; }
-		public float dopplerLevel { get; set; } = 1f;
 		public float minDistance { get; set; } = 1f;
 		public float maxDistance { get; set; } = 500f;
 		public AudioRolloffMode rolloffMode { get; set; }
-		public bool bypassEffects { get; set; }
-		public bool bypassListenerEffects { get; set; }
-		public bool bypassReverbZones { get; set; }
-		public bool ignoreListenerVolume { get; set; }
 		public bool ignoreListenerPause { get; set; }
-		public AudioVelocityUpdateMode velocityUpdateMode { get; set; }
 
 		// Playing: the clip (or a one-shot) is sounding or waiting for its delay; paused sources are not playing.
 		public bool isPlaying
@@ -96,12 +72,6 @@ namespace UnityEngine
 		{
 			get { return m_time; }
 			set { m_time = Mathf.Max(0f, value); }
-		}
-
-		public int timeSamples
-		{
-			get { return m_clip == null ? 0 : (int)(m_time * m_clip.frequency); }
-			set { m_time = m_clip == null || m_clip.frequency <= 0 ? 0f : (float)value / m_clip.frequency; }
 		}
 
 		#endregion
@@ -132,11 +102,6 @@ namespace UnityEngine
 			m_delay = Mathf.Max(0f, delay);
 		}
 
-		public void PlayScheduled(double time)
-		{
-			PlayDelayed(0f);
-		}
-
 		public void PlayOneShot(AudioClip clip)
 		{
 			PlayOneShot(clip, 1f);
@@ -162,29 +127,6 @@ namespace UnityEngine
 			if (m_playing || m_oneShots.Count > 0) m_paused = true;
 		}
 
-		public void UnPause()
-		{
-			m_paused = false;
-		}
-
-		// Creates an object at the position that plays the clip and is destroyed when it ends.
-		public static void PlayClipAtPoint(AudioClip clip, Vector3 position)
-		{
-			PlayClipAtPoint(clip, position, 1f);
-		}
-
-		public static void PlayClipAtPoint(AudioClip clip, Vector3 position, float volume)
-		{
-			if (clip == null) return;
-			GameObject go = new GameObject("One shot audio");
-			go.transform.position = position;
-			AudioSource s = go.AddComponent<AudioSource>();
-			s.clip = clip;
-			s.volume = volume;
-			s.Play();
-			Object.Destroy(go, clip.length * (Time.timeScale < 0.01f ? 0.01f : Time.timeScale));
-		}
-
 		private bool CanPlay()
 		{
 			if (m_destroyed || (object)m_gameObject == null) return false;
@@ -204,10 +146,6 @@ namespace UnityEngine
 		}
 
 		#endregion
-
-		public void GetOutputData(float[] samples, int channel) { if (samples != null) Array.Clear(samples, 0, samples.Length); }
-
-		public void GetSpectrumData(float[] samples, int channel, FFTWindow window) { if (samples != null) Array.Clear(samples, 0, samples.Length); }
 
 		// Once a frame: playing sources move on by the frame's real time times their pitch.
 		private static void Advance()
@@ -252,26 +190,10 @@ namespace UnityEngine
 		}
 	}
 
-	public enum FFTWindow
-	{
-		Rectangular = 0,
-		Triangle = 1,
-		Hamming = 2,
-		Hanning = 3,
-		Blackman = 4,
-		BlackmanHarris = 5
-	}
-
 	public class AudioListener : Behaviour
 	{
 		public static float volume { get; set; } = 1f;
 
 		public static bool pause { get; set; }
-
-		public AudioVelocityUpdateMode velocityUpdateMode { get; set; }
-
-		public static void GetOutputData(float[] samples, int channel) { if (samples != null) Array.Clear(samples, 0, samples.Length); }
-
-		public static void GetSpectrumData(float[] samples, int channel, FFTWindow window) { if (samples != null) Array.Clear(samples, 0, samples.Length); }
 	}
 }
