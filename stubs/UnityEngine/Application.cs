@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Application, AsyncOperation and RuntimePlatform. Levels are not written as scenes: loading one
+// Stand-in for UnityEngine.Application and AsyncOperation. Levels are not written as scenes: loading one
 // destroys at once every root object not kept with DontDestroyOnLoad and sends OnLevelWasLoaded on the next frame.
 // The host sets dataPath (the build output, holding Resources/ and ProjectSettings/) and persistentDataPath.
 using System;
@@ -7,30 +7,10 @@ using System.IO;
 
 namespace UnityEngine
 {
-	public enum RuntimePlatform
-	{
-		OSXEditor = 0,
-		OSXPlayer = 1,
-		WindowsPlayer = 2,
-		OSXWebPlayer = 3,
-		OSXDashboardPlayer = 4,
-		WindowsWebPlayer = 5,
-		WindowsEditor = 7,
-		IPhonePlayer = 8,
-		PS3 = 9,
-		XBOX360 = 10,
-		Android = 11,
-		LinuxPlayer = 13,
-		LinuxEditor = 16,
-		WebGLPlayer = 17
-	}
-
 	public class AsyncOperation : YieldInstruction
 	{
-		public bool isDone { get { return true; } }
 		public float progress { get { return 1f; } }
 		public int priority { get; set; }
-		public bool allowSceneActivation { get; set; } = true;
 	}
 
 	public static class Application
@@ -55,19 +35,9 @@ namespace UnityEngine
 			set { s_persistentDataPath = value == null ? null : value.TrimEnd('/', '\\'); }
 		}
 
-		public static string temporaryCachePath { get { return Path.GetTempPath().TrimEnd('/', '\\'); } }
-
-		public static string streamingAssetsPath { get { return dataPath + "/StreamingAssets"; } }
-
 		#region levels
 
 		public static string loadedLevelName { get { return s_loadedLevelName; } }
-
-		public static int loadedLevel { get { return s_loadedLevel; } }
-
-		public static int levelCount { get { Levels(); return s_levels.Count; } }
-
-		public static bool isLoadingLevel { get { return false; } }
 
 		private static List<string> Levels()
 		{
@@ -104,10 +74,6 @@ namespace UnityEngine
 			Load(levels[index], index);
 		}
 
-		public static AsyncOperation LoadLevelAsync(string name) { LoadLevel(name); return new AsyncOperation(); }
-
-		public static AsyncOperation LoadLevelAsync(int index) { LoadLevel(index); return new AsyncOperation(); }
-
 		private static void Load(string name, int index)
 		{
 			EngineLoop.DestroyScene();
@@ -131,35 +97,11 @@ namespace UnityEngine
 			EngineLoop.SendToAll("OnApplicationQuit", null, false);
 		}
 
-		public static void CancelQuit() { s_quitting = false; }
-
 		#endregion
 
 		public static bool isPlaying { get { return true; } }
 
-		public static bool isEditor { get { return false; } }
-
-		public static bool isWebPlayer { get { return false; } }
-
-		public static bool isMobilePlatform { get { return false; } }
-
-		public static RuntimePlatform platform { get { return RuntimePlatform.LinuxPlayer; } }
-
-		public static int targetFrameRate { get; set; } = -1;
-
-		public static bool runInBackground { get; set; }
-
 		public static string version { get; set; } = "1.0";
-
-		public static string unityVersion { get { return "4.6.0f1"; } }
-
-		public static string productName { get; set; } = "CyroZo";
-
-		public static string companyName { get; set; } = "alrato";
-
-		public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.English;
-
-		public static void OpenURL(string url) { }
 
 		internal static void Reset()
 		{
@@ -168,15 +110,5 @@ namespace UnityEngine
 			s_loadedLevel = 0;
 			s_quitting = false;
 		}
-	}
-
-	public enum SystemLanguage
-	{
-		Afrikaans = 0, Arabic = 1, Basque = 2, Belarusian = 3, Bulgarian = 4, Catalan = 5, Chinese = 6, Czech = 7, Danish = 8,
-		Dutch = 9, English = 10, Estonian = 11, Faroese = 12, Finnish = 13, French = 14, German = 15, Greek = 16, Hebrew = 17,
-		Hungarian = 18, Icelandic = 19, Indonesian = 20, Italian = 21, Japanese = 22, Korean = 23, Latvian = 24, Lithuanian = 25,
-		Norwegian = 26, Polish = 27, Portuguese = 28, Romanian = 29, Russian = 30, SerboCroatian = 31, Slovak = 32, Slovenian = 33,
-		Spanish = 34, Swedish = 35, Thai = 36, Turkish = 37, Ukrainian = 38, Vietnamese = 39, ChineseSimplified = 40,
-		ChineseTraditional = 41, Unknown = 42
 	}
 }
