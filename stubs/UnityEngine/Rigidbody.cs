@@ -1,8 +1,8 @@
-// Stand-in for UnityEngine.Rigidbody, ForceMode, RigidbodyConstraints, RigidbodyInterpolation and CollisionDetectionMode.
+// Stand-in for UnityEngine.Rigidbody, ForceMode, RigidbodyConstraints and RigidbodyInterpolation.
 // Forces change the velocity at once (continuous modes over one fixed step). Each fixed step a non-kinematic, awake body
 // falls with gravity, loses speed to drag, and moves; its colliders (as one box) stop at the non-trigger colliders of
 // other bodies and objects, friction slows it on the ground, and it falls asleep after resting a few steps. A kinematic
-// body moves only by MovePosition/MoveRotation (applied at the next fixed step) or by its transform.
+// body moves only by its transform.
 using System;
 using System.Collections.Generic;
 
@@ -25,24 +25,12 @@ namespace UnityEngine
 		FreezePositionZ = 8,
 		FreezeRotationX = 16,
 		FreezeRotationY = 32,
-		FreezeRotationZ = 64,
-		FreezePosition = 14,
-		FreezeRotation = 112,
-		FreezeAll = 126
+		FreezeRotationZ = 64
 	}
 
 	public enum RigidbodyInterpolation
 	{
-		None = 0,
-		Interpolate = 1,
-		Extrapolate = 2
-	}
-
-	public enum CollisionDetectionMode
-	{
-		Discrete = 0,
-		Continuous = 1,
-		ContinuousDynamic = 2
+		None = 0
 	}
 
 	public class Rigidbody : Component
@@ -88,23 +76,14 @@ namespace UnityEngine
 		public float angularDrag { get; set; } = 0.05f;
 		public bool useGravity { get; set; } = true;
 		public bool isKinematic { get; set; }
-		public bool freezeRotation
-		{
-			get { return (constraints & RigidbodyConstraints.FreezeRotation) == RigidbodyConstraints.FreezeRotation; }
-			set { constraints = value ? constraints | RigidbodyConstraints.FreezeRotation : constraints & ~RigidbodyConstraints.FreezeRotation; }
-		}
 		public RigidbodyConstraints constraints { get; set; }
 		public RigidbodyInterpolation interpolation { get; set; }
-		public CollisionDetectionMode collisionDetectionMode { get; set; }
 		public bool detectCollisions { get; set; } = true;
 		public Vector3 centerOfMass { get; set; }
-		public Vector3 inertiaTensor { get; set; } = Vector3.one;
-		public Quaternion inertiaTensorRotation { get; set; } = Quaternion.identity;
 		public int solverIterationCount { get; set; } = 6;
 		public float sleepVelocity { get; set; } = 0.14f;
 		public float sleepAngularVelocity { get; set; } = 0.14f;
 		public float maxAngularVelocity { get; set; } = 7f;
-		public bool useConeFriction { get; set; }
 
 		public Vector3 worldCenterOfMass { get { return transform.TransformPoint(centerOfMass); } }
 
@@ -124,20 +103,6 @@ namespace UnityEngine
 
 		#region moving
 
-		public void MovePosition(Vector3 position)
-		{
-			m_hasMovePosition = true;
-			m_movePosition = position;
-			WakeUp();
-		}
-
-		public void MoveRotation(Quaternion rot)
-		{
-			m_hasMoveRotation = true;
-			m_moveRotation = rot;
-			WakeUp();
-		}
-
 		public void Sleep()
 		{
 			m_sleeping = true;
@@ -152,18 +117,6 @@ namespace UnityEngine
 		}
 
 		public bool IsSleeping() { return m_sleeping; }
-
-		public Vector3 GetPointVelocity(Vector3 worldPoint)
-		{
-			return m_velocity + Vector3.Cross(m_angularVelocity, worldPoint - worldCenterOfMass);
-		}
-
-		public Vector3 GetRelativePointVelocity(Vector3 relativePoint)
-		{
-			return GetPointVelocity(transform.TransformPoint(relativePoint));
-		}
-
-		public void SetDensity(float density) { }
 
 		#endregion
 
@@ -194,14 +147,6 @@ namespace UnityEngine
 
 		public void AddForce(float x, float y, float z, ForceMode mode) { AddForce(new Vector3(x, y, z), mode); }
 
-		public void AddRelativeForce(Vector3 force) { AddForce(transform.TransformDirection(force), ForceMode.Force); }
-
-		public void AddRelativeForce(Vector3 force, ForceMode mode) { AddForce(transform.TransformDirection(force), mode); }
-
-		public void AddRelativeForce(float x, float y, float z) { AddRelativeForce(new Vector3(x, y, z)); }
-
-		public void AddRelativeForce(float x, float y, float z, ForceMode mode) { AddRelativeForce(new Vector3(x, y, z), mode); }
-
 		// Torque with the inertia of a unit-size body of this mass.
 		public void AddTorque(Vector3 torque) { AddTorque(torque, ForceMode.Force); }
 
@@ -215,14 +160,6 @@ namespace UnityEngine
 		public void AddTorque(float x, float y, float z) { AddTorque(new Vector3(x, y, z)); }
 
 		public void AddTorque(float x, float y, float z, ForceMode mode) { AddTorque(new Vector3(x, y, z), mode); }
-
-		public void AddRelativeTorque(Vector3 torque) { AddTorque(transform.TransformDirection(torque), ForceMode.Force); }
-
-		public void AddRelativeTorque(Vector3 torque, ForceMode mode) { AddTorque(transform.TransformDirection(torque), mode); }
-
-		public void AddRelativeTorque(float x, float y, float z) { AddRelativeTorque(new Vector3(x, y, z)); }
-
-		public void AddRelativeTorque(float x, float y, float z, ForceMode mode) { AddRelativeTorque(new Vector3(x, y, z), mode); }
 
 		public void AddForceAtPosition(Vector3 force, Vector3 position) { AddForceAtPosition(force, position, ForceMode.Force); }
 
