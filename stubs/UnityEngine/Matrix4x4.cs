@@ -99,32 +99,9 @@ namespace UnityEngine
 			return new Vector4(this[0, index], this[1, index], this[2, index], this[3, index]);
 		}
 
-		public Vector4 GetRow(int index)
-		{
-			return new Vector4(this[index, 0], this[index, 1], this[index, 2], this[index, 3]);
-		}
-
-		public void SetColumn(int index, Vector4 column)
-		{
-			this[0, index] = column.x;
-			this[1, index] = column.y;
-			this[2, index] = column.z;
-			this[3, index] = column.w;
-		}
-
-		public void SetRow(int index, Vector4 row)
-		{
-			this[index, 0] = row.x;
-			this[index, 1] = row.y;
-			this[index, 2] = row.z;
-			this[index, 3] = row.w;
-		}
-
 		#endregion
 
 		#region Properties
-
-		public bool isIdentity { get { return this == identity; } }
 
 		public Matrix4x4 transpose
 		{
@@ -135,24 +112,6 @@ namespace UnityEngine
 					for (int c = 0; c < 4; c++)
 						t[r, c] = this[c, r];
 				return t;
-			}
-		}
-
-		public float determinant
-		{
-			get
-			{
-				// Laplace expansion along the first row, with 2x2 minors of the bottom two rows.
-				float s0 = m20 * m31 - m21 * m30;
-				float s1 = m20 * m32 - m22 * m30;
-				float s2 = m20 * m33 - m23 * m30;
-				float s3 = m21 * m32 - m22 * m31;
-				float s4 = m21 * m33 - m23 * m31;
-				float s5 = m22 * m33 - m23 * m32;
-				return m00 * (m11 * s5 - m12 * s4 + m13 * s3)
-					- m01 * (m10 * s5 - m12 * s2 + m13 * s1)
-					+ m02 * (m10 * s4 - m11 * s2 + m13 * s0)
-					- m03 * (m10 * s3 - m11 * s1 + m12 * s0);
 			}
 		}
 
@@ -237,18 +196,6 @@ namespace UnityEngine
 
 		#region Transforming
 
-		// Point with perspective divide.
-		public Vector3 MultiplyPoint(Vector3 point)
-		{
-			float px = m00 * point.x + m01 * point.y + m02 * point.z + m03;
-			float py = m10 * point.x + m11 * point.y + m12 * point.z + m13;
-			float pz = m20 * point.x + m21 * point.y + m22 * point.z + m23;
-			float pw = m30 * point.x + m31 * point.y + m32 * point.z + m33;
-			if (pw == 0f)
-				return new Vector3(px, py, pz);
-			return new Vector3(px / pw, py / pw, pz / pw);
-		}
-
 		// Point through an affine matrix (the bottom row is ignored).
 		public Vector3 MultiplyPoint3x4(Vector3 point)
 		{
@@ -320,11 +267,6 @@ namespace UnityEngine
 			m.m23 = pos.z;
 			m.m33 = 1f;
 			return m;
-		}
-
-		public void SetTRS(Vector3 pos, Quaternion q, Vector3 s)
-		{
-			this = TRS(pos, q, s);
 		}
 
 		// OpenGL-style perspective projection (camera looking down -z, clip z in -1..1); fov is vertical, in degrees.
