@@ -122,56 +122,6 @@ namespace UnityEngine
 			return (ClosestPoint(point) - point).sqrMagnitude;
 		}
 
-		public bool IntersectRay(Ray ray)
-		{
-			float distance;
-			return IntersectRay(ray, out distance);
-		}
-
-		// Slab test. distance is where the ray enters the box: negative when the origin is inside.
-		public bool IntersectRay(Ray ray, out float distance)
-		{
-			Vector3 lo = min;
-			Vector3 hi = max;
-			Vector3 o = ray.origin;
-			Vector3 d = ray.direction;
-			float tEnter = float.NegativeInfinity;
-			float tExit = float.PositiveInfinity;
-			for (int axis = 0; axis < 3; axis++)
-			{
-				float oa = o[axis];
-				float da = d[axis];
-				if (Math.Abs(da) < 1e-12f)
-				{
-					if (oa < lo[axis] || oa > hi[axis])
-					{
-						distance = 0f;
-						return false;
-					}
-					continue;
-				}
-				float t0 = (lo[axis] - oa) / da;
-				float t1 = (hi[axis] - oa) / da;
-				if (t0 > t1)
-				{
-					float tmp = t0;
-					t0 = t1;
-					t1 = tmp;
-				}
-				if (t0 > tEnter)
-					tEnter = t0;
-				if (t1 < tExit)
-					tExit = t1;
-			}
-			if (tEnter > tExit || tExit < 0f)
-			{
-				distance = 0f;
-				return false;
-			}
-			distance = tEnter;
-			return true;
-		}
-
 		#endregion
 
 		#region Equality and text
