@@ -26,11 +26,6 @@ namespace UnityEngine
 		public Collider collider { get { return m_Collider; } }
 		public Transform transform { get { return (object)m_Collider == null ? null : m_Collider.transform; } }
 		public Rigidbody rigidbody { get { return (object)m_Collider == null ? null : m_Collider.attachedRigidbody; } }
-		public Vector3 barycentricCoordinate { get { return Vector3.zero; } set { } }
-		public int triangleIndex { get { return -1; } }
-		public Vector2 textureCoord { get { return Vector2.zero; } }
-		public Vector2 textureCoord2 { get { return Vector2.zero; } }
-		public Vector2 lightmapCoord { get { return Vector2.zero; } }
 	}
 
 	public static class Physics
@@ -38,21 +33,14 @@ namespace UnityEngine
 		public const int IgnoreRaycastLayer = 1 << 2;
 		public const int DefaultRaycastLayers = ~IgnoreRaycastLayer;
 		public const int AllLayers = ~0;
-		public const int kIgnoreRaycastLayer = IgnoreRaycastLayer;
-		public const int kDefaultRaycastLayers = DefaultRaycastLayers;
-		public const int kAllLayers = AllLayers;
 
 		public static Vector3 gravity { get; set; } = new Vector3(0f, -9.81f, 0f);
 
 		// Kept for the game's settings; the stand-in's answers do not depend on them.
-		public static float minPenetrationForPenalty { get; set; } = 0.01f;
-		public static float bounceThreshold { get; set; } = 2f;
 		public static float sleepVelocity { get; set; } = 0.14f;
 		public static float sleepAngularVelocity { get; set; } = 0.14f;
 		public static float maxAngularVelocity { get; set; } = 7f;
 		public static int solverIterationCount { get; set; } = 6;
-		public static float defaultContactOffset { get; set; } = 0.01f;
-		public static bool queriesHitTriggers { get; set; } = true;
 
 		#region Raycast
 
@@ -231,33 +219,6 @@ namespace UnityEngine
 			return SphereCast(ray.origin, radius, ray.direction, out hitInfo, distance, layerMask);
 		}
 
-		public static RaycastHit[] SphereCastAll(Vector3 origin, float radius, Vector3 direction, float distance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
-		{
-			return PhysicsWorld.RaycastEvery(origin, direction, distance, layerMask, Math.Max(0f, radius));
-		}
-
-		public static RaycastHit[] SphereCastAll(Ray ray, float radius, float distance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
-		{
-			return SphereCastAll(ray.origin, radius, ray.direction, distance, layerMask);
-		}
-
-		#endregion
-
-		#region CapsuleCast
-
-		// The capsule as a sphere cast from the middle of its axis, grown by half the axis length.
-		public static bool CapsuleCast(Vector3 point1, Vector3 point2, float radius, Vector3 direction, out RaycastHit hitInfo, float distance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
-		{
-			Vector3 mid = (point1 + point2) * 0.5f;
-			return PhysicsWorld.RaycastFirst(mid, direction, distance, layerMask, Math.Max(0f, radius) + (point2 - point1).magnitude * 0.5f, out hitInfo);
-		}
-
-		public static bool CapsuleCast(Vector3 point1, Vector3 point2, float radius, Vector3 direction, float distance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
-		{
-			RaycastHit hit;
-			return CapsuleCast(point1, point2, radius, direction, out hit, distance, layerMask);
-		}
-
 		#endregion
 
 		#region overlap
@@ -270,16 +231,6 @@ namespace UnityEngine
 		public static Collider[] OverlapSphere(Vector3 position, float radius, int layerMask)
 		{
 			return PhysicsWorld.OverlapSphere(position, radius, layerMask);
-		}
-
-		public static bool CheckSphere(Vector3 position, float radius)
-		{
-			return CheckSphere(position, radius, DefaultRaycastLayers);
-		}
-
-		public static bool CheckSphere(Vector3 position, float radius, int layerMask)
-		{
-			return PhysicsWorld.OverlapSphere(position, radius, layerMask).Length > 0;
 		}
 
 		public static bool CheckCapsule(Vector3 start, Vector3 end, float radius)
