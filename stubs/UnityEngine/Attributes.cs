@@ -15,11 +15,6 @@ namespace UnityEngine
 	{
 	}
 
-	[AttributeUsage(AttributeTargets.Field)]
-	public sealed class HideInInspector : Attribute
-	{
-	}
-
 	[AttributeUsage(AttributeTargets.Class)]
 	public sealed class AddComponentMenu : Attribute
 	{
@@ -72,49 +67,5 @@ namespace UnityEngine
 		public readonly float max;
 
 		public RangeAttribute(float min, float max) { this.min = min; this.max = max; }
-	}
-
-	[AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
-	public class HeaderAttribute : PropertyAttribute
-	{
-		public readonly string header;
-
-		public HeaderAttribute(string header) { this.header = header; }
-	}
-
-	[AttributeUsage(AttributeTargets.Field)]
-	public class TooltipAttribute : PropertyAttribute
-	{
-		public readonly string tooltip;
-
-		public TooltipAttribute(string tooltip) { this.tooltip = tooltip; }
-	}
-
-	[AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
-	public class SpaceAttribute : PropertyAttribute
-	{
-		public readonly float height;
-
-		public SpaceAttribute() { height = 8f; }
-		public SpaceAttribute(float height) { this.height = height; }
-	}
-
-	[AttributeUsage(AttributeTargets.Field)]
-	public class TextAreaAttribute : PropertyAttribute
-	{
-		public readonly int minLines;
-		public readonly int maxLines;
-
-		public TextAreaAttribute() { minLines = 3; maxLines = 3; }
-		public TextAreaAttribute(int minLines, int maxLines) { this.minLines = minLines; this.maxLines = maxLines; }
-	}
-
-	[AttributeUsage(AttributeTargets.Field)]
-	public class MultilineAttribute : PropertyAttribute
-	{
-		public readonly int lines;
-
-		public MultilineAttribute() { lines = 3; }
-		public MultilineAttribute(int lines) { this.lines = lines; }
 	}
 }
