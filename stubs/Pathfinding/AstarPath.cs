@@ -45,14 +45,6 @@ public class AstarPath : MonoBehaviour
 	public Heuristic heuristic = Heuristic.Euclidean;
 	public float heuristicScale = 1f;
 	public bool scanOnStartup = true;
-	public bool fullGetNearestSearch;
-	public bool prioritizeGraphs;
-	public float prioritizeGraphsLimit = 1f;
-	public bool batchGraphUpdates;
-	public float graphUpdateBatchingInterval = 0.2f;
-	public bool showNavGraphs = true;
-	public bool showUnwalkableNodes = true;
-	public float maxFrameTime = 1f;
 
 	[NonSerialized] public bool isScanning;
 
@@ -71,20 +63,6 @@ public class AstarPath : MonoBehaviour
 	{
 		get { return astarData.graphs; }
 		set { astarData.graphs = value; }
-	}
-
-	public float maxNearestNodeDistanceSqr { get { return maxNearestNodeDistance * maxNearestNodeDistance; } }
-
-	public bool IsAnyGraphUpdatesQueued
-	{
-		get
-		{
-			foreach (WorkItem w in s_queue)
-			{
-				if (w.update != null) return true;
-			}
-			return false;
-		}
 	}
 
 	#region life cycle
@@ -190,19 +168,6 @@ public class AstarPath : MonoBehaviour
 		WorkItem w = new WorkItem { path = p, frame = Time.frameCount };
 		if (pushToFront) s_queue.Insert(0, w);
 		else s_queue.Add(w);
-	}
-
-	// Searches the path now (and everything queued before it), calling its callback before returning.
-	public static void WaitForPath(Path p)
-	{
-		if (p == null || p.GetState() == PathState.Returned) return;
-		while (s_queue.Count > 0)
-		{
-			WorkItem w = s_queue[0];
-			s_queue.RemoveAt(0);
-			Run(w);
-			if (ReferenceEquals(w.path, p)) return;
-		}
 	}
 
 	private static void RunQueue()
@@ -319,20 +284,6 @@ public class AstarPath : MonoBehaviour
 	{
 		UpdateGraphs(ob);
 	}
-
-	// Applies the queued graph updates now (paths stay queued).
-	public void FlushGraphUpdates()
-	{
-		for (int i = 0; i < s_queue.Count; i++)
-		{
-			if (s_queue[i].update == null) continue;
-			WorkItem w = s_queue[i];
-			s_queue.RemoveAt(i--);
-			ApplyUpdate(w.update);
-		}
-	}
-
-	public void FlushWorkItems() { }
 
 	// Nothing runs in the background here, so the graphs may be changed at any time.
 	public void BlockUntilPathQueueBlocked() { }
