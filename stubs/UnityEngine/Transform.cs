@@ -101,11 +101,6 @@ namespace UnityEngine
 
 		public Transform FindChild(string name) { return Find(name); }
 
-		public void DetachChildren()
-		{
-			foreach (Transform child in m_children.ToArray()) child.SetParent(null, true);
-		}
-
 		public bool IsChildOf(Transform parent)
 		{
 			if ((object)parent == null) return false;
@@ -115,25 +110,6 @@ namespace UnityEngine
 			}
 			return false;
 		}
-
-		public int GetSiblingIndex()
-		{
-			return (object)m_parent == null ? 0 : m_parent.m_children.IndexOf(this);
-		}
-
-		public void SetSiblingIndex(int index)
-		{
-			if ((object)m_parent == null) return;
-			List<Transform> list = m_parent.m_children;
-			list.Remove(this);
-			if (index < 0) index = 0;
-			if (index > list.Count) index = list.Count;
-			list.Insert(index, this);
-		}
-
-		public void SetAsFirstSibling() { SetSiblingIndex(0); }
-
-		public void SetAsLastSibling() { SetSiblingIndex(int.MaxValue); }
 
 		public IEnumerator GetEnumerator()
 		{
@@ -252,10 +228,6 @@ namespace UnityEngine
 
 		public Vector3 InverseTransformDirection(float x, float y, float z) { return InverseTransformDirection(new Vector3(x, y, z)); }
 
-		public Vector3 TransformVector(Vector3 vector) { return TransformPoint(vector) - TransformPoint(Vector3.zero); }
-
-		public Vector3 InverseTransformVector(Vector3 vector) { return InverseTransformPoint(vector) - InverseTransformPoint(Vector3.zero); }
-
 		private static Vector3 DivideScale(Vector3 v, Vector3 s)
 		{
 			return new Vector3(s.x == 0f ? 0f : v.x / s.x, s.y == 0f ? 0f : v.y / s.y, s.z == 0f ? 0f : v.z / s.z);
@@ -305,26 +277,6 @@ namespace UnityEngine
 			Quaternion q = Quaternion.AngleAxis(angle, axis);
 			if (relativeTo == Space.Self) localRotation = m_localRotation * q;
 			else rotation = q * rotation;
-		}
-
-		public void RotateAround(Vector3 point, Vector3 axis, float angle)
-		{
-			Quaternion q = Quaternion.AngleAxis(angle, axis);
-			position = point + q * (position - point);
-			rotation = q * rotation;
-		}
-
-		public void LookAt(Transform target) { LookAt(target.position, Vector3.up); }
-
-		public void LookAt(Transform target, Vector3 worldUp) { LookAt(target.position, worldUp); }
-
-		public void LookAt(Vector3 worldPosition) { LookAt(worldPosition, Vector3.up); }
-
-		public void LookAt(Vector3 worldPosition, Vector3 worldUp)
-		{
-			Vector3 dir = worldPosition - position;
-			if (dir.sqrMagnitude < 1e-10f) return;
-			rotation = Quaternion.LookRotation(dir, worldUp);
 		}
 
 		#endregion
