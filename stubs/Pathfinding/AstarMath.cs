@@ -34,50 +34,5 @@ namespace Pathfinding
 			if (sqr <= 0) return 0f;
 			return (float)(Int3.DotLong(point - lineStart, dir) / sqr);
 		}
-
-		public static Vector3 NearestPoint(Vector3 lineStart, Vector3 lineEnd, Vector3 point)
-		{
-			return lineStart + (lineEnd - lineStart) * NearestPointFactor(lineStart, lineEnd, point);
-		}
-
-		public static Vector3 NearestPointStrict(Vector3 lineStart, Vector3 lineEnd, Vector3 point)
-		{
-			return lineStart + (lineEnd - lineStart) * Clamp01(NearestPointFactor(lineStart, lineEnd, point));
-		}
-
-		// Squared distances from p to the segment, as A* answers them.
-		public static float DistancePointSegment(Vector3 a, Vector3 b, Vector3 p)
-		{
-			return (NearestPointStrict(a, b, p) - p).sqrMagnitude;
-		}
-
-		public static float DistancePointSegmentStrict(Vector3 a, Vector3 b, Vector3 p)
-		{
-			return (NearestPointStrict(a, b, p) - p).sqrMagnitude;
-		}
-
-		public static float MagnitudeXZ(Vector3 a, Vector3 b)
-		{
-			float dx = a.x - b.x, dz = a.z - b.z;
-			return (float)Math.Sqrt(dx * dx + dz * dz);
-		}
-
-		public static float SqrMagnitudeXZ(Vector3 a, Vector3 b)
-		{
-			float dx = a.x - b.x, dz = a.z - b.z;
-			return dx * dx + dz * dz;
-		}
-
-		public static Vector3 CubicBezier(Vector3 p0, Vector3 p1, Vector3 p2, Vector3 p3, float t)
-		{
-			t = Clamp01(t);
-			float u = 1f - t;
-			return u * u * u * p0 + 3f * u * u * t * p1 + 3f * u * t * t * p2 + t * t * t * p3;
-		}
-
-		public static float MapTo(float startMin, float startMax, float value)
-		{
-			return startMax == startMin ? 0f : Clamp01((value - startMin) / (startMax - startMin));
-		}
 	}
 }
