@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Texture, Texture2D, TextureFormat, TextureWrapMode and FilterMode: sizes and pixels kept in memory,
+// Stand-in for UnityEngine.Texture, Texture2D and TextureFormat: sizes and pixels kept in memory,
 // nothing drawn; PackTextures lays the textures out on shelves for real and returns their rectangles.
 using System;
 using System.Collections.Generic;
@@ -9,27 +9,10 @@ namespace UnityEngine
 	{
 		Alpha8 = 1,
 		ARGB4444 = 2,
-		RGB24 = 3,
 		RGBA32 = 4,
 		ARGB32 = 5,
 		RGB565 = 7,
-		DXT1 = 10,
-		DXT5 = 12,
-		RGBA4444 = 13,
-		BGRA32 = 14
-	}
-
-	public enum TextureWrapMode
-	{
-		Repeat = 0,
-		Clamp = 1
-	}
-
-	public enum FilterMode
-	{
-		Point = 0,
-		Bilinear = 1,
-		Trilinear = 2
+		DXT5 = 12
 	}
 
 	public class Texture : Object
@@ -39,10 +22,6 @@ namespace UnityEngine
 
 		public virtual int width { get { return m_width; } set { m_width = value; } }
 		public virtual int height { get { return m_height; } set { m_height = value; } }
-		public TextureWrapMode wrapMode { get; set; }
-		public FilterMode filterMode { get; set; } = FilterMode.Bilinear;
-		public int anisoLevel { get; set; } = 1;
-		public float mipMapBias { get; set; }
 	}
 
 	public class Texture2D : Texture
@@ -65,9 +44,6 @@ namespace UnityEngine
 		public Texture2D(int width, int height, TextureFormat format, bool mipmap, bool linear) : this(width, height, format, mipmap) { }
 
 		private static Texture2D s_white, s_black;
-
-		public static Texture2D whiteTexture { get { return s_white ?? (s_white = Filled(Color.white)); } }
-		public static Texture2D blackTexture { get { return s_black ?? (s_black = Filled(new Color(0, 0, 0, 0))); } }
 
 		private static Texture2D Filled(Color c)
 		{
@@ -96,23 +72,9 @@ namespace UnityEngine
 			return m_pixels[y * m_width + x];
 		}
 
-		public Color GetPixelBilinear(float u, float v)
-		{
-			return GetPixel((int)(u * m_width), (int)(v * m_height));
-		}
-
-		public Color[] GetPixels() { return (Color[])Pixels().Clone(); }
-
-		public void SetPixels(Color[] colors)
-		{
-			Color[] p = Pixels();
-			Array.Copy(colors, p, Math.Min(colors.Length, p.Length));
-		}
-
 		public void Apply() { }
 		public void Apply(bool updateMipmaps) { }
 		public void Apply(bool updateMipmaps, bool makeNoLongerReadable) { }
-		public void Compress(bool highQuality) { }
 
 		public bool Resize(int width, int height)
 		{
@@ -127,10 +89,6 @@ namespace UnityEngine
 			this.format = format;
 			return Resize(width, height);
 		}
-
-		public bool LoadImage(byte[] data) { return data != null && data.Length > 0; }
-
-		public byte[] EncodeToPNG() { return new byte[0]; }
 
 		public Rect[] PackTextures(Texture2D[] textures, int padding) { return PackTextures(textures, padding, 2048, false); }
 
