@@ -19,11 +19,6 @@ namespace UnityEngine
 			}
 		}
 
-		public static void InitState(int seed)
-		{
-			Random.seed = seed;
-		}
-
 		// 0..1, both ends included.
 		public static float value
 		{
@@ -47,39 +42,6 @@ namespace UnityEngine
 			return (int)(min - (long)(s_pGenerator.NextDouble() * ((long)min - max)));
 		}
 
-		// A point in or on the unit sphere, uniform by volume.
-		public static Vector3 insideUnitSphere
-		{
-			get
-			{
-				double r = Math.Pow(s_pGenerator.NextDouble(), 1.0 / 3.0);
-				return onUnitSphere * (float)r;
-			}
-		}
-
-		// A point on the unit sphere, uniform by area.
-		public static Vector3 onUnitSphere
-		{
-			get
-			{
-				double z = s_pGenerator.NextDouble() * 2.0 - 1.0;
-				double phi = s_pGenerator.NextDouble() * 2.0 * Math.PI;
-				double ring = Math.Sqrt(Math.Max(0.0, 1.0 - z * z));
-				return new Vector3((float)(ring * Math.Cos(phi)), (float)(ring * Math.Sin(phi)), (float)z);
-			}
-		}
-
-		// A point in or on the unit circle, uniform by area.
-		public static Vector2 insideUnitCircle
-		{
-			get
-			{
-				double r = Math.Sqrt(s_pGenerator.NextDouble());
-				double phi = s_pGenerator.NextDouble() * 2.0 * Math.PI;
-				return new Vector2((float)(r * Math.Cos(phi)), (float)(r * Math.Sin(phi)));
-			}
-		}
-
 		// A uniformly distributed rotation (from three uniform numbers, mapped onto the unit 4-sphere).
 		public static Quaternion rotation
 		{
@@ -92,11 +54,6 @@ namespace UnityEngine
 				double b = Math.Sqrt(u1);
 				return new Quaternion((float)(a * Math.Sin(u2)), (float)(a * Math.Cos(u2)), (float)(b * Math.Sin(u3)), (float)(b * Math.Cos(u3)));
 			}
-		}
-
-		public static Quaternion rotationUniform
-		{
-			get { return rotation; }
 		}
 	}
 }
