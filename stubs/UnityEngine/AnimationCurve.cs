@@ -86,41 +86,6 @@ namespace UnityEngine
 			return AddKey(new Keyframe(time, value, slope, slope));
 		}
 
-		// Replaces the key at index; returns its new index in time order (or -1 if another key holds that time).
-		public int MoveKey(int index, Keyframe key)
-		{
-			int other = IndexOfTime(key.time);
-			if (other >= 0 && other != index)
-				return -1;
-			m_pKeys.RemoveAt(index);
-			return AddKey(key);
-		}
-
-		public void RemoveKey(int index)
-		{
-			m_pKeys.RemoveAt(index);
-		}
-
-		// Gives the key at index the slope through its neighbours (flat at the ends); weight 0 keeps that slope, 1 flattens it.
-		public void SmoothTangents(int index, float weight)
-		{
-			if (index < 0 || index >= m_pKeys.Count)
-				return;
-			Keyframe key = m_pKeys[index];
-			float slope = 0f;
-			if (index > 0 && index < m_pKeys.Count - 1)
-			{
-				Keyframe prev = m_pKeys[index - 1];
-				Keyframe next = m_pKeys[index + 1];
-				if (next.time > prev.time)
-					slope = (next.value - prev.value) / (next.time - prev.time);
-			}
-			slope *= 1f - Mathf.Clamp01(weight);
-			key.inTangent = slope;
-			key.outTangent = slope;
-			m_pKeys[index] = key;
-		}
-
 		#endregion
 
 		#region Evaluation
@@ -176,14 +141,6 @@ namespace UnityEngine
 			return new AnimationCurve(
 				new Keyframe(timeStart, valueStart, 0f, slope),
 				new Keyframe(timeEnd, valueEnd, slope, 0f));
-		}
-
-		// An S-curve from (timeStart, valueStart) to (timeEnd, valueEnd), flat at both ends.
-		public static AnimationCurve EaseInOut(float timeStart, float valueStart, float timeEnd, float valueEnd)
-		{
-			return new AnimationCurve(
-				new Keyframe(timeStart, valueStart, 0f, 0f),
-				new Keyframe(timeEnd, valueEnd, 0f, 0f));
 		}
 
 		public static AnimationCurve Constant(float timeStart, float timeEnd, float value)
