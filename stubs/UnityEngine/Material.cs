@@ -8,10 +8,6 @@ namespace UnityEngine
 	{
 		private static readonly Dictionary<string, Shader> s_shaders = new Dictionary<string, Shader>();
 
-		public int maximumLOD { get; set; } = -1;
-		public bool isSupported { get { return true; } }
-		public int renderQueue { get; set; } = 2000;
-
 		public static Shader Find(string name)
 		{
 			if (name == null) return null;
@@ -24,13 +20,6 @@ namespace UnityEngine
 			}
 			return s;
 		}
-
-		public static int PropertyToID(string name) { return name == null ? 0 : name.GetHashCode(); }
-
-		public static void SetGlobalColor(string propertyName, Color color) { }
-		public static void SetGlobalFloat(string propertyName, float value) { }
-		public static void SetGlobalTexture(string propertyName, Texture tex) { }
-		public static void SetGlobalVector(string propertyName, Vector4 vec) { }
 	}
 
 	public class Material : Object
@@ -88,44 +77,16 @@ namespace UnityEngine
 
 		public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
 		public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
-		public Vector2 mainTextureScale { get { return GetTextureScale("_MainTex"); } set { SetTextureScale("_MainTex", value); } }
-		public Vector2 mainTextureOffset { get { return GetTextureOffset("_MainTex"); } set { SetTextureOffset("_MainTex", value); } }
-
-		public int renderQueue
-		{
-			get { return m_renderQueue >= 0 ? m_renderQueue : shader == null ? 2000 : shader.renderQueue; }
-			set { m_renderQueue = value; }
-		}
-
-		public string[] shaderKeywords
-		{
-			get { return m_keywords.ToArray(); }
-			set { m_keywords.Clear(); if (value != null) m_keywords.AddRange(value); }
-		}
-
-		public bool HasProperty(string propertyName)
-		{
-			return m_colors.ContainsKey(propertyName) || m_floats.ContainsKey(propertyName) || m_vectors.ContainsKey(propertyName)
-				|| m_textures.ContainsKey(propertyName) || propertyName == "_Color" || propertyName == "_MainTex";
-		}
 
 		public void SetColor(string propertyName, Color color) { m_colors[propertyName] = color; }
 		public Color GetColor(string propertyName) { Color c; return m_colors.TryGetValue(propertyName, out c) ? c : Color.white; }
 		public void SetFloat(string propertyName, float value) { m_floats[propertyName] = value; }
 		public float GetFloat(string propertyName) { float f; return m_floats.TryGetValue(propertyName, out f) ? f : 0f; }
-		public void SetInt(string propertyName, int value) { m_floats[propertyName] = value; }
-		public int GetInt(string propertyName) { return (int)GetFloat(propertyName); }
-		public void SetVector(string propertyName, Vector4 vector) { m_vectors[propertyName] = vector; }
-		public Vector4 GetVector(string propertyName) { Vector4 v; return m_vectors.TryGetValue(propertyName, out v) ? v : new Vector4(0, 0, 0, 0); }
 		public void SetTexture(string propertyName, Texture texture) { m_textures[propertyName] = texture; }
 		public Texture GetTexture(string propertyName) { Texture t; return m_textures.TryGetValue(propertyName, out t) ? t : null; }
 		public void SetTextureScale(string propertyName, Vector2 scale) { m_scales[propertyName] = scale; }
 		public Vector2 GetTextureScale(string propertyName) { Vector2 v; return m_scales.TryGetValue(propertyName, out v) ? v : new Vector2(1, 1); }
 		public void SetTextureOffset(string propertyName, Vector2 offset) { m_offsets[propertyName] = offset; }
 		public Vector2 GetTextureOffset(string propertyName) { Vector2 v; return m_offsets.TryGetValue(propertyName, out v) ? v : new Vector2(0, 0); }
-		public void EnableKeyword(string keyword) { if (!m_keywords.Contains(keyword)) m_keywords.Add(keyword); }
-		public void DisableKeyword(string keyword) { m_keywords.Remove(keyword); }
-		public bool IsKeywordEnabled(string keyword) { return m_keywords.Contains(keyword); }
-		public void SetPass(int pass) { }
 	}
 }
