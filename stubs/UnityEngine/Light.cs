@@ -6,7 +6,6 @@ namespace UnityEngine
 {
 	public enum LightType
 	{
-		Spot = 0,
 		Directional = 1,
 		Point = 2,
 		Area = 3
@@ -21,9 +20,7 @@ namespace UnityEngine
 
 	public enum LightRenderMode
 	{
-		Auto = 0,
-		ForcePixel = 1,
-		ForceVertex = 2
+		Auto = 0
 	}
 
 	public class Light : Behaviour
@@ -37,46 +34,18 @@ namespace UnityEngine
 		public float spotAngle { get; set; } = 30f;
 		public LightShadows shadows { get; set; }
 		public float shadowStrength { get; set; } = 1f;
-		public float shadowBias { get; set; } = 0.05f;
-		public float shadowSoftness { get; set; } = 4f;
-		public float shadowSoftnessFade { get; set; } = 1f;
 		public int cullingMask { get; set; } = -1;
 		public LightRenderMode renderMode { get; set; }
-		public Texture cookie { get; set; }
-		public float cookieSize { get; set; } = 10f;
-		public Flare flare { get; set; }
-		public float bounceIntensity { get; set; } = 1f;
-		public bool alreadyLightmapped { get; set; }
-		public Vector2 areaSize { get; set; } = new Vector2(1f, 1f);
 
 		public Light()
 		{
 			s_lights.Add(this);
 		}
-
-		// The enabled lights of a type on active objects whose culling mask takes the layer.
-		public static Light[] GetLights(LightType type, int layer)
-		{
-			s_lights.RemoveAll(l => l.m_destroyed);
-			List<Light> result = new List<Light>();
-			foreach (Light l in s_lights)
-			{
-				if (l.type != type || !l.isActiveAndEnabled || !l.m_gameObject.m_live) continue;
-				if (layer >= 0 && layer < 32 && (l.cullingMask & (1 << layer)) == 0) continue;
-				result.Add(l);
-			}
-			return result.ToArray();
-		}
-	}
-
-	public class Flare : Object
-	{
 	}
 
 	public enum FogMode
 	{
 		Linear = 1,
-		Exponential = 2,
 		ExponentialSquared = 3
 	}
 
@@ -117,17 +86,12 @@ namespace UnityEngine
 
 	public enum WindZoneMode
 	{
-		Directional = 0,
-		Spherical = 1
+		Directional = 0
 	}
 
 	public class WindZone : Component
 	{
 		public WindZoneMode mode { get; set; }
 		public float radius { get; set; } = 20f;
-		public float windMain { get; set; } = 1f;
-		public float windTurbulence { get; set; } = 1f;
-		public float windPulseMagnitude { get; set; } = 0.5f;
-		public float windPulseFrequency { get; set; } = 0.01f;
 	}
 }
