@@ -9,10 +9,7 @@ namespace UnityEngine
 {
 	public enum SkinQuality
 	{
-		Auto = 0,
-		Bone1 = 1,
-		Bone2 = 2,
-		Bone4 = 4
+		Auto = 0
 	}
 
 	public class Renderer : Component
@@ -27,21 +24,12 @@ namespace UnityEngine
 		}
 
 		public bool castShadows { get; set; } = true;
-		public bool receiveShadows { get; set; } = true;
-		public bool useLightProbes { get; set; }
-		public Transform lightProbeAnchor { get; set; }
 		public int lightmapIndex { get; set; } = -1;
-		public Vector4 lightmapTilingOffset { get; set; } = new Vector4(1f, 1f, 0f, 0f);
-		public int sortingOrder { get; set; }
-		public int sortingLayerID { get; set; }
-		public string sortingLayerName { get; set; } = "Default";
 
 		public bool isVisible
 		{
 			get { return m_enabled && !m_destroyed && (object)m_gameObject != null && m_gameObject.m_live && m_gameObject.activeInHierarchy; }
 		}
-
-		public bool isPartOfStaticBatch { get { return false; } }
 
 		public Matrix4x4 localToWorldMatrix { get { return transform.localToWorldMatrix; } }
 		public Matrix4x4 worldToLocalMatrix { get { return transform.worldToLocalMatrix; } }
@@ -156,10 +144,7 @@ namespace UnityEngine
 	public class SkinnedMeshRenderer : Renderer
 	{
 		public Mesh sharedMesh { get; set; }
-		public Transform[] bones { get; set; } = new Transform[0];
-		public Transform rootBone { get; set; }
 		public SkinQuality quality { get; set; }
-		public bool updateWhenOffscreen { get; set; }
 		public Bounds localBounds { get; set; }
 
 		internal override Bounds LocalBounds()
@@ -167,13 +152,6 @@ namespace UnityEngine
 			if (localBounds.size.sqrMagnitude > 0f) return localBounds;
 			if (sharedMesh != null && sharedMesh.bounds.size.sqrMagnitude > 0f) return sharedMesh.bounds;
 			return new Bounds(Vector3.zero, Vector3.one);
-		}
-
-		public void BakeMesh(Mesh mesh)
-		{
-			if (mesh == null || sharedMesh == null) return;
-			mesh.vertices = sharedMesh.vertices;
-			mesh.triangles = sharedMesh.triangles;
 		}
 	}
 
@@ -221,10 +199,7 @@ namespace UnityEngine
 		private Vector3[] m_positions = new Vector3[0];
 
 		public bool useWorldSpace { get; set; } = true;
-		public float startWidth { get; private set; } = 1f;
-		public float endWidth { get; private set; } = 1f;
 		public Color startColor { get; private set; } = Color.white;
-		public Color endColor { get; private set; } = Color.white;
 
 		public int positionCount
 		{
@@ -251,18 +226,6 @@ namespace UnityEngine
 		public Vector3 GetPosition(int index)
 		{
 			return index >= 0 && index < m_positions.Length ? m_positions[index] : Vector3.zero;
-		}
-
-		public void SetWidth(float start, float end)
-		{
-			startWidth = start;
-			endWidth = end;
-		}
-
-		public void SetColors(Color start, Color end)
-		{
-			startColor = start;
-			endColor = end;
 		}
 
 		internal override Bounds ComputeWorldBounds()
