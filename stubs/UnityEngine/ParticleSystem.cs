@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.ParticleSystem, ParticleSystemRenderer, ParticleSystemSimulationSpace and
+// Stand-in for UnityEngine.ParticleSystem, ParticleSystemRenderer and
 // ParticleSystemRenderMode: nothing is drawn, but the particle count is simulated plainly once a frame — a playing system
 // emits emissionRate particles a second (up to maxParticles) while its time runs through its duration (again and again
 // when it loops), and each particle lives startLifetime seconds. Stop ends the emission; the living particles die out.
@@ -7,28 +7,14 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public enum ParticleSystemSimulationSpace
-	{
-		Local = 0,
-		World = 1
-	}
-
 	public enum ParticleSystemRenderMode
 	{
-		Billboard = 0,
-		Stretch = 1,
-		HorizontalBillboard = 2,
-		VerticalBillboard = 3,
 		Mesh = 4
 	}
 
 	public class ParticleSystemRenderer : Renderer
 	{
 		public ParticleSystemRenderMode renderMode { get; set; }
-		public float lengthScale { get; set; } = 2f;
-		public float velocityScale { get; set; }
-		public float cameraVelocityScale { get; set; }
-		public float maxParticleSize { get; set; } = 0.5f;
 		public Mesh mesh { get; set; }
 	}
 
@@ -60,18 +46,10 @@ namespace UnityEngine
 		public bool playOnAwake { get; set; } = true;
 		public float emissionRate { get; set; } = 10f;
 		public bool enableEmission { get; set; } = true;
-		public float startDelay { get; set; }
 		public float startLifetime { get; set; } = 5f;
-		public float startSpeed { get; set; } = 5f;
-		public float startSize { get; set; } = 1f;
-		public float startRotation { get; set; }
 		public Color startColor { get; set; } = Color.white;
-		public float gravityModifier { get; set; }
 		public float playbackSpeed { get; set; } = 1f;
 		public int maxParticles { get; set; } = 1000;
-		public ParticleSystemSimulationSpace simulationSpace { get; set; }
-		public uint randomSeed { get; set; }
-		public float safeCollisionEventSize { get; set; }
 
 		public bool isPlaying { get { return m_playing && !m_paused; } }
 		public bool isPaused { get { return m_paused; } }
@@ -161,21 +139,6 @@ namespace UnityEngine
 				if (p.m_playing || p.m_particles.Count > 0) return true;
 			}
 			return false;
-		}
-
-		public void Simulate(float t) { Simulate(t, true, true); }
-
-		public void Simulate(float t, bool withChildren) { Simulate(t, withChildren, true); }
-
-		public void Simulate(float t, bool withChildren, bool restart)
-		{
-			foreach (ParticleSystem p in Family(withChildren))
-			{
-				if (restart) { p.m_particles.Clear(); p.m_time = 0f; }
-				p.m_playing = true;
-				p.Step(t);
-				p.m_paused = true;
-			}
 		}
 
 		#endregion
