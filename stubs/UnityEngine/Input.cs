@@ -1,5 +1,6 @@
-// Stand-in for UnityEngine.Input: key, mouse-button, mouse-position and scroll state that the host sets between frames
-// (SetKey, SetMouseButton, SetMousePosition, SetScroll). "Down"/"Up" hold during the one frame after the change.
+// Stand-in for UnityEngine.Input: key, mouse-button and mouse-position state that the host sets between frames
+// (SetKey, with a mouse button as KeyCode.Mouse0 + button, and SetMousePosition); the scroll wheel stays at 0.
+// "Down"/"Up" hold during the one frame after the change.
 using System;
 using System.Collections.Generic;
 using System.Text;
@@ -37,21 +38,10 @@ namespace UnityEngine
 			}
 		}
 
-		public static void SetMouseButton(int button, bool down)
-		{
-			SetKey(KeyCode.Mouse0 + button, down);
-		}
-
 		// Screen pixels, origin at the bottom left as in Unity.
 		public static void SetMousePosition(Vector3 position)
 		{
 			s_mousePosition = position;
-		}
-
-		// The "Mouse ScrollWheel" axis for the next frame (Unity gives 0.1 per wheel notch; positive is up).
-		public static void SetScroll(float value)
-		{
-			s_scroll = value;
 		}
 
 		internal static void BeginFrame()
@@ -89,32 +79,10 @@ namespace UnityEngine
 		public static bool GetKeyDown(string name) { return s_down.Contains(KeyFromName(name)); }
 		public static bool GetKeyUp(string name) { return s_up.Contains(KeyFromName(name)); }
 
-		public static bool GetMouseButton(int button) { return s_held.Contains(KeyCode.Mouse0 + button); }
 		public static bool GetMouseButtonDown(int button) { return s_down.Contains(KeyCode.Mouse0 + button); }
 		public static bool GetMouseButtonUp(int button) { return s_up.Contains(KeyCode.Mouse0 + button); }
 
-		public static bool anyKey { get { return s_held.Count > 0; } }
-		public static bool anyKeyDown { get { return s_down.Count > 0; } }
-
-		public static string inputString { get { return s_typed.ToString(); } }
-
 		public static Vector3 mousePosition { get { return s_mousePosition; } }
-
-		public static Vector2 mouseScrollDelta { get { return new Vector2(0f, s_scroll * 10f); } }
-
-		public static bool mousePresent { get { return true; } }
-
-		public static int touchCount { get { return 0; } }
-
-		public static bool multiTouchEnabled { get; set; }
-
-		public static void ResetInputAxes()
-		{
-			s_held.Clear();
-			s_down.Clear();
-			s_up.Clear();
-			s_scroll = 0f;
-		}
 
 		#endregion
 
@@ -173,8 +141,6 @@ namespace UnityEngine
 		}
 
 		public static bool GetButton(string buttonName) { return Any(s_held, buttonName); }
-		public static bool GetButtonDown(string buttonName) { return Any(s_down, buttonName); }
-		public static bool GetButtonUp(string buttonName) { return Any(s_up, buttonName); }
 
 		#endregion
 
