@@ -5,11 +5,8 @@ using UnityEngine;
 
 public class FracturedObject : MonoBehaviour
 {
-	public GameObject SourceObject;
 	public List<FracturedChunk> ListFracturedChunks = new List<FracturedChunk>();
 	public bool SupportChunksAreIndestructible = true;
-	public float EventDetachMinMass = 1f;
-	public float EventDetachMinVelocity = 1f;
 
 	// The chunks below this object when none were listed.
 	private void Awake()
@@ -21,44 +18,13 @@ public class FracturedObject : MonoBehaviour
 			if (c.FracturedObjectSource == null) c.FracturedObjectSource = this;
 		}
 	}
-
-	// Detaches every destructible chunk and pushes it away from the point.
-	public void Explode(Vector3 position, float force)
-	{
-		foreach (FracturedChunk c in ListFracturedChunks.ToArray())
-		{
-			if (c == null || !c.IsDestructibleChunk()) continue;
-			c.DetachFromObject(false);
-			Rigidbody rb = c.GetComponent<Rigidbody>();
-			if (rb != null) rb.AddExplosionForce(force, position, 0f, 0f, ForceMode.Impulse);
-		}
-	}
-
-	public void CollapseChunks()
-	{
-		foreach (FracturedChunk c in ListFracturedChunks.ToArray())
-		{
-			if (c != null && c.IsDestructibleChunk()) c.DetachFromObject(false);
-		}
-	}
-
-	public void DeleteChunks()
-	{
-		foreach (FracturedChunk c in ListFracturedChunks)
-		{
-			if (c != null) Destroy(c.gameObject);
-		}
-		ListFracturedChunks.Clear();
-	}
 }
 
 public class FracturedChunk : MonoBehaviour
 {
 	public FracturedObject FracturedObjectSource;
 	public bool IsSupportChunk;
-	public bool IsNonSupportedChunk;
 	public bool IsDetachedChunk;
-	public bool DontDeleteAfterBreak;
 	public float Volume = 1f;
 	public List<FracturedChunk> ListAdjacentChunks = new List<FracturedChunk>();
 
