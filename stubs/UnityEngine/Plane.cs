@@ -43,46 +43,16 @@ namespace UnityEngine
 			set { m_Distance = value; }
 		}
 
-		public Plane flipped { get { return new Plane(-m_Normal, -m_Distance); } }
-
-		public void Flip()
-		{
-			m_Normal = -m_Normal;
-			m_Distance = -m_Distance;
-		}
-
 		public void SetNormalAndPosition(Vector3 inNormal, Vector3 inPoint)
 		{
 			m_Normal = inNormal.normalized;
 			m_Distance = -Vector3.Dot(m_Normal, inPoint);
 		}
 
-		public void Set3Points(Vector3 a, Vector3 b, Vector3 c)
-		{
-			this = new Plane(a, b, c);
-		}
-
 		// Positive on the side the normal points to.
 		public float GetDistanceToPoint(Vector3 point)
 		{
 			return Vector3.Dot(m_Normal, point) + m_Distance;
-		}
-
-		public bool GetSide(Vector3 point)
-		{
-			return GetDistanceToPoint(point) > 0f;
-		}
-
-		public bool SameSide(Vector3 inPt0, Vector3 inPt1)
-		{
-			float d0 = GetDistanceToPoint(inPt0);
-			float d1 = GetDistanceToPoint(inPt1);
-			return (d0 > 0f && d1 > 0f) || (d0 <= 0f && d1 <= 0f);
-		}
-
-		public Vector3 ClosestPointOnPlane(Vector3 point)
-		{
-			return point - m_Normal * GetDistanceToPoint(point);
 		}
 
 		// Distance along the ray to the plane. False (enter 0) when parallel; false with a negative enter when the plane is behind.
