@@ -25,8 +25,7 @@ public enum PathCompleteState
 {
 	NotCalculated = 0,
 	Error = 1,
-	Complete = 2,
-	Partial = 3
+	Complete = 2
 }
 
 namespace Pathfinding
@@ -45,10 +44,8 @@ namespace Pathfinding
 		public int enabledTags = -1;
 		public int[] tagPenalties;
 		public int searchedNodes;
-		public int searchIterations;
 		public float duration;
 		public ushort pathID;
-		public bool recycled;
 
 		internal PathState m_state = PathState.Created;
 		private PathCompleteState m_completeState = PathCompleteState.NotCalculated;
@@ -56,15 +53,7 @@ namespace Pathfinding
 		private readonly List<object> m_claimed = new List<object>();
 		protected Int3 hTarget;
 
-		public PathCompleteState CompleteState
-		{
-			get { return m_completeState; }
-			protected set { m_completeState = value; }
-		}
-
 		public bool error { get { return m_completeState == PathCompleteState.Error; } }
-
-		public string errorLog { get { return m_errorLog; } }
 
 		public PathState GetState() { return m_state; }
 
@@ -75,13 +64,6 @@ namespace Pathfinding
 		public void LogError(string msg)
 		{
 			m_errorLog += msg;
-		}
-
-		public void ForceLogError(string msg)
-		{
-			Error();
-			m_errorLog += msg;
-			Debug.LogError(msg);
 		}
 
 		#region claims
@@ -97,8 +79,6 @@ namespace Pathfinding
 		}
 
 		public void Release(object o) { Release(o, false); }
-
-		public void ReleaseSilent(object o) { Release(o, true); }
 
 		private void Release(object o, bool silent)
 		{
@@ -159,13 +139,6 @@ namespace Pathfinding
 			return h >= uint.MaxValue ? uint.MaxValue : (uint)Math.Round(h);
 		}
 
-		public float GetTotalLength()
-		{
-			float len = 0f;
-			for (int i = 0; i + 1 < vectorPath.Count; i++) len += Vector3.Distance(vectorPath[i], vectorPath[i + 1]);
-			return len;
-		}
-
 		#endregion
 
 		#region search (run by AstarPath)
@@ -222,7 +195,6 @@ namespace Pathfinding
 		public Vector3 startPoint;
 		public Vector3 endPoint;
 		public Int3 startIntPoint;
-		public bool calculatePartial;
 
 		public ABPath() { }
 
