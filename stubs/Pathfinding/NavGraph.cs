@@ -9,9 +9,7 @@ public delegate void OnScanStatus(Pathfinding.Progress progress);
 
 public enum GraphUpdateThreading
 {
-	UnityThread = 0,
-	SeparateThread = 1,
-	SeparateAndUnityInit = 2
+	UnityThread = 0
 }
 
 namespace Pathfinding
@@ -113,10 +111,7 @@ namespace Pathfinding
 		public string name;
 		public uint initialPenalty;
 		public bool open;
-		public bool drawGizmos = true;
-		public bool infoScreenOpen;
 		public Matrix4x4 matrix = Matrix4x4.identity;
-		public Matrix4x4 inverseMatrix = Matrix4x4.identity;
 
 		public abstract void GetNodes(GraphNodeDelegateCancelable del);
 
@@ -125,13 +120,6 @@ namespace Pathfinding
 		public void Scan()
 		{
 			ScanInternal(null);
-		}
-
-		public virtual int CountNodes()
-		{
-			int count = 0;
-			GetNodes(node => { count++; return true; });
-			return count;
 		}
 
 		public virtual void Awake() { }
@@ -148,14 +136,6 @@ namespace Pathfinding
 		public virtual void DeserializeExtraInfo(GraphSerializationContext ctx) { }
 
 		public virtual void PostDeserialization() { }
-
-		public virtual void RelocateNodes(Matrix4x4 oldMatrix, Matrix4x4 newMatrix)
-		{
-			Matrix4x4 m = newMatrix * oldMatrix.inverse;
-			GetNodes(node => { node.position = (Int3)m.MultiplyPoint3x4((Vector3)node.position); return true; });
-			matrix = newMatrix;
-			inverseMatrix = newMatrix.inverse;
-		}
 
 		public NNInfo GetNearest(Vector3 position) { return GetNearest(position, NNConstraint.None); }
 
@@ -185,13 +165,6 @@ namespace Pathfinding
 			});
 			NNInfo info = new NNInfo(minNode);
 			if (minConstNode != null) info.SetConstrained(minConstNode, (Vector3)minConstNode.position);
-			return info;
-		}
-
-		public virtual NNInfo GetNearestForce(Vector3 position, NNConstraint constraint)
-		{
-			NNInfo info = GetNearest(position, constraint);
-			if (info.constrainedNode != null) { info.node = info.constrainedNode; info.clampedPosition = info.constClampedPosition; }
 			return info;
 		}
 	}
