@@ -74,21 +74,6 @@ namespace UnityEngine
 			this = Normalize(this);
 		}
 
-		public void SetLookRotation(Vector3 view)
-		{
-			this = LookRotation(view);
-		}
-
-		public void SetLookRotation(Vector3 view, Vector3 up)
-		{
-			this = LookRotation(view, up);
-		}
-
-		public void SetFromToRotation(Vector3 fromDirection, Vector3 toDirection)
-		{
-			this = FromToRotation(fromDirection, toDirection);
-		}
-
 		// The rotation as an angle in degrees about a unit axis.
 		public void ToAngleAxis(out float angle, out Vector3 axis)
 		{
@@ -326,15 +311,6 @@ namespace UnityEngine
 				a.y * wa + b.y * wb,
 				a.z * wa + b.z * wb,
 				a.w * wa + b.w * wb));
-		}
-
-		// Turns from towards to by at most maxDegreesDelta.
-		public static Quaternion RotateTowards(Quaternion from, Quaternion to, float maxDegreesDelta)
-		{
-			float angle = Angle(from, to);
-			if (angle == 0f)
-				return to;
-			return SlerpUnclamped(from, to, Math.Min(1f, maxDegreesDelta / angle));
 		}
 
 		#endregion
