@@ -13,10 +13,7 @@ namespace UnityEngine
 		None = 0,
 		Sides = 1,
 		Above = 2,
-		Below = 4,
-		CollidedSides = 1,
-		CollidedAbove = 2,
-		CollidedBelow = 4
+		Below = 4
 	}
 
 	public class ControllerColliderHit
@@ -36,27 +33,21 @@ namespace UnityEngine
 		public Vector3 point { get { return m_Point; } }
 		public Vector3 normal { get { return m_Normal; } }
 		public Vector3 moveDirection { get { return m_MoveDirection; } }
-		public float moveLength { get { return m_MoveLength; } }
 	}
 
 	public class CharacterController : Collider
 	{
 		private Vector3 m_velocity;
 		private CollisionFlags m_flags;
-		private float m_fallSpeed;
 
 		public float radius { get; set; } = 0.5f;
 		public float height { get; set; } = 2f;
 		public Vector3 center { get; set; } = Vector3.zero;
-		public float slopeLimit { get; set; } = 45f;
 		public float stepOffset { get; set; } = 0.3f;
-		public float skinWidth { get; set; } = 0.08f;
 		public float minMoveDistance { get; set; } = 0f;
 		public bool detectCollisions { get; set; } = true;
 
-		public bool isGrounded { get { return (m_flags & CollisionFlags.Below) != 0; } }
 		public Vector3 velocity { get { return m_velocity; } }
-		public CollisionFlags collisionFlags { get { return m_flags; } }
 
 		internal override void ShapeKey(out Vector3 a, out Vector3 b)
 		{
@@ -133,16 +124,6 @@ namespace UnityEngine
 				}
 			}
 			return flags;
-		}
-
-		// Moves at speed (per second) sideways and falls with gravity; true when grounded.
-		public bool SimpleMove(Vector3 speed)
-		{
-			float dt = Time.deltaTime;
-			if (isGrounded) m_fallSpeed = 0f;
-			m_fallSpeed += Physics.gravity.y * dt;
-			Move(new Vector3(speed.x, m_fallSpeed, speed.z) * dt);
-			return isGrounded;
 		}
 	}
 }
