@@ -21,12 +21,6 @@ namespace UnityEngine
 		public UnityException(string message, Exception inner) : base(message, inner) { }
 	}
 
-	public class MissingReferenceException : Exception
-	{
-		public MissingReferenceException() { }
-		public MissingReferenceException(string message) : base(message) { }
-	}
-
 	public static class Debug
 	{
 		// Called for every message, with the text and its kind.
@@ -35,10 +29,6 @@ namespace UnityEngine
 		// Where the lines go (null: the current Console.Out); echo = false writes nothing (onLog is still raised).
 		public static TextWriter output;
 		public static bool echo = true;
-
-		public static bool isDebugBuild { get { return true; } }
-
-		public static bool developerConsoleVisible { get; set; }
 
 		private static readonly object s_lock = new object();
 
@@ -71,13 +61,6 @@ namespace UnityEngine
 		public static void LogError(object message) { Write(LogType.Error, Text(message), null); }
 		public static void LogError(object message, Object context) { Write(LogType.Error, Text(message), context); }
 
-		public static void LogFormat(string format, params object[] args) { Write(LogType.Log, string.Format(format, args), null); }
-		public static void LogFormat(Object context, string format, params object[] args) { Write(LogType.Log, string.Format(format, args), context); }
-		public static void LogWarningFormat(string format, params object[] args) { Write(LogType.Warning, string.Format(format, args), null); }
-		public static void LogWarningFormat(Object context, string format, params object[] args) { Write(LogType.Warning, string.Format(format, args), context); }
-		public static void LogErrorFormat(string format, params object[] args) { Write(LogType.Error, string.Format(format, args), null); }
-		public static void LogErrorFormat(Object context, string format, params object[] args) { Write(LogType.Error, string.Format(format, args), context); }
-
 		public static void LogException(Exception exception) { LogException(exception, null); }
 
 		// One line: the exception's type and message, and where it was thrown.
@@ -107,6 +90,5 @@ namespace UnityEngine
 		public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration) { }
 		public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration, bool depthTest) { }
 		public static void Break() { }
-		public static void ClearDeveloperConsole() { }
 	}
 }
