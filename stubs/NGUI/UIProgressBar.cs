@@ -26,24 +26,6 @@ public class UIProgressBar : MonoBehaviour
 
 	public List<EventDelegate> onChange = new List<EventDelegate>();
 
-	public UIWidget foregroundWidget
-	{
-		get { return mFG; }
-		set { mFG = value; }
-	}
-
-	public UIWidget backgroundWidget
-	{
-		get { return mBG; }
-		set { mBG = value; }
-	}
-
-	public FillDirection fillDirection
-	{
-		get { return mFill; }
-		set { mFill = value; }
-	}
-
 	public float value
 	{
 		get
