@@ -39,10 +39,6 @@ public abstract class UIRect : MonoBehaviour
 	// Alpha with the parents' alphas multiplied in, as drawn.
 	public abstract float finalAlpha { get; }
 
-	public Transform cachedTransform { get { return transform; } }
-
-	public GameObject cachedGameObject { get { return gameObject; } }
-
 	// The nearest rectangle above this one.
 	public UIRect parent
 	{
@@ -64,11 +60,6 @@ public abstract class UIRect : MonoBehaviour
 		get { return leftAnchor.target != null || rightAnchor.target != null || bottomAnchor.target != null || topAnchor.target != null; }
 	}
 
-	public bool isFullyAnchored
-	{
-		get { return leftAnchor.target != null && rightAnchor.target != null && bottomAnchor.target != null && topAnchor.target != null; }
-	}
-
 	public void SetAnchor(Transform t)
 	{
 		leftAnchor.Set(t, 0f, 0f);
@@ -88,14 +79,6 @@ public abstract class UIRect : MonoBehaviour
 		bottomAnchor.Set(t, 0f, bottom);
 		topAnchor.Set(t, 1f, top);
 		UpdateAnchors();
-	}
-
-	public void ResetAnchors()
-	{
-		leftAnchor.target = null;
-		rightAnchor.target = null;
-		bottomAnchor.target = null;
-		topAnchor.target = null;
 	}
 
 	// Moves and sizes the rectangle to its anchors.
