@@ -22,11 +22,8 @@ public class Vignetting : MonoBehaviour
 	public AberrationMode mode = AberrationMode.Simple;
 	public float intensity = 0.375f;
 	public float chromaticAberration = 0.2f;
-	public float axialAberration = 0.5f;
 	public float blur;
 	public float blurSpread = 0.75f;
-	public float luminanceDependency = 0.25f;
-	public float blurDistance = 2.5f;
 }
 
 [RequireComponent(typeof(Camera))]
@@ -37,7 +34,6 @@ public class AmbientObscurance : MonoBehaviour
 	public int blurIterations = 1;
 	public float blurFilterDistance = 1.25f;
 	public int downsample;
-	public Texture2D rand;
 }
 
 [RequireComponent(typeof(Camera))]
@@ -46,15 +42,10 @@ public class GlobalFog : MonoBehaviour
 	public enum FogMode
 	{
 		AbsoluteYAndDistance = 0,
-		AbsoluteY = 1,
-		Distance = 2,
-		RelativeYAndDistance = 3
+		Distance = 2
 	}
 
 	public FogMode fogMode = FogMode.AbsoluteYAndDistance;
-	public float startDistance = 200f;
-	public float globalDensity = 1f;
-	public float heightScale = 100f;
 	public float height;
 	public Color globalFogColor = Color.grey;
 }
@@ -69,7 +60,6 @@ public class FrostEffect : MonoBehaviour
 	public float seethroughness = 0.2f;
 	public float distortion = 0.1f;
 	public Texture2D Frost;
-	public Texture2D FrostNormals;
 	public Shader Shader;
 }
 
@@ -77,10 +67,6 @@ public class FrostEffect : MonoBehaviour
 public class HeightDepthOfField : MonoBehaviour
 {
 	public Dofm_resolution resolution = Dofm_resolution.Low;
-	public float focalPoint = 1f;
-	public float smoothness = 0.5f;
-	public float focalSize;
-	public float maxBlurSpread = 1.75f;
 }
 
 [RequireComponent(typeof(Camera))]
