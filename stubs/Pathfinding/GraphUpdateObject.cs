@@ -8,10 +8,6 @@ namespace Pathfinding
 	public class GraphUpdateObject
 	{
 		public Bounds bounds;
-		public bool requiresFloodFill = true;
-		public bool updatePhysics = true;
-		public bool resetPenaltyOnPhysics = true;
-		public bool updateErosion = true;
 		public NNConstraint nnConstraint = NNConstraint.None;
 		public int addPenalty;
 		public bool modifyWalkability;
@@ -38,16 +34,6 @@ namespace Pathfinding
 			changedNodes.Add(node);
 			m_backupData.Add(node.Penalty);
 			m_backupData.Add(node.Flags);
-		}
-
-		public virtual void RevertFromBackup()
-		{
-			if (changedNodes == null) return;
-			for (int i = 0; i < changedNodes.Count; i++)
-			{
-				changedNodes[i].Penalty = m_backupData[i * 2];
-				changedNodes[i].Flags = m_backupData[i * 2 + 1];
-			}
 		}
 
 		// The change for one node inside the area.
