@@ -22,23 +22,15 @@ namespace UnityEngine
 
 		public static float deltaTime { get { return s_inFixedStep ? s_fixedDeltaTime : s_deltaTime; } }
 
-		public static float fixedTime { get { return (float)s_fixedTime; } }
-
 		public static float fixedDeltaTime
 		{
 			get { return s_fixedDeltaTime; }
 			set { s_fixedDeltaTime = value > 0.0001f ? value : 0.0001f; }
 		}
 
-		public static float unscaledTime { get { return s_unscaledTime; } }
-
 		public static float unscaledDeltaTime { get { return s_unscaledDeltaTime; } }
 
 		public static float realtimeSinceStartup { get { return s_realtime; } }
-
-		public static float smoothDeltaTime { get { return s_smoothDeltaTime; } }
-
-		public static float timeSinceLevelLoad { get { return time - s_levelLoadTime; } }
 
 		public static int frameCount { get { return s_frameCount; } }
 
@@ -47,10 +39,6 @@ namespace UnityEngine
 			get { return s_timeScale; }
 			set { s_timeScale = value < 0f ? 0f : value; }
 		}
-
-		public static float maximumDeltaTime { get; set; } = 1f / 3f;
-
-		public static int captureFramerate { get; set; }
 
 		internal static void Reset()
 		{
