@@ -467,17 +467,6 @@ namespace UnityEngine
 			return null;
 		}
 
-		public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
-
-		public static GameObject FindGameObjectWithTag(string tag)
-		{
-			foreach (GameObject go in EngineLoop.LiveGameObjects())
-			{
-				if (go.m_tag == tag && go.activeInHierarchy) return go;
-			}
-			return null;
-		}
-
 		public static GameObject[] FindGameObjectsWithTag(string tag)
 		{
 			List<GameObject> result = new List<GameObject>();
