@@ -1,4 +1,4 @@
-// Stand-in for the A* Pathfinding Project's Pathfinding.Int3: a position in integer millimetres (Int3.Precision per unit).
+// Stand-in for the A* Pathfinding Project's Pathfinding.Int3: a position in integer millimetres (Int3.FloatPrecision per unit).
 using System;
 using UnityEngine;
 
@@ -10,7 +10,6 @@ namespace Pathfinding
 		public int y;
 		public int z;
 
-		public const int Precision = 1000;
 		public const float FloatPrecision = 1000f;
 		public const float PrecisionFactor = 0.001f;
 
@@ -50,14 +49,6 @@ namespace Pathfinding
 
 		// Length in mm.
 		public float magnitude { get { return (float)Math.Sqrt(sqrMagnitudeLong); } }
-
-		// Length in mm, rounded: the unit of path costs.
-		public int costMagnitude { get { return (int)Math.Round(magnitude); } }
-
-		// Length in world units.
-		public float worldMagnitude { get { return magnitude * PrecisionFactor; } }
-
-		public Int3 Normal2D() { return new Int3(z, y, -x); }
 
 		public static float Angle(Int3 lhs, Int3 rhs)
 		{
