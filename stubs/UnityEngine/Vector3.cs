@@ -104,10 +104,6 @@ namespace UnityEngine
 			return zero;
 		}
 
-		public static float Magnitude(Vector3 v) { return v.magnitude; }
-
-		public static float SqrMagnitude(Vector3 v) { return v.sqrMagnitude; }
-
 		public static float Dot(Vector3 a, Vector3 b)
 		{
 			return a.x * b.x + a.y * b.y + a.z * b.z;
@@ -202,12 +198,6 @@ namespace UnityEngine
 		public static Vector3 ProjectOnPlane(Vector3 vector, Vector3 planeNormal)
 		{
 			return vector - Project(vector, planeNormal);
-		}
-
-		// inDirection mirrored on the plane of inNormal (a unit normal).
-		public static Vector3 Reflect(Vector3 inDirection, Vector3 inNormal)
-		{
-			return inDirection - 2f * Dot(inNormal, inDirection) * inNormal;
 		}
 
 		public static Vector3 Scale(Vector3 a, Vector3 b)
