@@ -273,16 +273,6 @@ namespace UnityEngine
 			return result.ToArray();
 		}
 
-		internal static Collider[] OverlapBox(Bounds box, int mask)
-		{
-			List<Collider> result = new List<Collider>();
-			foreach (Collider c in ActiveColliders())
-			{
-				if (InMask(c, mask) && c.WorldBounds.Intersects(box)) result.Add(c);
-			}
-			return result.ToArray();
-		}
-
 		#endregion
 
 		#region sweep
