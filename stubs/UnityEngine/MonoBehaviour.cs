@@ -19,11 +19,6 @@ namespace UnityEngine
 			return Coroutines.Start(this, routine, null);
 		}
 
-		public Coroutine StartCoroutine_Auto(IEnumerator routine)
-		{
-			return Coroutines.Start(this, routine, null);
-		}
-
 		public Coroutine StartCoroutine(string methodName)
 		{
 			return StartCoroutine(methodName, null, false);
@@ -107,11 +102,6 @@ namespace UnityEngine
 		public void Invoke(string methodName, float time)
 		{
 			Coroutines.AddInvoke(this, methodName, time, -1f);
-		}
-
-		public void InvokeRepeating(string methodName, float time, float repeatRate)
-		{
-			Coroutines.AddInvoke(this, methodName, time, repeatRate);
 		}
 
 		public void CancelInvoke()
