@@ -97,13 +97,4 @@ public static class NGUITools
 		}
 		return null;
 	}
-
-	// The top object of the hierarchy the object is in.
-	public static GameObject GetRoot(GameObject go)
-	{
-		if (go == null) return null;
-		Transform t = go.transform;
-		while (t.parent != null) t = t.parent;
-		return t.gameObject;
-	}
 }
