@@ -8,8 +8,7 @@ public class UIRoot : MonoBehaviour
 	public enum Scaling
 	{
 		Flexible,
-		Constrained,
-		ConstrainedOnMobiles,
+		Constrained
 	}
 
 	public static List<UIRoot> list = new List<UIRoot>();
@@ -32,12 +31,6 @@ public class UIRoot : MonoBehaviour
 	public float pixelSizeAdjustment
 	{
 		get { return (float)activeHeight / Mathf.Max(1, Screen.height); }
-	}
-
-	public static float GetPixelSizeAdjustment(GameObject go)
-	{
-		UIRoot r = NGUITools.FindInParents<UIRoot>(go);
-		return r != null ? r.pixelSizeAdjustment : 1f;
 	}
 
 	void OnEnable()
