@@ -38,10 +38,6 @@ namespace Pathfinding
 			if (!ReferenceEquals(astar, null)) astar.InitializeNode(this);
 		}
 
-		public int NodeIndex { get { return m_nodeIndex; } }
-
-		public bool Destroyed { get { return m_destroyed; } }
-
 		public uint Flags
 		{
 			get { return flags; }
@@ -99,10 +95,6 @@ namespace Pathfinding
 			GetConnections(other => { if (ReferenceEquals(other, node)) found = true; });
 			return found;
 		}
-
-		public virtual void RecalculateConnectionCosts() { }
-
-		public virtual bool GetPortal(GraphNode other, System.Collections.Generic.List<Vector3> left, System.Collections.Generic.List<Vector3> right, bool backwards) { return false; }
 
 		#endregion
 
