@@ -78,14 +78,6 @@ public class UIWidget : UIRect
 		set { mHeight = Mathf.Max(value, minHeight); }
 	}
 
-	public Vector2 localSize { get { return new Vector2(width, height); } }
-
-	public void SetDimensions(int w, int h)
-	{
-		width = w;
-		height = h;
-	}
-
 	// Corners in local space: bottom-left, top-left, top-right, bottom-right.
 	public Vector3[] localCorners
 	{
