@@ -39,14 +39,6 @@ public class UILabel : UIWidget
 		set { mOverflow = value; ProcessText(); }
 	}
 
-	public int spacingY
-	{
-		get { return mSpacingY; }
-		set { mSpacingY = value; ProcessText(); }
-	}
-
-	public string processedText { get { return mText; } }
-
 	// Number of lines the text takes at the label's width.
 	public int lineCount
 	{
