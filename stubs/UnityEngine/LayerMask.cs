@@ -38,13 +38,6 @@ namespace UnityEngine
 			return -1;
 		}
 
-		public static string LayerToName(int layer)
-		{
-			Layers();
-			if (layer < 0 || layer >= 32) return "";
-			return s_names[layer] ?? "";
-		}
-
 		public static int GetMask(params string[] layerNames)
 		{
 			int mask = 0;
