@@ -13,15 +13,9 @@ public class Highlightable : MonoBehaviour
 	public Color highlightColor = Color.white;
 	public bool seeThrough = true;
 
-	// Highlighted this frame (a one-frame highlight, asked for each frame) or constantly.
-	public bool isHighlighted { get { return m_constantly || m_onceFrame == Time.frameCount; } }
-
 	public bool isConstantly { get { return m_constantly; } }
 
 	public Color color { get { return m_constantly ? m_constantColor : m_onceColor; } }
-
-	// Times the renderers were collected again (Reinit/ReinitMaterials).
-	public int materialsVersion { get { return m_materialsVersion; } }
 
 	public void Highlight() { Highlight(highlightColor); }
 
@@ -50,5 +44,4 @@ public class HighlightingEffect : MonoBehaviour
 	public float blurMinSpread = 0.65f;
 	public float blurSpread = 0.25f;
 	public float _blurIntensity = 0.3f;
-	public int stencilZBufferDepth;
 }
