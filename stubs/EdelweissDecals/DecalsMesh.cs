@@ -16,7 +16,6 @@ namespace Edelweiss.DecalSystem
 		public float MeshOffset;
 		public int UV1RectangleIndex;
 		public int UV2RectangleIndex;
-		public Color VertexColor = Color.white;
 
 		internal DecalsMesh m_owner;
 		internal Vector3[] m_quad;	// projected: 4 vertices in the decals object's space
@@ -34,8 +33,6 @@ namespace Edelweiss.DecalSystem
 
 		public DecalsMesh DecalsMesh { get { return m_owner; } }
 
-		public bool IsProjected { get { return m_quad != null; } }
-
 		// The projector's box in the world: width Scale.x, depth Scale.y along its projection (local down), length Scale.z.
 		public Bounds WorldBounds
 		{
@@ -49,8 +46,6 @@ namespace Edelweiss.DecalSystem
 		}
 
 		public Matrix4x4 ProjectorToWorldMatrix { get { return Matrix4x4.TRS(Position, Rotation, Scale); } }
-
-		public Matrix4x4 WorldToProjectorMatrix { get { return ProjectorToWorldMatrix.inverse; } }
 	}
 
 	public class DecalsMesh
@@ -64,8 +59,6 @@ namespace Edelweiss.DecalSystem
 		}
 
 		public Decals Decals { get { return m_decals; } }
-
-		public List<DecalProjector> Projectors { get { return m_projectors; } }
 
 		public DecalProjector ActiveProjector { get { return m_projectors.Count > 0 ? m_projectors[m_projectors.Count - 1] : null; } }
 
