@@ -88,9 +88,6 @@ namespace UnityEngine
 			EngineLoop.DestroyNow(obj);
 		}
 
-		public static void DestroyObject(Object obj) { Destroy(obj, 0f); }
-		public static void DestroyObject(Object obj, float t) { Destroy(obj, t); }
-
 		public static void DontDestroyOnLoad(Object target)
 		{
 			GameObject go = target as GameObject;
@@ -189,8 +186,6 @@ namespace UnityEngine
 			for (int i = 0; i < all.Length; i++) result[i] = (T)all[i];
 			return result;
 		}
-
-		public static Object[] FindSceneObjectsOfType(Type type) { return FindObjectsOfType(type); }
 
 		#endregion
 	}
