@@ -49,11 +49,6 @@ namespace UnityEngine
 			}
 		}
 
-		internal static bool Has(Type type, string name)
-		{
-			return Find(type, name).Length > 0;
-		}
-
 		private static MethodInfo Select(MethodInfo[] candidates, object arg, bool hasArg)
 		{
 			MethodInfo none = null, one = null;
