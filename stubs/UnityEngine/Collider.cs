@@ -20,8 +20,6 @@ namespace UnityEngine
 
 		public bool isTrigger { get; set; }
 
-		public float contactOffset { get; set; } = 0.01f;
-
 		protected Collider()
 		{
 			PhysicsWorld.Register(this);
@@ -319,9 +317,6 @@ namespace UnityEngine
 	public class MeshCollider : Collider
 	{
 		private Mesh m_sharedMesh;
-
-		public bool convex { get; set; }
-		public bool smoothSphereCollisions { get; set; }
 
 		// Unset, it is the MeshFilter's mesh, as Unity assigns it when the collider is added.
 		public Mesh sharedMesh
