@@ -8,9 +8,4 @@ namespace Pathfinding.Serialization.JsonFx
 	public class JsonOptInAttribute : Attribute
 	{
 	}
-
-	[AttributeUsage(AttributeTargets.Field | AttributeTargets.Property)]
-	public class JsonMemberAttribute : Attribute
-	{
-	}
 }
