@@ -52,12 +52,7 @@ namespace Edelweiss.DecalSystem
 	public class Decals : MonoBehaviour
 	{
 		public UVRectangle[] uvRectangles = new UVRectangle[0];
-		public UVRectangle[] uv2Rectangles = new UVRectangle[0];
 		public Material CurrentMaterial;
-		public bool UseVertexColors;
-		public bool UseLightProbes;
-		public bool CastShadows;
-		public bool ReceiveShadows = true;
 
 		[NonSerialized] private int m_decalCount;
 
