@@ -17,8 +17,6 @@ namespace UnityEngine
 		public Color[] colors { get; set; } = new Color[0];
 		public Bounds bounds { get; set; }
 		public bool isReadable { get; set; } = true;
-		public int vertexCount { get { return m_vertices.Length; } }
-		public int subMeshCount { get; set; } = 1;
 
 		public void Clear()
 		{
@@ -43,7 +41,5 @@ namespace UnityEngine
 		}
 
 		public void RecalculateNormals() { }
-		public void Optimize() { }
-		public void MarkDynamic() { }
 	}
 }
