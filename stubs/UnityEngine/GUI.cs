@@ -7,7 +7,6 @@ namespace UnityEngine
 
 		public static Color color { get; set; } = Color.white;
 		public static Color backgroundColor { get; set; } = Color.white;
-		public static Color contentColor { get; set; } = Color.white;
 		public static bool enabled { get; set; } = true;
 		public static int depth { get; set; }
 		public static bool changed { get; set; }
@@ -21,11 +20,8 @@ namespace UnityEngine
 		public static void Box(Rect position, Texture image) { }
 		public static void Label(Rect position, string text) { }
 		public static void Label(Rect position, Texture image) { }
-		public static void DrawTexture(Rect position, Texture image) { }
 		public static bool Button(Rect position, string text) { return false; }
 		public static bool Button(Rect position, Texture image) { return false; }
 		public static bool Toggle(Rect position, bool value, string text) { return value; }
-		public static string TextField(Rect position, string text) { return text; }
-		public static float HorizontalSlider(Rect position, float value, float leftValue, float rightValue) { return value; }
 	}
 }
