@@ -1,5 +1,5 @@
 // Stand-in for the Unity 4 component shortcuts of Component and GameObject (collider, rigidbody, renderer, audio, light,
-// camera, particleSystem): each is GetComponent of that type on the same object.
+// camera): each is GetComponent of that type on the same object.
 namespace UnityEngine
 {
 	public partial class Component
@@ -10,7 +10,6 @@ namespace UnityEngine
 		public AudioSource audio { get { return Shortcut<AudioSource>(); } }
 		public Light light { get { return Shortcut<Light>(); } }
 		public Camera camera { get { return Shortcut<Camera>(); } }
-		public ParticleSystem particleSystem { get { return Shortcut<ParticleSystem>(); } }
 
 		private T Shortcut<T>() where T : Component
 		{
@@ -26,6 +25,5 @@ namespace UnityEngine
 		public AudioSource audio { get { return GetComponent<AudioSource>(); } }
 		public Light light { get { return GetComponent<Light>(); } }
 		public Camera camera { get { return GetComponent<Camera>(); } }
-		public ParticleSystem particleSystem { get { return GetComponent<ParticleSystem>(); } }
 	}
 }
