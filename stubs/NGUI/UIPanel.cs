@@ -9,8 +9,7 @@ public class UIPanel : UIRect
 	{
 		None,
 		TextureMask,
-		SoftClip,
-		ConstrainButDontClip,
+		SoftClip
 	}
 
 	public static List<UIPanel> list = new List<UIPanel>();
