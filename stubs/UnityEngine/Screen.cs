@@ -49,8 +49,6 @@ namespace UnityEngine
 
 		public static int height { get { return s_height; } }
 
-		public static float dpi { get { return 96f; } }
-
 		public static bool fullScreen
 		{
 			get { return s_fullScreen; }
