@@ -4,8 +4,6 @@ namespace UnityEngine
 	public enum PhysicMaterialCombine
 	{
 		Average = 0,
-		Minimum = 2,
-		Multiply = 1,
 		Maximum = 3
 	}
 
