@@ -23,8 +23,6 @@ namespace SA.Shared
 			set { if (m_text != null) m_text.text = value; }
 		}
 
-		public bool isClosed { get { return m_closed; } }
-
 		// A copy of the prefab under the parent, named like the prefab.
 		public static PopupWindow CreatePopupWindow(GameObject prefab, Transform parent)
 		{
