@@ -47,8 +47,6 @@ public class UIPopupList : MonoBehaviour
 
 	public void Clear() { items.Clear(); }
 
-	public void AddItem(string text) { items.Add(text); }
-
 	protected void TriggerCallbacks()
 	{
 		if (current == this) return;
