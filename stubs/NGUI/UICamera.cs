@@ -44,8 +44,6 @@ public class UICamera : MonoBehaviour
 	static bool mDragStarted = false;
 	static float mDragDistance = 0f;
 
-	public static Vector2 lastEventPosition { get { return lastTouchPosition; } }
-
 	public Camera cachedCamera { get { return GetComponent<Camera>(); } }
 
 	// The object under the pointer; while dragging, the one the drag is over.
