@@ -7,7 +7,6 @@ namespace UnityEngine
 		public int frequency { get; set; } = 44100;
 		public int channels { get; set; } = 2;
 		public int samples { get { return (int)(length * frequency); } }
-		public bool isReadyToPlay { get { return true; } }
 
 		public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool _3D, bool stream)
 		{
