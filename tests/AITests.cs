@@ -6,22 +6,15 @@ using Xunit;
 
 namespace Tests
 {
-	public class AITests : System.IDisposable
+	public class AITests
 	{
 		private Host.GameHost m_host;
-
-		// A host started after this one must not find the game of this one running (the active profile is static).
-		public void Dispose()
-		{
-			PlayerProfile.Deactivate();
-		}
 
 		// The real start: a new game loads the village (its path graph, path/village, comes with it) and puts the player
 		// at the origin; the level's ground is placed as the scene would hold it.
 		private Player NewGame()
 		{
 			string path = Path.Combine(Path.GetTempPath(), "frozen_state_tests", System.Guid.NewGuid().ToString());
-			PlayerProfile.Deactivate();
 			m_host = new Host.GameHost(path, TextWriter.Null);
 			m_host.Execute("click _Scene/_MainMenu/NewGame");
 			m_host.Execute("place prefabs/world/ground 0 0 0");

@@ -6,13 +6,8 @@ using Xunit;
 
 namespace Tests
 {
-	public class EnvironmentTests : System.IDisposable
+	public class EnvironmentTests
 	{
-		// no game left active for the next test's start
-		public void Dispose()
-		{
-			PlayerProfile.Deactivate();
-		}
 
 		private static string NewDataPath()
 		{
@@ -22,7 +17,6 @@ namespace Tests
 		// Starts the game and begins a new one from the main menu (the player in the start scene).
 		private static Host.GameHost NewGame(string path)
 		{
-			PlayerProfile.Deactivate();
 			Host.GameHost host = new Host.GameHost(path, TextWriter.Null);
 			host.Execute("click _Scene/_MainMenu/NewGame");
 			host.Execute("wait 0.5");

@@ -35,7 +35,6 @@ namespace Tests
 		private static Host.GameHost Start(out Player player)
 		{
 			string path = Path.Combine(Path.GetTempPath(), "frozen_state_tests", System.Guid.NewGuid().ToString());
-			PlayerProfile.Deactivate(); // a new start: no game in progress (statics outlive a host in one process)
 			Host.GameHost host = new Host.GameHost(path, TextWriter.Null);
 			alrato.Video.effectsQuality = QualityType.Low; // no blood decals (their art is another part's)
 			host.Execute("click _Scene/_MainMenu/NewGame");

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Tests
 {
-	public class PropsTests : System.IDisposable
+	public class PropsTests
 	{
 		private const string SIDE = "_Scene/UI Root/Interaction/Panel/Top/";
 		private const string REST = "_Scene/UI Root/PopupRest/";
@@ -25,12 +25,6 @@ namespace Tests
 			m_host.Execute("place prefabs/world/ground 0 0 0");
 			m_host.Execute("wait 0.5");
 			m_player = Player.instance;
-		}
-
-		// The next test starts in the main menu, as a new run of the game does
-		public void Dispose()
-		{
-			PlayerProfile.Deactivate();
 		}
 
 		private static T Spawn<T>(int id, Vector3 pos) where T : BaseEntity

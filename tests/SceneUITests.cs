@@ -21,7 +21,6 @@ namespace Tests
 		private void Start(params int[] items)
 		{
 			string path = Path.Combine(Path.GetTempPath(), "frozen_state_tests", System.Guid.NewGuid().ToString());
-			PlayerProfile.Deactivate(); // a game of an earlier test
 			m_host = new Host.GameHost(path, m_screen);
 			m_host.Execute("click _Scene/_MainMenu/NewGame");
 			m_host.Execute("wait 0.5");
