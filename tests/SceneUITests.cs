@@ -290,18 +290,16 @@ namespace Tests
 			Assert.True(Shows(s, LUCH + "Journal/Text"));
 			Assert.False(Shows(s, LUCH + "Info/"));
 
-			ValueDictionary sub = new ValueDictionary();
-			sub["name"] = "Fire";
-			sub["text"] = "Feed the fire with firewood.";
-			sub["topics"] = new ValueDictionary();
-			ValueDictionary topics = new ValueDictionary();
-			topics["fire"] = sub;
-			GameObject go = NGUITools.AddChild(GameObject.Find(LUCH + "Journal/Topics"), Resources.Load("ui/manual_topic") as GameObject);
-			go.GetComponent<UIManualTopic>().Init("Survival", string.Empty, topics);
-			s = Run("click " + LUCH + "Journal/Topics/Topic(Clone)", "click " + LUCH + "Journal/Topics/Topic(Clone)/Topics/01");
-			Assert.Contains(LUCH + "Journal/Topics/Topic(Clone) (label) \"Survival\"", s);
-			Assert.Contains(LUCH + "Journal/Topics/Topic(Clone)/Topics/01 (label) \"Fire\"", s);
-			Assert.Equal("Feed the fire with firewood.", UIManualTopic.selected.text);
+			// the manual's topics: one with subtopics unfolds them, one with text shows it, one without text changes nothing
+			Assert.Contains(LUCH + "Journal/Topics/04 (label) \"Locks\"", s);
+			Assert.Contains(LUCH + "Journal/Topics/01/Topics/01 (label) \"Cold\" scale 0.00", s);
+			s = Run("click " + LUCH + "Journal/Topics/01", "click " + LUCH + "Journal/Topics/01/Topics/01");
+			Assert.Contains(LUCH + "Journal/Topics/01/Sign (label) \"-\"", s);
+			Assert.Contains(LUCH + "Journal/Topics/01/Topics/01 (label) \"Cold\"", s);
+			Assert.Contains(LUCH + "Journal/Text (label) \"Cold lowers your temperature. A lit campfire nearby warms you.\"", s);
+			s = Run("click " + LUCH + "Journal/Topics/01");
+			Assert.Contains(LUCH + "Journal/Topics/01/Topics/01 (label) \"Cold\" scale 0.00", s);
+			Assert.Contains(LUCH + "Journal/Text (label) \"Cold lowers your temperature. A lit campfire nearby warms you.\"", s);
 		}
 	}
 }
