@@ -50,7 +50,7 @@ namespace Tests
 			Vignetting vignetting = PlayerCamera.instance.GetComponent<Vignetting>();
 
 			// game time and day length: from 0.35 of the day (8:24), the sun up
-			float time = weather.m_time, gameTime = WeatherManager.gameTime;
+			float time = weather.m_time, gameTime = WeatherManager.gameTime, startTime = time, startGameTime = gameTime;
 			host.Execute("wait 20");
 			Assert.Equal(time + 20.0f / WeatherManager.dayLength, weather.m_time, 3);
 			Assert.Equal(gameTime + 20.0f / WeatherManager.dayLength, WeatherManager.gameTime, 3);
@@ -91,17 +91,25 @@ namespace Tests
 			Assert.False(weather.m_sun.enabled);
 
 			// saved when leaving the game, loaded back on continue
+			time = weather.m_time;
+			gameTime = WeatherManager.gameTime;
 			host.Execute("key Escape");
 			host.Execute("click _Scene/_MainMenu/Leave");
 			host.Execute("wait 0.5");
-			time = weather.m_time;
-			gameTime = WeatherManager.gameTime;
 			host = new Host.GameHost(path, TextWriter.Null);
 			Assert.NotEqual(time, WeatherManager.instance.m_time, 3);
 			host.Execute("click _Scene/_MainMenu/Continue");
 			host.Execute("wait 0.5");
 			Assert.Equal(time, WeatherManager.instance.m_time, 2);
 			Assert.Equal(gameTime, WeatherManager.gameTime, 2);
+
+			// a new game after it starts from the weather's start, as the first one does
+			host.Execute("key Escape");
+			host.Execute("click _Scene/_MainMenu/Leave");
+			host.Execute("click _Scene/_MainMenu/NewGame");
+			host.Execute("wait 0.5");
+			Assert.Equal(startTime, WeatherManager.instance.m_time, 3);
+			Assert.Equal(startGameTime, WeatherManager.gameTime, 3);
 		}
 
 		[Fact]

@@ -127,6 +127,9 @@ namespace Tests
 			Assert.True(position.z > 1.0f);
 			Assert.True(hunger < 1.0f);
 
+			// left at once after closing the LUCH: the despawned player's data stands still
+			host.Execute("key Tab");
+			host.Execute("key Tab");
 			host.Execute("key Escape");
 			host.Execute("click _Scene/_MainMenu/Leave");
 			host.Execute("wait 0.5");
@@ -176,8 +179,14 @@ namespace Tests
 			Assert.Empty(Object.FindObjectsOfType<EntryArea>());
 			string village = File.ReadAllText(Path.Combine(path, "profiles", PlayerProfile.C_DEFAULT_PROFILE_ID, "world", "village.dat"));
 			Assert.Contains("603001", village);
-			Assert.Contains("\"bunker\"", File.ReadAllText(Path.Combine(path, "profiles", PlayerProfile.C_DEFAULT_PROFILE_ID, "game_data.dat")));
+			Assert.Contains("\"player_position_entry\": \"bunker_from_village\"", File.ReadAllText(Path.Combine(path, "profiles", PlayerProfile.C_DEFAULT_PROFILE_ID, "game_data.dat")));
 			Assert.Contains("_Scene/HUD/HUDRoot/HealthLabel (label) \"100\"", Screen(host));
+
+			// saved at the bunker's entry: a continued game loads the bunker through it
+			host = Start(path);
+			host.Execute("click _Scene/_MainMenu/Continue");
+			Assert.Equal("bunker", Application.loadedLevelName);
+			Assert.NotNull(Player.instance);
 			Assert.Empty(m_pExceptions);
 		}
 

@@ -18,6 +18,7 @@ namespace alrato
 		private static LoadManager s_instance = null;
 
 		private bool m_pIsLoading = false;
+		private Value m_pWeatherStart = Value.invalid;
 
 		#region Instance
 		protected override void Awake()
@@ -39,6 +40,7 @@ namespace alrato
 			CreateCore(Consts.P_WEATHER, Consts.N_WEATHER);
 			CreateCore(Consts.P_CAMERA, Consts.N_CAMERA);
 			CreateCore(Consts.P_SCENE, Consts.N_SCENE);
+			m_pWeatherStart = WeatherManager.instance.Serialize();
 
 			Settings.Load();
 			alrato.Video.Apply();
@@ -102,7 +104,7 @@ namespace alrato
 			PlayerProfile profile = PlayerProfile.instance;
 			if (!data.firstLoad && profile != null)
 			{
-				profile.Save(GetPlayerPosition(data.scene.id));
+				profile.Save(GetPlayerPosition(data.scene.id, data.entry));
 				WorldData.instance.LoadScene(data.scene);
 			}
 
@@ -168,7 +170,7 @@ namespace alrato
 				WorldData world = WorldData.instance;
 				if (profile != null && Player.instance != null && !Player.instance.isDead && world != null && world.currentScene != null)
 				{
-					profile.Save(GetPlayerPosition(world.currentScene.id));
+					profile.Save(GetPlayerPosition(world.currentScene.id, null));
 				}
 
 				if (Player.instance != null)
@@ -179,6 +181,11 @@ namespace alrato
 
 				ResetManagers();
 				Application.LoadLevel(Consts.S_MAIN);
+
+				// closing the menus resumed the game: it stands still until the main scene is ready; the next new
+				// game starts from the weather's start, as the first one does
+				CoreManager.Pause();
+				WeatherManager.instance.Deserialize(m_pWeatherStart);
 			}
 
 			// the scene UI starts on the first frame
@@ -195,14 +202,14 @@ namespace alrato
 			}
 		}
 
-		// The position the game data keeps: where the player stands, in the scene.
-		private static ValueDictionary GetPlayerPosition(string scene)
+		// The position the game data keeps: where the player stands, in the scene, or the entry the player arrives at.
+		private static ValueDictionary GetPlayerPosition(string scene, EntryPointInfo entry)
 		{
 			Player player = Player.instance;
 
 			ValueDictionary position = new ValueDictionary();
 			position["player_position_type"] = (int)PlayerPositionType.World;
-			position["player_position_entry"] = string.Empty;
+			position["player_position_entry"] = entry != null ? entry.uid : string.Empty;
 			position["player_position_scene"] = scene;
 			position["player_position"] = player != null ? player.position : Vector3.zero;
 			position["player_rotation"] = player != null ? player.rotation.eulerAngles : Vector3.zero;
