@@ -411,7 +411,7 @@ namespace Tests
 			return entity;
 		}
 
-		// Job 7: hide in a wardrobe and come out; get into the car, start the engine, drive, get out
+		// Job 7: hide in a wardrobe and come out; get into the car (long use), start the engine, drive, get out
 		[Fact]
 		public void HideAndDrive()
 		{
@@ -439,7 +439,10 @@ namespace Tests
 			gaz.Spawn(ObjectTools.CreateBaseEntityData(401001));
 			host.Execute("wait 0.5");
 			Assert.Equal(gaz, player.aimTarget);
-			host.Execute("key E");
+			// the long use drives (its only choice); the held key does not get him out again
+			host.Execute("hold E");
+			host.Execute("wait 1.5");
+			host.Execute("release E");
 			Assert.Equal(gaz, player.parentVehicle);
 			host.Execute("key Space");
 			host.Execute("wait 1.5");

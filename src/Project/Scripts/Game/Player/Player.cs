@@ -477,7 +477,7 @@ namespace alrato
 			VehicleAction action = VehicleAction.None;
 
 			if(SceneUIManager.state != UIState.FullScreenMenu) {
-				action = Control.action ? VehicleAction.GetOut : Control.vehicleEngine ? VehicleAction.EngineToogle : VehicleAction.None;
+				action = Control.actionDown ? VehicleAction.GetOut : Control.vehicleEngine ? VehicleAction.EngineToogle : VehicleAction.None;
 			}
 
 			switch(action)
