@@ -84,9 +84,11 @@ namespace Tests
 		[Fact]
 		public void CraftingMakesItemsFromIngredients()
 		{
-			Start(610002, 610002, 610002, 610002, 610002, 610036);
+			Start(605001, 610002, 610002, 610036);
 
-			List<string> s = Run("key Tab", "click " + LUCH + "Tabs/Crafting");
+			// the jacket broken in the inventory: the crafting tab shows its cloth
+			Run("key Tab", "rclick " + LUCH + "Inventory/Items/List/Items/Item_0", "click _Scene/UI Root/ContextMenu/Button_0");
+			List<string> s = Run("click " + LUCH + "Tabs/Crafting");
 			Assert.Contains(LUCH + "Crafting/Recipes/Table/00/Name (label) \"Medicine\"", s);
 			Assert.Contains(LUCH + "Crafting/Recipes/Table/00/Recipes/00/Label (label) \"Bandage\"", s);
 			Assert.Contains(LUCH + "Crafting/Recipes/Table/01/Recipes/00/Label (label) \"Campfire kit\" alpha 0.15", s);

@@ -47,6 +47,7 @@ namespace alrato
         {
             tab.SetState(true);
             isVisible = true;
+            UpdateSlotsInfo();
 
             if (oneSidePanel)       //go for the test!
             {
