@@ -229,7 +229,7 @@ namespace Tests
 			player.position = new Vector3(0.0f, 0.05f, 0.0f);
 			host.Execute("wait 0.5");
 
-			// steps on the snowy terrain: heard near the listener (at the origin), printed with the leg's uv rectangle
+			// steps on the snowy terrain: heard near the listener (with the player), printed with the leg's uv rectangle
 			host.Execute("hold W");
 			host.Execute("wait 1");
 			Assert.True(player.footStepAudioSource.isPlaying);
@@ -237,11 +237,11 @@ namespace Tests
 			Vector2 uv = prints.DecalsMeshRenderers[0].MeshFilter.sharedMesh.uv[0];
 			Assert.True(uv == prints.uvRectangles[0].lowerLeftUV || uv == prints.uvRectangles[1].lowerLeftUV);
 
-			// out of hearing: printed, not heard
+			// far from the origin: the listener goes with the player, still heard and printed
 			player.position = new Vector3(0.0f, 0.05f, 30.0f);
 			int count = prints.DecalCount;
 			host.Execute("wait 1.5");
-			Assert.False(player.footStepAudioSource.isPlaying);
+			Assert.True(player.footStepAudioSource.isPlaying);
 			Assert.True(prints.DecalCount > count);
 			host.Execute("release W");
 

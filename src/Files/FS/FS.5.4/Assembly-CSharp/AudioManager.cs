@@ -36,6 +36,15 @@ namespace alrato
 			s_instance = this;
 		}
 
+		// the manager stands where the game hears: with the player
+		private void LateUpdate()
+		{
+			if (Player.instance != null)
+			{
+				position = Player.instance.position;
+			}
+		}
+
 		protected override void OnDestroy()
 		{
 			base.OnDestroy();
