@@ -54,8 +54,6 @@ namespace alrato
 			{ "ui_open_menu",			new string[] { "Escape" } },
 
 			{ "camera_movement",		new string[] { "Mouse2" } },
-			{ "camera_rotate_left",		new string[] { "Comma" } },
-			{ "camera_rotate_right",	new string[] { "Period" } },
 			{ "aim_forward",			new string[] { "Keypad8" } },
 			{ "aim_back",				new string[] { "Keypad2" } },
 			{ "aim_left",				new string[] { "Keypad4" } },
@@ -264,7 +262,7 @@ namespace alrato
 		public static float vehicleForward { get { return Axis("vehicle_back", "vehicle_forward", "move_back", "move_forward"); } }
 		public static bool vehicleEngine { get { return Pressed("vehicle_engine_toggle"); } }
 
-		// Camera: "camera" held turns it (mouse X or the rotation keys), "camera_movement" held looks ahead
+		// Camera: "camera" held turns it (mouse X), "camera_movement" held looks ahead
 		public static bool camera { get { return Held("camera"); } }
 		public static bool cameraMovement { get { return Held("camera_movement"); } }
 		public static bool cameraUp { get { return Pressed("camera_up") || wheel > 0.0f; } }
@@ -274,8 +272,7 @@ namespace alrato
 		{
 			get
 			{
-				float mouse = camera ? UnityEngine.Input.GetAxis("Mouse X") : 0.0f;
-				return mouse + Axis("camera_rotate_right", "camera_rotate_left");
+				return camera ? UnityEngine.Input.GetAxis("Mouse X") : 0.0f;
 			}
 		}
 
