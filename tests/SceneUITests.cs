@@ -71,6 +71,8 @@ namespace Tests
 			s = Run("click " + LUCH + "Inventory/Items/List/Items/Item_1");
 			Assert.Contains(LUCH + "Inventory/ItemInfo/Name (label) \"Bandage\"", s);
 			Assert.Contains(LUCH + "Inventory/ItemInfo/Description (label) \"Stops bleeding.\"", s);
+			Assert.Contains(LUCH + "Inventory/ItemInfo/StatsCaption (label) \"Stats\"", s);
+			Assert.Contains(LUCH + "Inventory/ItemInfo/DescriptionCaption (label) \"Description\"", s);
 
 			s = Run("click " + LUCH + "Tabs/Crafting");
 			Assert.False(Shows(s, LUCH + "Info/"));
@@ -95,6 +97,13 @@ namespace Tests
 			Assert.Contains(CRAFT + "Ingredients/00/Name (label) \"Cloth\"", s);
 			Assert.Contains(CRAFT + "Ingredients/00/Required (label) \"2/\"", s);
 			Assert.Contains(CRAFT + "Ingredients/00/Available (label) \"5\"", s);
+
+			s = Run("click " + CRAFT + "Amount/Next");
+			Assert.Contains(CRAFT + "Amount/Value (label) \"2\"", s);
+			Assert.Contains(CRAFT + "Ingredients/00/Required (label) \"4/\"", s);
+			s = Run("click " + CRAFT + "Amount/Prev");
+			Assert.Contains(CRAFT + "Amount/Value (label) \"1\"", s);
+			Assert.Contains(CRAFT + "Ingredients/00/Required (label) \"2/\"", s);
 
 			s = Run("click " + CRAFT + "Max");
 			Assert.Contains(CRAFT + "Amount/Value (label) \"2\"", s);
