@@ -78,7 +78,7 @@ namespace Tests
 
 			PlayerInfo player = InfoManager.GetChrInfo(101000) as PlayerInfo;
 			Assert.Equal(2, player.GetSkill("lockpick"));
-			Assert.Equal(24.0f * 3600.0f, player.hungerTime);
+			Assert.Equal(WeatherManager.dayLength, player.hungerTime, 0); // hunger runs out in a world day of play
 			ValueDictionary inventory = InfoManager.GetPlayerDefaults(101000)["inventory"].ToDictionary();
 			Assert.Equal(3, (int)inventory["610035"]["quantity"].ToList()[0]);
 			Assert.Equal("village", InfoManager.worldInfo.GetEntryPoint(InfoManager.worldInfo.storyModeStartLocation.outEntry).scene);

@@ -141,8 +141,9 @@ namespace Tests
 			player = Player.instance;
 			Assert.NotNull(player);
 			Assert.True(Vector3.Distance(position, player.position) < 0.01f, position + " " + player.position);
-			Assert.Equal(hunger, player.playerData.hunger, 4);
-			Assert.Equal(temperature, player.playerData.temperature, 4);
+			// as saved, less what the 0.1 s of play since took
+			Assert.InRange(player.playerData.hunger, hunger - 0.001f, hunger);
+			Assert.InRange(player.playerData.temperature, temperature - 0.01f, temperature);
 			Assert.Equal(inventory, Inventory(player));
 			Assert.Equal(603001, player.item1Slot.inventoryItem.id);
 			Item dropped = System.Array.Find(Object.FindObjectsOfType<Item>(), item => !item.isEquiped);

@@ -190,7 +190,10 @@ namespace Tests
 			Assert.Equal(8, pistol.ammoCounter);
 			Assert.Equal(rounds - 8, Count(player, 604001));
 			host.Execute("key Mouse0");
+			Impact flash = System.Array.Find(Object.FindObjectsOfType<Impact>(), e => e.baseEntityData.id == 502001);
+			Assert.True(flash != null && Vector3.Distance(flash.position, player.activeWeapon.weapon.barrelPosition) < 0.2f);
 			host.Execute("wait 0.5");
+			Assert.True(flash == null);
 			Assert.Equal(7, pistol.ammoCounter);
 			Assert.True(door.health < health);
 		}
@@ -204,11 +207,13 @@ namespace Tests
 			PlayerData data = player.playerData;
 			SignalProbe probe = new GameObject("Probe").AddComponent<SignalProbe>();
 			Tools.ConnectSignal(player, Player.ON_CHANGE_CONDITION, probe, probe.OnSignal);
-						CoreManager.logicTimeScale = 3600.0f;
+			CoreManager.logicTimeScale = 50.0f; // 400 s of play: a third of a world day
 			host.Execute("wait 8");
 			CoreManager.logicTimeScale = 1.0f;
 			Assert.True(data.hunger < 0.75f && data.dehydration < 0.5f && data.fatigue < 0.75f && data.temperature < 0.75f);
 			Assert.Equal(new string[] { "200 dehydration", "200 fatigue", "200 temperature", "200 dehydration", "200 hunger" }, probe.received);
+			Assert.Equal(SceneUIConsts.C_GREEN, GameObject.Find("_Scene/HUD/HUDRoot/Conditions/HungerIcon").GetComponent<UISprite>().color);
+			Assert.Equal(SceneUIConsts.C_YELLOW, GameObject.Find("_Scene/HUD/HUDRoot/Conditions/DehydrationIcon").GetComponent<UISprite>().color);
 			probe.received.Clear();
 
 			player.EquipSlot(data.item1Slot, player.inventory.Find(603001));
@@ -341,7 +346,7 @@ namespace Tests
 			Assert.Equal(0.35f, renderer.material.color.a, 2);
 
 			SetWeather(0.5f, -0.5f);
-			CoreManager.logicTimeScale = 3600.0f;
+			CoreManager.logicTimeScale = 50.0f;
 			host.Execute("wait 3");
 			CoreManager.logicTimeScale = 1.0f;
 			Assert.Equal(4.0f, camera.GetComponent<Vignetting>().intensity, 1);

@@ -265,6 +265,24 @@ namespace Tests
 			m_host.Wait(15.5f);
 			Assert.True(fire == null);
 			Assert.Equal(10001, Object.FindObjectOfType<ObjectEmulator>().id);
+			// the meat left on the fire drops, as its prefab: it can be aimed at and picked up
+			Assert.Contains(Object.FindObjectsOfType<Item>(), item => item.baseEntityData.id == 603006 && !item.isEquiped && item.GetComponentInChildren<AimTrigger>() != null);
+		}
+
+		// Each item of objects.json with a prefab lies where the host's spawn puts it
+		[Fact]
+		public void EachItemSpawnsWhereTheHostPutsIt()
+		{
+			StartGame();
+			foreach (KeyValuePair<string, Value> entry in ((ValueDictionary)JSON.LoadResource("objects"))["entity"].ToDictionary())
+			{
+				ItemInfo info = InfoManager.GetInfo(int.Parse(entry.Key)) as ItemInfo;
+				if (info == null || info.prefab.IsEmpty())
+					continue;
+				m_host.Execute("spawn " + entry.Key + " 0 0 1");
+				Item item = System.Array.Find(Object.FindObjectsOfType<Item>(), i => i.baseEntityData.id == info.id && !i.isEquiped);
+				Assert.True(item != null && Vector3.Distance(new Vector3(0, 0, 1), item.position) < 0.2f, entry.Key);
+			}
 		}
 
 		// Job 8: a new level's spawners fill it once; the game left and continued brings the saved things back and only
@@ -420,7 +438,7 @@ namespace Tests
 			Assert.False(SceneManager.instance.isResting);
 			Assert.Equal(1.0f, CoreManager.logicTimeScale);
 			Assert.Equal(new[] { "2:" }, probe.received.ToArray());
-			Assert.True(player.health > health);
+			Assert.True(player.health > health + 20.0f, health + " -> " + player.health); // 100 health in 5 hours of rest, less what the cold takes
 
 			Use(bed, false);
 			m_host.Execute("click " + REST + "Rest");

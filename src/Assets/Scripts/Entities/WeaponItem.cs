@@ -29,6 +29,7 @@ namespace alrato
 
 		private AudioItemInfo m_pShotSound = null;
 		private AudioItemInfo m_pReloadSound = null;
+		private EffectInfo m_pMuzzle = null;
 		#endregion
 
 		#region Spawn
@@ -41,6 +42,7 @@ namespace alrato
 			{
 				m_pShotSound = InfoManager.GetWeaponAudioInfo(i.GetValue<string>("shot_sound", string.Empty));
 				m_pReloadSound = InfoManager.GetWeaponAudioInfo(i.GetValue<string>("reload_sound", string.Empty));
+				m_pMuzzle = InfoManager.GetMuzzleInfo(i.GetValue<int>("muzzle", 0));
 			}
 		}
 		#endregion
@@ -108,6 +110,11 @@ namespace alrato
 			if (m_pShotSound != null)
 			{
 				AudioManager.PlayEffect(m_pShotSound, pos);
+			}
+
+			if (m_pMuzzle != null)
+			{
+				ObjectTools.SpawnBaseEntity(m_pMuzzle, pos, rotation);
 			}
 
 			MakeNoise(pos);
