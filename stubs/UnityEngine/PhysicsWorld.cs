@@ -1,6 +1,7 @@
 // The physics stand-in's world (no Unity counterpart): the registry of colliders and bodies, the shape queries behind
 // Physics.*, the fixed-step work (bodies integrate gravity and velocity and stop at other colliders; trigger pairs send
-// OnTriggerEnter/Stay/Exit), and the box sweep that CharacterController.Move and the bodies share.
+// OnTriggerEnter/Stay/Exit), the box sweep that CharacterController.Move and the bodies share, and a body's push out of
+// what it overlaps.
 using System;
 using System.Collections.Generic;
 
@@ -363,6 +364,27 @@ namespace UnityEngine
 				}
 			}
 			if (LiftOntoTerrain(ref box, obstacles)) flags |= CollisionFlags.Below;
+			return box.center - start;
+		}
+
+		// The shortest way out of the non-trigger colliders that `blocks` accepts and the box overlaps, one after another
+		// (a body is pushed out of what it has sunk into, and then rests on it); a terrain lifts it in the sweep.
+		internal static Vector3 PushOut(Bounds box, Func<Collider, bool> blocks)
+		{
+			Vector3 start = box.center;
+			foreach (Collider c in ActiveColliders())
+			{
+				Bounds b = c.WorldBounds;
+				if (c.isTrigger || c is TerrainCollider || !blocks(c) || !Overlaps(b, box)) continue;
+				Vector3 push = Vector3.zero;
+				for (int i = 0; i < 3; i++)
+				{
+					float up = b.max[i] - box.min[i], down = b.min[i] - box.max[i];
+					float way = up < -down ? up : down;
+					if (i == 0 || Math.Abs(way) < push.magnitude) { push = Vector3.zero; push[i] = way; }
+				}
+				box.center += push;
+			}
 			return box.center - start;
 		}
 

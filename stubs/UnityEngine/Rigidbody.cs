@@ -1,8 +1,8 @@
 // Stand-in for UnityEngine.Rigidbody, ForceMode, RigidbodyConstraints and RigidbodyInterpolation.
 // Forces change the velocity at once (continuous modes over one fixed step). Each fixed step a non-kinematic, awake body
-// falls with gravity, loses speed to drag, and moves; its colliders (as one box) stop at the non-trigger colliders of
-// other bodies and objects, friction slows it on the ground, and it falls asleep after resting a few steps. A kinematic
-// body moves only by its transform.
+// falls with gravity, loses speed to drag, and moves; its colliders (as one box) are pushed out of the non-trigger colliders
+// of other bodies and objects they overlap and stop at them, friction slows it on the ground, and it falls asleep after
+// resting a few steps. A kinematic body moves only by its transform; turned dynamic, it wakes up.
 using System;
 using System.Collections.Generic;
 
@@ -46,6 +46,7 @@ namespace UnityEngine
 		private bool m_hasMoveRotation;
 		private Quaternion m_moveRotation;
 		private float m_mass = 1f;
+		private bool m_isKinematic;
 
 		public Rigidbody()
 		{
@@ -75,7 +76,12 @@ namespace UnityEngine
 		public float drag { get; set; }
 		public float angularDrag { get; set; } = 0.05f;
 		public bool useGravity { get; set; } = true;
-		public bool isKinematic { get; set; }
+		public bool isKinematic
+		{
+			get { return m_isKinematic; }
+			set { if (m_isKinematic && !value) WakeUp(); m_isKinematic = value; }
+		}
+
 		public RigidbodyConstraints constraints { get; set; }
 		public RigidbodyInterpolation interpolation { get; set; }
 		public bool detectCollisions { get; set; } = true;
@@ -233,17 +239,21 @@ namespace UnityEngine
 				Bounds box = own[0].WorldBounds;
 				for (int i = 1; i < own.Count; i++) box.Encapsulate(own[i].WorldBounds);
 				CollisionFlags flags;
-				Vector3 moved = PhysicsWorld.SweepBox(box, delta, 0f, c => !ReferenceEquals(c.attachedRigidbody, this) && BlocksAny(own, c), out flags, null);
+				Func<Collider, bool> blocks = c => !ReferenceEquals(c.attachedRigidbody, this) && BlocksAny(own, c);
+				Vector3 pushed = PhysicsWorld.PushOut(box, blocks);
+				box.center += pushed;
+				Vector3 moved = pushed + PhysicsWorld.SweepBox(box, delta, 0f, blocks, out flags, null);
 				if (Math.Abs(moved.x - delta.x) > 1e-6f) m_velocity.x = 0f;
 				if (Math.Abs(moved.z - delta.z) > 1e-6f) m_velocity.z = 0f;
+				float fall = -m_velocity.y;
 				if ((flags & (CollisionFlags.Below | CollisionFlags.Above)) != 0) m_velocity.y = 0f;
 				if ((flags & CollisionFlags.Below) != 0)
 				{
-					// Ground friction: the horizontal speed drops by mu * g * dt.
+					// Ground friction: the horizontal speed drops by mu times the fall the ground stops (g * dt at rest).
 					float mu = own[0].sharedMaterial != null ? own[0].sharedMaterial.dynamicFriction : 0.6f;
 					Vector3 h = new Vector3(m_velocity.x, 0f, m_velocity.z);
 					float speed = h.magnitude;
-					float drop = mu * Physics.gravity.magnitude * dt;
+					float drop = mu * Math.Max(fall, Physics.gravity.magnitude * dt);
 					if (speed <= drop) { m_velocity.x = 0f; m_velocity.z = 0f; }
 					else { h *= (speed - drop) / speed; m_velocity.x = h.x; m_velocity.z = h.z; }
 					m_angularVelocity *= Mathf.Clamp01(1f - 5f * dt);
