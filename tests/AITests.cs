@@ -111,6 +111,7 @@ namespace Tests
 			foreach (Rigidbody body in gaunt.m_ragdollBodies)
 				Assert.False(body.isKinematic);
 			Assert.NotNull(gaunt.m_ragdollJoints[0].connectedBody);
+			Assert.True(WaitFor(() => gaunt.m_rootBodyPart.position.y < 0.3f, 1.0f)); // the body comes down to the ground
 			Assert.Equal(Consts.L_OBJECT, gaunt.m_rootBodyPart.gameObject.layer);
 			Assert.True(gaunt.canHighlight);
 			Assert.NotNull(gaunt.chrData.inventory.Find(603005));

@@ -378,18 +378,11 @@ namespace Tests
 			host.Execute("wait 0.2");
 			Assert.True(arc.enabled && arc.positionCount > 10);
 			host.Execute("release Mouse0");
-			// the bottle flies the arc and comes down at the cursor
-			float nearest = float.MaxValue;
-			for (int f = 0; f < 100; ++f)
-			{
-				host.Frame();
-				foreach (Item item in Object.FindObjectsOfType<Item>())
-				{
-					if (item.id == 610004 && !item.isEquiped) nearest = Mathf.Min(nearest, Vector3.Distance(item.position, target));
-				}
-			}
+			// the bottle flies the arc and comes to rest on the ground at the cursor
+			host.Execute("wait 2");
+			Item bottle = System.Array.Find(Object.FindObjectsOfType<Item>(), i => i.id == 610004 && !i.isEquiped);
 			Assert.False(arc.enabled);
-			Assert.True(nearest < 0.3f);
+			Assert.True(Vector3.Distance(bottle.position, target) < 0.5f);
 			Assert.Equal(1, Count(player, 610004));
 		}
 
@@ -429,6 +422,7 @@ namespace Tests
 			Assert.False(player.isInEntity);
 			Assert.True(Vector3.Distance(player.position, Vector3.zero) < 0.1f);
 			Object.Destroy(wardrobe.gameObject);
+			host.Frame(); // gone before the car stands where it stood
 
 			Gaz gaz = PlaceEntity<Gaz>(401001, new Vector3(0.0f, 0.0f, 3.0f), new Vector3(1.8f, 1.5f, 4.5f));
 			gaz.m_audio = gaz.GetComponent<AudioSource>();

@@ -219,6 +219,9 @@ namespace Tests
 			Assert.Contains(LUCH + "Info/Primary/Item/Label (label) \"Knife\"", s);
 			Assert.Contains(LUCH + "Inventory/Items/List/Items/Item_0/Equiped (sprite) equip_mark", s);
 			Assert.Equal(m_player.weapon1Slot, m_player.inventory.Find(601001).slot);
+			// the LUCH closed (it takes 0.25 s), the weapon key takes the knife in hand
+			Assert.True(Shows(Run("key Tab", "wait 0.3", "key Alpha2", "wait 0.5"), "_Scene/HUD/HUDRoot/WeaponGroup/WeaponIcon"));
+			Run("key Tab");
 
 			// right click: use, unequip
 			s = Run("rclick " + LUCH + "Inventory/Items/List/Items/Item_1");
