@@ -167,8 +167,8 @@ namespace alrato
         //! получить индекс области 
         private int GetAreaIndexByPosition(Vector3 pos)
         {
-            return (int)(pos.z + 0.1f) / m_nodesAreaSize * m_nodesAreaSize + 
-                   (int)(pos.x + 0.1f) / m_nodesAreaSize;
+            return (int)(pos.z - m_worldCenter.z + m_worldSize.z * 0.5f + 0.1f) / m_nodesAreaSize * m_nodesAreaSize + 
+                   (int)(pos.x - m_worldCenter.x + m_worldSize.x * 0.5f + 0.1f) / m_nodesAreaSize;
         }
 
         //! получить узел в точке pos
@@ -191,7 +191,7 @@ namespace alrato
 
             WorldGraphNode pNode = null;
 
-            int nodeCount = (int)Mathf.Round(r / 0.25f + 0.05f);
+            int nodeCount = (int)Mathf.Round(2.0f * r / 0.25f + 0.05f) + 1;
             Vector3 pos2 = pos;
             pos2.x -= r;
             pos2.z -= r;

@@ -15,7 +15,7 @@ namespace alrato
             pos.x = (Mathf.Floor(pos.x / m_nodeSize) + m_snapPosition.x) * m_nodeSize;
             pos.y = Mathf.Round(pos.y / m_snapPosition.y) * m_snapPosition.y;
             pos.z = (Mathf.Floor(pos.z / m_nodeSize) + m_snapPosition.z) * m_nodeSize;
-            return pos.x >= 0.0f && pos.z >= 0.0f;
+            return true;
         }
     }
 }
