@@ -134,6 +134,12 @@ namespace Host
 			}
 			GameObject go = UnityEngine.Object.Instantiate(prefab, Position(args, 2), prefab.transform.rotation) as GameObject;
 			go.name = prefab.name;
+			// A level's obstacles are baked into its path graph: the piece's are marked as spawned ones are.
+			foreach (Collider c in go.GetComponentsInChildren<Collider>())
+			{
+				if (c.enabled && !c.isTrigger && (alrato.Consts.LM_PATHFINDING_OBSTACLE & (1 << c.gameObject.layer)) != 0 && alrato.PathManager.instance != null)
+					alrato.PathManager.instance.UpdatePathArea(new alrato.UpdatePathData(c.bounds, false));
+			}
 			Frame();
 		}
 
