@@ -67,15 +67,26 @@ namespace Tests
 			Assert.True(WaitFor(() => gaunt.activeState == FSMStateType.Walk, 20.0f));
 			Assert.True(WaitFor(() => Vector3.Distance(gaunt.position, new Vector3(4, 0, 18)) > 1.0f, 10.0f));
 
-			// One facing the player beyond a fence (the village graph has no nodes under it): it goes round the fence's
-			// end (x > 8) and reaches the player.
+			// One facing the player beyond a fence placed across its way (placing marks the fence on the path graph): it goes
+			// round an end of the fence (x < -8 or x > 1) and reaches the player.
 			ObjectTools.DespawnBaseEntity(gaunt);
-			m_host.Execute("place prefabs/world/fence 3.5 0 8");
-			gaunt = SpawnGaunt(new Vector3(4, 0, 12), 180);
-			float maxX = 0.0f;
-			Assert.True(WaitFor(() => { maxX = Mathf.Max(maxX, gaunt.position.x); return gaunt.activeState == FSMStateType.MeleeAttack; }, 30.0f));
-			Assert.True(maxX > 8.0f);
-			Assert.True(gaunt.position.z < 7.0f);
+			m_host.Execute("place prefabs/world/fence -3.5 0 9");
+			gaunt = SpawnGaunt(new Vector3(-4, 0, 12.5f), 180);
+			float minX = -4.0f, maxX = -4.0f;
+			Assert.True(WaitFor(() => { minX = Mathf.Min(minX, gaunt.position.x); maxX = Mathf.Max(maxX, gaunt.position.x); return gaunt.activeState == FSMStateType.MeleeAttack; }, 30.0f));
+			Assert.True(minX < -8.0f || maxX > 1.0f);
+			Assert.True(gaunt.position.z < 8.0f);
+		}
+
+		[Fact]
+		public void GauntReachesAndHitsThePlayerAwayFromTheStart()
+		{
+			Player player = NewGame();
+			player.position = new Vector3(-10, 0, -10);
+			Gaunt gaunt = Spawn("-10 0 -7");
+
+			Assert.True(WaitFor(() => gaunt.activeState == FSMStateType.MeleeAttack, 5.0f));
+			Assert.True(WaitFor(() => player.health < player.maxHealth, 3.0f));
 		}
 
 		[Fact]

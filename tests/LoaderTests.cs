@@ -21,7 +21,7 @@ namespace Tests
 
 		private void OnLog(string text, LogType type)
 		{
-			if (type == LogType.Exception)
+			if (type == LogType.Exception || type == LogType.Error)
 				m_pExceptions.Add(text);
 		}
 
