@@ -61,18 +61,34 @@ namespace Tests
 			return ObjectTools.SpawnBaseEntity(data, Vector3.zero, Quaternion.identity) as Door;
 		}
 
-		// Job 2: doors open and close; locks open with the latch, the key, the code and the lock pick; a door breaks
+		// The village's door at x (its doors stand in a row at z 5); the player goes up to it
+		private static Door GoToDoor(float x)
+		{
+			Player.instance.position = new Vector3(x + 0.5f, 0, 4.3f);
+			return System.Array.Find(Object.FindObjectsOfType<Door>(), d => d.position == new Vector3(x, 0, 5));
+		}
+
+		// Job 2: the village's doors: a latch opens from the panel, the door opens and closes; the bunker key opens its door
+		// only once looted from the locker; the code door refuses a wrong code; the lock pick opens a lock within the
+		// player's skill and not one above it; a door breaks
 		[Fact]
 		public void DoorsOpenAndTheirLocksOpenWithWhatTheyAreMadeFor()
 		{
 			StartGame();
 			Player player = m_player;
-			player.position = new Vector3(0, 0, -1);
 			InventoryItem picks = player.inventory.Find(610035);
-			Give(player, 609002, 1);
+			m_host.Execute("place prefabs/spawners/village_props 0 0 0");
+			m_host.Frame();
 
-			Door door = SpawnDoor(901001, LockType.NoLock, KeyType.None, -1, "", 0);
+			// a latch: refused while locked, the panel's latch slider opens it
+			Door door = GoToDoor(0);
 			Transform leaf = door.transform;
+			Use(door, false);
+			Assert.Equal(DoorStatus.Closed, door.status);
+			Use(door, true);
+			GameObject.Find(SIDE + "Lock/Latch").GetComponent<UISlider>().value = 1.0f;
+			Assert.Equal(LockedType.Unlocked, door.lockedType);
+			m_host.Wait(1.0f);
 			Use(door, false);
 			Assert.Equal(DoorStatus.Opening, door.status);
 			m_host.Wait(1.1f);
@@ -83,27 +99,27 @@ namespace Tests
 			Assert.Equal(DoorStatus.Closed, door.status);
 			Assert.Equal(0.0f, leaf.localPosition.x, 3);
 
-			// a latch: refused while locked, the panel's latch slider opens it
-			Door latched = SpawnDoor(901001, LockType.Simple, KeyType.None, -1, "", 0);
-			Use(latched, false);
-			Assert.Equal(DoorStatus.Closed, latched.status);
-			Use(latched, true);
+			// the bunker door: no key and too hard a lock to pick, until the key is taken from the locker
+			Door keyed = GoToDoor(-6);
+			Use(keyed, true);
+			Assert.Null(GameObject.Find(SIDE + "Lock/Key").GetComponent<UIDragableItem>().item);
 			GameObject.Find(SIDE + "Lock/Latch").GetComponent<UISlider>().value = 1.0f;
-			Assert.Equal(LockedType.Unlocked, latched.lockedType);
-			m_host.Wait(1.0f);
-			Use(latched, false);
-			Assert.Equal(DoorStatus.Opening, latched.status);
-
-			// a key lock: the key found in the inventory opens it with the latch
-			Door keyed = SpawnDoor(901001, LockType.Key, KeyType.KeyId, 609002, "", 0);
+			m_host.Execute("click " + SIDE + "Lock/PickLock");
+			Assert.Equal(LockedType.Locked, keyed.lockedType);
+			m_host.Execute("click _Scene/UI Root/Interaction/Panel/Exit");
+			player.position = new Vector3(3, 0, 1.3f);
+			Use(Object.FindObjectOfType<Container>(), false);
+			m_host.Execute("click " + SIDE + "Loot/TakeAll");
+			m_host.Execute("click _Scene/UI Root/Interaction/Panel/Exit");
+			GoToDoor(-6);
 			Use(keyed, true);
 			Assert.Equal(609002, GameObject.Find(SIDE + "Lock/Key").GetComponent<UIDragableItem>().item.id);
 			GameObject.Find(SIDE + "Lock/Latch").GetComponent<UISlider>().value = 1.0f;
 			Assert.Equal(LockedType.Unlocked, keyed.lockedType);
+			m_host.Wait(1.0f);
 
 			// a code lock: a wrong code is refused, the world's code opens it
-			Door coded = SpawnDoor(901002, LockType.Key, KeyType.Code, -1, "bunker_code", 0);
-			m_host.Wait(1.0f);
+			Door coded = GoToDoor(6);
 			Use(coded, true);
 			foreach (char c in "0000")
 				m_host.Execute("click " + SIDE + "Lock/Code/Keys/" + c);
@@ -119,11 +135,18 @@ namespace Tests
 			m_host.Wait(2.1f);
 			Assert.Equal(-1.75f, coded.transform.Find("Leaf").localPosition.x, 3);
 
-			// a lock pick and the skill open a key lock without its key, using up one pick
-			Door picked = SpawnDoor(901001, LockType.Key, KeyType.KeyId, 609099, "", 2);
+			// the lock pick and the skill (2) open a lock of level 2, using up one pick; a lock of level 3 refuses
+			Door picked = GoToDoor(-3);
 			Use(picked, true);
 			m_host.Execute("click " + SIDE + "Lock/PickLock");
 			Assert.Equal(LockedType.Unlocked, picked.lockedType);
+			Assert.Equal(2, picks.quantity);
+			m_host.Wait(1.0f);
+			Door hard = GoToDoor(3);
+			Use(hard, true);
+			Assert.Equal("Level required: 3 (Current: 2)", GameObject.Find(SIDE + "Lock/Required").GetComponent<UILabel>().text);
+			m_host.Execute("click " + SIDE + "Lock/PickLock");
+			Assert.Equal(LockedType.Locked, hard.lockedType);
 			Assert.Equal(2, picks.quantity);
 
 			// a breakable door breaks under hits
@@ -281,7 +304,7 @@ namespace Tests
 			Assert.Equal(new Vector3(3, 0, 2), locker.position);
 			Assert.Equal("village_lockers", locker.spawnerUid);
 			Assert.NotEmpty(locker.inventory.items);
-			Door door = Assert.Single(Object.FindObjectsOfType<Door>());
+			Door door = GoToDoor(0);
 			Assert.Equal(LockedType.Locked, door.lockedType);
 			Assert.Single(Object.FindObjectsOfType<RestingPlace>());
 			Vector3 radio = Assert.Single(Object.FindObjectsOfType<Radio>()).position;
@@ -301,24 +324,36 @@ namespace Tests
 
 			locker = Assert.Single(Object.FindObjectsOfType<Container>());
 			Assert.Equal(count - 1, locker.inventory.items.Count);
-			Assert.Equal(LockedType.Unlocked, Assert.Single(Object.FindObjectsOfType<Door>()).lockedType);
+			Assert.Equal(LockedType.Unlocked, GoToDoor(0).lockedType);
 			Assert.Single(Object.FindObjectsOfType<RestingPlace>());
 			Assert.Equal(radio, Assert.Single(Object.FindObjectsOfType<Radio>()).position);
 		}
 
-		// Job 4: a radio set down from a charged radio item plays its clips and is heard, runs down and stops, and is picked up
+		// The player sets the item of the active quick item slot down before him (the game switches a set down radio on)
+		private Radio SetDown()
+		{
+			Vector3 at = PlayerCamera.instance.camera.WorldToScreenPoint(m_player.position + new Vector3(0, 0, 1.1f));
+			m_host.Execute("mouse " + at.x + " " + at.y);
+			m_host.Execute("key Q");
+			m_host.Execute("wait 0.3");
+			m_host.Execute("key Mouse0");
+			return System.Array.Find(Object.FindObjectsOfType<Radio>(), r => r.isActivated);
+		}
+
+		// Job 4: the player's charged radio set down plays its clips and is heard (a Gaunt goes to look), runs down and stops,
+		// is picked up, recharged from the inventory with the batteries looted from the locker, and plays again
 		[Fact]
 		public void RadioPlaysWhileChargedThenStopsAndIsPickedUp()
 		{
 			StartGame();
 			Player player = m_player;
-			player.position = new Vector3(0, 0, -1);
-			ItemData item = ObjectTools.CreateBaseEntityData(603004) as ItemData;
-			Radio radio = ObjectTools.SpawnBaseEntity(item.CreateOnUseData(), Vector3.zero, Quaternion.identity) as Radio;
+			m_host.Execute("place prefabs/spawners/village_props 0 0 0");
+			m_host.Frame();
+			player.EquipSlot(player.playerData.item1Slot, player.inventory.Find(603004));
+			m_host.Execute("key Alpha4");
+			Radio radio = SetDown();
 			Assert.True(radio.isCharged);
 
-			Use(radio, false);
-			Assert.True(radio.isActivated);
 			m_host.Frame();
 			Assert.True(radio.audio.isPlaying);
 			Assert.Same(InfoManager.GetMusic("music/frozen_state_theme"), radio.audio.clip);
@@ -328,6 +363,11 @@ namespace Tests
 			List<INoiseSource> others = new List<INoiseSource> { player };
 			Assert.True(NoiseManager.TryGetNearNoiseSource(new Vector3(10, 0, 0), others, out noise));
 			Assert.Equal(15.0f, radio.noiseDistance);
+			m_host.Execute("spawn 301001 6 0 14");
+			Gaunt gaunt = Object.FindObjectOfType<Gaunt>();
+			m_host.Wait(0.5f);
+			Assert.Equal(FSMStateType.SeekNoise, gaunt.activeState);
+			ObjectTools.DespawnBaseEntity(gaunt);
 
 			CoreManager.logicTimeScale = 100.0f;
 			m_host.Wait(12.2f);
@@ -341,7 +381,32 @@ namespace Tests
 
 			Use(radio, true);
 			Assert.True(radio == null);
-			Assert.Equal(0.0f, player.inventory.Find(603004).energyResourceNormalized);
+			InventoryItem item = player.inventory.Find(603004);
+			Assert.Equal(0.0f, item.energyResourceNormalized);
+
+			// the locker's batteries recharge it from the inventory's context menu
+			CoreManager.logicTimeScale = 1.0f;
+			player.position = new Vector3(3, 0, 1.3f);
+			Use(Object.FindObjectOfType<Container>(), false);
+			m_host.Execute("click " + SIDE + "Loot/TakeAll");
+			m_host.Execute("click _Scene/UI Root/Interaction/Panel/Exit");
+			InventoryItem batteries = player.inventory.Find(610003);
+			int cells = batteries.quantity;
+			m_host.Execute("key Tab");
+			UIDragableItem slot = System.Array.Find(Object.FindObjectsOfType<UIDragableItem>(), d => d.item == item);
+			m_host.Execute("rclick " + Tools.GetFullName(slot.transform));
+			Assert.Equal("Recharge", GameObject.Find("_Scene/UI Root/ContextMenu/Button_0/Label").GetComponent<UILabel>().text);
+			m_host.Execute("click _Scene/UI Root/ContextMenu/Button_0");
+			Assert.Equal(0.5f, item.energyResourceNormalized, 3);
+			Assert.Equal(cells - 1, batteries.quantity);
+			m_host.Execute("click _Scene/UI Root/LUCH/OnOff");
+			m_host.Execute("wait 0.5");
+
+			player.position = Vector3.zero;
+			player.EquipSlot(player.playerData.item1Slot, item);
+			radio = SetDown();
+			m_host.Frame();
+			Assert.True(radio.audio.isPlaying);
 		}
 
 		// Job 7: the Gaz starts with fuel, drives forward and back, stops, and lets the driver out at a free spot
