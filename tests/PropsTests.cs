@@ -387,6 +387,9 @@ namespace Tests
 			Assert.Equal(FSMStateType.SeekNoise, gaunt.activeState);
 			ObjectTools.DespawnBaseEntity(gaunt);
 
+			// it runs down over 20 minutes of play, in warm still weather for the player to live through them
+			WeatherManager.instance.enabled = false;
+			typeof(WeatherManager).GetField("m_pTemperature", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(WeatherManager.instance, 20.0f);
 			CoreManager.logicTimeScale = 100.0f;
 			m_host.Wait(12.2f);
 			Assert.False(radio.isActivated);
