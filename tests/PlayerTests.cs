@@ -48,7 +48,7 @@ namespace Tests
 			return host;
 		}
 
-		private static void SetWeather(float visibility, float temperature)
+		internal static void SetWeather(float visibility, float temperature)
 		{
 			typeof(WeatherManager).GetField("m_pVisibility", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(WeatherManager.instance, visibility);
 			typeof(WeatherManager).GetField("m_pTemperature", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(WeatherManager.instance, temperature);

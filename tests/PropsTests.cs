@@ -61,6 +61,15 @@ namespace Tests
 			return ObjectTools.SpawnBaseEntity(data, Vector3.zero, Quaternion.identity) as Door;
 		}
 
+		// The player takes all from the village's locker through its loot panel
+		private void LootLocker()
+		{
+			m_player.position = new Vector3(3, 0, 1.3f);
+			Use(Object.FindObjectOfType<Container>(), false);
+			m_host.Execute("click " + SIDE + "Loot/TakeAll");
+			m_host.Execute("click _Scene/UI Root/Interaction/Panel/Exit");
+		}
+
 		// The village's door at x (its doors stand in a row at z 5); the player goes up to it
 		private static Door GoToDoor(float x)
 		{
@@ -107,10 +116,7 @@ namespace Tests
 			m_host.Execute("click " + SIDE + "Lock/PickLock");
 			Assert.Equal(LockedType.Locked, keyed.lockedType);
 			m_host.Execute("click _Scene/UI Root/Interaction/Panel/Exit");
-			player.position = new Vector3(3, 0, 1.3f);
-			Use(Object.FindObjectOfType<Container>(), false);
-			m_host.Execute("click " + SIDE + "Loot/TakeAll");
-			m_host.Execute("click _Scene/UI Root/Interaction/Panel/Exit");
+			LootLocker();
 			GoToDoor(-6);
 			Use(keyed, true);
 			Assert.Equal(609002, GameObject.Find(SIDE + "Lock/Key").GetComponent<UIDragableItem>().item.id);
@@ -389,7 +395,7 @@ namespace Tests
 
 			// it runs down over 20 minutes of play, in warm still weather for the player to live through them
 			WeatherManager.instance.enabled = false;
-			typeof(WeatherManager).GetField("m_pTemperature", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(WeatherManager.instance, 20.0f);
+			PlayerTests.SetWeather(1.0f, 20.0f);
 			CoreManager.logicTimeScale = 100.0f;
 			m_host.Wait(12.2f);
 			Assert.False(radio.isActivated);
@@ -407,10 +413,7 @@ namespace Tests
 
 			// the locker's batteries recharge it from the inventory's context menu
 			CoreManager.logicTimeScale = 1.0f;
-			player.position = new Vector3(3, 0, 1.3f);
-			Use(Object.FindObjectOfType<Container>(), false);
-			m_host.Execute("click " + SIDE + "Loot/TakeAll");
-			m_host.Execute("click _Scene/UI Root/Interaction/Panel/Exit");
+			LootLocker();
 			InventoryItem batteries = player.inventory.Find(610003);
 			int cells = batteries.quantity;
 			m_host.Execute("key Tab");
