@@ -426,6 +426,10 @@ namespace Tests
 			host.Execute("key E");
 			Assert.False(player.isInEntity);
 			Assert.True(Vector3.Distance(player.position, Vector3.zero) < 0.1f);
+			// with a pad the wardrobe in reach (its body beside its aim trigger) is the aim target too
+			Control.type = ControlType.Joystick;
+			try { host.Execute("wait 0.2"); Assert.Equal(wardrobe, player.aimTarget); }
+			finally { Control.type = ControlType.MouseKeyboard; }
 			Object.Destroy(wardrobe.gameObject);
 			host.Frame(); // gone before the car stands where it stood
 

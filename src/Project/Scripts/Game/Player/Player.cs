@@ -678,6 +678,7 @@ namespace alrato
 				float distSpan = aimDistance / (float)HEIGHT_PERIODS;
 				for(int i = 0; i < aimUseColliders.Length; ++i) {
 					aimTargetTrigger = aimUseColliders[i].collider.GetComponent<Trigger>();
+					if(aimTargetTrigger == null) continue;
 					aimTargetAI = aimTargetTrigger.relatedObject as AI;
 
 					if(aimTargetAI == null) {
