@@ -106,16 +106,19 @@ namespace Tests
 		public void GauntDiesFromThePlayersShotsWithRagdollSoundAndLoot()
 		{
 			Player player = NewGame();
-			Gaunt gaunt = SpawnGaunt(new Vector3(0, 0, 8), 180);
+			Gaunt gaunt = SpawnGaunt(new Vector3(0, 0, 5), 180);
 			AudioSource voice = gaunt.GetComponent<AudioSource>();
+			AIPathController paths = gaunt.GetComponent<AIPathController>();
 
 			for (int i = 0; i < 4 && !gaunt.isDead; i++)
 			{
+				paths.StartSearchPath(player.position); // its path to the player still being searched when the shot (in one step at 5 m) comes
 				Shoot(player, gaunt, 25.0f);
 				WaitFor(() => false, 0.3f);
 			}
 
 			Assert.True(gaunt.isDead);
+			Assert.False(paths.isValid || paths.isSearching); // the search stopped at its death installs no path
 			Assert.Equal(FSMStateType.Dead, gaunt.activeState);
 			Assert.True(voice.isPlaying);
 			Assert.False(gaunt.GetComponent<Animator>().enabled);

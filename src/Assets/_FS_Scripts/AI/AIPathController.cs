@@ -185,6 +185,7 @@ namespace alrato
 
         public void StopSearchPath()
         {
+            this.ResetNextPath();
             this.ResetPath();
         }
 
