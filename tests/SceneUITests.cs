@@ -99,6 +99,7 @@ namespace Tests
 			Assert.Contains(CRAFT + "Ingredients/00/Name (label) \"Cloth\"", s);
 			Assert.Contains(CRAFT + "Ingredients/00/Required (label) \"2/\"", s);
 			Assert.Contains(CRAFT + "Ingredients/00/Available (label) \"5\"", s);
+			Assert.Equal(2, UIRecipe.selected.craftingData.maxQuantity); // 5 cloth make the bandages twice
 
 			s = Run("click " + CRAFT + "Amount/Next");
 			Assert.Contains(CRAFT + "Amount/Value (label) \"2\"", s);

@@ -225,7 +225,7 @@ namespace alrato {
 		public bool GetCraftingData(CraftingRecipe recipe, out CraftingData data) {
 			data = new CraftingData();
 			data.ingredients = new List<CraftingIngredient>();
-			data.maxQuantity = 1;
+			data.maxQuantity = int.MaxValue;
 			data.recipe = recipe;
 
 			List<ItemResource> resources = recipe.resources;
