@@ -179,6 +179,12 @@ namespace Tests
 			host.Execute("wait 1");
 			Assert.True(door.health < health);
 			health = door.health;
+			// the door off to the side (its near edge some 40 degrees from the way he faces) is outside the knife's 60 degree cone
+			door.transform.position = new Vector3(1.3f, 0.0f, 1.0f);
+			host.Execute("key Mouse0");
+			host.Execute("wait 1");
+			Assert.Equal(health, door.health);
+			door.transform.position = new Vector3(0.0f, 0.0f, 1.0f);
 
 			host.Execute("key Alpha3");
 			host.Execute("wait 0.5");

@@ -19,7 +19,7 @@ namespace alrato
 
             var dist1 = Mathf.Min(Mathf.Min(Vector3.Distance(tCenter, pivotPos), Vector3.Distance(tCenter, actorPivot)), 
                                                                                  Vector3.Distance(target.center, actorPivot));
-            var angle1 = Vector3.Angle(actor.faceDirectionForward, tCenter - pivotPos)/actor.chrData.meleeAttackAngle;
+            var angle1 = Vector3.Angle(actor.faceDirectionForward, tCenter - pivotPos)/(actor.chrData.meleeAttackAngle/2);
             var range1 = dist1 / actor.chrData.meleeHitRange;
 
             hitObject.obj = target;
@@ -102,7 +102,7 @@ namespace alrato
             {
                 e = c.GetComponent<Chr>();
                 if (e == actor || e == null || e.isDead) continue;
-                dist = Vector3.Distance(circleCenter, e.center);
+                dist = Vector3.Distance(pos, e.center);
                 if (dist <= nearRange || (dist <= range && (target == null || dist < minDist)))
                 {
                     if (CheckVisibility(actor, e, obstacleLayers))
