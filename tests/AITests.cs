@@ -78,6 +78,30 @@ namespace Tests
 			Assert.True(gaunt.position.z < 8.0f);
 		}
 
+		// The shortest way over the village's path graph (2 m grid) from one point to another: its nodes
+		private int PathNodes(Vector3 from, Vector3 to)
+		{
+			Pathfinding.ABPath path = Pathfinding.ABPath.Construct(from, to, null);
+			AstarPath.StartPath(path);
+			Assert.True(WaitFor(() => path.IsDone(), 0.5f));
+			return path.path.Count;
+		}
+
+		[Fact]
+		public void PathGraphKeepsEachConnectionsCostWhenOneIsRemoved()
+		{
+			NewGame();
+			WorldGraph graph = WorldGraph.instance;
+			WorldGraphNode node = graph.GetNode(new Vector3(0.25f, 0, 0.25f), null);
+			Vector3 north = new Vector3(0.25f, 0, 2.25f), east = new Vector3(2.25f, 0, 0.25f);
+
+			// the step east made dear (deep snow, say) and the one west taken away: north is still one plain step
+			WorldGraph.AddConnection(node, graph.GetNode(east, null), 10000);
+			WorldGraph.RemoveConnection(node, graph.GetNode(new Vector3(-1.75f, 0, 0.25f), null));
+			Assert.Equal(2, PathNodes(new Vector3(0.25f, 0, 0.25f), north));
+			Assert.Equal(4, PathNodes(new Vector3(0.25f, 0, 0.25f), east)); // round by the north
+		}
+
 		[Fact]
 		public void GauntReachesAndHitsThePlayerAwayFromTheStart()
 		{

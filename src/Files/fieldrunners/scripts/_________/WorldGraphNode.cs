@@ -40,7 +40,9 @@ namespace alrato
         //! удалить информацию о соседнем узле
         public override void RemoveConnection(Pathfinding.GraphNode node)
         {
+            int index = m_pConnections.IndexOf(node);
             m_pConnections.Remove(node);
+            if (index >= 0) m_pConnectionsCost.RemoveAt(index);
         }
 
         //! очистить информацию о связях
