@@ -88,10 +88,15 @@ namespace Tests
 		}
 
 		[Fact]
-		public void PathGraphKeepsEachConnectionsCostWhenOneIsRemoved()
+		public void PathGraphEditsKeepEachAreaAndConnectionCost()
 		{
 			NewGame();
 			WorldGraph graph = WorldGraph.instance;
+			// nodes added in two areas of different rows (25 m areas, 40 to a row) each go to their own area
+			int areas = System.Array.FindAll(graph.m_pNodesAreas, a => a != null).Length;
+			graph.AddNode(new Vector3(260, 0, 10));
+			graph.AddNode(new Vector3(-370, 0, 30));
+			Assert.Equal(areas + 2, System.Array.FindAll(graph.m_pNodesAreas, a => a != null).Length);
 			WorldGraphNode node = graph.GetNode(new Vector3(0.25f, 0, 0.25f), null);
 			Vector3 north = new Vector3(0.25f, 0, 2.25f), east = new Vector3(2.25f, 0, 0.25f);
 

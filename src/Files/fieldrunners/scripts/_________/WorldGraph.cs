@@ -167,7 +167,7 @@ namespace alrato
         //! получить индекс области 
         private int GetAreaIndexByPosition(Vector3 pos)
         {
-            return (int)(pos.z - m_worldCenter.z + m_worldSize.z * 0.5f + 0.1f) / m_nodesAreaSize * m_nodesAreaSize + 
+            return (int)(pos.z - m_worldCenter.z + m_worldSize.z * 0.5f + 0.1f) / m_nodesAreaSize * (int)(m_worldSize.x / m_nodesAreaSize) + 
                    (int)(pos.x - m_worldCenter.x + m_worldSize.x * 0.5f + 0.1f) / m_nodesAreaSize;
         }
 
