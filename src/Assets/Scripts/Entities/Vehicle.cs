@@ -324,7 +324,7 @@ namespace alrato
 
 			foreach (var point in m_hoverPoints)
 			{
-				if (Physics.Raycast(point.transform.position, Vector3.down, out hit, Consts.LM_VEHICLE_OBSTACLE))
+				if (Physics.Raycast(point.transform.position, Vector3.down, out hit, Mathf.Infinity, Consts.LM_VEHICLE_OBSTACLE))
 				{
 					m_pCurrentHeight = hit.distance + Mathf.Sin(hit.distance);
 
