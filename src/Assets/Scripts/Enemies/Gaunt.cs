@@ -348,6 +348,8 @@ public class Gaunt : Enemy
 
 						SetAttackTarget(m_pTarget.target);
 						ActivateState(FSMStateType.RangedAttack);
+
+						yield break;
 					}
 				}
 

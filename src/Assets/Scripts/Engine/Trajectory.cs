@@ -27,7 +27,7 @@ namespace alrato
 	        // Calculate the trajectory in increments of time
 	        for (int i = 0; i < numOfPoints; i++)
 	        {
-	            float time = timeToDestination * (i / (float)(numOfPoints - 1));
+	            float time = timeToDestination * (i / (float)Mathf.Max(numOfPoints - 1, 1));
 	
 	            // Calculate the x, y and z values of the vector based on the kinematic equations
 	            float x = initialVelocity.x * time;

@@ -39,7 +39,7 @@ namespace alrato
 			}
 
 			FlashlightItemData data = flashlightData;
-			if (data == null || !data.activated)
+			if (data == null || !data.activated || !m_pVisible || m_pIsPhantom)
 			{
 				return;
 			}

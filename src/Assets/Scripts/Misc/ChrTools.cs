@@ -150,7 +150,7 @@ namespace alrato
             {
                 for (var h = 0; h < steps; h++)
                 {
-                    var posAll = posActor + new Vector3(0, h*stepActor, 0);
+                    var posAll = posActor + new Vector3(0, h*bActor.size.y/2/steps, 0);
 
                     var shift = right*((2f - ra)*stepActor);
                     posAll += shift;

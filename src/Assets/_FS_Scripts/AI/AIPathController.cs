@@ -193,7 +193,7 @@ namespace alrato
         {
             line = new Line();
 
-            var list = this.m_pPath.vectorPath;
+            var list = this.isValid ? this.m_pPath.vectorPath : null;
 
             if (this.isValid && this.m_pCurrentWaypointIndex < list.Count - 1)
             {

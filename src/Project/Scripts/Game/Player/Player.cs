@@ -900,6 +900,7 @@ namespace alrato
 			}
 			else {
 				EquipItem(slot, null, signal);
+				if(activeItem == slot) ActivateItemImmediately(null);
 			}
 
 			if(signal) EmitSignal(ON_CHANGE_USE_ITEM);
@@ -1125,6 +1126,7 @@ namespace alrato
 					Item item = Item.Throw(invItem.data, throwData);
 					if(item != null) {
 						if(m_pThrowSound != null) AudioManager.PlayEffect(m_pThrowSound, center);
+						return true;
 					}
 				}
 			}
@@ -2246,7 +2248,7 @@ namespace alrato
 
 		public void UnmanageTransparentTriggers()
 		{
-			for(int i = 0; i < m_pTransparentTriggers.Count; ++i) {
+			for(int i = m_pTransparentTriggers.Count - 1; i >= 0; --i) {
 				m_pTransparentTriggers[i].Activate(ActivationType.Deactivation);
 				ReleaseLink(m_pTransparentTriggers[i]);
 			}
