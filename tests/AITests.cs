@@ -78,6 +78,35 @@ namespace Tests
 			Assert.True(gaunt.position.z < 8.0f);
 		}
 
+		// The shortest way over the village's path graph (2 m grid) from one point to another: its nodes
+		private int PathNodes(Vector3 from, Vector3 to)
+		{
+			Pathfinding.ABPath path = Pathfinding.ABPath.Construct(from, to, null);
+			AstarPath.StartPath(path);
+			Assert.True(WaitFor(() => path.IsDone(), 0.5f));
+			return path.path.Count;
+		}
+
+		[Fact]
+		public void PathGraphEditsKeepEachAreaAndConnectionCost()
+		{
+			NewGame();
+			WorldGraph graph = WorldGraph.instance;
+			// nodes added in two areas of different rows (25 m areas, 40 to a row) each go to their own area
+			int areas = System.Array.FindAll(graph.m_pNodesAreas, a => a != null).Length;
+			graph.AddNode(new Vector3(260, 0, 10));
+			graph.AddNode(new Vector3(-370, 0, 30));
+			Assert.Equal(areas + 2, System.Array.FindAll(graph.m_pNodesAreas, a => a != null).Length);
+			WorldGraphNode node = graph.GetNode(new Vector3(0.25f, 0, 0.25f), null);
+			Vector3 north = new Vector3(0.25f, 0, 2.25f), east = new Vector3(2.25f, 0, 0.25f);
+
+			// the step east made dear (deep snow, say) and the one west taken away: north is still one plain step
+			WorldGraph.AddConnection(node, graph.GetNode(east, null), 10000);
+			WorldGraph.RemoveConnection(node, graph.GetNode(new Vector3(-1.75f, 0, 0.25f), null));
+			Assert.Equal(2, PathNodes(new Vector3(0.25f, 0, 0.25f), north));
+			Assert.Equal(4, PathNodes(new Vector3(0.25f, 0, 0.25f), east)); // round by the north
+		}
+
 		[Fact]
 		public void GauntReachesAndHitsThePlayerAwayFromTheStart()
 		{
@@ -106,16 +135,19 @@ namespace Tests
 		public void GauntDiesFromThePlayersShotsWithRagdollSoundAndLoot()
 		{
 			Player player = NewGame();
-			Gaunt gaunt = SpawnGaunt(new Vector3(0, 0, 8), 180);
+			Gaunt gaunt = SpawnGaunt(new Vector3(0, 0, 5), 180);
 			AudioSource voice = gaunt.GetComponent<AudioSource>();
+			AIPathController paths = gaunt.GetComponent<AIPathController>();
 
 			for (int i = 0; i < 4 && !gaunt.isDead; i++)
 			{
+				paths.StartSearchPath(player.position); // its path to the player still being searched when the shot (in one step at 5 m) comes
 				Shoot(player, gaunt, 25.0f);
 				WaitFor(() => false, 0.3f);
 			}
 
 			Assert.True(gaunt.isDead);
+			Assert.False(paths.isValid || paths.isSearching); // the search stopped at its death installs no path
 			Assert.Equal(FSMStateType.Dead, gaunt.activeState);
 			Assert.True(voice.isPlaying);
 			Assert.False(gaunt.GetComponent<Animator>().enabled);

@@ -179,6 +179,12 @@ namespace Tests
 			host.Execute("wait 1");
 			Assert.True(door.health < health);
 			health = door.health;
+			// the door off to the side (its near edge some 40 degrees from the way he faces) is outside the knife's 60 degree cone
+			door.transform.position = new Vector3(1.3f, 0.0f, 1.0f);
+			host.Execute("key Mouse0");
+			host.Execute("wait 1");
+			Assert.Equal(health, door.health);
+			door.transform.position = new Vector3(0.0f, 0.0f, 1.0f);
 
 			host.Execute("key Alpha3");
 			host.Execute("wait 0.5");
@@ -426,6 +432,10 @@ namespace Tests
 			host.Execute("key E");
 			Assert.False(player.isInEntity);
 			Assert.True(Vector3.Distance(player.position, Vector3.zero) < 0.1f);
+			// with a pad the wardrobe in reach (its body beside its aim trigger) is the aim target too
+			Control.type = ControlType.Joystick;
+			try { host.Execute("wait 0.2"); Assert.Equal(wardrobe, player.aimTarget); }
+			finally { Control.type = ControlType.MouseKeyboard; }
 			Object.Destroy(wardrobe.gameObject);
 			host.Frame(); // gone before the car stands where it stood
 
