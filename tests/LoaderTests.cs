@@ -220,6 +220,13 @@ namespace Tests
 			Assert.DoesNotContain("_Scene/_MainMenu/Continue", screen);
 			Assert.DoesNotContain("Fade", screen);
 			Assert.Empty(m_pExceptions);
+
+			// a world scene loaded with no profile active: loaded, and the loading screen goes
+			Assert.True(LoadManager.instance.StartLoadWorldScene(new LoadSceneData() { scene = WorldData.instance.GetScene("village") }));
+			host.Execute("wait 0.1");
+			Assert.Equal("village", Application.loadedLevelName);
+			Assert.DoesNotContain("_Game/LoadingUI/Loading", Screen(host));
+			Assert.Empty(m_pExceptions);
 		}
 
 		[Fact]

@@ -116,7 +116,7 @@ namespace alrato
 			WorldData.instance.DeserializeScene();
 
 			// the weather of the saved game
-			if (WeatherManager.instance != null && profile.data.loadedAWTData != null)
+			if (WeatherManager.instance != null && profile != null && profile.data.loadedAWTData != null)
 			{
 				WeatherManager.instance.Deserialize(profile.data.loadedAWTData.ToValue());
 			}
@@ -130,7 +130,7 @@ namespace alrato
 				position = spawn.position;
 				rotation = spawn.rotation;
 			}
-			else if (profile.data.loadedPlayerPosition != null)
+			else if (profile != null && profile.data.loadedPlayerPosition != null)
 			{
 				position = profile.data.loadedPlayerPosition["player_position"];
 				rotation = Quaternion.Euler(profile.data.loadedPlayerPosition["player_rotation"]);
@@ -139,7 +139,7 @@ namespace alrato
 			Player player = Player.instance;
 			if (player == null)
 			{
-				player = Player.Spawn(profile.player, position, rotation);
+				player = Player.Spawn(profile != null ? profile.player : null, position, rotation);
 				if (player != null && profile.data.loadedPlayerData != null)
 				{
 					player.Deserialize(profile.data.loadedPlayerData);
