@@ -50,56 +50,65 @@ namespace Host
 				Frame();
 		}
 
-		// Runs one command line; returns false on an unknown command.
+		// Runs one command line; returns false on an unknown command or bad arguments.
 		public bool Execute(string line)
 		{
 			string[] args = line.Trim().Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
 			if (args.Length == 0 || args[0].StartsWith("#"))
 				return true;
 
-			switch (args[0])
+			try
 			{
-			case "wait":
-				Wait(Float(args, 1));
-				return true;
-			case "key":
-				Input.SetKey(Key(args[1]), true);
-				Frame();
-				Input.SetKey(Key(args[1]), false);
-				Frame();
-				return true;
-			case "hold":
-				Input.SetKey(Key(args[1]), true);
-				Frame();
-				return true;
-			case "release":
-				Input.SetKey(Key(args[1]), false);
-				Frame();
-				return true;
-			case "mouse":
-				Input.SetMousePosition(new Vector3(Float(args, 1), Float(args, 2), 0.0f));
-				Frame();
-				return true;
-			case "click":
-			case "rclick":
-				Click(Rest(line), args[0] == "click" ? -1 : -2);
-				return true;
-			case "drag":
-				Drag(Paths(Rest(line)));
-				return true;
-			case "screen":
-				foreach (string text in NGUIScreen.Lines())
-					m_pOutput.WriteLine(text);
-				return true;
-			case "spawn":
-				Spawn(args);
-				return true;
-			case "place":
-				Place(args);
-				return true;
-			case "quit":
-				quit = true;
-				return true;
+				switch (args[0])
+				{
+				case "wait":
+					Wait(Float(args, 1));
+					return true;
+				case "key":
+					Input.SetKey(Key(args[1]), true);
+					Frame();
+					Input.SetKey(Key(args[1]), false);
+					Frame();
+					return true;
+				case "hold":
+					Input.SetKey(Key(args[1]), true);
+					Frame();
+					return true;
+				case "release":
+					Input.SetKey(Key(args[1]), false);
+					Frame();
+					return true;
+				case "mouse":
+					Input.SetMousePosition(new Vector3(Float(args, 1), Float(args, 2), 0.0f));
+					Frame();
+					return true;
+				case "click":
+				case "rclick":
+					Click(Rest(line), args[0] == "click" ? -1 : -2);
+					return true;
+				case "drag":
+					Drag(Paths(Rest(line)));
+					return true;
+				case "screen":
+					foreach (string text in NGUIScreen.Lines())
+						m_pOutput.WriteLine(text);
+					return true;
+				case "spawn":
+					Spawn(args);
+					return true;
+				case "place":
+					Place(args);
+					return true;
+				case "quit":
+					quit = true;
+					return true;
+				}
+			}
+			catch (Exception e) when (e is FormatException || e is OverflowException || e is ArgumentException || e is IndexOutOfRangeException)
+			{
+				// a mistyped key name or number, or a missing argument
+				m_pOutput.WriteLine("bad command: " + line + " (" + e.Message + ")");
+				return false;
 			}
 
 			m_pOutput.WriteLine("unknown command: " + line);

@@ -144,10 +144,14 @@ namespace Tests
 		[Fact]
 		public void HostRunsTypedCommandsUntilQuit()
 		{
-			Host.GameHost host = new Host.GameHost(NewDataPath(), TextWriter.Null);
-			host.Run(new StringReader("wait 2\nquit\nwait 5\n"));
+			StringWriter output = new StringWriter();
+			Host.GameHost host = new Host.GameHost(NewDataPath(), output);
+			// a mistyped key, a bad number or a missing argument is told, and the run goes on
+			host.Run(new StringReader("key Spcae\nwait x\nhold\nwait 2\nquit\nwait 5\n"));
 			Assert.True(host.quit);
 			Assert.InRange(Time.time, 1.95f, 2.1f);
+			Assert.Contains("bad command: key Spcae", output.ToString());
+			Assert.Contains("bad command: hold", output.ToString());
 		}
 	}
 }
