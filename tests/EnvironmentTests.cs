@@ -251,6 +251,18 @@ namespace Tests
 			host.Execute("wait 1.5");
 			Assert.True(player.footStepAudioSource.isPlaying);
 			Assert.True(prints.DecalCount > count);
+
+			// on an invisible collision mesh over the terrain (no renderer): printed as well
+			GameObject collision = new GameObject("collision");
+			collision.layer = Consts.L_TERRAIN;
+			Mesh mesh = new Mesh();
+			mesh.vertices = new Vector3[] { new Vector3(-5.0f, 0.0f, -5.0f), new Vector3(5.0f, 0.0f, -5.0f), new Vector3(-5.0f, 0.0f, 20.0f), new Vector3(5.0f, 0.0f, 20.0f) };
+			collision.AddComponent<MeshCollider>().sharedMesh = mesh;
+			collision.transform.position = new Vector3(player.position.x, 0.02f, player.position.z);
+			host.Execute("wait 0.1");
+			count = prints.DecalCount;
+			host.Execute("wait 1");
+			Assert.True(prints.DecalCount > count);
 			host.Execute("release W");
 
 			// low effects: no prints

@@ -35,15 +35,15 @@ namespace alrato
 
                 m_pDecals = m_pObj.GetComponentInChildren<DS_Decals> ();
 
-                foreach ( Edelweiss.DecalSystem.DecalsMeshRenderer M_rend in m_pDecals.DecalsMeshRenderers )
-                {
-                    M_rend.MeshFilter.mesh = null;
-                }
-
                 if ( m_pDecals == null )
                 {
                     Log.Error ( "Can't prepare MaterialSplatter '" + mtype + "'" );
                     return;
+                }
+
+                foreach ( Edelweiss.DecalSystem.DecalsMeshRenderer M_rend in m_pDecals.DecalsMeshRenderers )
+                {
+                    M_rend.MeshFilter.mesh = null;
                 }
 
                 m_pDecalsMesh = new Edelweiss.DecalSystem.DecalsMesh ( m_pDecals );
@@ -89,7 +89,7 @@ namespace alrato
                         Terrain terrain = TerrainManager.terrain;
                         if ( terrain != null )
                         {
-                            int uidx = Random.Range ( 0, m_pDecals.uvRectangles.Length - 1 );
+                            int uidx = Random.Range ( 0, m_pDecals.uvRectangles.Length );
 
                             Edelweiss.DecalSystem.DecalProjector projector = new Edelweiss.DecalSystem.DecalProjector ( pp, pr, size, C_CULLING_ANGLE, С_MESH_OFFSET, uidx, uidx );
                             m_pDecalsProjectors.Add ( projector );
@@ -123,14 +123,14 @@ namespace alrato
 
                             if ( mesh != null && mesh.isReadable )
                             {
-                                int uidx = Random.Range ( 0, m_pDecals.uvRectangles.Length - 1 );
+                                int uidx = Random.Range ( 0, m_pDecals.uvRectangles.Length );
 
                                 Edelweiss.DecalSystem.DecalProjector projector = new Edelweiss.DecalSystem.DecalProjector ( pp, pr, size, C_CULLING_ANGLE, С_MESH_OFFSET, uidx, uidx );
                                 m_pDecalsProjectors.Add ( projector );
                                 m_pDecalsMesh.AddProjector ( projector );
 
-                                Matrix4x4 wtmToLocal = rh.collider.renderer.transform.worldToLocalMatrix;
-                                Matrix4x4 wtmToWorld = rh.collider.renderer.transform.localToWorldMatrix;
+                                Matrix4x4 wtmToLocal = rh.collider.transform.worldToLocalMatrix;
+                                Matrix4x4 wtmToWorld = rh.collider.transform.localToWorldMatrix;
                                 m_pDecalsMesh.Add ( mesh, wtmToLocal, wtmToWorld );
 
                                 m_pDecalsMeshCutter.CutDecalsPlanes ( m_pDecalsMesh );

@@ -224,8 +224,8 @@ namespace alrato
                                 m_pDecalProjectors.Add ( projector );
                                 m_pDecalsMesh.AddProjector ( projector );
 
-                                Matrix4x4 wtmToLocal = rh.collider.renderer.transform.worldToLocalMatrix;
-                                Matrix4x4 wtmToWorld = rh.collider.renderer.transform.localToWorldMatrix;
+                                Matrix4x4 wtmToLocal = rh.collider.transform.worldToLocalMatrix;
+                                Matrix4x4 wtmToWorld = rh.collider.transform.localToWorldMatrix;
                                 m_pDecalsMesh.Add ( mesh, wtmToLocal, wtmToWorld );
 
                                 m_pDecalsMeshCutter.CutDecalsPlanes ( m_pDecalsMesh );
@@ -276,15 +276,15 @@ namespace alrato
 
             m_pDecals = m_pDecalsObj.GetComponentInChildren<DS_Decals> ();
 
-            foreach ( Edelweiss.DecalSystem.DecalsMeshRenderer M_rend in m_pDecals.DecalsMeshRenderers )
-            {
-                M_rend.MeshFilter.mesh = null;
-            }
-
             if ( m_pDecals == null )
             {
                 Log.Error ( "Can't prepare foot step prefab!" );
                 return;
+            }
+
+            foreach ( Edelweiss.DecalSystem.DecalsMeshRenderer M_rend in m_pDecals.DecalsMeshRenderers )
+            {
+                M_rend.MeshFilter.mesh = null;
             }
 
             m_pDecalsMesh = new Edelweiss.DecalSystem.DecalsMesh ( m_pDecals );
