@@ -85,6 +85,14 @@ namespace Tests
 			a.EmitSignal(8, "nobody");
 			Assert.Equal(new[] { "7:hello" }, b.received);
 
+			// links dropped by a live object take its handlers for the others with them
+			a.DestroyLinks();
+			a.EmitSignal(7, "unlinked");
+			Assert.Equal(new[] { "7:hello" }, b.received);
+			Assert.Contains(a, b.destroyed);
+			b.destroyed.Clear();
+			Tools.CreateLink(a, b);
+
 			Object.Destroy(a.gameObject);
 			EngineLoop.Step(0.02f);
 			Assert.Contains(a, b.destroyed);

@@ -119,7 +119,10 @@ namespace alrato
 			{
 				CoreObject core = another as CoreObject;
 				if ((object)core != null)
+				{
+					DisconnectSignals(core);
 					core.DropLink(this);
+				}
 				else
 					another.DestroyLink(this);
 			}
