@@ -61,6 +61,10 @@ namespace Tests
 			Assert.Equal(1024, loaded.ToDictionary().GetValue("resolution", new Vector2i(800, 600)).x);
 			Assert.Equal(2.0f, ((AnimationCurve)loaded["curve"]).Evaluate(1.0f), 3);
 			Assert.Equal(610035, (int)loaded["items"].ToList()[0]);
+
+			// a Unity asset is held as one; a value that holds no dictionary gives the default asked of it
+			Assert.Equal(Value.TYPE_UNITY_OBJECT, new Value(new Mesh()).type);
+			Assert.Equal("none", loaded["name"].GetValue<string>("first", "none"));
 		}
 
 		[Fact]

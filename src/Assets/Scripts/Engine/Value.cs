@@ -62,7 +62,7 @@ namespace alrato
 				m_pType = Value.TYPE_DICTIONARY;
 			else if(obj.GetType() == typeof(string))
 				m_pType = Value.TYPE_STRING;
-			else if(obj.GetType() == typeof(UnityEngine.Object))
+			else if(obj is UnityEngine.Object)
 				m_pType = Value.TYPE_UNITY_OBJECT;
 			else if(obj.GetType() == typeof(Bounds))
 				m_pType = Value.TYPE_BOUNDS;
@@ -166,7 +166,7 @@ namespace alrato
 		
 		public bool Contains(string name)
 		{
-			return Contains(this.ToDictionary(), name);
+			return this.ToDictionary() != null && Contains(this.ToDictionary(), name);
 		}
 		
 		public T GetValue<T>(string name, T d)
@@ -174,7 +174,7 @@ namespace alrato
 			ValueDictionary dict = this.ToDictionary();
 			
 			if(dict == null)
-				return (T)System.Activator.CreateInstance(typeof(T), true);
+				return d;
 			
 			return dict.GetValue<T>(name, d);
 		}
