@@ -181,6 +181,17 @@ namespace Tests
 			Assert.Equal(1.0f, material.color.a);
 			Assert.Equal("Diffuse", material.shader.name);
 
+			// with a deferred deactivation it waits that long once, then fades back as fast
+			wall.m_deferredDeactivation = 0.2f;
+			wall.transform.parent.position -= new Vector3(10.0f, 0.0f, 0.0f);
+			host.Execute("wait 0.5");
+			Assert.Equal(0.35f, material.color.a);
+			wall.transform.parent.position += new Vector3(10.0f, 0.0f, 0.0f);
+			host.Execute("wait 0.1");
+			Assert.Equal(0.35f, material.color.a);
+			host.Execute("wait 0.4");
+			Assert.Equal(1.0f, material.color.a);
+
 			// the tiled texture plays 4 x 2 frames at 8 a second, twice, then hides
 			TiledTextureAnimation tiled = Place<TiledTextureAnimation>(host, "prefabs/world/tiled_texture", Vector3.zero);
 			Material frames = tiled.GetComponent<Renderer>().sharedMaterial;

@@ -141,6 +141,7 @@ namespace alrato {
 
 
 		private IEnumerator Proccess() {
+			bool deferred = false;
 
 			while(true) {
 				ActivationType atype = m_pState;
@@ -149,6 +150,7 @@ namespace alrato {
 				}
 
 				if(m_pState == ActivationType.Activation) {
+					deferred = false;
 					m_pAlpha -= CoreManager.deltaTime * ACTIVATION_SPEED;
 					if(m_pAlpha <= m_alpha + ALPHA_MIN) {
 						m_pAlpha = m_alpha;
@@ -162,7 +164,8 @@ namespace alrato {
 					SetShader(false, true, true, m_pAlpha);
 				}
 				else if(m_pState == ActivationType.Deactivation) {
-					if(m_deferredDeactivation >= ALPHA_MIN) {
+					if(m_deferredDeactivation >= ALPHA_MIN && !deferred) {
+						deferred = true;
 						yield return new WaitForSeconds(m_deferredDeactivation);
 					}
 
