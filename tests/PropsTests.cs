@@ -289,6 +289,10 @@ namespace Tests
 			// the warmth, with the side panel closed (its colliders stand in the world while it is open)
 			m_host.Wait(0.5f);
 			Assert.Equal(15.0f, fire.CalcTemperatureBonus(player), 3);
+			// past the far edge of its range (6 m) it warms no more, and cools nothing
+			player.position = new Vector3(0, 0, -7.5f);
+			Assert.Equal(0.0f, fire.CalcTemperatureBonus(player));
+			player.position = new Vector3(0, 0, -1.5f);
 			Assert.True(player.playerData.temperatureMultiplier > cold + 5.0f, cold + " -> " + player.playerData.temperatureMultiplier);
 
 			m_host.Wait(15.5f);

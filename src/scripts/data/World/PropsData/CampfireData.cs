@@ -63,7 +63,7 @@ namespace alrato {
                 return temperatureBonus;
 
             d -= temperatureBonusRange.x;
-            return temperatureBonus - d * temperatureBonus / (temperatureBonusRange.y - temperatureBonusRange.x);
+            return Mathf.Max(0, temperatureBonus - d * temperatureBonus / (temperatureBonusRange.y - temperatureBonusRange.x));
         }
         public bool Activate(bool v, EntityData activator) {
             if (!isCharged)
