@@ -78,7 +78,7 @@ namespace alrato
 		// ---------------------------------------------------------------------
 		// Temperature
 		// ---------------------------------------------------------------------
-		public static Vector2	C_TEMPERATURE_RANGE	= new Vector2(-20.0f, C_MAX_USE_TARGET_ANGLE);
+		public static Vector2	C_TEMPERATURE_RANGE	= new Vector2(-20.0f, 20.0f);
 		public const float  C_MAX_TEMPERATURE_BONUS_RADIUS = 5.0f;
 		public const float  C_MAX_TEMPERATURE_BONUS_HEIGHT_LIMIT = 2.0f;	// temperature bonus can be applied for any 2-meter height difference in both directions.
 		

@@ -19,10 +19,15 @@ namespace alrato
 		{
 			m_pIsInProccess = true;
 
-			while (target.MoveNext())
-				yield return target.Current;
-
-			m_pIsInProccess = false;
+			try
+			{
+				while (target.MoveNext())
+					yield return target.Current;
+			}
+			finally
+			{
+				m_pIsInProccess = false;
+			}
 		}
 
 		// Public methods

@@ -63,7 +63,7 @@ namespace alrato {
 
         private IEnumerator UpdateAI() {
             while (true) {
-                if (!m_pAI.IsEmpty()) {
+                if (!m_pAI.IsEmpty() && PlayerCamera.instance != null) {
                     Vector3 center = PlayerCamera.instance.center;
                     foreach (AI ai in m_pAI) {
                         if (Vector3.Distance(ai.center, center) > 40f) { ai.enable = false; }
@@ -78,6 +78,8 @@ namespace alrato {
         // Методы
         public override void Reset() {
             m_pEntries.Clear();
+            m_pBuilding.Clear();
+            m_pBuildingFloorByUid.Clear();
         }
 
         public override void Prepare() {

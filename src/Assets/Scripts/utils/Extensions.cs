@@ -28,7 +28,7 @@ namespace alrato
 		}
 		public bool Equals(Pair<T, U> other)
 		{
-			return m_pFirst.Equals(other.first) && m_pSecond.Equals(other.second);
+			return other != null && Equals(m_pFirst, other.first) && Equals(m_pSecond, other.second);
 		}
 		public override int GetHashCode()
 		{

@@ -24,7 +24,7 @@ namespace alrato
         */
         public static BaseEntityData CreateBaseEntityData(int id,Value value) {
             BaseEntityData data = CreateBaseEntityData(id);
-            data.Deserialize(value);
+            if(data != null) { data.Deserialize(value); }
             return data;
         }
 

@@ -131,7 +131,7 @@ namespace alrato
         public bool isValid { get { return m_pData != null; } }
 
         //! активирован ли профиль
-        public bool isActived { get { return s_activeProfile != null; } }
+        public bool isActived { get { return s_activeProfile == this; } }
 
         //! путь к данным профиля
         public string dataPath { get { return Tools.GetProfilePath(m_pUid); } }
