@@ -61,6 +61,10 @@ namespace Tests
 			Assert.Equal(1024, loaded.ToDictionary().GetValue("resolution", new Vector2i(800, 600)).x);
 			Assert.Equal(2.0f, ((AnimationCurve)loaded["curve"]).Evaluate(1.0f), 3);
 			Assert.Equal(610035, (int)loaded["items"].ToList()[0]);
+
+			// a Unity asset is held as one; a value that holds no dictionary gives the default asked of it
+			Assert.Equal(Value.TYPE_UNITY_OBJECT, new Value(new Mesh()).type);
+			Assert.Equal("none", loaded["name"].GetValue<string>("first", "none"));
 		}
 
 		[Fact]
@@ -84,6 +88,14 @@ namespace Tests
 			a.EmitSignal(7, "hello");
 			a.EmitSignal(8, "nobody");
 			Assert.Equal(new[] { "7:hello" }, b.received);
+
+			// links dropped by a live object take its handlers for the others with them
+			a.DestroyLinks();
+			a.EmitSignal(7, "unlinked");
+			Assert.Equal(new[] { "7:hello" }, b.received);
+			Assert.Contains(a, b.destroyed);
+			b.destroyed.Clear();
+			Tools.CreateLink(a, b);
 
 			Object.Destroy(a.gameObject);
 			EngineLoop.Step(0.02f);
@@ -144,10 +156,14 @@ namespace Tests
 		[Fact]
 		public void HostRunsTypedCommandsUntilQuit()
 		{
-			Host.GameHost host = new Host.GameHost(NewDataPath(), TextWriter.Null);
-			host.Run(new StringReader("wait 2\nquit\nwait 5\n"));
+			StringWriter output = new StringWriter();
+			Host.GameHost host = new Host.GameHost(NewDataPath(), output);
+			// a mistyped key, a bad number or a missing argument is told, and the run goes on
+			host.Run(new StringReader("key Spcae\nwait x\nhold\nwait 2\nquit\nwait 5\n"));
 			Assert.True(host.quit);
 			Assert.InRange(Time.time, 1.95f, 2.1f);
+			Assert.Contains("bad command: key Spcae", output.ToString());
+			Assert.Contains("bad command: hold", output.ToString());
 		}
 	}
 }
