@@ -106,6 +106,13 @@ namespace Tests
 			host.Execute("wait 0.1");
 			Assert.Equal("village", Application.loadedLevelName);
 			Assert.Equal(inventory, Inventory(Player.instance));
+
+			// a saved scene the world does not know: the error is told and the game does not start
+			string file = Path.Combine(path, "profiles", PlayerProfile.C_DEFAULT_PROFILE_ID, "game_data.dat");
+			File.WriteAllText(file, System.Text.RegularExpressions.Regex.Replace(File.ReadAllText(file), "(\"player_position_(entry|scene)\": )\"[^\"]*\"", "$1\"nowhere\""));
+			host = Start(path);
+			host.Execute("click _Scene/_MainMenu/Continue");
+			Assert.EndsWith("Can't load a scene!", Assert.Single(m_pExceptions));
 		}
 	
 		[Fact]

@@ -50,8 +50,10 @@ namespace alrato
 			}
 			             
 			var _scene = _world.GetScene(_sceneId);
-			if (_scene == null)
+			if (_scene == null) {
 				Log.Error("Can't load a scene!");
+				return;
+			}
 			
 			var _sceneData = new LoadSceneData();
 			_sceneData.scene = _scene;
