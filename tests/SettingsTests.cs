@@ -80,6 +80,12 @@ namespace Tests
 			Assert.Contains("Options/Audio/Volume (slider) 0.50", Screen(host));
 			host.Execute("click Options/Save");
 			Assert.Equal(saved, File.ReadAllText(Tools.SettingsFile()));
+
+			// a file without video and audio settings: the options show their defaults
+			File.WriteAllText(Tools.SettingsFile(), "{\"control\": {}, \"video\": null, \"audio\": 0}");
+			string[] screen = Screen(Start(path));
+			Assert.Contains("Options/Video/Fullscreen (toggle) on", screen);
+			Assert.Contains("Options/Audio/Footsteps (slider) 0.50", screen);
 		}
 
 		[Fact]

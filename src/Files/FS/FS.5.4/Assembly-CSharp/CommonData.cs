@@ -150,7 +150,7 @@ namespace alrato
 		
 		public bool Deserialize(Value value)
 		{
-			m_pSettings = value.ToDictionary();
+			m_pSettings = value.ToDictionary() ?? new ValueDictionary();
 			return true;
 		}
 		
@@ -215,7 +215,7 @@ namespace alrato
 		
 		public bool Deserialize(Value value)
 		{
-			m_pSettings = value.ToDictionary();
+			m_pSettings = value.ToDictionary() ?? new ValueDictionary();
 			return true;
 		}
 		
