@@ -157,6 +157,7 @@ namespace Tests
 			Assert.False(CoreManager.isPaused);
 			Assert.Contains("_Scene/UI Root/PopupRest/Slider/Current (label) \"6h\"", s);
 			Assert.True(Shows(s, "_Scene/HUD/HUDRoot/"));
+			PopupRest.instance.Open(); // once more while open
 			s = Run("click _Scene/UI Root/PopupRest/Cancel");
 			Assert.Equal(UIState.InGame, SceneUIManager.state);
 			Assert.False(Shows(s, "_Scene/UI Root/PopupRest"));

@@ -41,7 +41,8 @@ namespace alrato
 			base.Open ();
 			if(SceneUIManager.state == UIState.InGame)
 				SceneUIManager.state = UIState.PopupWindow;
-			s_openedPopups.Add(this);
+			if(!s_openedPopups.Contains(this))
+				s_openedPopups.Add(this);
 			CheckBGActionsBlock();
 		}
 
