@@ -70,7 +70,7 @@ namespace alrato
                     if (s_leftPanel != null && s_leftPanel != this)
                         s_leftPanel.Hide();
                     s_leftPanel = this;
-                    if (doubleChange)
+                    if (doubleChange && s_prevRightPanel != null)
                         s_prevRightPanel.Show();
                 }
                 else
@@ -78,7 +78,7 @@ namespace alrato
                     if (s_rightPanel != null && s_rightPanel != this)
                         s_rightPanel.Hide();
                     s_rightPanel = this;
-                    if (doubleChange)
+                    if (doubleChange && s_prevLeftPanel != null)
                         s_prevLeftPanel.Show();
                 }
             }
