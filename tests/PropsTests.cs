@@ -120,6 +120,7 @@ namespace Tests
 			GoToDoor(-6);
 			Use(keyed, true);
 			Assert.Equal(609002, GameObject.Find(SIDE + "Lock/Key").GetComponent<UIDragableItem>().item.id);
+			Assert.Single(GameObject.Find(SIDE + "Lock/Latch").GetComponent<UISlider>().onChange); // one try a move
 			GameObject.Find(SIDE + "Lock/Latch").GetComponent<UISlider>().value = 1.0f;
 			Assert.Equal(LockedType.Unlocked, keyed.lockedType);
 			m_host.Wait(1.0f);
@@ -183,6 +184,13 @@ namespace Tests
 			Assert.False(electronic.Picklock(new PicklockData { picklockMethod = PicklockMethod.Picklock, item = pick }));
 			Assert.True(electronic.Picklock(new PicklockData { picklockMethod = PicklockMethod.Picklock, item = tool }));
 			Assert.Equal(9, tool.resource);
+
+			// the code tool opens a code lock from the lock panel
+			Door coded = SpawnDoor(901001, LockType.Key, KeyType.Code, -1, "bunker_code", 0);
+			Use(coded, true);
+			m_host.Execute("click " + SIDE + "Lock/PickLock");
+			Assert.Equal(LockedType.Unlocked, coded.lockedType);
+			Assert.Equal(8, tool.resource);
 
 			ContainerData data = ObjectTools.CreateBaseEntityData(801001) as ContainerData;
 			data.lockType = LockType.Key;

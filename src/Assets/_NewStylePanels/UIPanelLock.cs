@@ -327,7 +327,7 @@ namespace alrato {
 					pickData.picklockMethod = PicklockMethod.Picklock;
 					break;
 				case LockType.Key:
-					if(m_pLockData.keyType == KeyType.Code) {
+					if(m_pLockData.keyType == KeyType.Code && !m_pUseTool) {
 						pickData.picklockMethod = PicklockMethod.Uid;
 						pickData.uid = m_pLabelEnterField.text;
 					} else {
@@ -399,7 +399,7 @@ namespace alrato {
 
 			m_pSliderLatch.value = isLocked ? 0.0f : 1.0f;
 			if(isLocked) {
-				m_pSliderLatch.onChange.Add(new EventDelegate(UseLatchSlider));
+				EventDelegate.Add(m_pSliderLatch.onChange, UseLatchSlider);
 			}
 
 			if(m_pSliderLatch.collider != null) {
