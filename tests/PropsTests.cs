@@ -464,6 +464,7 @@ namespace Tests
 			m_host.Execute("release W");
 			Assert.True(gaz.position.z > z0 + 5.0f, "forward: " + gaz.position);
 			Assert.True(gaz.speedKmH > 10.0f);
+			Assert.InRange(int.Parse(GameObject.Find("_Scene/HUD/HUDRoot/VehicleGroup/SpeedLabel").GetComponent<UILabel>().text), gaz.speedKmH - 2.0f, gaz.speedKmH + 1.0f);
 			Assert.InRange(gaz.position.y, -0.1f, 0.5f);
 			float z1 = gaz.position.z;
 			m_host.Execute("hold S");

@@ -1471,7 +1471,7 @@ public class SceneUIManager : Manager
             // update speed
             if (m_pHUD.ContainsKey("SpeedLabel"))
             {
-                (m_pHUD["SpeedLabel"] as UILabel).text = ((int)(vehicle.speedKmH * 1.5f)).ToString();
+                (m_pHUD["SpeedLabel"] as UILabel).text = ((int)vehicle.speedKmH).ToString();
             }
 
             yield return null;
