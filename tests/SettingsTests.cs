@@ -234,6 +234,14 @@ namespace Tests
 			host.Execute("click UI Root/Hint/Close");
 			Assert.False(hint.isOpened);
 			Assert.DoesNotContain("_Scene/UI Root/Hint", string.Join("\n", Screen(host)));
+
+			// a help button placed without a collider makes its own: its click opens its hint
+			GameObject help = NGUITools.AddChild(GameObject.Find("Options"));
+			help.name = "Help";
+			help.AddComponent<UISprite>();
+			help.AddComponent<WindowHelpButton>().hintId = "HINT_INVENTORY";
+			host.Execute("click Options/Help");
+			Assert.True(hint.isOpened);
 		}
 
 		[Fact]

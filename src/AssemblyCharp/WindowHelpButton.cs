@@ -11,7 +11,7 @@ namespace alrato
 
 		protected override void Awake()
 		{
-			if (collider == null) gameObject.AddComponent<Collider>();
+			if (collider == null) gameObject.AddComponent<BoxCollider>();
 			
 			base.Awake();
 			
