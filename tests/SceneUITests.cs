@@ -107,6 +107,14 @@ namespace Tests
 			Assert.Contains(CRAFT + "Amount/Value (label) \"1\"", s);
 			Assert.Contains(CRAFT + "Ingredients/00/Required (label) \"2/\"", s);
 
+			// the range widened past a value at its end: Next goes on again
+			UILRSelector amount = GameObject.Find(CRAFT + "Amount").GetComponent<UILRSelector>();
+			amount.current = amount.max;
+			amount.max += 1;
+			Assert.Contains(CRAFT + "Amount/Next (button) enabled", Run());
+			amount.current = 1;
+			amount.max -= 1;
+
 			s = Run("click " + CRAFT + "Max");
 			Assert.Contains(CRAFT + "Amount/Value (label) \"2\"", s);
 			Assert.Contains(CRAFT + "Ingredients/00/Required (label) \"4/\"", s);

@@ -45,6 +45,10 @@ namespace alrato
                 {
                     current = m_pMin;
                 }
+                else if (m_pBtnPrevious != null && ((current == m_pMin) == m_pBtnPrevious.isEnabled))
+                {
+                    UITools.SetButtonState(m_pBtnPrevious, !m_pBtnPrevious.isEnabled);
+                }
             }
         }
 
@@ -68,6 +72,10 @@ namespace alrato
                 if (m_pMax < current)
                 {
                     current = m_pMax;
+                }
+                else if (m_pBtnNext != null && ((current == m_pMax) == m_pBtnNext.isEnabled))
+                {
+                    UITools.SetButtonState(m_pBtnNext, !m_pBtnNext.isEnabled);
                 }
             }
         }
@@ -142,6 +150,7 @@ namespace alrato
             {
                 m_pInputField.onChange.Add(new EventDelegate(OnInputChange));
             }
+            m_pCurrent = min - 1; // so that the setter shows the minimum even when it is the field's default
             current = min;
         }
 
