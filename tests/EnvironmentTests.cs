@@ -186,6 +186,7 @@ namespace Tests
 			Material frames = tiled.GetComponent<Renderer>().sharedMaterial;
 			Assert.True(tiled.isPlaying);
 			Assert.Equal(new Vector2(0.25f, 0.5f), frames.GetTextureScale("_MainTex"));
+			Assert.Equal(Vector2.one, Resources.Load<Material>("materials/effects/flame").GetTextureScale("_MainTex")); // its own copy
 			host.Execute("wait 0.3");
 			Assert.Equal(new Vector2(0.5f, 0.5f), frames.GetTextureOffset("_MainTex"));
 			host.Execute("wait 0.5");

@@ -40,7 +40,7 @@ namespace alrato
 		
 		public bool showDebug;
 		
-		public Rect displayDebugRect = new Rect(0, 0, 160, 120); // Rect in which debug info is shown.
+		public Rect displayDebugRect = new Rect(0, 0, 160, 160); // Rect in which debug info is shown.
 
 		public float prevRealTime { get; private set; }
 		public float realDeltaTime {
@@ -52,7 +52,7 @@ namespace alrato
 
 		public bool isPlaying { get { return m_pIsPlaying; } }
 
-		private void Start()
+		private void Awake()
 		{
 			var renderer = GetComponent<Renderer> ();
 			m_pMaterialCopy = new Material(renderer.sharedMaterial);
@@ -65,6 +65,10 @@ namespace alrato
 			if (m_playOnEnable){
 				Play();
 			}
+		}
+
+		void OnDestroy() {
+			Destroy(m_pMaterialCopy);
 		}
 
 		void OnGUI(){
@@ -153,6 +157,7 @@ namespace alrato
 					gameObject.renderer.enabled = true;
 				}
 			}
+			this.StopCoroutine("UpdateTiling");
 			this.StartCoroutine("UpdateTiling");
 		}
 		
