@@ -160,6 +160,21 @@ namespace Tests
 			host.Execute("wait 1.1");
 			Assert.Equal(1280, UnityEngine.Screen.width);
 			Assert.Contains("Options/Video/Resolution (popup) \"1280x720\"", Screen(host));
+
+			// in a window too the resolution kept is the one chosen
+			host.Execute("click Options/Video/Fullscreen");
+			host.Execute("click Options/Overlay/ConfirmPopup/Keep");
+			host.Execute("click Options/Video/Resolution");
+			host.Execute("click Options/Video/Resolution/Drop-down List/1600x900");
+			host.Execute("click Options/Overlay/ConfirmPopup/Keep");
+			host.Execute("click Options/Video/Resolution");
+			host.Execute("click Options/Video/Resolution/Drop-down List/1280x720");
+			host.Execute("click Options/Overlay/ConfirmPopup/Revert");
+			Assert.False(UnityEngine.Screen.fullScreen);
+			Assert.Equal(1600, UnityEngine.Screen.width);
+			host.Execute("click _Scene/_MainMenu/Options");
+			host.Execute("click _Scene/_MainMenu/Options");
+			Assert.Contains("Options/Video/Resolution (popup) \"1600x900\"", Screen(host));
 		}
 
 		[Fact]

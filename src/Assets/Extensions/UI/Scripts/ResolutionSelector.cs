@@ -60,7 +60,7 @@ namespace alrato
 
         public void FillList()
         {
-            Resolution res = Screen.currentResolution;
+            Resolution res = PreferencesLayer.resolution;
             m_pDropDown.items.Clear();
             int index = 0;
 
@@ -136,7 +136,7 @@ namespace alrato
             if (save)
             {
                 if (m_pFullscreenChanged) m_pFullscreenChanged = false;
-                else m_pPreviousResolution = Screen.currentResolution;
+                else m_pPreviousResolution = PreferencesLayer.resolution;
             } else {
                 if (m_pFullscreenChanged)
                 {
