@@ -149,7 +149,7 @@ namespace alrato
         }
         public bool MovePrevious()
         {
-            if (m_pCurPos == m_pMinPos)
+            if (m_pCurPos <= m_pMinPos)
             {
                 return false;
             }

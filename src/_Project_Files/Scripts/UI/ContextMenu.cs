@@ -71,6 +71,7 @@ namespace alrato
                 if (button == null)
                 {
                     Log.Error("Button component of ContextMenu button \"" + go.transform.GetFullName() + "\" is null!");
+                    Destroy(go);
                     continue;
                 }
                 button.transform.localPosition = new Vector3(0, yPos, button.transform.localPosition.z); yPos -= 62;
@@ -105,7 +106,7 @@ namespace alrato
         {
             for (var i = 0; i < m_pMenuItems.Length; i++)
             {
-                Destroy(m_pMenuItems[i].gameObject);
+                if (m_pMenuItems[i] != null) Destroy(m_pMenuItems[i].gameObject);
             }
             m_pMenuItems = new Button[0];
             m_pContext = null;

@@ -128,7 +128,7 @@ namespace alrato
                         ArmorItemInfo item = (itemInfo as ArmorItemInfo);
 
                         AddStat(true, Tr.T("Defence") + ": " + item.defence);
-                        AddStat(false, Tr.T("Temp. bonus:") + ": " + item.temperatureBonus);
+                        AddStat(false, Tr.T("Temp. bonus") + ": " + item.temperatureBonus);
                     }
 
                     if (m_pStatsLeft != null)

@@ -60,6 +60,10 @@ namespace alrato
 						currentValue = max;
 					}
 				}
+				else
+				{
+					SetCurrent(m_pCurrent, true);
+				}
 			}
 		}
 		
@@ -90,6 +94,10 @@ namespace alrato
 					{
 						currentValue = max;
 					}
+				}
+				else
+				{
+					SetCurrent(m_pCurrent, true);
 				}
 			}
 		}

@@ -62,6 +62,10 @@ namespace alrato
 						currentValue = max;
 					}
 				}
+				else
+				{
+					SetCurrent(m_pCurrent, true);
+				}
 			}
 		}
 		
@@ -96,6 +100,10 @@ namespace alrato
 					{
 						currentValue = max;
 					}
+				}
+				else
+				{
+					SetCurrent(m_pCurrent, true);
 				}
 			}
 		}
