@@ -108,6 +108,14 @@ namespace Tests
 			Assert.Contains(CRAFT + "Amount/Value (label) \"1\"", s);
 			Assert.Contains(CRAFT + "Ingredients/00/Required (label) \"2/\"", s);
 
+			// the range widened past a value at its end: Next goes on again
+			UILRSelector amount = GameObject.Find(CRAFT + "Amount").GetComponent<UILRSelector>();
+			amount.current = amount.max;
+			amount.max += 1;
+			Assert.Contains(CRAFT + "Amount/Next (button) enabled", Run());
+			amount.current = 1;
+			amount.max -= 1;
+
 			s = Run("click " + CRAFT + "Max");
 			Assert.Contains(CRAFT + "Amount/Value (label) \"2\"", s);
 			Assert.Contains(CRAFT + "Ingredients/00/Required (label) \"4/\"", s);
@@ -158,6 +166,7 @@ namespace Tests
 			Assert.False(CoreManager.isPaused);
 			Assert.Contains("_Scene/UI Root/PopupRest/Slider/Current (label) \"6h\"", s);
 			Assert.True(Shows(s, "_Scene/HUD/HUDRoot/"));
+			PopupRest.instance.Open(); // once more while open
 			s = Run("click _Scene/UI Root/PopupRest/Cancel");
 			Assert.Equal(UIState.InGame, SceneUIManager.state);
 			Assert.False(Shows(s, "_Scene/UI Root/PopupRest"));

@@ -80,6 +80,12 @@ namespace Tests
 			Assert.Contains("Options/Audio/Volume (slider) 0.50", Screen(host));
 			host.Execute("click Options/Save");
 			Assert.Equal(saved, File.ReadAllText(Tools.SettingsFile()));
+
+			// a file without video and audio settings: the options show their defaults
+			File.WriteAllText(Tools.SettingsFile(), "{\"control\": {}, \"video\": null, \"audio\": 0}");
+			string[] screen = Screen(Start(path));
+			Assert.Contains("Options/Video/Fullscreen (toggle) on", screen);
+			Assert.Contains("Options/Audio/Footsteps (slider) 0.50", screen);
 		}
 
 		[Fact]
@@ -154,6 +160,21 @@ namespace Tests
 			host.Execute("wait 1.1");
 			Assert.Equal(1280, UnityEngine.Screen.width);
 			Assert.Contains("Options/Video/Resolution (popup) \"1280x720\"", Screen(host));
+
+			// in a window too the resolution kept is the one chosen
+			host.Execute("click Options/Video/Fullscreen");
+			host.Execute("click Options/Overlay/ConfirmPopup/Keep");
+			host.Execute("click Options/Video/Resolution");
+			host.Execute("click Options/Video/Resolution/Drop-down List/1600x900");
+			host.Execute("click Options/Overlay/ConfirmPopup/Keep");
+			host.Execute("click Options/Video/Resolution");
+			host.Execute("click Options/Video/Resolution/Drop-down List/1280x720");
+			host.Execute("click Options/Overlay/ConfirmPopup/Revert");
+			Assert.False(UnityEngine.Screen.fullScreen);
+			Assert.Equal(1600, UnityEngine.Screen.width);
+			host.Execute("click _Scene/_MainMenu/Options");
+			host.Execute("click _Scene/_MainMenu/Options");
+			Assert.Contains("Options/Video/Resolution (popup) \"1600x900\"", Screen(host));
 		}
 
 		[Fact]
@@ -228,6 +249,14 @@ namespace Tests
 			host.Execute("click UI Root/Hint/Close");
 			Assert.False(hint.isOpened);
 			Assert.DoesNotContain("_Scene/UI Root/Hint", string.Join("\n", Screen(host)));
+
+			// a help button placed without a collider makes its own: its click opens its hint
+			GameObject help = NGUITools.AddChild(GameObject.Find("Options"));
+			help.name = "Help";
+			help.AddComponent<UISprite>();
+			help.AddComponent<WindowHelpButton>().hintId = "HINT_INVENTORY";
+			host.Execute("click Options/Help");
+			Assert.True(hint.isOpened);
 		}
 
 		[Fact]
