@@ -166,7 +166,7 @@ namespace alrato
 		
 		public bool Contains(string name)
 		{
-			return this.ToDictionary() != null && Contains(this.ToDictionary(), name);
+			return Contains(this.ToDictionary(), name);
 		}
 		
 		public T GetValue<T>(string name, T d)
@@ -229,7 +229,7 @@ namespace alrato
 		
 		public static bool Contains(ValueDictionary dict, string name)
 		{
-			if(dict.ContainsKey(name))
+			if(dict != null && dict.ContainsKey(name))
 				return true;
 			
 			return false;
