@@ -296,20 +296,20 @@ namespace UnityEngine
 				Debug.LogWarning("Prefab " + assetPath + ": no object at '" + path + "'");
 				return null;
 			}
-			Type want2 = type;
+			Type refType = type;
 			string typeName = v.TryGetProperty("type", out x) ? x.GetString() : null;
 			if (typeName != null)
 			{
-				want2 = TypeNames.Resolve(typeName);
-				if (want2 == null)
+				refType = TypeNames.Resolve(typeName);
+				if (refType == null)
 				{
 					Debug.LogWarning("Prefab " + assetPath + ": unknown type '" + typeName + "'");
 					return null;
 				}
 			}
-			if (want2 == typeof(GameObject) || want2 == typeof(Object) || want2 == typeof(object)) return t.gameObject;
-			Component c = t.gameObject.GetComponent(want2);
-			if ((object)c == null) Debug.LogWarning("Prefab " + assetPath + ": no " + want2.Name + " on '" + path + "'");
+			if (refType == typeof(GameObject) || refType == typeof(Object) || refType == typeof(object)) return t.gameObject;
+			Component c = t.gameObject.GetComponent(refType);
+			if ((object)c == null) Debug.LogWarning("Prefab " + assetPath + ": no " + refType.Name + " on '" + path + "'");
 			return c;
 		}
 
