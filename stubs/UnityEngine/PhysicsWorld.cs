@@ -333,14 +333,14 @@ namespace UnityEngine
 					float rise = MoveAxis(ref lifted, 1, stepOffset, obstacles, out up);
 					if (rise > 1e-4f)
 					{
-						SweepHit h2;
-						float done2 = MoveAxis(ref lifted, axis, want - done, obstacles, out h2);
-						if (Math.Abs(done2) > 1e-4f)
+						SweepHit liftedHit;
+						float liftedDone = MoveAxis(ref lifted, axis, want - done, obstacles, out liftedHit);
+						if (Math.Abs(liftedDone) > 1e-4f)
 						{
 							box = lifted;
 							pendingDown += rise;
-							h = h2;
-							done += done2;
+							h = liftedHit;
+							done += liftedDone;
 						}
 					}
 				}
