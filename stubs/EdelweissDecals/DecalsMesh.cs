@@ -100,7 +100,7 @@ namespace Edelweiss.DecalSystem
 			m_projectors.Clear();
 		}
 
-		// Projects the active projector onto a terrain (worldToDecals: terrain space to the decals object's space).
+		// Projects the active projector onto a terrain (terrainToDecalsMatrix: terrain space to the decals object's space).
 		public void Add(Terrain terrain, Matrix4x4 terrainToDecalsMatrix)
 		{
 			Project();

@@ -90,13 +90,13 @@ namespace UnityEngine
 			}
 		}
 
-		// This renderer's own copy of slot i ("<name> (Instance)"); an empty slot gets a default material.
 		private void Sync()
 		{
 			if (m_instanced == null) m_instanced = new bool[0];
 			if (m_instanced.Length != m_sharedMaterials.Length) Array.Resize(ref m_instanced, m_sharedMaterials.Length);
 		}
 
+		// This renderer's own copy of slot i ("<name> (Instance)"); an empty slot gets a default material.
 		private Material Instance(int i)
 		{
 			Sync();
