@@ -23,7 +23,7 @@ namespace alrato
 		{
 			get
 			{
-				return 20;
+				return alrato.Manager.Ui;
 			}
 		}
 

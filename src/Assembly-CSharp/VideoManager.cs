@@ -23,7 +23,7 @@ namespace alrato
 		
 		public override int type
 		{
-			get { return 12; }
+			get { return alrato.Manager.Video; }
 		}
 
 		// Private methods

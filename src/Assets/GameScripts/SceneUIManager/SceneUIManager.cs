@@ -1589,7 +1589,7 @@ public class SceneUIManager : Manager
 
     public override int type
     {
-        get { return 20; }
+        get { return alrato.Manager.Ui; }
     }
 
     public static SceneUIManager instance
