@@ -947,7 +947,7 @@ public class SceneUIManager : Manager
 
     private Value OnWeaponReloaded(CoreObject sender, int signalType, params Value[] optional)
     {
-        OnChangeActiveWeapon(sender, 201);
+        OnChangeActiveWeapon(sender, Player.ON_CHANGE_ACTIVE_WEAPON);
         return true;
     }
 
@@ -1015,7 +1015,7 @@ public class SceneUIManager : Manager
         }
         else
         {
-            OnPlayerChangeAimTarget(m_pPlayer, 207, (Value)(UnityEngine.Object)m_pPlayer.aimTarget);
+            OnPlayerChangeAimTarget(m_pPlayer, Player.ON_CHANGE_AIM_TARGET, (Value)(UnityEngine.Object)m_pPlayer.aimTarget);
         }
 
         return true;
@@ -1045,7 +1045,7 @@ public class SceneUIManager : Manager
         }
         else if (slot == m_pPlayer.activeWeapon)
         {
-            OnChangeActiveWeapon(sender, 201, null);
+            OnChangeActiveWeapon(sender, Player.ON_CHANGE_ACTIVE_WEAPON, null);
         }
 
         return true;
@@ -1134,7 +1134,7 @@ public class SceneUIManager : Manager
 
             Debug.Log("Player linked!");
 
-            OnPlayerUpdate(player, 209);
+            OnPlayerUpdate(player, Player.ON_UPDATE);
         }
         else if (another is SceneManager)
         {
@@ -1142,7 +1142,7 @@ public class SceneUIManager : Manager
 
             Tools.ConnectSignal(
                 mgr,
-                3,
+                SceneManager.ON_RESTING_CANCELED,
                 this,
                 OnRestingCanceled
             );
@@ -1325,97 +1325,97 @@ public class SceneUIManager : Manager
 
         Tools.ConnectSignal(
             p,
-            200,
+            Player.ON_CHANGE_CONDITION,
             this,
             UpdatePlayerConditions
         );
         Tools.ConnectSignal(
             p,
-            201,
+            Player.ON_CHANGE_ACTIVE_WEAPON,
             this,
             OnChangeActiveWeapon
         );
         Tools.ConnectSignal(
             p,
-            205,
+            Player.ON_CHANGE_USE_ITEM,
             this,
             OnPlayerChangeUseItem
         );
         Tools.ConnectSignal(
             p,
-            100,
+            Chr.ON_DIE,
             this,
             OnPlayerDie
         );
         Tools.ConnectSignal(
             p,
-            206,
+            Player.ON_CHANGE_PARENT_ENTITY,
             this,
             OnPlayerChangeParentEntity
         );
         Tools.ConnectSignal(
             p,
-            207,
+            Player.ON_CHANGE_AIM_TARGET,
             this,
             OnPlayerChangeAimTarget
         );
         Tools.ConnectSignal(
             p,
-            208,
+            Player.ON_CHANGE_USE_TARGET,
             this,
             OnPlayerChangeUseTarget
         );
         Tools.ConnectSignal(
             p,
-            210,
+            Player.ON_WEAPON_START_RELOAD,
             this,
             OnWeaponStartReload
         );
         Tools.ConnectSignal(
             p,
-            211,
+            Player.ON_WEAPON_RELOADED,
             this,
             OnWeaponReloaded
         );
         Tools.ConnectSignal(
             p,
-            212,
+            Player.ON_START_ACTION,
             this,
             OnStartAction
         );
         Tools.ConnectSignal(
             p,
-            213,
+            Player.ON_ACTION_COMPLETED,
             this,
             OnActionCompleted
         );
         Tools.ConnectSignal(
             p,
-            215,
+            Player.ON_CHANGE_ACTION_TYPE,
             this,
             OnChangeActionType
         );
         Tools.ConnectSignal(
             p,
-            2,
+            alrato.Entity.ON_UPDATE_INVENTORY_ITEMS,
             this,
             OnPlayerChangeInventory
         );
         Tools.ConnectSignal(
             p,
-            1,
+            alrato.Entity.ON_REMOVE_INVENTORY_ITEMS,
             this,
             OnPlayerChangeInventory
         );
         Tools.ConnectSignal(
             p,
-            3,
+            alrato.Entity.ON_EQUIP_INVENTORY_SLOT,
             this,
             OnEquipInventoryItem
         );
         Tools.ConnectSignal(
             p,
-            209,
+            Player.ON_UPDATE,
             this,
             OnPlayerUpdate
         );
