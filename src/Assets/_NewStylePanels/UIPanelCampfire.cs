@@ -95,7 +95,7 @@ namespace alrato {
 		public override void OnCreateLink ( ILinkable another ) {
 			m_pCampfire = another as Campfire;
 			if(m_pCampfire != null) {
-				Tools.ConnectSignal(m_pCampfire, 200, this, OnCooked);	
+				Tools.ConnectSignal(m_pCampfire, Campfire.ON_COOKED, this, OnCooked);	
 			}
 		}
 

@@ -30,7 +30,7 @@ namespace alrato {
 			}
 			if(m_pInventorySlot != null) {
 				Tools.CreateLink(this, m_pInventorySlot);
-				Tools.ConnectSignal(m_pInventorySlot, 301, this, ShowInventoryItemInfo);
+				Tools.ConnectSignal(m_pInventorySlot, UISlotInventory.ON_SELECT_ITEM, this, ShowInventoryItemInfo);
 			}
 		}
 
@@ -58,15 +58,15 @@ namespace alrato {
 
 			m_pInventorySlot.FilterByAll();
 			m_pInventorySlot.inventory = m_pSlotsEntity.inventory;
-			ShowInventoryItemInfo(this, 301, null);
+			ShowInventoryItemInfo(this, UISlotInventory.ON_SELECT_ITEM, null);
 		}
 
 		public override void OnCreateLink ( ILinkable another ) {
 			Entity respawnLink = another as Entity;
 
 			if(respawnLink != null) {
-				Tools.ConnectSignal(respawnLink, 1, this, OnChangeInventory);
-				Tools.ConnectSignal(respawnLink, 2, this, OnChangeInventory);
+				Tools.ConnectSignal(respawnLink, alrato.Entity.ON_REMOVE_INVENTORY_ITEMS, this, OnChangeInventory);
+				Tools.ConnectSignal(respawnLink, alrato.Entity.ON_UPDATE_INVENTORY_ITEMS, this, OnChangeInventory);
 			}
 		}
 
@@ -77,7 +77,7 @@ namespace alrato {
 		}
 
 		public Value ShowInventoryItemInfo ( CoreObject sender, int signalType, params Value[] optional ) {
-			if(signalType != 301) {
+			if(signalType != UISlotInventory.ON_SELECT_ITEM) {
 				return false;
 			}
 

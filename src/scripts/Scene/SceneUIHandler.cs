@@ -34,7 +34,7 @@ namespace alrato {
             UIDragableItem item = another as UIDragableItem;
 
             if (item != null) {
-                Tools.ConnectSignal(item, 501, this, OnSlotDragDrop);
+                Tools.ConnectSignal(item, UIDragableItem.ON_DRAG_N_DROP, this, OnSlotDragDrop);
             }
         }
 

@@ -43,7 +43,7 @@ namespace alrato
             {
                 Tools.CreateLink(this, m_pItemsSlot);
 
-                Tools.ConnectSignal(m_pItemsSlot, 301, this, ShowInventoryItemInfo);
+                Tools.ConnectSignal(m_pItemsSlot, UISlotInventory.ON_SELECT_ITEM, this, ShowInventoryItemInfo);
             }
 
             UpdateLang();
@@ -71,7 +71,7 @@ namespace alrato
                 return;
             }
 
-            ShowInventoryItemInfo(this, 301, null);
+            ShowInventoryItemInfo(this, UISlotInventory.ON_SELECT_ITEM, null);
         }
 
         #endregion
@@ -85,8 +85,8 @@ namespace alrato
             // Connect to local connector
             if (player != null)
             {
-                Tools.ConnectSignal(player, 1, this, OnChangeInventory);
-                Tools.ConnectSignal(player, 2, this, OnChangeInventory);
+                Tools.ConnectSignal(player, alrato.Entity.ON_REMOVE_INVENTORY_ITEMS, this, OnChangeInventory);
+                Tools.ConnectSignal(player, alrato.Entity.ON_UPDATE_INVENTORY_ITEMS, this, OnChangeInventory);
             }
         }
 
@@ -136,7 +136,7 @@ namespace alrato
 
         public Value ShowInventoryItemInfo(CoreObject sender, int signalType, params Value[] optional)
         {
-            if (signalType != 301)
+            if (signalType != UISlotInventory.ON_SELECT_ITEM)
                 return false;
 
             UIDragableItem useless = Tools.GetOptionalAs<UIDragableItem>(0, optional);
