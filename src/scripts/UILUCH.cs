@@ -180,7 +180,7 @@ namespace alrato
 
             SceneUIManager.PlaySound("luch_on_off");
 
-            yield return StartCoroutine(Tools.WaitForRealSeconds(.25f)); //Time will wait beside the pause - i.e. will return even if there is pause in the game
+            yield return StartCoroutine(Tools.WaitForRealSeconds(SceneUIConsts.LUCH_CLOSING_TIME)); //Time will wait beside the pause - i.e. will return even if there is pause in the game
 
             if (m_pClosingRightNow)
                 CloseImmediately();

@@ -117,7 +117,7 @@ namespace alrato
 		{
 			if(m_pClosingRightNow || m_pTarget == null)
 				return;
-			if(Control.actionDown || Vector3.Distance(Player.instance.transform.position, m_pTarget.transform.position) > 4f)
+			if(Control.actionDown || Vector3.Distance(Player.instance.transform.position, m_pTarget.transform.position) > SceneUIConsts.INTERACTION_DISTANCE)
 				Close();
 		}
 

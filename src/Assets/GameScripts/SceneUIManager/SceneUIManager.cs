@@ -155,8 +155,8 @@ public class SceneUIManager : Manager
         }
         else
         {
-            m_pDragIcon.width = 64;
-            m_pDragIcon.height = 64;
+            m_pDragIcon.width = SceneUIConsts.DRAG_ICON_SIZE;
+            m_pDragIcon.height = SceneUIConsts.DRAG_ICON_SIZE;
         }
 
         // initializing context menu
@@ -1482,9 +1482,9 @@ public class SceneUIManager : Manager
     {
         var passedTime = CoreManager.realDeltaTime;
 
-        while (passedTime < 0.4f)
+        while (passedTime < SceneUIConsts.DRAG_ICON_SHOWHIDE_TIME)
         {
-            m_pDragIcon.alpha = passedTime / 0.4f;
+            m_pDragIcon.alpha = passedTime / SceneUIConsts.DRAG_ICON_SHOWHIDE_TIME;
             yield return null; // wait for 1 frame
 
             if (!m_pDragIcon.gameObject.activeSelf)
@@ -1556,7 +1556,7 @@ public class SceneUIManager : Manager
         while (m_pPlayer != null && m_pPlayer.isInAlternativeAction)
         {
             // we want to see action progress only after we hold lmb for a while
-            if (m_pPlayer.alternativeActionProgress < 0.25f)
+            if (m_pPlayer.alternativeActionProgress < SceneUIConsts.ACTION_PROGRESS_DELAY)
             {
                 if (m_pActionProgressBar.gameObject.activeSelf)
                 {
@@ -1571,7 +1571,7 @@ public class SceneUIManager : Manager
                 }
 
                 // and we want it to fill progressbar instantly
-                m_pActionProgressBar.value = (m_pPlayer.alternativeActionProgress - 0.25f) / 0.75f;
+                m_pActionProgressBar.value = (m_pPlayer.alternativeActionProgress - SceneUIConsts.ACTION_PROGRESS_DELAY) / 0.75f;
             }
 
             yield return null;

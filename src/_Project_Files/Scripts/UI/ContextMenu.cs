@@ -92,7 +92,7 @@ namespace alrato
             if (SceneUIManager.state == UIState.PopupWindow)
             {
                 UITools.CenterOnScreen(m_pBackground);
-                SetOpacity(0.5f, true);
+                SetOpacity(SceneUIConsts.OPACITY_CONTEXT_MENU, true);
             }
             else
             {
