@@ -1273,7 +1273,7 @@ public class SceneUIManager : Manager
         }
 
         string quantityInfo = string.Empty;
-        if (e.type == 6)
+        if (e.type == alrato.Entity.Type.Item)
         {
             var item = e as Item;
             if (!item.inventoryItem.storedSeparately)
