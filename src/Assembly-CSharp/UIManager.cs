@@ -128,7 +128,7 @@ namespace alrato
 		/// <returns></returns>
 		public static float VirtualToRealPixels(float virtPxs)
 		{
-			return (float)Mathf.FloorToInt(virtPxs * UIManager.yScale + 0.5f);
+			return Mathf.FloorToInt(virtPxs * UIManager.yScale + 0.5f);
 		}
 
 		/// <summary>

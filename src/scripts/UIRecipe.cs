@@ -15,7 +15,7 @@ namespace alrato
 
         //Colors for recipe names
         [SerializeField] public Color m_pColorNormal = Color.white;                                                 //Normal text color
-        [SerializeField] public Color m_pColorSelected = (Color)new Color32(164, 255, 0, 255);                      //For selected recipe
+        [SerializeField] public Color m_pColorSelected = new Color32(164, 255, 0, 255);                             //For selected recipe
         [SerializeField] [Range(0f, 1f)] public float m_pOpacityBgInactive = 0.15f;                                 //Opacity of background for unavailable recipes no selection expected
 
         //Inner fields

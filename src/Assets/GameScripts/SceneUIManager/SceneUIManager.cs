@@ -1015,7 +1015,7 @@ public class SceneUIManager : Manager
         }
         else
         {
-            OnPlayerChangeAimTarget(m_pPlayer, Player.ON_CHANGE_AIM_TARGET, (Value)(UnityEngine.Object)m_pPlayer.aimTarget);
+            OnPlayerChangeAimTarget(m_pPlayer, Player.ON_CHANGE_AIM_TARGET, m_pPlayer.aimTarget);
         }
 
         return true;

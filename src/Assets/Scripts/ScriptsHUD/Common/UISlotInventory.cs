@@ -73,7 +73,7 @@ namespace alrato
                 MoveSelector(m_pSelectedItem == null ? null : m_pSelectedItem.gameObject);
 
                 // Signal: item selection changed
-                EmitSignal(ON_SELECT_ITEM, new Value[] { (Value)m_pSelectedItem });
+                EmitSignal(ON_SELECT_ITEM, new Value[] { m_pSelectedItem });
             }
         }
 

@@ -186,7 +186,7 @@ namespace alrato
 			}
 			if(updateSlider)
 			{
-				m_pSlider.value = (float)(m_pCurrent - min) / (float)(max - min);
+				m_pSlider.value = (float)(m_pCurrent - min) / (max - min);
 			}
 		}
 		
