@@ -96,7 +96,7 @@ namespace alrato {
 				if(itm != null) s_targetSlot = itm.slot;
 			}
 
-			if(s_targetSlot == null || !s_targetSlot.canRecieveItem) return;
+			if(s_targetSlot == null || !s_targetSlot.canReceiveItem) return;
 
 			if(s_sourceSlot != s_targetSlot) {
 				Debug.Log("Throwing " + item.info.name + " from " + sourceSlot + " to " + targetSlot);

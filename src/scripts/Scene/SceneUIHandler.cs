@@ -51,7 +51,7 @@ namespace alrato {
                 UIDragableItem.sourceSlot == null || UIDragableItem.targetSlot == null) {
                 return false;
             }
-            if (!UIDragableItem.targetSlot.canRecieveItem) {
+            if (!UIDragableItem.targetSlot.canReceiveItem) {
                 return false;
             }
             if (UIDragableItem.targetSlot.isInventoryItem && (UIDragableItem.targetSlot as UISlotItem).inventorySlot == null) {
@@ -99,7 +99,7 @@ namespace alrato {
             UISlot targetSlot = UIDragableItem.targetSlot;
             InventoryItem item = UIDragableItem.sourceItem.item;
 
-            if (!targetSlot.canRecieveItem) {
+            if (!targetSlot.canReceiveItem) {
                 return;
             }
             if (targetSlot.isInventoryItem) {

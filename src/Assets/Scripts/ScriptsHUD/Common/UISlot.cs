@@ -43,7 +43,7 @@ namespace alrato
             }
         }
 
-        public bool canRecieveItem
+        public bool canReceiveItem
         {
             get
             {
