@@ -96,11 +96,11 @@ namespace alrato
             {
                 m_pSliderVolume.value = GetVolumeMaster();
                 m_pSliderVolume.onChange.Add(new EventDelegate(SetVolumeMaster));
-                UIOptionsOnEnableValue tempPlayerPrefsValue =
+                UIOptionsOnEnableValue onEnableValue =
                     m_pSliderVolume.GetComponent<UIOptionsOnEnableValue>();
-                if (tempPlayerPrefsValue != null)
+                if (onEnableValue != null)
                 {
-                    tempPlayerPrefsValue.callbackFloat += GetVolumeMaster;
+                    onEnableValue.callbackFloat += GetVolumeMaster;
                 }
             }
             else
@@ -112,11 +112,11 @@ namespace alrato
             {
                 m_pSliderVolumeEffects.value = GetVolumeEffects();
                 m_pSliderVolumeEffects.onChange.Add(new EventDelegate(SetVolumeEffects));
-                UIOptionsOnEnableValue tempPlayerPrefsValue =
+                UIOptionsOnEnableValue onEnableValue =
                     m_pSliderVolumeEffects.GetComponent<UIOptionsOnEnableValue>();
-                if (tempPlayerPrefsValue != null)
+                if (onEnableValue != null)
                 {
-                    tempPlayerPrefsValue.callbackFloat += GetVolumeEffects;
+                    onEnableValue.callbackFloat += GetVolumeEffects;
                 }
             }
             else
@@ -128,11 +128,11 @@ namespace alrato
             {
                 m_pSliderVolumeFootsteps.value = GetVolumeFootsteps();
                 m_pSliderVolumeFootsteps.onChange.Add(new EventDelegate(SetVolumeFootsteps));
-                UIOptionsOnEnableValue tempPlayerPrefsValue =
+                UIOptionsOnEnableValue onEnableValue =
                     m_pSliderVolumeFootsteps.GetComponent<UIOptionsOnEnableValue>();
-                if (tempPlayerPrefsValue != null)
+                if (onEnableValue != null)
                 {
-                    tempPlayerPrefsValue.callbackFloat += GetVolumeFootsteps;
+                    onEnableValue.callbackFloat += GetVolumeFootsteps;
                 }
             }
             else
@@ -144,11 +144,11 @@ namespace alrato
             {
                 m_pSliderVolumeAmbient.value = GetVolumeAmbient();
                 m_pSliderVolumeAmbient.onChange.Add(new EventDelegate(SetVolumeAmbient));
-                UIOptionsOnEnableValue tempPlayerPrefsValue =
+                UIOptionsOnEnableValue onEnableValue =
                     m_pSliderVolumeAmbient.GetComponent<UIOptionsOnEnableValue>();
-                if (tempPlayerPrefsValue != null)
+                if (onEnableValue != null)
                 {
-                    tempPlayerPrefsValue.callbackFloat += GetVolumeAmbient;
+                    onEnableValue.callbackFloat += GetVolumeAmbient;
                 }
             }
             else
@@ -160,11 +160,11 @@ namespace alrato
             {
                 m_pSliderVolumeMusic.value = GetVolumeMusic();
                 m_pSliderVolumeMusic.onChange.Add(new EventDelegate(SetVolumeMusic));
-                UIOptionsOnEnableValue tempPlayerPrefsValue =
+                UIOptionsOnEnableValue onEnableValue =
                     m_pSliderVolumeMusic.GetComponent<UIOptionsOnEnableValue>();
-                if (tempPlayerPrefsValue != null)
+                if (onEnableValue != null)
                 {
-                    tempPlayerPrefsValue.callbackFloat += GetVolumeMusic;
+                    onEnableValue.callbackFloat += GetVolumeMusic;
                 }
             }
             else
@@ -176,11 +176,11 @@ namespace alrato
             {
                 m_pSliderBrightness.value = GetBrightness();
                 m_pSliderBrightness.onChange.Add(new EventDelegate(SetBrightness));
-                UIOptionsOnEnableValue tempPlayerPrefsValue =
+                UIOptionsOnEnableValue onEnableValue =
                     m_pSliderBrightness.GetComponent<UIOptionsOnEnableValue>();
-                if (tempPlayerPrefsValue != null)
+                if (onEnableValue != null)
                 {
-                    tempPlayerPrefsValue.callbackFloat += GetBrightness;
+                    onEnableValue.callbackFloat += GetBrightness;
                 }
             }
             else
@@ -192,11 +192,11 @@ namespace alrato
             {
                 m_pSliderContrast.value = GetContrast();
                 m_pSliderContrast.onChange.Add(new EventDelegate(SetContrast));
-                UIOptionsOnEnableValue tempPlayerPrefsValue =
+                UIOptionsOnEnableValue onEnableValue =
                     m_pSliderContrast.GetComponent<UIOptionsOnEnableValue>();
-                if (tempPlayerPrefsValue != null)
+                if (onEnableValue != null)
                 {
-                    tempPlayerPrefsValue.callbackFloat += GetContrast;
+                    onEnableValue.callbackFloat += GetContrast;
                 }
             }
             else
