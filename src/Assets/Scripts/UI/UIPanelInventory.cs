@@ -139,9 +139,9 @@ namespace alrato
             if (signalType != UISlotInventory.ON_SELECT_ITEM)
                 return false;
 
-            UIDragableItem useless = Tools.GetOptionalAs<UIDragableItem>(0, optional);
+            UIDragableItem selectedItem = Tools.GetOptionalAs<UIDragableItem>(0, optional);
 
-            m_pSelectedItemInfo.Set((useless == null) ? null : useless.item);
+            m_pSelectedItemInfo.Set((selectedItem == null) ? null : selectedItem.item);
 
             return true;
         }
