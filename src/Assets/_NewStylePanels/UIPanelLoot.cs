@@ -62,11 +62,11 @@ namespace alrato {
 		}
 
 		public override void OnCreateLink ( ILinkable another ) {
-			Entity respawnLink = another as Entity;
+			Entity entity = another as Entity;
 
-			if(respawnLink != null) {
-				Tools.ConnectSignal(respawnLink, alrato.Entity.ON_REMOVE_INVENTORY_ITEMS, this, OnChangeInventory);
-				Tools.ConnectSignal(respawnLink, alrato.Entity.ON_UPDATE_INVENTORY_ITEMS, this, OnChangeInventory);
+			if(entity != null) {
+				Tools.ConnectSignal(entity, alrato.Entity.ON_REMOVE_INVENTORY_ITEMS, this, OnChangeInventory);
+				Tools.ConnectSignal(entity, alrato.Entity.ON_UPDATE_INVENTORY_ITEMS, this, OnChangeInventory);
 			}
 		}
 
