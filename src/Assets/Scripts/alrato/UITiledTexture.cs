@@ -104,10 +104,10 @@ namespace alrato
 			prevRealTime = Time.realtimeSinceStartup;
 			while (m_pIsPlaying){
 				// Calculate index
-				var prevm_pTotalFramesNum = m_pTotalFramesNum;
+				var prevTotalFramesNum = m_pTotalFramesNum;
 				
 				m_pTotalFramesNum = Mathf.FloorToInt(m_pPlayingTime * m_framesPerSecond);
-				if(prevm_pTotalFramesNum != m_pTotalFramesNum){
+				if(prevTotalFramesNum != m_pTotalFramesNum){
 					RecalculatePosition();
 				}
 				yield return null;
