@@ -103,8 +103,8 @@ namespace alrato {
                 return;
             }
             if (targetSlot.isInventoryItem) {
-                UISlotItem slotItem2 = targetSlot as UISlotItem;
-                if (slotItem2.item != null && slotItem2.item == item) {
+                UISlotItem targetItemSlot = targetSlot as UISlotItem;
+                if (targetItemSlot.item != null && targetItemSlot.item == item) {
                     return;
                 }
             }
