@@ -474,18 +474,18 @@ namespace alrato {
             if (string.IsNullOrEmpty(btn)) {
                 return string.Empty;
             }
-            string press2 = string.Empty;
+            string hint = string.Empty;
 
             if (!string.IsNullOrEmpty(press)) {
-                press2 = Tr.T("Press") + " " + btn + ": " + Tr.T(press);
+                hint = Tr.T("Press") + " " + btn + ": " + Tr.T(press);
             }
             if (!string.IsNullOrEmpty(hold)) {
-                if (press2 != string.Empty) {
-                    press2 += "\n";
+                if (hint != string.Empty) {
+                    hint += "\n";
                 }
-                press2 += Tr.T("Hold") + " " + btn + ": " + Tr.T(hold);
+                hint += Tr.T("Hold") + " " + btn + ": " + Tr.T(hold);
             }
-            return press2;
+            return hint;
         }
 
         /// <summary>
