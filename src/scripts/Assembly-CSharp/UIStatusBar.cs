@@ -19,10 +19,10 @@ namespace alrato
 		private void Awake()
 		{
 			m_pBackground = GetComponent<UISprite>();
-			Transform slider = transform.FindChild("Slider");
-			if(slider != null)
+			Transform child = transform.FindChild("Slider");
+			if(child != null)
 			{
-				m_pSlider = slider.GetComponent<UISprite>();
+				m_pSlider = child.GetComponent<UISprite>();
 				if(m_pSlider != null)
 				{
 					m_pSlider.SetAnchor(gameObject);
@@ -35,17 +35,17 @@ namespace alrato
 					Debug.LogWarning("Status bar \"" + Tools.GetFullName(transform) + "\" lost it's slider!");
 			}
 
-			slider = transform.FindChild("Icon");
-			if(slider != null)
-				m_pIcon = slider.GetComponent<UISprite>();
+			child = transform.FindChild("Icon");
+			if(child != null)
+				m_pIcon = child.GetComponent<UISprite>();
 
-			slider = transform.FindChild("Label");
-			if(slider != null)
-				m_pLabel = slider.GetComponent<UILabel>();
+			child = transform.FindChild("Label");
+			if(child != null)
+				m_pLabel = child.GetComponent<UILabel>();
 
-			slider = transform.FindChild("Value");
-			if(slider != null)
-				m_pValueLabel = slider.GetComponent<UILabel>();
+			child = transform.FindChild("Value");
+			if(child != null)
+				m_pValueLabel = child.GetComponent<UILabel>();
 		}
 
 		private void OnEnable()
