@@ -4,8 +4,8 @@ namespace alrato
 	{
 		private static UIHandler  	s_instance = null;
 
-		public static alrato.UIHandler instance { get { 
-				return alrato.UIHandler.s_instance; 
+		public static UIHandler instance { get { 
+				return s_instance; 
 			} 
 		}
 
@@ -15,32 +15,32 @@ namespace alrato
 		}
 
 		protected override void Awake() {
-			if (alrato.UIHandler.s_instance != null) {
+			if (s_instance != null) {
 				Destroy(this);
 				return;
 			}
-			alrato.UIHandler.s_instance = this;
+			s_instance = this;
 			base.Awake();
 		}
 
 		public void StartGame(ValueDictionary data){
 			bool isNewGame = (bool)data["new_game"];
 			
-			alrato.PlayerProfile profile = data["profile"].ToObject() as alrato.PlayerProfile;
+			PlayerProfile profile = data["profile"].ToObject() as PlayerProfile;
 			if (profile == null)
 				return;
 			PlayerProfile.Activate(profile); 
 			
-			alrato.WorldData _world = WorldData.instance;
+			WorldData _world = WorldData.instance;
 			
 			var _spSave = profile.data.loadedPlayerPosition;
-			PlayerPositionType _posType = (alrato.PlayerPositionType)_spSave["player_position_type"].ToInt();
+			PlayerPositionType _posType = (PlayerPositionType)_spSave["player_position_type"].ToInt();
 			UnityEngine.Vector3 _playerPos = (UnityEngine.Vector3)_spSave["player_position"];
 			UnityEngine.Vector3 _playerRot = (UnityEngine.Vector3)_spSave["player_rotation"];
 			string _playerEntryID = (string)_spSave["player_position_entry"];
 			
 			string _sceneId;
-			alrato.EntryPointInfo _entryCur = _world.GetEntryPoint(_playerEntryID);
+			EntryPointInfo _entryCur = _world.GetEntryPoint(_playerEntryID);
 			if (_entryCur != null){
 				// If player stored in entry:
 				_sceneId = _entryCur.scene;
