@@ -34,7 +34,7 @@ namespace alrato {
             UIDragableItem item = another as UIDragableItem;
 
             if (item != null) {
-                Tools.ConnectSignal(item, 501, this, OnSlotDragDrop);
+                Tools.ConnectSignal(item, UIDragableItem.ON_DRAG_N_DROP, this, OnSlotDragDrop);
             }
         }
 
@@ -51,7 +51,7 @@ namespace alrato {
                 UIDragableItem.sourceSlot == null || UIDragableItem.targetSlot == null) {
                 return false;
             }
-            if (!UIDragableItem.targetSlot.canRecieveItem) {
+            if (!UIDragableItem.targetSlot.canReceiveItem) {
                 return false;
             }
             if (UIDragableItem.targetSlot.isInventoryItem && (UIDragableItem.targetSlot as UISlotItem).inventorySlot == null) {
@@ -99,12 +99,12 @@ namespace alrato {
             UISlot targetSlot = UIDragableItem.targetSlot;
             InventoryItem item = UIDragableItem.sourceItem.item;
 
-            if (!targetSlot.canRecieveItem) {
+            if (!targetSlot.canReceiveItem) {
                 return;
             }
             if (targetSlot.isInventoryItem) {
-                UISlotItem slotItem2 = targetSlot as UISlotItem;
-                if (slotItem2.item != null && slotItem2.item == item) {
+                UISlotItem targetItemSlot = targetSlot as UISlotItem;
+                if (targetItemSlot.item != null && targetItemSlot.item == item) {
                     return;
                 }
             }
@@ -474,18 +474,18 @@ namespace alrato {
             if (string.IsNullOrEmpty(btn)) {
                 return string.Empty;
             }
-            string press2 = string.Empty;
+            string hint = string.Empty;
 
             if (!string.IsNullOrEmpty(press)) {
-                press2 = Tr.T("Press") + " " + btn + ": " + Tr.T(press);
+                hint = Tr.T("Press") + " " + btn + ": " + Tr.T(press);
             }
             if (!string.IsNullOrEmpty(hold)) {
-                if (press2 != string.Empty) {
-                    press2 += "\n";
+                if (hint != string.Empty) {
+                    hint += "\n";
                 }
-                press2 += Tr.T("Hold") + " " + btn + ": " + Tr.T(hold);
+                hint += Tr.T("Hold") + " " + btn + ": " + Tr.T(hold);
             }
-            return press2;
+            return hint;
         }
 
         /// <summary>

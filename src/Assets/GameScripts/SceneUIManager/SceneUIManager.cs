@@ -155,8 +155,8 @@ public class SceneUIManager : Manager
         }
         else
         {
-            m_pDragIcon.width = 64;
-            m_pDragIcon.height = 64;
+            m_pDragIcon.width = SceneUIConsts.DRAG_ICON_SIZE;
+            m_pDragIcon.height = SceneUIConsts.DRAG_ICON_SIZE;
         }
 
         // initializing context menu
@@ -947,7 +947,7 @@ public class SceneUIManager : Manager
 
     private Value OnWeaponReloaded(CoreObject sender, int signalType, params Value[] optional)
     {
-        OnChangeActiveWeapon(sender, 201);
+        OnChangeActiveWeapon(sender, Player.ON_CHANGE_ACTIVE_WEAPON);
         return true;
     }
 
@@ -1015,7 +1015,7 @@ public class SceneUIManager : Manager
         }
         else
         {
-            OnPlayerChangeAimTarget(m_pPlayer, 207, (Value)(UnityEngine.Object)m_pPlayer.aimTarget);
+            OnPlayerChangeAimTarget(m_pPlayer, Player.ON_CHANGE_AIM_TARGET, m_pPlayer.aimTarget);
         }
 
         return true;
@@ -1045,7 +1045,7 @@ public class SceneUIManager : Manager
         }
         else if (slot == m_pPlayer.activeWeapon)
         {
-            OnChangeActiveWeapon(sender, 201, null);
+            OnChangeActiveWeapon(sender, Player.ON_CHANGE_ACTIVE_WEAPON, null);
         }
 
         return true;
@@ -1134,7 +1134,7 @@ public class SceneUIManager : Manager
 
             Debug.Log("Player linked!");
 
-            OnPlayerUpdate(player, 209);
+            OnPlayerUpdate(player, Player.ON_UPDATE);
         }
         else if (another is SceneManager)
         {
@@ -1142,7 +1142,7 @@ public class SceneUIManager : Manager
 
             Tools.ConnectSignal(
                 mgr,
-                3,
+                SceneManager.ON_RESTING_CANCELED,
                 this,
                 OnRestingCanceled
             );
@@ -1273,7 +1273,7 @@ public class SceneUIManager : Manager
         }
 
         string quantityInfo = string.Empty;
-        if (e.type == 6)
+        if (e.type == alrato.Entity.Type.Item)
         {
             var item = e as Item;
             if (!item.inventoryItem.storedSeparately)
@@ -1325,97 +1325,97 @@ public class SceneUIManager : Manager
 
         Tools.ConnectSignal(
             p,
-            200,
+            Player.ON_CHANGE_CONDITION,
             this,
             UpdatePlayerConditions
         );
         Tools.ConnectSignal(
             p,
-            201,
+            Player.ON_CHANGE_ACTIVE_WEAPON,
             this,
             OnChangeActiveWeapon
         );
         Tools.ConnectSignal(
             p,
-            205,
+            Player.ON_CHANGE_USE_ITEM,
             this,
             OnPlayerChangeUseItem
         );
         Tools.ConnectSignal(
             p,
-            100,
+            Chr.ON_DIE,
             this,
             OnPlayerDie
         );
         Tools.ConnectSignal(
             p,
-            206,
+            Player.ON_CHANGE_PARENT_ENTITY,
             this,
             OnPlayerChangeParentEntity
         );
         Tools.ConnectSignal(
             p,
-            207,
+            Player.ON_CHANGE_AIM_TARGET,
             this,
             OnPlayerChangeAimTarget
         );
         Tools.ConnectSignal(
             p,
-            208,
+            Player.ON_CHANGE_USE_TARGET,
             this,
             OnPlayerChangeUseTarget
         );
         Tools.ConnectSignal(
             p,
-            210,
+            Player.ON_WEAPON_START_RELOAD,
             this,
             OnWeaponStartReload
         );
         Tools.ConnectSignal(
             p,
-            211,
+            Player.ON_WEAPON_RELOADED,
             this,
             OnWeaponReloaded
         );
         Tools.ConnectSignal(
             p,
-            212,
+            Player.ON_START_ACTION,
             this,
             OnStartAction
         );
         Tools.ConnectSignal(
             p,
-            213,
+            Player.ON_ACTION_COMPLETED,
             this,
             OnActionCompleted
         );
         Tools.ConnectSignal(
             p,
-            215,
+            Player.ON_CHANGE_ACTION_TYPE,
             this,
             OnChangeActionType
         );
         Tools.ConnectSignal(
             p,
-            2,
+            alrato.Entity.ON_UPDATE_INVENTORY_ITEMS,
             this,
             OnPlayerChangeInventory
         );
         Tools.ConnectSignal(
             p,
-            1,
+            alrato.Entity.ON_REMOVE_INVENTORY_ITEMS,
             this,
             OnPlayerChangeInventory
         );
         Tools.ConnectSignal(
             p,
-            3,
+            alrato.Entity.ON_EQUIP_INVENTORY_SLOT,
             this,
             OnEquipInventoryItem
         );
         Tools.ConnectSignal(
             p,
-            209,
+            Player.ON_UPDATE,
             this,
             OnPlayerUpdate
         );
@@ -1482,9 +1482,9 @@ public class SceneUIManager : Manager
     {
         var passedTime = CoreManager.realDeltaTime;
 
-        while (passedTime < 0.4f)
+        while (passedTime < SceneUIConsts.DRAG_ICON_SHOWHIDE_TIME)
         {
-            m_pDragIcon.alpha = passedTime / 0.4f;
+            m_pDragIcon.alpha = passedTime / SceneUIConsts.DRAG_ICON_SHOWHIDE_TIME;
             yield return null; // wait for 1 frame
 
             if (!m_pDragIcon.gameObject.activeSelf)
@@ -1556,7 +1556,7 @@ public class SceneUIManager : Manager
         while (m_pPlayer != null && m_pPlayer.isInAlternativeAction)
         {
             // we want to see action progress only after we hold lmb for a while
-            if (m_pPlayer.alternativeActionProgress < 0.25f)
+            if (m_pPlayer.alternativeActionProgress < SceneUIConsts.ACTION_PROGRESS_DELAY)
             {
                 if (m_pActionProgressBar.gameObject.activeSelf)
                 {
@@ -1571,7 +1571,7 @@ public class SceneUIManager : Manager
                 }
 
                 // and we want it to fill progressbar instantly
-                m_pActionProgressBar.value = (m_pPlayer.alternativeActionProgress - 0.25f) / 0.75f;
+                m_pActionProgressBar.value = (m_pPlayer.alternativeActionProgress - SceneUIConsts.ACTION_PROGRESS_DELAY) / 0.75f;
             }
 
             yield return null;
@@ -1589,7 +1589,7 @@ public class SceneUIManager : Manager
 
     public override int type
     {
-        get { return 20; }
+        get { return alrato.Manager.Ui; }
     }
 
     public static SceneUIManager instance
