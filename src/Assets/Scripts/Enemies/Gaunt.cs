@@ -10,7 +10,7 @@ public class Gaunt : Enemy
 {
 	#region Private data
 
-		private bool m_pСoupleSteps	= true;
+		private bool m_pCoupleSteps	= true;
 
 		private int m_pSpitAttempts;
 		private float m_pAgressiveSpitChance;
@@ -132,12 +132,12 @@ public class Gaunt : Enemy
 		{
 			if( leg == 1 )
 			{
-				if( m_pСoupleSteps )
+				if( m_pCoupleSteps )
 				{
 					AudioItemInfo sound = ( m_pActiveState == FSMStateType.Follow && Probability.Occurrence(0.8f) ) ? m_pWalkRoarSound : m_pWalkSound;
 				 	AudioManager.PlayFootStep(m_footStepsAudioSource, sound);
 				}
-				m_pСoupleSteps = !m_pСoupleSteps;
+				m_pCoupleSteps = !m_pCoupleSteps;
 			}
 		}
 		
