@@ -13,7 +13,7 @@ public class Gaunt : Enemy
 		private bool m_pCoupleSteps	= true;
 
 		private int m_pSpitAttempts;
-		private float m_pAgressiveSpitChance;
+		private float m_pAggressiveSpitChance;
 		
 	#endregion
 
@@ -80,7 +80,7 @@ public class Gaunt : Enemy
 		{
 			base.UpdateFSM();
 
-			if( Probability.Occurrence(Random.Range(0.0005f, 0.0010f) + m_pAgressiveSpitChance) )
+			if( Probability.Occurrence(Random.Range(0.0005f, 0.0010f) + m_pAggressiveSpitChance) )
 			{
 				m_pSpitAttempts = Random.Range(0, 5);
 			}
@@ -120,7 +120,7 @@ public class Gaunt : Enemy
 
 			if( hit.bulletData != null )
 			{
-				m_pAgressiveSpitChance = Mathf.Clamp(m_pAgressiveSpitChance + 0.0075f, 0.0f, 0.04f);
+				m_pAggressiveSpitChance = Mathf.Clamp(m_pAggressiveSpitChance + 0.0075f, 0.0f, 0.04f);
 			}
 		}
 
