@@ -114,7 +114,7 @@ namespace alrato
 			}
 
 			m_pSwingMeleeSound = InfoManager.GetActionAudioInfo ("swing_melee");
-			m_pSwingUnarnedSound = InfoManager.GetActionAudioInfo ("swing_unarmed");
+			m_pSwingUnarmedSound = InfoManager.GetActionAudioInfo ("swing_unarmed");
 		}
 
 		protected virtual void Update ()

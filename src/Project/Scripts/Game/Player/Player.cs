@@ -218,7 +218,7 @@ namespace alrato
 			m_pPlaceSound = InfoManager.GetActionAudioInfo("place");
 			m_pThrowSound = InfoManager.GetActionAudioInfo("throw");
 			m_pSwingMeleeSound = InfoManager.GetActionAudioInfo("swing_melee");
-			m_pSwingUnarnedSound = InfoManager.GetActionAudioInfo("swing_unarmed");
+			m_pSwingUnarmedSound = InfoManager.GetActionAudioInfo("swing_unarmed");
 
 			m_pSwitchWeapon = InfoManager.GetActionAudioInfo("switch_weapon");
 			m_pSwitchWeaponMelee = InfoManager.GetActionAudioInfo("switch_weapon_melee");

@@ -119,7 +119,7 @@ namespace alrato
 
         protected AudioItemInfo m_pSwingMeleeSound = null;
 
-        protected AudioItemInfo m_pSwingUnarnedSound = null;
+        protected AudioItemInfo m_pSwingUnarmedSound = null;
 
         protected UpdatableTimer m_pNotMoveTimer = new UpdatableTimer(float.PositiveInfinity);
 
@@ -326,9 +326,9 @@ namespace alrato
             {
                 AudioManager.PlayEffect(this.m_pSwingMeleeSound, this.center);
             }
-            else if (this.chrData.armedType == ArmedType.Unarned && this.m_pSwingUnarnedSound != null)
+            else if (this.chrData.armedType == ArmedType.Unarmed && this.m_pSwingUnarmedSound != null)
             {
-                AudioManager.PlayEffect(this.m_pSwingUnarnedSound, this.center);
+                AudioManager.PlayEffect(this.m_pSwingUnarmedSound, this.center);
             }
 
             var e = default(Entity);

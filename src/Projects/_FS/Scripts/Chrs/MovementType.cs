@@ -20,8 +20,5 @@ namespace alrato
 		Unarmed			= 0,
 		Melee			= 1,
 		BulletWeapon	= 2,
-
-		// the spelling Chr.cs uses
-		Unarned			= Unarmed,
 	}
 }
