@@ -399,7 +399,7 @@ namespace alrato
                     AudioManager.PlayEffect(mInfo.GetRandomArmedImpactSound(this.chrData.armedType), attackPivot.position);
                 }
 
-                if (this.type == 1)
+                if (this.type == DataType.Player)
                 {
                     float n = this.chrData.attackNoiseDistance;
 
@@ -434,7 +434,7 @@ namespace alrato
                     AudioManager.PlayEffect(mInfo.GetRandomArmedImpactSound(this.chrData.armedType), attackPivot.position);
                 }
 
-                if (this.type == 1)
+                if (this.type == DataType.Player)
                 {
                     float n = this.chrData.attackNoiseDistance;
 
