@@ -225,9 +225,9 @@ namespace alrato
 
         protected virtual void OnControllerColliderHit(UnityEngine.ControllerColliderHit hit)
         {
-            var rigiBody = hit.collider.attachedRigidbody;
+            var rigidBody = hit.collider.attachedRigidbody;
 
-            if (rigiBody == null || rigiBody.isKinematic)
+            if (rigidBody == null || rigidBody.isKinematic)
             {
                 return;
             }
@@ -239,7 +239,7 @@ namespace alrato
 
             var pushDir = new UnityEngine.Vector3(hit.moveDirection.x, 0, hit.moveDirection.z);
 
-            rigiBody.velocity = pushDir * this.chrInfo.pushBodyForce;
+            rigidBody.velocity = pushDir * this.chrInfo.pushBodyForce;
         }
 
         protected virtual void ResetTarget()
