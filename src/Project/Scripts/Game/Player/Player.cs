@@ -669,7 +669,7 @@ namespace alrato
 			if(aimUseColliders != null) {
 				float aimDistance = C_AIM_USE_RADIUS;
 				float targetDot = 1;
-				Trigger targetTriger = null;
+				Trigger targetTrigger = null;
 
 				const int HEIGHT_PERIODS = 3;
 				const int ANGLE_PERIODS = 5;
@@ -693,7 +693,7 @@ namespace alrato
 						 !Physics.Raycast(center, p - center, Vector3.Distance(p, center), Consts.LM_PLAYER_AIM_OBSTACLES)
 					) {
 						targetDot = angle;
-						targetTriger = aimTargetTrigger;
+						targetTrigger = aimTargetTrigger;
 					}
 
 					p = aimUseColliders[i].ClosestPointOnBounds(position);
@@ -703,7 +703,7 @@ namespace alrato
 						 !Physics.Raycast(position, p - position, Vector3.Distance(p, position), Consts.LM_PLAYER_AIM_OBSTACLES)
 					) {
 						targetDot = angle;
-						targetTriger = aimTargetTrigger;
+						targetTrigger = aimTargetTrigger;
 					}
 
 					for(int j = 1; j <= HEIGHT_PERIODS; ++j) {
@@ -715,12 +715,12 @@ namespace alrato
 								 !Physics.Raycast(center, p - center, Vector3.Distance(p, center), Consts.LM_PLAYER_AIM_OBSTACLES)
 							) {
 								targetDot = angle;
-								targetTriger = aimTargetTrigger;
+								targetTrigger = aimTargetTrigger;
 							}
 						}
 					}
 					
-					if(targetTriger == null) {
+					if(targetTrigger == null) {
 						for(int j = 1; j <= HEIGHT_PERIODS; ++j) {
 							for(int k = 0; k < ANGLE_PERIODS; ++k) {
 								Vector3 dir = (Quaternion.Euler(0f, -viewAngle + angleSpan * (float)k, 0f) * m_pRealFaceDirection).normalized;
@@ -730,15 +730,15 @@ namespace alrato
 									 !Physics.Raycast(position, p - position, Vector3.Distance(p, position), Consts.LM_PLAYER_AIM_OBSTACLES)
 								) {
 									targetDot = angle;
-									targetTriger = aimTargetTrigger;
+									targetTrigger = aimTargetTrigger;
 								}
 							}
 						}
 					}
 				}
 				
-				if(targetTriger != null) {
-					m_pAimTarget = GetAimTargetByTrigger(targetTriger);
+				if(targetTrigger != null) {
+					m_pAimTarget = GetAimTargetByTrigger(targetTrigger);
 				}
 			}
 
