@@ -674,8 +674,8 @@ namespace alrato
 				const int HEIGHT_PERIODS = 3;
 				const int ANGLE_PERIODS = 5;
 
-				float angleSpan = m_pFogOfWar.viewAngle / (float)ANGLE_PERIODS;
-				float distSpan = aimDistance / (float)HEIGHT_PERIODS;
+				float angleSpan = m_pFogOfWar.viewAngle / ANGLE_PERIODS;
+				float distSpan = aimDistance / HEIGHT_PERIODS;
 				for(int i = 0; i < aimUseColliders.Length; ++i) {
 					aimTargetTrigger = aimUseColliders[i].collider.GetComponent<Trigger>();
 					if(aimTargetTrigger == null) continue;
@@ -708,8 +708,8 @@ namespace alrato
 
 					for(int j = 1; j <= HEIGHT_PERIODS; ++j) {
 						for(int k = 0; k < ANGLE_PERIODS; ++k) {
-							Vector3 dir = (Quaternion.Euler(0f, -viewAngle + angleSpan * (float)k, 0f) * m_pRealFaceDirection).normalized;
-							p = aimUseColliders[i].ClosestPointOnBounds(center + dir * (distSpan * (float)j));
+							Vector3 dir = (Quaternion.Euler(0f, -viewAngle + angleSpan * k, 0f) * m_pRealFaceDirection).normalized;
+							p = aimUseColliders[i].ClosestPointOnBounds(center + dir * (distSpan * j));
 							angle = Tools.PointInSectorValue(center, p, m_pRealFaceDirection, aimDistance, C_MIN_AIM_USE_ANGLE);
 							if(angle <= 1 && angle <= targetDot &&
 								 !Physics.Raycast(center, p - center, Vector3.Distance(p, center), Consts.LM_PLAYER_AIM_OBSTACLES)
@@ -723,8 +723,8 @@ namespace alrato
 					if(targetTrigger == null) {
 						for(int j = 1; j <= HEIGHT_PERIODS; ++j) {
 							for(int k = 0; k < ANGLE_PERIODS; ++k) {
-								Vector3 dir = (Quaternion.Euler(0f, -viewAngle + angleSpan * (float)k, 0f) * m_pRealFaceDirection).normalized;
-								p = aimUseColliders[i].ClosestPointOnBounds(position + dir * (distSpan * (float)j));
+								Vector3 dir = (Quaternion.Euler(0f, -viewAngle + angleSpan * k, 0f) * m_pRealFaceDirection).normalized;
+								p = aimUseColliders[i].ClosestPointOnBounds(position + dir * (distSpan * j));
 								angle = Tools.PointInSectorValue(position, p, m_pRealFaceDirection, aimDistance, C_MIN_AIM_USE_ANGLE);
 								if(angle <= 1 && angle <= targetDot &&
 									 !Physics.Raycast(position, p - position, Vector3.Distance(p, position), Consts.LM_PLAYER_AIM_OBSTACLES)
