@@ -738,8 +738,8 @@ namespace alrato
 				RaycastHit hit;
 				Vector3 otherCenter = other.center, selfCenter = center;
 				Vector3 direction = (otherCenter - selfCenter).normalized, rightDirection = Consts.Q_RIGHT * direction;
-				float myHDelta = myBounds.size.z / (float)5, myVDelta = myBounds.size.y / (float)8;
-				float otherHDelta = otherBounds.size.z / (float)5, otherVDelta = otherBounds.size.y / (float)8;
+				float myHDelta = myBounds.size.z / 5f, myVDelta = myBounds.size.y / 8f;
+				float otherHDelta = otherBounds.size.z / 5f, otherVDelta = otherBounds.size.y / 8f;
 				Vector3 v0, v1;
 
 				for (int i = 0; i < 5; ++i) {
@@ -910,7 +910,7 @@ namespace alrato
 			Chr chr = GetVisibleTarget ();
 			
 			if (chr != null) {
-				return new TargetData (chr as BaseObject);
+				return new TargetData (chr);
 			}
 			
 			return TargetData.none;
