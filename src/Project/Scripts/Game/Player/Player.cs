@@ -1845,16 +1845,16 @@ namespace alrato
 
 			if(weapon != null && !weapon.isEquiped) weapon = null;
 			if(activeWeapon != null && activeWeapon.weapon != null) {
-				activeWeapon.weapon.DisconnectSignal(2, this);
-				activeWeapon.weapon.DisconnectSignal(1, this);
+				activeWeapon.weapon.DisconnectSignal(WeaponItem.ON_RELOADED, this);
+				activeWeapon.weapon.DisconnectSignal(WeaponItem.ON_START_RELOAD, this);
 				activeWeapon.weapon.Reset();
 				activeWeapon.weapon.owner = null;
 			}
 			activeWeapon = (activeWeapon == weapon) ? null : weapon;
 			if(activeWeapon != null && activeWeapon.weapon != null) {
 				activeWeapon.weapon.owner = this;
-				activeWeapon.weapon.ConnectSignal(2, this, OnWeaponReloaded);
-				activeWeapon.weapon.ConnectSignal(1, this, OnWeaponStartReload);
+				activeWeapon.weapon.ConnectSignal(WeaponItem.ON_RELOADED, this, OnWeaponReloaded);
+				activeWeapon.weapon.ConnectSignal(WeaponItem.ON_START_RELOAD, this, OnWeaponStartReload);
 
 				switch(activeWeapon.weapon.weaponClass)
 				{
@@ -1893,16 +1893,16 @@ namespace alrato
 
 			if(weapon != null && !weapon.isEquiped) weapon = null;
 			if(activeWeapon != null && activeWeapon.weapon != null) {
-				activeWeapon.weapon.DisconnectSignal(2, this);
-				activeWeapon.weapon.DisconnectSignal(1, this);
+				activeWeapon.weapon.DisconnectSignal(WeaponItem.ON_RELOADED, this);
+				activeWeapon.weapon.DisconnectSignal(WeaponItem.ON_START_RELOAD, this);
 				activeWeapon.weapon.Reset();
 				activeWeapon.weapon.owner = null;
 			}
 			activeWeapon = weapon;
 			if(activeWeapon != null && activeWeapon.weapon != null) {
 				activeWeapon.weapon.owner = this;
-				activeWeapon.weapon.ConnectSignal(2, this, OnWeaponReloaded);
-				activeWeapon.weapon.ConnectSignal(1, this, OnWeaponStartReload);
+				activeWeapon.weapon.ConnectSignal(WeaponItem.ON_RELOADED, this, OnWeaponReloaded);
+				activeWeapon.weapon.ConnectSignal(WeaponItem.ON_START_RELOAD, this, OnWeaponStartReload);
 			}
 		}
 
