@@ -264,7 +264,7 @@ namespace alrato {
 
 			try {
 				if(player != null) {
-					player.EmitSignal(201);
+					player.EmitSignal(Player.ON_CHANGE_ACTIVE_WEAPON);
 				}
 			} catch(System.Exception) { }
 		}
@@ -306,28 +306,28 @@ namespace alrato {
 					item.Update();
 
 					if(player != null) {
-						player.EmitSignal(205);
+						player.EmitSignal(Player.ON_CHANGE_USE_ITEM);
 
 						if(data.bleeding != 0)
-							player.EmitSignal(200, "bleeding");
+							player.EmitSignal(Player.ON_CHANGE_CONDITION, "bleeding");
 					
 						if(data.burns != 0)
-							player.EmitSignal(200, "burns");
+							player.EmitSignal(Player.ON_CHANGE_CONDITION, "burns");
 
 						if(data.dehydration != 0)
-							player.EmitSignal(200, "dehydration");
+							player.EmitSignal(Player.ON_CHANGE_CONDITION, "dehydration");
 					
 						if(data.fatigue != 0)
-							player.EmitSignal(200, "fatigue");
+							player.EmitSignal(Player.ON_CHANGE_CONDITION, "fatigue");
 
 						if(data.fractures != 0)
-							player.EmitSignal(200, "fractures");
+							player.EmitSignal(Player.ON_CHANGE_CONDITION, "fractures");
 
 						if(data.hunger != 0)
-							player.EmitSignal(200, "hunger");
+							player.EmitSignal(Player.ON_CHANGE_CONDITION, "hunger");
 
 						if(data.temperature != 0)
-							player.EmitSignal(200, "temperature");
+							player.EmitSignal(Player.ON_CHANGE_CONDITION, "temperature");
 					}
 
 					return true;
@@ -452,25 +452,25 @@ namespace alrato {
 
 				if(player != null) {
 					if(oldBleedingType != bleedingType)
-						player.EmitSignal(200, "bleeding");
+						player.EmitSignal(Player.ON_CHANGE_CONDITION, "bleeding");
 					
 					if(oldBurnsType != burnsType)
-						player.EmitSignal(200, "burns");
+						player.EmitSignal(Player.ON_CHANGE_CONDITION, "burns");
 
 					if(oldDehydrationType != dehydrationType)
-						player.EmitSignal(200, "dehydration");
+						player.EmitSignal(Player.ON_CHANGE_CONDITION, "dehydration");
 					
 					if(oldFatigueType != fatigueType)
-						player.EmitSignal(200, "fatigue");
+						player.EmitSignal(Player.ON_CHANGE_CONDITION, "fatigue");
 					
 					if(oldFracturesType != fracturesType)
-						player.EmitSignal(200, "fractures");
+						player.EmitSignal(Player.ON_CHANGE_CONDITION, "fractures");
 					
 					if(oldHungerType != hungerType)
-						player.EmitSignal(200, "hunger");
+						player.EmitSignal(Player.ON_CHANGE_CONDITION, "hunger");
 
 					if(oldTemperatureType != temperatureType)
-						player.EmitSignal(200, "temperature");
+						player.EmitSignal(Player.ON_CHANGE_CONDITION, "temperature");
 				}
 			}
 		}
@@ -908,7 +908,7 @@ namespace alrato {
 				}
 
 				if(player != null) {
-					player.EmitSignal(205);
+					player.EmitSignal(Player.ON_CHANGE_USE_ITEM);
 				}
 			}
 		}
