@@ -38,22 +38,22 @@ namespace alrato {
 
 		protected List<CraftingRecipe> m_pLearnedCraftRecipes = new List<CraftingRecipe>();
 
-		protected InventorySlot m_pArmorBodySlot = new InventorySlot(5, 1);
-		protected InventorySlot m_pArmorHeadSlot = new InventorySlot(5, 0);
+		protected InventorySlot m_pArmorBodySlot = new InventorySlot(InventorySlot.Armor, ArmorItemData.BODY);
+		protected InventorySlot m_pArmorHeadSlot = new InventorySlot(InventorySlot.Armor, ArmorItemData.HEAD);
 
-		protected InventorySlot m_pWeapon1Slot = new InventorySlot(1);
-		protected InventorySlot m_pWeapon2Slot = new InventorySlot(1);
+		protected InventorySlot m_pWeapon1Slot = new InventorySlot(InventorySlot.Weapon);
+		protected InventorySlot m_pWeapon2Slot = new InventorySlot(InventorySlot.Weapon);
 
-		protected InventorySlot[] m_pGadgets = new InventorySlot[] { new InventorySlot(2),
-			                                                         new InventorySlot(2),
-			                                                         new InventorySlot(2) };
+		protected InventorySlot[] m_pGadgets = new InventorySlot[] { new InventorySlot(InventorySlot.Gadget),
+			                                                         new InventorySlot(InventorySlot.Gadget),
+			                                                         new InventorySlot(InventorySlot.Gadget) };
 
-		protected InventorySlot[] m_pBags = new InventorySlot[] { new InventorySlot(7),
-																  new InventorySlot(7),
-																  new InventorySlot(7) };
+		protected InventorySlot[] m_pBags = new InventorySlot[] { new InventorySlot(InventorySlot.Bag),
+																  new InventorySlot(InventorySlot.Bag),
+																  new InventorySlot(InventorySlot.Bag) };
 
-		protected InventorySlot[] m_pItems = new InventorySlot[] { new InventorySlot(new int[] { 3 } ),
-																  new InventorySlot(new int[] { 3 } ) };
+		protected InventorySlot[] m_pItems = new InventorySlot[] { new InventorySlot(new int[] { InventorySlot.Usable } ),
+																  new InventorySlot(new int[] { InventorySlot.Usable } ) };
 
 		public PlayerData(PlayerInfo info) : base (info) {
 			ValueDictionary wSlotFlags = new ValueDictionary();
