@@ -38,7 +38,7 @@ namespace alrato
 		private Camera m_pTerrainFOWCamera = null;
 		private HeightDepthOfField m_pHDOF = null;
 		private AmbientObscurance m_pAmbientObscurance = null;
-		private HighlightingEffect m_pHightlightingEffect = null;
+		private HighlightingEffect m_pHighlightingEffect = null;
 		private Vignetting m_pVignetting = null;
 		private GlobalFog m_pGlobalFog = null;
 		private HearingEffect m_pHearingEffect = null;
@@ -77,7 +77,7 @@ namespace alrato
 
 			m_pHDOF = GetComponent<HeightDepthOfField>();
 			m_pAmbientObscurance = GetComponent<AmbientObscurance>();
-			m_pHightlightingEffect = GetComponent<HighlightingEffect>();
+			m_pHighlightingEffect = GetComponent<HighlightingEffect>();
 			m_pVignetting = GetComponent<Vignetting>();
 			m_pHearingEffect = GetComponent<HearingEffect>();
 			m_pFrostEffect = GetComponent<FrostEffect>();
@@ -313,11 +313,11 @@ namespace alrato
 				m_pAmbientObscurance.downsample = 0;
 
 				// LFX
-				m_pHightlightingEffect._downsampleFactor = 1;
-				m_pHightlightingEffect.iterations = 3;
-				m_pHightlightingEffect.blurMinSpread = 0.0f;
-				m_pHightlightingEffect.blurSpread = 0.0f;
-				m_pHightlightingEffect._blurIntensity = 0.35f;
+				m_pHighlightingEffect._downsampleFactor = 1;
+				m_pHighlightingEffect.iterations = 3;
+				m_pHighlightingEffect.blurMinSpread = 0.0f;
+				m_pHighlightingEffect.blurSpread = 0.0f;
+				m_pHighlightingEffect._blurIntensity = 0.35f;
 
 				// Vignetting
 				m_pVignetting.mode = Vignetting.AberrationMode.Simple;
