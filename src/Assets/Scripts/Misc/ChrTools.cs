@@ -175,7 +175,7 @@ namespace alrato
                                    path.end - path.start, out hit, path.distance, Consts.LM_AI_MOVEMENT_OBSTACLES))
             {
                 var sceneObj = hit.collider.GetComponent<BaseEntity>();
-                if (sceneObj != null && sceneObj.type == 9 && sceneObj.subType == 1) 
+                if (sceneObj != null && sceneObj.type == Kind.BASE_ENTITY && sceneObj.subType == Kind.DOOR) 
                 {
                     var door = sceneObj as Door;
                     if (!door.isOpened)
