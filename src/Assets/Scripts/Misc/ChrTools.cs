@@ -17,16 +17,16 @@ namespace alrato
             if (Physics.Linecast(tCenter, pivotPos, out hit, obstacleLayers))
                 return false;
 
-            var dist1 = Mathf.Min(Mathf.Min(Vector3.Distance(tCenter, pivotPos), Vector3.Distance(tCenter, actorPivot)), 
+            var dist = Mathf.Min(Mathf.Min(Vector3.Distance(tCenter, pivotPos), Vector3.Distance(tCenter, actorPivot)), 
                                                                                  Vector3.Distance(target.center, actorPivot));
-            var angle1 = Vector3.Angle(actor.faceDirectionForward, tCenter - pivotPos)/(actor.chrData.meleeAttackAngle/2);
-            var range1 = dist1 / actor.chrData.meleeHitRange;
+            var angle = Vector3.Angle(actor.faceDirectionForward, tCenter - pivotPos)/(actor.chrData.meleeAttackAngle/2);
+            var range = dist / actor.chrData.meleeHitRange;
 
             hitObject.obj = target;
-            hitObject.factor = (angle1 + range1) * 0.5f;
+            hitObject.factor = (angle + range) * 0.5f;
             hitObject.hitPoint = target.collider.ClosestPointOnBounds(actorPivot);
 
-            return angle1 <= 1 && range1 <= 1;
+            return angle <= 1 && range <= 1;
         }
 
         public static List<HitObject<Entity>> GetMeleeHits(Chr actor, Vector3 actorPivot, int layer, int obstacleLayers)
