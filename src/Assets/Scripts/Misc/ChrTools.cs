@@ -117,8 +117,8 @@ namespace alrato
 
         public static bool IsHidden(Chr actor, Chr target, int visibleObstacles)
         {
-            var isHidable = target as IHidable;
-            if (isHidable != null && isHidable.isHidden)
+            var hidable = target as IHidable;
+            if (hidable != null && hidable.isHidden)
             {
                 return true;
             }
