@@ -291,8 +291,7 @@ namespace alrato
 
         public static BaseObject GetObjectOnTheLine(Chr actor, Line line, int obstacleLayer)
         {
-            BaseObject result = null;
-            return result;
+            return null;
         }
     }
 }
