@@ -490,7 +490,7 @@ namespace Tests
 			Assert.True(Vector3.Distance(new Vector3(m_player.position.x, 0, m_player.position.z), new Vector3(gaz.position.x, 0, gaz.position.z)) > 1.0f);
 
 			gaz.m_disel = 0.0f;
-			gaz.EngineToogle();
+			gaz.EngineToggle();
 			m_host.Wait(1.1f);
 			Assert.False(gaz.engineIsStarted);
 		}

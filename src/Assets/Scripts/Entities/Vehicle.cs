@@ -151,7 +151,7 @@ namespace alrato
 			m_pLastPosition = m_pTransform.position;
 		}
 
-		public void EngineToogle()
+		public void EngineToggle()
 		{
 			if (engineIsStarted) StopEngine();
 			else StartEngine();

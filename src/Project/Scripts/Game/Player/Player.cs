@@ -487,7 +487,7 @@ namespace alrato
 				break;
 
 			case VehicleAction.EngineToogle:
-				m_pVehicle.EngineToogle();
+				m_pVehicle.EngineToggle();
 				break;
 			}
 		}
