@@ -266,26 +266,26 @@ namespace alrato
 				case State.Brake:
 					m_pRigidbody.drag = m_brakeDrag;
 					AddForce(turn, 0);
-					ProcessDisel();
+					ProcessDiesel();
 					break;
 
 				case State.FreeRunning:
 					m_pRigidbody.drag = m_stopDrag;
 					AddForce(turn, 0);
-					ProcessDisel();
+					ProcessDiesel();
 					break;
 				case State.Forward:
 					move *= m_pCurrentSpeed;
 					m_pRigidbody.drag = m_moveDrag;
 					AddForce(turn, move);
-					ProcessDisel();
+					ProcessDiesel();
 					break;
 
 				case State.Back:
 					move *= m_backSpeed;
 					m_pRigidbody.drag = m_moveDrag;
 					AddForce(-turn, move);
-					ProcessDisel();
+					ProcessDiesel();
 					break;
 				default:
 					break;
@@ -307,7 +307,7 @@ namespace alrato
 			m_pRigidbody.velocity = new Vector3(velocity.x, m_pRigidbody.velocity.y, velocity.z);
 		}
 
-		protected void ProcessDisel()
+		protected void ProcessDiesel()
 		{
 			m_disel -= m_fuelRate + Mathf.Abs(m_fuelRate * m_pRigidbody.velocity.magnitude / 50.0f);
 			
