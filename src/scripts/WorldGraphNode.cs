@@ -71,7 +71,7 @@ namespace alrato
                 {
                     pathCon.parent = pathNode;
                     pathCon.pathID = handler.PathID;
-                    pathCon.cost = (uint)m_pConnectionsCost[i];
+                    pathCon.cost = m_pConnectionsCost[i];
 
                     pathCon.H = path.CalculateHScore(con);
                     con.UpdateG(path, pathCon);
