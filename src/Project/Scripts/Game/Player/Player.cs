@@ -1116,7 +1116,7 @@ namespace alrato
 				if(canThrow) {
 					ThrowData throwData =  new ThrowData();
 					throwData.trajectory = trajectory;
-					throwData.speed = C_MIN_AIM_TARGET_ANGLE;
+					throwData.speed = 10.0f;
 					throwData.rotation = Quaternion.Euler(
 						UnityEngine.Random.Range(0.0f, 360.0f),
 						UnityEngine.Random.Range(0.0f, 360.0f),
