@@ -17,16 +17,16 @@ namespace alrato
             if (Physics.Linecast(tCenter, pivotPos, out hit, obstacleLayers))
                 return false;
 
-            var dist1 = Mathf.Min(Mathf.Min(Vector3.Distance(tCenter, pivotPos), Vector3.Distance(tCenter, actorPivot)), 
+            var dist = Mathf.Min(Mathf.Min(Vector3.Distance(tCenter, pivotPos), Vector3.Distance(tCenter, actorPivot)), 
                                                                                  Vector3.Distance(target.center, actorPivot));
-            var angle1 = Vector3.Angle(actor.faceDirectionForward, tCenter - pivotPos)/(actor.chrData.meleeAttackAngle/2);
-            var range1 = dist1 / actor.chrData.meleeHitRange;
+            var angle = Vector3.Angle(actor.faceDirectionForward, tCenter - pivotPos)/(actor.chrData.meleeAttackAngle/2);
+            var range = dist / actor.chrData.meleeHitRange;
 
             hitObject.obj = target;
-            hitObject.factor = (angle1 + range1) * 0.5f;
+            hitObject.factor = (angle + range) * 0.5f;
             hitObject.hitPoint = target.collider.ClosestPointOnBounds(actorPivot);
 
-            return angle1 <= 1 && range1 <= 1;
+            return angle <= 1 && range <= 1;
         }
 
         public static List<HitObject<Entity>> GetMeleeHits(Chr actor, Vector3 actorPivot, int layer, int obstacleLayers)
@@ -117,8 +117,8 @@ namespace alrato
 
         public static bool IsHidden(Chr actor, Chr target, int visibleObstacles)
         {
-            var isHidable = target as IHidable;
-            if (isHidable != null && isHidable.isHidden)
+            var hidable = target as IHidable;
+            if (hidable != null && hidable.isHidden)
             {
                 return true;
             }
@@ -175,7 +175,7 @@ namespace alrato
                                    path.end - path.start, out hit, path.distance, Consts.LM_AI_MOVEMENT_OBSTACLES))
             {
                 var sceneObj = hit.collider.GetComponent<BaseEntity>();
-                if (sceneObj != null && sceneObj.type == 9 && sceneObj.subType == 1) 
+                if (sceneObj != null && sceneObj.type == Kind.BASE_ENTITY && sceneObj.subType == Kind.DOOR) 
                 {
                     var door = sceneObj as Door;
                     if (!door.isOpened)
@@ -291,8 +291,7 @@ namespace alrato
 
         public static BaseObject GetObjectOnTheLine(Chr actor, Line line, int obstacleLayer)
         {
-            BaseObject result = null;
-            return result;
+            return null;
         }
     }
 }

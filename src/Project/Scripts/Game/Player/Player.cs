@@ -218,7 +218,7 @@ namespace alrato
 			m_pPlaceSound = InfoManager.GetActionAudioInfo("place");
 			m_pThrowSound = InfoManager.GetActionAudioInfo("throw");
 			m_pSwingMeleeSound = InfoManager.GetActionAudioInfo("swing_melee");
-			m_pSwingUnarnedSound = InfoManager.GetActionAudioInfo("swing_unarmed");
+			m_pSwingUnarmedSound = InfoManager.GetActionAudioInfo("swing_unarmed");
 
 			m_pSwitchWeapon = InfoManager.GetActionAudioInfo("switch_weapon");
 			m_pSwitchWeaponMelee = InfoManager.GetActionAudioInfo("switch_weapon_melee");
@@ -487,7 +487,7 @@ namespace alrato
 				break;
 
 			case VehicleAction.EngineToogle:
-				m_pVehicle.EngineToogle();
+				m_pVehicle.EngineToggle();
 				break;
 			}
 		}
@@ -669,13 +669,13 @@ namespace alrato
 			if(aimUseColliders != null) {
 				float aimDistance = C_AIM_USE_RADIUS;
 				float targetDot = 1;
-				Trigger targetTriger = null;
+				Trigger targetTrigger = null;
 
 				const int HEIGHT_PERIODS = 3;
 				const int ANGLE_PERIODS = 5;
 
-				float angleSpan = m_pFogOfWar.viewAngle / (float)ANGLE_PERIODS;
-				float distSpan = aimDistance / (float)HEIGHT_PERIODS;
+				float angleSpan = m_pFogOfWar.viewAngle / ANGLE_PERIODS;
+				float distSpan = aimDistance / HEIGHT_PERIODS;
 				for(int i = 0; i < aimUseColliders.Length; ++i) {
 					aimTargetTrigger = aimUseColliders[i].collider.GetComponent<Trigger>();
 					if(aimTargetTrigger == null) continue;
@@ -693,7 +693,7 @@ namespace alrato
 						 !Physics.Raycast(center, p - center, Vector3.Distance(p, center), Consts.LM_PLAYER_AIM_OBSTACLES)
 					) {
 						targetDot = angle;
-						targetTriger = aimTargetTrigger;
+						targetTrigger = aimTargetTrigger;
 					}
 
 					p = aimUseColliders[i].ClosestPointOnBounds(position);
@@ -703,42 +703,42 @@ namespace alrato
 						 !Physics.Raycast(position, p - position, Vector3.Distance(p, position), Consts.LM_PLAYER_AIM_OBSTACLES)
 					) {
 						targetDot = angle;
-						targetTriger = aimTargetTrigger;
+						targetTrigger = aimTargetTrigger;
 					}
 
 					for(int j = 1; j <= HEIGHT_PERIODS; ++j) {
 						for(int k = 0; k < ANGLE_PERIODS; ++k) {
-							Vector3 dir = (Quaternion.Euler(0f, -viewAngle + angleSpan * (float)k, 0f) * m_pRealFaceDirection).normalized;
-							p = aimUseColliders[i].ClosestPointOnBounds(center + dir * (distSpan * (float)j));
+							Vector3 dir = (Quaternion.Euler(0f, -viewAngle + angleSpan * k, 0f) * m_pRealFaceDirection).normalized;
+							p = aimUseColliders[i].ClosestPointOnBounds(center + dir * (distSpan * j));
 							angle = Tools.PointInSectorValue(center, p, m_pRealFaceDirection, aimDistance, C_MIN_AIM_USE_ANGLE);
 							if(angle <= 1 && angle <= targetDot &&
 								 !Physics.Raycast(center, p - center, Vector3.Distance(p, center), Consts.LM_PLAYER_AIM_OBSTACLES)
 							) {
 								targetDot = angle;
-								targetTriger = aimTargetTrigger;
+								targetTrigger = aimTargetTrigger;
 							}
 						}
 					}
 					
-					if(targetTriger == null) {
+					if(targetTrigger == null) {
 						for(int j = 1; j <= HEIGHT_PERIODS; ++j) {
 							for(int k = 0; k < ANGLE_PERIODS; ++k) {
-								Vector3 dir = (Quaternion.Euler(0f, -viewAngle + angleSpan * (float)k, 0f) * m_pRealFaceDirection).normalized;
-								p = aimUseColliders[i].ClosestPointOnBounds(position + dir * (distSpan * (float)j));
+								Vector3 dir = (Quaternion.Euler(0f, -viewAngle + angleSpan * k, 0f) * m_pRealFaceDirection).normalized;
+								p = aimUseColliders[i].ClosestPointOnBounds(position + dir * (distSpan * j));
 								angle = Tools.PointInSectorValue(position, p, m_pRealFaceDirection, aimDistance, C_MIN_AIM_USE_ANGLE);
 								if(angle <= 1 && angle <= targetDot &&
 									 !Physics.Raycast(position, p - position, Vector3.Distance(p, position), Consts.LM_PLAYER_AIM_OBSTACLES)
 								) {
 									targetDot = angle;
-									targetTriger = aimTargetTrigger;
+									targetTrigger = aimTargetTrigger;
 								}
 							}
 						}
 					}
 				}
 				
-				if(targetTriger != null) {
-					m_pAimTarget = GetAimTargetByTrigger(targetTriger);
+				if(targetTrigger != null) {
+					m_pAimTarget = GetAimTargetByTrigger(targetTrigger);
 				}
 			}
 
@@ -1116,7 +1116,7 @@ namespace alrato
 				if(canThrow) {
 					ThrowData throwData =  new ThrowData();
 					throwData.trajectory = trajectory;
-					throwData.speed = C_MIN_AIM_TARGET_ANGLE;
+					throwData.speed = 10.0f;
 					throwData.rotation = Quaternion.Euler(
 						UnityEngine.Random.Range(0.0f, 360.0f),
 						UnityEngine.Random.Range(0.0f, 360.0f),
@@ -1845,16 +1845,16 @@ namespace alrato
 
 			if(weapon != null && !weapon.isEquiped) weapon = null;
 			if(activeWeapon != null && activeWeapon.weapon != null) {
-				activeWeapon.weapon.DisconnectSignal(2, this);
-				activeWeapon.weapon.DisconnectSignal(1, this);
+				activeWeapon.weapon.DisconnectSignal(WeaponItem.ON_RELOADED, this);
+				activeWeapon.weapon.DisconnectSignal(WeaponItem.ON_START_RELOAD, this);
 				activeWeapon.weapon.Reset();
 				activeWeapon.weapon.owner = null;
 			}
 			activeWeapon = (activeWeapon == weapon) ? null : weapon;
 			if(activeWeapon != null && activeWeapon.weapon != null) {
 				activeWeapon.weapon.owner = this;
-				activeWeapon.weapon.ConnectSignal(2, this, OnWeaponReloaded);
-				activeWeapon.weapon.ConnectSignal(1, this, OnWeaponStartReload);
+				activeWeapon.weapon.ConnectSignal(WeaponItem.ON_RELOADED, this, OnWeaponReloaded);
+				activeWeapon.weapon.ConnectSignal(WeaponItem.ON_START_RELOAD, this, OnWeaponStartReload);
 
 				switch(activeWeapon.weapon.weaponClass)
 				{
@@ -1893,16 +1893,16 @@ namespace alrato
 
 			if(weapon != null && !weapon.isEquiped) weapon = null;
 			if(activeWeapon != null && activeWeapon.weapon != null) {
-				activeWeapon.weapon.DisconnectSignal(2, this);
-				activeWeapon.weapon.DisconnectSignal(1, this);
+				activeWeapon.weapon.DisconnectSignal(WeaponItem.ON_RELOADED, this);
+				activeWeapon.weapon.DisconnectSignal(WeaponItem.ON_START_RELOAD, this);
 				activeWeapon.weapon.Reset();
 				activeWeapon.weapon.owner = null;
 			}
 			activeWeapon = weapon;
 			if(activeWeapon != null && activeWeapon.weapon != null) {
 				activeWeapon.weapon.owner = this;
-				activeWeapon.weapon.ConnectSignal(2, this, OnWeaponReloaded);
-				activeWeapon.weapon.ConnectSignal(1, this, OnWeaponStartReload);
+				activeWeapon.weapon.ConnectSignal(WeaponItem.ON_RELOADED, this, OnWeaponReloaded);
+				activeWeapon.weapon.ConnectSignal(WeaponItem.ON_START_RELOAD, this, OnWeaponStartReload);
 			}
 		}
 

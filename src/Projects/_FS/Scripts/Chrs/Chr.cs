@@ -119,7 +119,7 @@ namespace alrato
 
         protected AudioItemInfo m_pSwingMeleeSound = null;
 
-        protected AudioItemInfo m_pSwingUnarnedSound = null;
+        protected AudioItemInfo m_pSwingUnarmedSound = null;
 
         protected UpdatableTimer m_pNotMoveTimer = new UpdatableTimer(float.PositiveInfinity);
 
@@ -225,9 +225,9 @@ namespace alrato
 
         protected virtual void OnControllerColliderHit(UnityEngine.ControllerColliderHit hit)
         {
-            var rigiBody = hit.collider.attachedRigidbody;
+            var rigidBody = hit.collider.attachedRigidbody;
 
-            if (rigiBody == null || rigiBody.isKinematic)
+            if (rigidBody == null || rigidBody.isKinematic)
             {
                 return;
             }
@@ -239,7 +239,7 @@ namespace alrato
 
             var pushDir = new UnityEngine.Vector3(hit.moveDirection.x, 0, hit.moveDirection.z);
 
-            rigiBody.velocity = pushDir * this.chrInfo.pushBodyForce;
+            rigidBody.velocity = pushDir * this.chrInfo.pushBodyForce;
         }
 
         protected virtual void ResetTarget()
@@ -326,9 +326,9 @@ namespace alrato
             {
                 AudioManager.PlayEffect(this.m_pSwingMeleeSound, this.center);
             }
-            else if (this.chrData.armedType == ArmedType.Unarned && this.m_pSwingUnarnedSound != null)
+            else if (this.chrData.armedType == ArmedType.Unarmed && this.m_pSwingUnarmedSound != null)
             {
-                AudioManager.PlayEffect(this.m_pSwingUnarnedSound, this.center);
+                AudioManager.PlayEffect(this.m_pSwingUnarmedSound, this.center);
             }
 
             var e = default(Entity);
@@ -399,7 +399,7 @@ namespace alrato
                     AudioManager.PlayEffect(mInfo.GetRandomArmedImpactSound(this.chrData.armedType), attackPivot.position);
                 }
 
-                if (this.type == 1)
+                if (this.type == DataType.Player)
                 {
                     float n = this.chrData.attackNoiseDistance;
 
@@ -434,7 +434,7 @@ namespace alrato
                     AudioManager.PlayEffect(mInfo.GetRandomArmedImpactSound(this.chrData.armedType), attackPivot.position);
                 }
 
-                if (this.type == 1)
+                if (this.type == DataType.Player)
                 {
                     float n = this.chrData.attackNoiseDistance;
 
