@@ -1,9 +1,9 @@
 // Stand-in for the camera image effects the game's camera carries (Unity 4 Standard Assets Vignetting, AmbientObscurance and
-// GlobalFog, the FrostEffect asset, a HeightDepthOfField effect with its Dofm_resolution, and HearingEffect): camera
+// GlobalFog, the FrostEffect asset, a HeightDepthOfField effect with its DofResolution, and HearingEffect): camera
 // components that keep their settings; nothing is drawn.
 using UnityEngine;
 
-public enum Dofm_resolution
+public enum DofResolution
 {
 	Low = 0,
 	Medium = 1,
@@ -66,7 +66,7 @@ public class FrostEffect : MonoBehaviour
 [RequireComponent(typeof(Camera))]
 public class HeightDepthOfField : MonoBehaviour
 {
-	public Dofm_resolution resolution = Dofm_resolution.Low;
+	public DofResolution resolution = DofResolution.Low;
 }
 
 [RequireComponent(typeof(Camera))]

@@ -292,15 +292,15 @@ namespace alrato
 				case QualityType.VeryLow:
 				case QualityType.Low:
 				default:
-					m_pHDOF.resolution = Dofm_resolution.Low;
+					m_pHDOF.resolution = DofResolution.Low;
 					break;
 				case QualityType.Medium:
 				case QualityType.High:
-					m_pHDOF.resolution = Dofm_resolution.Medium;
+					m_pHDOF.resolution = DofResolution.Medium;
 					break;
 				case QualityType.VeryHigh:
 				case QualityType.Maximum:
-					m_pHDOF.resolution = Dofm_resolution.High;
+					m_pHDOF.resolution = DofResolution.High;
 					break;
 				}
 
