@@ -146,7 +146,7 @@ namespace alrato
             m_pWorldData.Generate();
 
             m_pLoadedPlayerPosition = new ValueDictionary();
-			m_pLoadedPlayerPosition["player_position_type"] = (Value)(int)FieldrunnersPlayer.PlayerPositionType.World;
+			m_pLoadedPlayerPosition["player_position_type"] = (Value)(int)PlayerPositionType.World;
 			m_pLoadedPlayerPosition["player_position_entry"] = (Value)InfoManager.worldInfo.storyModeStartLocation.uid;
 			m_pLoadedPlayerPosition["player_position_scene"] = (Value)string.Empty;
 			m_pLoadedPlayerPosition["player_position"] = (Value)Vector3.zero;
