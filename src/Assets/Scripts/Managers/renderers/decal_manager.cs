@@ -91,7 +91,7 @@ namespace alrato
                         {
                             int uidx = Random.Range ( 0, m_pDecals.uvRectangles.Length );
 
-                            Edelweiss.DecalSystem.DecalProjector projector = new Edelweiss.DecalSystem.DecalProjector ( pp, pr, size, C_CULLING_ANGLE, С_MESH_OFFSET, uidx, uidx );
+                            Edelweiss.DecalSystem.DecalProjector projector = new Edelweiss.DecalSystem.DecalProjector ( pp, pr, size, C_CULLING_ANGLE, C_MESH_OFFSET, uidx, uidx );
                             m_pDecalsProjectors.Add ( projector );
                             m_pDecalsMesh.AddProjector ( projector );
 
@@ -125,7 +125,7 @@ namespace alrato
                             {
                                 int uidx = Random.Range ( 0, m_pDecals.uvRectangles.Length );
 
-                                Edelweiss.DecalSystem.DecalProjector projector = new Edelweiss.DecalSystem.DecalProjector ( pp, pr, size, C_CULLING_ANGLE, С_MESH_OFFSET, uidx, uidx );
+                                Edelweiss.DecalSystem.DecalProjector projector = new Edelweiss.DecalSystem.DecalProjector ( pp, pr, size, C_CULLING_ANGLE, C_MESH_OFFSET, uidx, uidx );
                                 m_pDecalsProjectors.Add ( projector );
                                 m_pDecalsMesh.AddProjector ( projector );
 
@@ -219,7 +219,7 @@ namespace alrato
         }
 
         private const float C_PROJECTOR_OFFSET = 2.5f;
-        private const float С_MESH_OFFSET = 0.005f;
+        private const float C_MESH_OFFSET = 0.005f;
         private const float C_CULLING_ANGLE = 90f;
 
         private static DecalManager s_instance = null;

@@ -7,7 +7,7 @@ namespace alrato
     public sealed class FootStepManager : Manager
     {
         private const float C_PROJECTOR_OFFSET = 0.25f;
-        private const float С_MESH_OFFSET = 0.01f;
+        private const float C_MESH_OFFSET = 0.01f;
         private const float C_CULLING_ANGLE = 90f;
 
         private GameObject m_pFootPrintPrefab = null;
@@ -188,7 +188,7 @@ namespace alrato
                         Terrain terrain = TerrainManager.terrain;
                         if ( terrain != null )
                         {
-                            Edelweiss.DecalSystem.DecalProjector projector = new Edelweiss.DecalSystem.DecalProjector ( pp2, pr, actor.footPrintSize, C_CULLING_ANGLE, С_MESH_OFFSET, uidx, uidx );
+                            Edelweiss.DecalSystem.DecalProjector projector = new Edelweiss.DecalSystem.DecalProjector ( pp2, pr, actor.footPrintSize, C_CULLING_ANGLE, C_MESH_OFFSET, uidx, uidx );
                             m_pDecalProjectors.Add ( projector );
                             m_pDecalsMesh.AddProjector ( projector );
 
@@ -220,7 +220,7 @@ namespace alrato
 
                             if ( mesh != null && mesh.isReadable )
                             {
-                                Edelweiss.DecalSystem.DecalProjector projector = new Edelweiss.DecalSystem.DecalProjector ( pp2, pr, actor.footPrintSize, C_CULLING_ANGLE, С_MESH_OFFSET, uidx, uidx );
+                                Edelweiss.DecalSystem.DecalProjector projector = new Edelweiss.DecalSystem.DecalProjector ( pp2, pr, actor.footPrintSize, C_CULLING_ANGLE, C_MESH_OFFSET, uidx, uidx );
                                 m_pDecalProjectors.Add ( projector );
                                 m_pDecalsMesh.AddProjector ( projector );
 
