@@ -33,7 +33,7 @@ namespace alrato
 		#endregion
 
 		#region Defined only in RestingPlace class members.
-		public RestingPlaceData hiddenPlaceData
+		public RestingPlaceData restingPlaceData
 		{
 			get { return entityData as RestingPlaceData; }
 		}
