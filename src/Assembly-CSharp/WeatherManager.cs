@@ -183,7 +183,7 @@ namespace alrato
     {
       get
       {
-        return 6;
+        return alrato.Manager.Weather;
       }
     }
 

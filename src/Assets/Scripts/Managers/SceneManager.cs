@@ -590,7 +590,7 @@ namespace alrato {
 
         #endregion
         // Переопределенные свойства
-        public override int type { get { return 2; } }
+        public override int type { get { return alrato.Manager.Scene; } }
         #endregion
     }
 }

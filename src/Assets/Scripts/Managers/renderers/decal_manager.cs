@@ -234,7 +234,7 @@ namespace alrato
 
         public override int type
         {
-            get { return 19; }
+            get { return alrato.Manager.Decal; }
         }
 
         protected override void Awake ()

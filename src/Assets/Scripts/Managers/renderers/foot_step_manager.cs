@@ -33,7 +33,7 @@ namespace alrato
 
         public override int type
         {
-            get { return 18; }
+            get { return alrato.Manager.FootStep; }
         }
 
         protected override void Awake ()
