@@ -64,7 +64,7 @@ namespace alrato {
 
 
 		public override int type {
-			get { return 7; }
+			get { return alrato.Trigger.Area; }
 		}
 
 	}

@@ -191,7 +191,7 @@ namespace alrato {
 
 
 		public override int type {
-			get { return 9; }
+			get { return alrato.Trigger.Transparent; }
 		}
 
 	}

@@ -28,7 +28,7 @@ namespace alrato
 			return false;
 		}
 		
-		public override int type{get{return 1;}}
+		public override int type{get{return alrato.Trigger.Aim;}}
 		public override bool canUse{get{BaseObject obj = relatedObject as BaseObject; if(obj != null) return obj.canUse; else return false;}}
 	}
 }
