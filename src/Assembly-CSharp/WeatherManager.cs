@@ -201,8 +201,8 @@ namespace alrato
         WeatherManager.s_instance = this;
         Tools.CreateLink((CoreObject) this, (CoreObject) VideoManager.instance);
         Tools.CreateLink((CoreObject) this, (CoreObject) CoreManager.instance);
-        Tools.ConnectSignal((CoreObject) CoreManager.instance, 100, (CoreObject) this, new SignalDelegate(this.OnPause));
-        Tools.ConnectSignal((CoreObject) CoreManager.instance, 101, (CoreObject) this, new SignalDelegate(this.OnResume));
+        Tools.ConnectSignal((CoreObject) CoreManager.instance, CoreManager.ON_PAUSE, (CoreObject) this, new SignalDelegate(this.OnPause));
+        Tools.ConnectSignal((CoreObject) CoreManager.instance, CoreManager.ON_RESUME, (CoreObject) this, new SignalDelegate(this.OnResume));
       }
     }
 

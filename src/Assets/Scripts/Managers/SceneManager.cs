@@ -45,7 +45,7 @@ namespace alrato {
             s_instance = this;
 
             Tools.CreateLink(this, LoadManager.instance);
-            Tools.ConnectSignal(LoadManager.instance, 1, this, OnLoadSceneCompleted);
+            Tools.ConnectSignal(LoadManager.instance, LoadManager.ON_LOAD_SCENE_COMPLETED, this, OnLoadSceneCompleted);
         }
 
         protected override void Start() {
