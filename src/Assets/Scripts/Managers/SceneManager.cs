@@ -162,31 +162,31 @@ namespace alrato {
                 if (!entity.isSaveable) { continue; }
                 if (entity.embeddedId >= 0) { continue; } // It mean that entity is embedded in other entity
                 switch (entity.type) {
-                    case 4:
+                    case BaseEntity.Vehicle:
                         val = entity.Serialize();
                         if (val.isValid) { vehicles.Add(val); }
                         break;
 
-                    case 8:
+                    case BaseEntity.Props:
                         val = entity.Serialize();
                         if (val.isValid) { props.Add(val); }
                         break;
 
-                    case 3:
+                    case BaseEntity.Enemy:
                         Enemy enemy = entity as Enemy;
                         if (enemy.isDead) { break; }
                         val = entity.Serialize();
                         if (val.isValid) { enemies.Add(val); }
                         break;
 
-                    case 6:
+                    case BaseEntity.Item_t:
                         Item item = entity as Item;
                         if (item.isEquiped) { break; }
                         val = entity.Serialize();
                         if (val.isValid) { items.Add(val); }
                         break;
 
-                    case 9: {
+                    case BaseEntity.BaseEntity_t: {
                         switch (entity.subType) {
                             case (int)Mechanism.Type.Door: {
                                 Door door = entity as Door;
