@@ -378,7 +378,7 @@ namespace alrato {
 
                 if (Player.instance != null) { Player.instance.Despawn(); }
                 PlayerProfile.Deactivate();
-                PlayerProfile.Remove("ad967a28-7610-41fb-94df-b74712940875");
+                PlayerProfile.Remove(PlayerProfile.C_DEFAULT_PROFILE_ID);
 
                 LoadManager.instance.StartLoadMainScene();
                 yield break;
