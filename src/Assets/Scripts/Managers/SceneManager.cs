@@ -66,7 +66,7 @@ namespace alrato {
                 if (!m_pAI.IsEmpty() && PlayerCamera.instance != null) {
                     Vector3 center = PlayerCamera.instance.center;
                     foreach (AI ai in m_pAI) {
-                        if (Vector3.Distance(ai.center, center) > 40f) { ai.enable = false; }
+                        if (Vector3.Distance(ai.center, center) > Consts.C_AI_MAX_ACTIVE_DISTANCE) { ai.enable = false; }
                         else if (!ai.gameObject.activeSelf) { ai.enable = true; }
                     }
                 } yield return new WaitForSeconds(1f);
@@ -373,7 +373,7 @@ namespace alrato {
             }
 
             private IEnumerator DieProccess() {
-                UIManager.instance.ActivateFade(true, 5f);
+                UIManager.instance.ActivateFade(true, Consts.C_DIE_FADE_TIME);
                 yield return StartCoroutine(Coroutine.WaitForRealSeconds(5.01f));
 
                 if (Player.instance != null) { Player.instance.Despawn(); }
@@ -385,7 +385,7 @@ namespace alrato {
             }
 
         public bool StartResting(RestingData data) {
-            if (m_pAction != SceneAction.None || Player.instance.health <= 5f) { return false; }
+            if (m_pAction != SceneAction.None || Player.instance.health <= Consts.C_CRITICAL_HEALTH_LEVEL) { return false; }
 
             m_pAction = SceneAction.Resting;
             m_pCancelOperationFlag = false;
@@ -396,7 +396,7 @@ namespace alrato {
         }
 
         private IEnumerator RestingProccess(RestingData data) {
-            UIManager.instance.ActivateFade(true, 1f);
+            UIManager.instance.ActivateFade(true, Consts.C_RESTING_FADE_TIME);
             yield return StartCoroutine(Coroutine.WaitForRealSeconds(1.01f));
 
             // 1. Ожидаем отдыха; Processing ...
@@ -412,7 +412,7 @@ namespace alrato {
                 restingTime += CoreManager.realDeltaTime;
                 if (restingTime > 0.5f * data.duration) { break; }
 
-                if (playerHealth / startPlayerHealth <= 0.5f || playerHealth <= 5f) {     // Прерывать отдых только если игрока повредили, т.е. здоровье уменьшилось. Регенерация здоровья в рассчет не берется!
+                if (playerHealth / startPlayerHealth <= Consts.C_MAX_RESTING_HEALTH_LOSS || playerHealth <= Consts.C_CRITICAL_HEALTH_LEVEL) {     // Прерывать отдых только если игрока повредили, т.е. здоровье уменьшилось. Регенерация здоровья в рассчет не берется!
                     canceled = true;
                     break;
                 }
@@ -427,7 +427,7 @@ namespace alrato {
             } CoreManager.logicTimeScale = 1;
 
             // 2. Отдых закончен с любым исходом ...
-            UIManager.instance.ActivateFade(false, 1f);
+            UIManager.instance.ActivateFade(false, Consts.C_RESTING_FADE_TIME);
             yield return null;
 
             m_pAction = SceneAction.None;
@@ -449,7 +449,7 @@ namespace alrato {
         }
 
         private IEnumerator TeleportationProccess(TeleportationData data) {
-            UIManager.instance.ActivateFade(true, 0.25f);
+            UIManager.instance.ActivateFade(true, Consts.C_TELEPORTATION_FADE_TIME);
             yield return StartCoroutine(Coroutine.WaitForRealSeconds(0.26f));
 
             // Перемещаем игрока в случайное место точки входа
@@ -459,7 +459,7 @@ namespace alrato {
                 Player.instance.rotation = spawn.rotation;
             }
 
-            UIManager.instance.ActivateFade(false, 0.25f);
+            UIManager.instance.ActivateFade(false, Consts.C_TELEPORTATION_FADE_TIME);
             yield return null;
             m_pAction = SceneAction.None;
             m_pCancelOperationFlag = false;
