@@ -41,7 +41,7 @@ namespace alrato
 
 			if (PlayerCamera.instance != null)
 			{
-				far = Mathf.Sqrt(m_pBound.SqrDistance(Tools.HorizontalPosition(PlayerCamera.instance.position))) >= (10.0f + (int)Video.effectsQuality);
+				far = Mathf.Sqrt(m_pBound.SqrDistance(Tools.HorizontalPosition(PlayerCamera.instance.position))) >= (Consts.C_MAX_SNOW_DUST_DISTANCE + (int)Video.effectsQuality);
 			}
 
 			if (gameObject.activeSelf && far)
@@ -65,7 +65,7 @@ namespace alrato
 				}
 			}
 
-			m_particleSystem.emissionRate = m_emissionRate.Evaluate(WeatherManager.instance.phase) * ((int)Video.effectsQuality * 0.16666667f);
+			m_particleSystem.emissionRate = m_emissionRate.Evaluate(WeatherManager.instance.phase) * ((int)Video.effectsQuality * Consts.C_SNOW_DUST_QUALITY);
 		}
 	}
 }
