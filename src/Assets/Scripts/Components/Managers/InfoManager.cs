@@ -434,7 +434,7 @@ public sealed class InfoManager : Manager {
 			case Kind.VEHICLE:
 				return GetVehiclePrefab(info);
 			case Kind.CHR:
-			case 2:
+			case BaseEntity.Npc:
 				return GetChrPrefab(info);
 			case Kind.ENEMY:
 				return GetChrPrefab(info);

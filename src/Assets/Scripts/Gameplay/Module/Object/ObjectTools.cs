@@ -479,7 +479,7 @@ namespace alrato
                 return null;
             }
             
-            if(info.id < 100000) {
+            if(info.id < Kind.BEGIN) {
                 Transform obj = InfoManager.GetPrefab(info);
                 if(obj != null) {	    
                     Transform instance = GameObject.Instantiate(obj, pos, rot) as Transform;
