@@ -549,8 +549,8 @@ namespace alrato
       this.m_cloud.cursor = Mathf.Lerp(this.m_cloud.cursor, this.m_phase, this.m_pSpeed);
       this.m_pCloudValue = this.m_cloud.EvaluateValue(this.m_cloud.cursor);
       this.Blend(out this.m_pSnowValue, this.m_snow, this.m_pSpeed);
-      this.m_pTemperature = Mathf.Clamp(Mathf.Lerp(this.m_pTemperature, this.m_temperature.Evaluate(this.m_time) + this.m_phaseTemperature.Evaluate(this.m_phase), CoreManager.logicDeltaTime * 2f), -20f, 20f);
-      this.m_pVisibility = Mathf.Lerp(this.m_pVisibility, (this.m_visibility.Evaluate(this.m_time) + this.m_phaseVisibility.Evaluate(this.m_phase)) * 0.5f, CoreManager.logicDeltaTime * 2f);
+      this.m_pTemperature = Mathf.Clamp(Mathf.Lerp(this.m_pTemperature, this.m_temperature.Evaluate(this.m_time) + this.m_phaseTemperature.Evaluate(this.m_phase), CoreManager.logicDeltaTime * TEMPERATURE_SPEED), -20f, 20f);
+      this.m_pVisibility = Mathf.Lerp(this.m_pVisibility, (this.m_visibility.Evaluate(this.m_time) + this.m_phaseVisibility.Evaluate(this.m_phase)) * 0.5f, CoreManager.logicDeltaTime * VISIBILITY_SPEED);
       this.m_sun.transform.rotation = Quaternion.AngleAxis(this.m_pSunTime * 180f, Quaternion.Euler(0.0f, 0.0f, this.m_sunAngle + this.m_sunAngleTime.Evaluate(this.m_time)) * Vector3.right);
       this.m_sun.intensity = this.m_sunIntensity.Evaluate(this.m_pSunTime) * this.m_sunIntensityFactor * (1f - this.m_pCloudValue);
       this.m_sun.shadowStrength = this.m_sunShadowStrength.Evaluate(this.m_pSunTime) * this.m_sunShadowFactor * (1f - this.m_pCloudValue);
@@ -564,7 +564,7 @@ namespace alrato
         else
           this.m_pAmbientTarget *= this.m_buildingAmbient.Evaluate(this.m_time);
       }
-      this.m_pAmbient = Color.Lerp(this.m_pAmbient, this.m_pAmbientTarget, CoreManager.logicDeltaTime * 5f);
+      this.m_pAmbient = Color.Lerp(this.m_pAmbient, this.m_pAmbientTarget, CoreManager.logicDeltaTime * AMBIENT_SPEED);
       RenderSettings.ambientLight = this.m_pAmbient;
       this.m_sun.color = this.m_sunColor.Evaluate(this.m_time);
       if ((UnityEngine.Object) this.m_snowSystem != (UnityEngine.Object) null)
@@ -576,13 +576,13 @@ namespace alrato
           Player player = Player.instance;
           if ((UnityEngine.Object) player != (UnityEngine.Object) null && player.isInBuilding && (double) position.y < (double) player.building.minLimitPosition.y)
             position.y = player.building.minLimitPosition.y + 0.25f;
-          this.m_snowSystem.transform.position = Vector3.Lerp(this.m_snowSystem.transform.position, position, CoreManager.logicDeltaTime * 10f);
+          this.m_snowSystem.transform.position = Vector3.Lerp(this.m_snowSystem.transform.position, position, CoreManager.logicDeltaTime * SNOW_SPEED);
         }
       }
       if (!((UnityEngine.Object) this.m_windSystem != (UnityEngine.Object) null))
         return;
       float num = this.m_windAngle.Evaluate(this.m_time) + this.m_pGameTime;
-      this.m_windSystem.rotation = Quaternion.Lerp(this.m_windSystem.rotation, Quaternion.Euler(0.0f, num, 0.0f), CoreManager.logicDeltaTime * 2f);
+      this.m_windSystem.rotation = Quaternion.Lerp(this.m_windSystem.rotation, Quaternion.Euler(0.0f, num, 0.0f), CoreManager.logicDeltaTime * WIND_SPEED);
     }
 
     private void UpdateSounds()
@@ -594,7 +594,7 @@ namespace alrato
       else
         a = 0.0f;
       float num1 = a * alrato.Audio.backgroundVolume * volumeFactor;
-      this.m_windLightSource.volume = Mathf.Lerp(this.m_windLightSource.volume, num1, CoreManager.deltaTime * 4f);
+      this.m_windLightSource.volume = Mathf.Lerp(this.m_windLightSource.volume, num1, CoreManager.deltaTime * VOLUME_SPEED);
       if (this.m_windLightSource.isPlaying && (double) this.m_windLightSource.volume <= 1.0 / 1000.0)
         this.m_windLightSource.Stop();
       else if (!this.m_windLightSource.isPlaying && (double) this.m_windLightSource.volume > 0.0)
@@ -604,7 +604,7 @@ namespace alrato
       else
         a = 0.0f;
       float num2 = a * alrato.Audio.backgroundVolume * volumeFactor;
-      this.m_windMediumSource.volume = Mathf.Lerp(this.m_windMediumSource.volume, num2, CoreManager.deltaTime * 4f);
+      this.m_windMediumSource.volume = Mathf.Lerp(this.m_windMediumSource.volume, num2, CoreManager.deltaTime * VOLUME_SPEED);
       if (this.m_windMediumSource.isPlaying && (double) this.m_windMediumSource.volume <= 1.0 / 1000.0)
         this.m_windMediumSource.Stop();
       else if (!this.m_windMediumSource.isPlaying && (double) this.m_windMediumSource.volume > 0.0)
@@ -614,7 +614,7 @@ namespace alrato
       else
         a = 0.0f;
       float num3 = a * alrato.Audio.backgroundVolume * volumeFactor;
-      this.m_windHighSource.volume = Mathf.Lerp(this.m_windHighSource.volume, num3, CoreManager.deltaTime * 4f);
+      this.m_windHighSource.volume = Mathf.Lerp(this.m_windHighSource.volume, num3, CoreManager.deltaTime * VOLUME_SPEED);
       if (this.m_windHighSource.isPlaying && (double) this.m_windHighSource.volume <= 1.0 / 1000.0)
         this.m_windHighSource.Stop();
       else if (!this.m_windHighSource.isPlaying && (double) this.m_windHighSource.volume > 0.0)
