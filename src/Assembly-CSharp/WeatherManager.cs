@@ -289,46 +289,46 @@ namespace alrato
 
     public void Save(string path)
     {
-      ValueDictionary dictionary1 = new ValueDictionary();
-      dictionary1["day_length"] = new Value((object) this.m_dayLength);
-      dictionary1["cloud"] = this.m_cloud.Serialize();
-      dictionary1["snow"] = this.m_snow.Serialize();
-      dictionary1["snow_external_forces"] = (Value) this.m_snowExternalForces;
-      dictionary1["wind_angle"] = (Value) this.m_windAngle;
-      dictionary1["wind_main"] = (Value) this.m_windMain;
-      dictionary1["wind_turbulence"] = (Value) this.m_windTurbulence;
-      dictionary1["wind_pulse_magnitude"] = (Value) this.m_windPulseMagnitude;
-      dictionary1["wind_pulse_frequence"] = (Value) this.m_windPulseFrequence;
-      dictionary1["wind_light"] = (Value) this.m_windLight;
-      dictionary1["wind_light_phase_time"] = (Value) this.m_windLightPhaseTime;
-      dictionary1["wind_medium"] = (Value) this.m_windMedium;
-      dictionary1["wind_medium_phase_time"] = (Value) this.m_windMediumPhaseTime;
-      dictionary1["wind_high"] = (Value) this.m_windHigh;
-      dictionary1["wind_high_phase_time"] = (Value) this.m_windHighPhaseTime;
-      dictionary1["sun_shadow_factor"] = (Value) this.m_sunShadowFactor;
-      dictionary1["sun_intensity_factor"] = (Value) this.m_sunIntensityFactor;
-      dictionary1["sun_angle"] = (Value) this.m_sunAngle;
-      dictionary1["sun_angle_time"] = (Value) this.m_sunAngleTime;
-      dictionary1["sun_shadow"] = (Value) this.m_sunShadowStrength;
-      dictionary1["sun_intensity"] = (Value) this.m_sunIntensity;
-      dictionary1["sun_day_start"] = (Value) this.m_sunDayStart;
-      dictionary1["sun_day_end"] = (Value) this.m_sunDayEnd;
-      dictionary1["sun_color"] = this.SaveGradient(this.m_sunColor);
-      dictionary1["temperature"] = (Value) this.m_temperature;
-      dictionary1["phase_temperature"] = (Value) this.m_phaseTemperature;
-      dictionary1["visibility"] = (Value) this.m_visibility;
-      dictionary1["vision"] = (Value) this.m_vision;
-      dictionary1["phase_visibility"] = (Value) this.m_phaseVisibility;
-      dictionary1["ambient"] = this.SaveGradient(this.m_ambient);
-      dictionary1["building_ambient"] = this.SaveGradient(this.m_buildingAmbient);
-      dictionary1["gf_height_scale"] = (Value) this.m_gfHeightScale;
-      dictionary1["gf_height"] = (Value) this.m_gfHeight;
-      dictionary1["gf_color"] = this.SaveGradient(this.m_gfColor);
+      ValueDictionary dictionary = new ValueDictionary();
+      dictionary["day_length"] = new Value((object) this.m_dayLength);
+      dictionary["cloud"] = this.m_cloud.Serialize();
+      dictionary["snow"] = this.m_snow.Serialize();
+      dictionary["snow_external_forces"] = (Value) this.m_snowExternalForces;
+      dictionary["wind_angle"] = (Value) this.m_windAngle;
+      dictionary["wind_main"] = (Value) this.m_windMain;
+      dictionary["wind_turbulence"] = (Value) this.m_windTurbulence;
+      dictionary["wind_pulse_magnitude"] = (Value) this.m_windPulseMagnitude;
+      dictionary["wind_pulse_frequence"] = (Value) this.m_windPulseFrequence;
+      dictionary["wind_light"] = (Value) this.m_windLight;
+      dictionary["wind_light_phase_time"] = (Value) this.m_windLightPhaseTime;
+      dictionary["wind_medium"] = (Value) this.m_windMedium;
+      dictionary["wind_medium_phase_time"] = (Value) this.m_windMediumPhaseTime;
+      dictionary["wind_high"] = (Value) this.m_windHigh;
+      dictionary["wind_high_phase_time"] = (Value) this.m_windHighPhaseTime;
+      dictionary["sun_shadow_factor"] = (Value) this.m_sunShadowFactor;
+      dictionary["sun_intensity_factor"] = (Value) this.m_sunIntensityFactor;
+      dictionary["sun_angle"] = (Value) this.m_sunAngle;
+      dictionary["sun_angle_time"] = (Value) this.m_sunAngleTime;
+      dictionary["sun_shadow"] = (Value) this.m_sunShadowStrength;
+      dictionary["sun_intensity"] = (Value) this.m_sunIntensity;
+      dictionary["sun_day_start"] = (Value) this.m_sunDayStart;
+      dictionary["sun_day_end"] = (Value) this.m_sunDayEnd;
+      dictionary["sun_color"] = this.SaveGradient(this.m_sunColor);
+      dictionary["temperature"] = (Value) this.m_temperature;
+      dictionary["phase_temperature"] = (Value) this.m_phaseTemperature;
+      dictionary["visibility"] = (Value) this.m_visibility;
+      dictionary["vision"] = (Value) this.m_vision;
+      dictionary["phase_visibility"] = (Value) this.m_phaseVisibility;
+      dictionary["ambient"] = this.SaveGradient(this.m_ambient);
+      dictionary["building_ambient"] = this.SaveGradient(this.m_buildingAmbient);
+      dictionary["gf_height_scale"] = (Value) this.m_gfHeightScale;
+      dictionary["gf_height"] = (Value) this.m_gfHeight;
+      dictionary["gf_color"] = this.SaveGradient(this.m_gfColor);
       ValueList valueList = new ValueList();
       for (int index = 0; index < this.m_phaseSchemes.Count; ++index)
         valueList.Add(this.m_phaseSchemes[index].ToValue());
-      dictionary1["phase_schemes"] = (Value) valueList;
-      JSON.Save(path, new Value(dictionary1));
+      dictionary["phase_schemes"] = (Value) valueList;
+      JSON.Save(path, new Value(dictionary));
     }
 
     public Value Serialize()
@@ -469,45 +469,45 @@ namespace alrato
     public Value SaveGradient(Gradient gradient)
     {
       ValueDictionary dictionary = new ValueDictionary();
-      ValueList valueList1 = new ValueList();
+      ValueList colors = new ValueList();
       for (int index = 0; index < gradient.colorKeys.Length; ++index)
       {
-        ValueList valueList2 = new ValueList();
-        valueList2.Add(new Value((object) gradient.colorKeys[index].time));
-        valueList2.Add(new Value((object) gradient.colorKeys[index].color));
-        valueList1.Add(new Value(valueList2));
+        ValueList key = new ValueList();
+        key.Add(new Value((object) gradient.colorKeys[index].time));
+        key.Add(new Value((object) gradient.colorKeys[index].color));
+        colors.Add(new Value(key));
       }
-      ValueList valueList3 = new ValueList();
+      ValueList alphas = new ValueList();
       for (int index = 0; index < gradient.alphaKeys.Length; ++index)
       {
-        ValueList valueList2 = new ValueList();
-        valueList2.Add(new Value((object) gradient.alphaKeys[index].time));
-        valueList2.Add(new Value((object) gradient.alphaKeys[index].alpha));
-        valueList3.Add(new Value(valueList2));
+        ValueList key = new ValueList();
+        key.Add(new Value((object) gradient.alphaKeys[index].time));
+        key.Add(new Value((object) gradient.alphaKeys[index].alpha));
+        alphas.Add(new Value(key));
       }
-      dictionary["colors"] = new Value(valueList1);
-      dictionary["alpha"] = new Value(valueList3);
+      dictionary["colors"] = new Value(colors);
+      dictionary["alpha"] = new Value(alphas);
       return new Value(dictionary);
     }
 
     public Gradient LoadGradient(Value value)
     {
       ValueDictionary dictionary = value.ToDictionary();
-      ValueList valueList1 = dictionary["colors"].ToList();
-      GradientColorKey[] colorKeys = new GradientColorKey[valueList1.Count];
-      for (int index = 0; index < valueList1.Count; ++index)
+      ValueList colors = dictionary["colors"].ToList();
+      GradientColorKey[] colorKeys = new GradientColorKey[colors.Count];
+      for (int index = 0; index < colors.Count; ++index)
       {
-        ValueList valueList2 = valueList1[index].ToList();
-        colorKeys[index].time = valueList2[0].ToFloat();
-        colorKeys[index].color = valueList2[1].ToColor();
+        ValueList key = colors[index].ToList();
+        colorKeys[index].time = key[0].ToFloat();
+        colorKeys[index].color = key[1].ToColor();
       }
-      ValueList valueList3 = dictionary["alpha"].ToList();
-      GradientAlphaKey[] alphaKeys = new GradientAlphaKey[valueList3.Count];
-      for (int index = 0; index < valueList3.Count; ++index)
+      ValueList alphas = dictionary["alpha"].ToList();
+      GradientAlphaKey[] alphaKeys = new GradientAlphaKey[alphas.Count];
+      for (int index = 0; index < alphas.Count; ++index)
       {
-        ValueList valueList2 = valueList3[index].ToList();
-        alphaKeys[index].time = valueList2[0].ToFloat();
-        alphaKeys[index].alpha = valueList2[1].ToFloat();
+        ValueList key = alphas[index].ToList();
+        alphaKeys[index].time = key[0].ToFloat();
+        alphaKeys[index].alpha = key[1].ToFloat();
       }
       Gradient gradient = new Gradient();
       gradient.SetKeys(colorKeys, alphaKeys);
@@ -581,40 +581,40 @@ namespace alrato
       }
       if (!((UnityEngine.Object) this.m_windSystem != (UnityEngine.Object) null))
         return;
-      float num = this.m_windAngle.Evaluate(this.m_time) + this.m_pGameTime;
-      this.m_windSystem.rotation = Quaternion.Lerp(this.m_windSystem.rotation, Quaternion.Euler(0.0f, num, 0.0f), CoreManager.logicDeltaTime * WIND_SPEED);
+      float windAngle = this.m_windAngle.Evaluate(this.m_time) + this.m_pGameTime;
+      this.m_windSystem.rotation = Quaternion.Lerp(this.m_windSystem.rotation, Quaternion.Euler(0.0f, windAngle, 0.0f), CoreManager.logicDeltaTime * WIND_SPEED);
     }
 
     private void UpdateSounds()
     {
-      float a = 0.0f;
+      float volume = 0.0f;
       float volumeFactor = (UnityEngine.Object) Player.instance != (UnityEngine.Object) null && Player.instance.isInBuilding ? Tools.CalcAverageWindSoundVolumeFactor(Player.instance.activedFloors) : 1f;
       if (Tools.ValueIn(this.m_phase, this.m_windLightPhaseTime))
-        a = this.m_windLight.Evaluate((this.m_phase - this.m_windLightPhaseTime.x) / (this.m_windLightPhaseTime.y - this.m_windLightPhaseTime.x));
+        volume = this.m_windLight.Evaluate((this.m_phase - this.m_windLightPhaseTime.x) / (this.m_windLightPhaseTime.y - this.m_windLightPhaseTime.x));
       else
-        a = 0.0f;
-      float num1 = a * alrato.Audio.backgroundVolume * volumeFactor;
-      this.m_windLightSource.volume = Mathf.Lerp(this.m_windLightSource.volume, num1, CoreManager.deltaTime * VOLUME_SPEED);
+        volume = 0.0f;
+      float lightVolume = volume * alrato.Audio.backgroundVolume * volumeFactor;
+      this.m_windLightSource.volume = Mathf.Lerp(this.m_windLightSource.volume, lightVolume, CoreManager.deltaTime * VOLUME_SPEED);
       if (this.m_windLightSource.isPlaying && (double) this.m_windLightSource.volume <= 1.0 / 1000.0)
         this.m_windLightSource.Stop();
       else if (!this.m_windLightSource.isPlaying && (double) this.m_windLightSource.volume > 0.0)
         this.m_windLightSource.Play();
       if (Tools.ValueIn(this.m_phase, this.m_windMediumPhaseTime))
-        a = this.m_windMedium.Evaluate((this.m_phase - this.m_windMediumPhaseTime.x) / (this.m_windMediumPhaseTime.y - this.m_windMediumPhaseTime.x));
+        volume = this.m_windMedium.Evaluate((this.m_phase - this.m_windMediumPhaseTime.x) / (this.m_windMediumPhaseTime.y - this.m_windMediumPhaseTime.x));
       else
-        a = 0.0f;
-      float num2 = a * alrato.Audio.backgroundVolume * volumeFactor;
-      this.m_windMediumSource.volume = Mathf.Lerp(this.m_windMediumSource.volume, num2, CoreManager.deltaTime * VOLUME_SPEED);
+        volume = 0.0f;
+      float mediumVolume = volume * alrato.Audio.backgroundVolume * volumeFactor;
+      this.m_windMediumSource.volume = Mathf.Lerp(this.m_windMediumSource.volume, mediumVolume, CoreManager.deltaTime * VOLUME_SPEED);
       if (this.m_windMediumSource.isPlaying && (double) this.m_windMediumSource.volume <= 1.0 / 1000.0)
         this.m_windMediumSource.Stop();
       else if (!this.m_windMediumSource.isPlaying && (double) this.m_windMediumSource.volume > 0.0)
         this.m_windMediumSource.Play();
       if (Tools.ValueIn(this.m_phase, this.m_windHighPhaseTime))
-        a = this.m_windHigh.Evaluate((this.m_phase - this.m_windHighPhaseTime.x) / (this.m_windHighPhaseTime.y - this.m_windHighPhaseTime.x));
+        volume = this.m_windHigh.Evaluate((this.m_phase - this.m_windHighPhaseTime.x) / (this.m_windHighPhaseTime.y - this.m_windHighPhaseTime.x));
       else
-        a = 0.0f;
-      float num3 = a * alrato.Audio.backgroundVolume * volumeFactor;
-      this.m_windHighSource.volume = Mathf.Lerp(this.m_windHighSource.volume, num3, CoreManager.deltaTime * VOLUME_SPEED);
+        volume = 0.0f;
+      float highVolume = volume * alrato.Audio.backgroundVolume * volumeFactor;
+      this.m_windHighSource.volume = Mathf.Lerp(this.m_windHighSource.volume, highVolume, CoreManager.deltaTime * VOLUME_SPEED);
       if (this.m_windHighSource.isPlaying && (double) this.m_windHighSource.volume <= 1.0 / 1000.0)
         this.m_windHighSource.Stop();
       else if (!this.m_windHighSource.isPlaying && (double) this.m_windHighSource.volume > 0.0)
@@ -625,14 +625,14 @@ namespace alrato
     {
       if (this.m_timeStopped)
         return;
-      float num1 = CoreManager.logicDeltaTime / this.m_dayLength;
-      this.m_time += num1;
-      float num2 = this.m_time * 24f;
-      if ((double) num2 >= 24.0)
+      float dayDelta = CoreManager.logicDeltaTime / this.m_dayLength;
+      this.m_time += dayDelta;
+      float hours = this.m_time * 24f;
+      if ((double) hours >= 24.0)
       {
         this.m_time = 0.0f;
       }
-      this.m_pGameTime += num1;
+      this.m_pGameTime += dayDelta;
       if ((double) this.m_time < (double) this.m_sunDayStart)
       {
         this.m_pSunTime = 0.0f;
