@@ -91,7 +91,7 @@ namespace alrato
     private bool m_pIsPaused = true;
     private Coroutine m_pPhaseProcess;
 
-    private static WeatherManager s_instance = (WeatherManager) null;
+    private static WeatherManager s_instance = null;
 
     public float phase
     {
@@ -105,7 +105,7 @@ namespace alrato
     {
       get
       {
-        if ((UnityEngine.Object) WeatherManager.s_instance == (UnityEngine.Object) null)
+        if (WeatherManager.s_instance == null)
           return 1f;
         return WeatherManager.s_instance.m_pVisibility;
       }
@@ -115,7 +115,7 @@ namespace alrato
     {
       get
       {
-        if ((UnityEngine.Object) WeatherManager.s_instance == (UnityEngine.Object) null)
+        if (WeatherManager.s_instance == null)
           return 1f;
         return WeatherManager.s_instance.m_vision.Evaluate(WeatherManager.s_instance.m_pVisibility);
       }
@@ -173,7 +173,7 @@ namespace alrato
     {
       get
       {
-        if ((UnityEngine.Object) WeatherManager.s_instance == (UnityEngine.Object) null)
+        if (WeatherManager.s_instance == null)
           return 0.0f;
         return WeatherManager.s_instance.m_pGameTime;
       }
@@ -189,34 +189,34 @@ namespace alrato
 
     protected override void Awake()
     {
-      if ((UnityEngine.Object) WeatherManager.s_instance != (UnityEngine.Object) null)
+      if (WeatherManager.s_instance != null)
       {
         Log.Error("A scene can contain only one WeatherManager!");
-        UnityEngine.Object.Destroy((UnityEngine.Object) this.gameObject);
+        UnityEngine.Object.Destroy(this.gameObject);
       }
       else
       {
-        UnityEngine.Object.DontDestroyOnLoad((UnityEngine.Object) this.gameObject);
+        UnityEngine.Object.DontDestroyOnLoad(this.gameObject);
         base.Awake();
         WeatherManager.s_instance = this;
-        Tools.CreateLink((CoreObject) this, (CoreObject) VideoManager.instance);
-        Tools.CreateLink((CoreObject) this, (CoreObject) CoreManager.instance);
-        Tools.ConnectSignal((CoreObject) CoreManager.instance, CoreManager.ON_PAUSE, (CoreObject) this, new SignalDelegate(this.OnPause));
-        Tools.ConnectSignal((CoreObject) CoreManager.instance, CoreManager.ON_RESUME, (CoreObject) this, new SignalDelegate(this.OnResume));
+        Tools.CreateLink(this, VideoManager.instance);
+        Tools.CreateLink(this, CoreManager.instance);
+        Tools.ConnectSignal(CoreManager.instance, CoreManager.ON_PAUSE, this, new SignalDelegate(this.OnPause));
+        Tools.ConnectSignal(CoreManager.instance, CoreManager.ON_RESUME, this, new SignalDelegate(this.OnResume));
       }
     }
 
     protected override void Start()
     {
       base.Start();
-      if ((UnityEngine.Object) this.m_snowSystem == (UnityEngine.Object) null)
+      if (this.m_snowSystem == null)
         Log.Error("Snow System: null");
       this.Load(JSON.LoadResource("weather/weather"));
       for (int index = 0; index < this.m_phaseSchemes.Count; ++index)
         this.m_pPhaseSchemes[this.m_phaseSchemes[index].uid] = this.m_phaseSchemes[index];
       this.UpdateCounters();
       this.UpdateSystem();
-      this.m_pPhaseProcess = Coroutine.StartCoroutineWithResult((object) this, this.PhaseProcess());
+      this.m_pPhaseProcess = Coroutine.StartCoroutineWithResult(this, this.PhaseProcess());
     }
 
     private void Update()
@@ -290,7 +290,7 @@ namespace alrato
     public void Save(string path)
     {
       ValueDictionary dictionary = new ValueDictionary();
-      dictionary["day_length"] = new Value((object) this.m_dayLength);
+      dictionary["day_length"] = new Value(this.m_dayLength);
       dictionary["cloud"] = this.m_cloud.Serialize();
       dictionary["snow"] = this.m_snow.Serialize();
       dictionary["snow_external_forces"] = (Value) this.m_snowExternalForces;
@@ -402,7 +402,7 @@ namespace alrato
       {
         if (this.m_pIsPaused)
         {
-          yield return (object) null;
+          yield return null;
         }
         else
         {
@@ -420,7 +420,7 @@ namespace alrato
             }
             if (schemes.Count == 0)
             {
-              yield return (object) null;
+              yield return null;
               continue;
             }
             scheme = schemes[UnityEngine.Random.Range(0, schemes.Count)];
@@ -461,7 +461,7 @@ namespace alrato
               }
             }
           }
-          yield return (object) null;
+          yield return null;
         }
       }
     }
@@ -473,16 +473,16 @@ namespace alrato
       for (int index = 0; index < gradient.colorKeys.Length; ++index)
       {
         ValueList key = new ValueList();
-        key.Add(new Value((object) gradient.colorKeys[index].time));
-        key.Add(new Value((object) gradient.colorKeys[index].color));
+        key.Add(new Value(gradient.colorKeys[index].time));
+        key.Add(new Value(gradient.colorKeys[index].color));
         colors.Add(new Value(key));
       }
       ValueList alphas = new ValueList();
       for (int index = 0; index < gradient.alphaKeys.Length; ++index)
       {
         ValueList key = new ValueList();
-        key.Add(new Value((object) gradient.alphaKeys[index].time));
-        key.Add(new Value((object) gradient.alphaKeys[index].alpha));
+        key.Add(new Value(gradient.alphaKeys[index].time));
+        key.Add(new Value(gradient.alphaKeys[index].alpha));
         alphas.Add(new Value(key));
       }
       dictionary["colors"] = new Value(colors);
@@ -554,9 +554,9 @@ namespace alrato
       this.m_sun.transform.rotation = Quaternion.AngleAxis(this.m_pSunTime * 180f, Quaternion.Euler(0.0f, 0.0f, this.m_sunAngle + this.m_sunAngleTime.Evaluate(this.m_time)) * Vector3.right);
       this.m_sun.intensity = this.m_sunIntensity.Evaluate(this.m_pSunTime) * this.m_sunIntensityFactor * (1f - this.m_pCloudValue);
       this.m_sun.shadowStrength = this.m_sunShadowStrength.Evaluate(this.m_pSunTime) * this.m_sunShadowFactor * (1f - this.m_pCloudValue);
-      this.m_sun.enabled = (double) this.m_time >= (double) this.m_sunDayStart && (double) this.m_time <= (double) this.m_sunDayEnd;
+      this.m_sun.enabled = this.m_time >= this.m_sunDayStart && this.m_time <= this.m_sunDayEnd;
       this.m_pAmbientTarget = this.m_ambient.Evaluate(this.m_time);
-      if ((UnityEngine.Object) Player.instance != (UnityEngine.Object) null && Player.instance.isInBuilding)
+      if (Player.instance != null && Player.instance.isInBuilding)
       {
         Color colorAmbient = Tools.CalcAverageBuildingAmbient(Player.instance.activedFloors, this.m_time);
         if (colorAmbient != Color.white)
@@ -567,19 +567,19 @@ namespace alrato
       this.m_pAmbient = Color.Lerp(this.m_pAmbient, this.m_pAmbientTarget, CoreManager.logicDeltaTime * AMBIENT_SPEED);
       RenderSettings.ambientLight = this.m_pAmbient;
       this.m_sun.color = this.m_sunColor.Evaluate(this.m_time);
-      if ((UnityEngine.Object) this.m_snowSystem != (UnityEngine.Object) null)
+      if (this.m_snowSystem != null)
       {
         this.m_snowSystem.emissionRate = Mathf.Clamp(this.m_pSnowValue * ((float) alrato.Video.effectsQuality * 0.1666667f), 0.0f, this.m_pSnowValue);
-        if ((UnityEngine.Object) PlayerCamera.instance != (UnityEngine.Object) null)
+        if (PlayerCamera.instance != null)
         {
           Vector3 position = PlayerCamera.instance.position;
           Player player = Player.instance;
-          if ((UnityEngine.Object) player != (UnityEngine.Object) null && player.isInBuilding && (double) position.y < (double) player.building.minLimitPosition.y)
+          if (player != null && player.isInBuilding && position.y < player.building.minLimitPosition.y)
             position.y = player.building.minLimitPosition.y + 0.25f;
           this.m_snowSystem.transform.position = Vector3.Lerp(this.m_snowSystem.transform.position, position, CoreManager.logicDeltaTime * SNOW_SPEED);
         }
       }
-      if (!((UnityEngine.Object) this.m_windSystem != (UnityEngine.Object) null))
+      if (!(this.m_windSystem != null))
         return;
       float windAngle = this.m_windAngle.Evaluate(this.m_time) + this.m_pGameTime;
       this.m_windSystem.rotation = Quaternion.Lerp(this.m_windSystem.rotation, Quaternion.Euler(0.0f, windAngle, 0.0f), CoreManager.logicDeltaTime * WIND_SPEED);
@@ -588,16 +588,16 @@ namespace alrato
     private void UpdateSounds()
     {
       float volume = 0.0f;
-      float volumeFactor = (UnityEngine.Object) Player.instance != (UnityEngine.Object) null && Player.instance.isInBuilding ? Tools.CalcAverageWindSoundVolumeFactor(Player.instance.activedFloors) : 1f;
+      float volumeFactor = Player.instance != null && Player.instance.isInBuilding ? Tools.CalcAverageWindSoundVolumeFactor(Player.instance.activedFloors) : 1f;
       if (Tools.ValueIn(this.m_phase, this.m_windLightPhaseTime))
         volume = this.m_windLight.Evaluate((this.m_phase - this.m_windLightPhaseTime.x) / (this.m_windLightPhaseTime.y - this.m_windLightPhaseTime.x));
       else
         volume = 0.0f;
       float lightVolume = volume * alrato.Audio.backgroundVolume * volumeFactor;
       this.m_windLightSource.volume = Mathf.Lerp(this.m_windLightSource.volume, lightVolume, CoreManager.deltaTime * VOLUME_SPEED);
-      if (this.m_windLightSource.isPlaying && (double) this.m_windLightSource.volume <= 1.0 / 1000.0)
+      if (this.m_windLightSource.isPlaying && this.m_windLightSource.volume <= 1.0 / 1000.0)
         this.m_windLightSource.Stop();
-      else if (!this.m_windLightSource.isPlaying && (double) this.m_windLightSource.volume > 0.0)
+      else if (!this.m_windLightSource.isPlaying && this.m_windLightSource.volume > 0.0)
         this.m_windLightSource.Play();
       if (Tools.ValueIn(this.m_phase, this.m_windMediumPhaseTime))
         volume = this.m_windMedium.Evaluate((this.m_phase - this.m_windMediumPhaseTime.x) / (this.m_windMediumPhaseTime.y - this.m_windMediumPhaseTime.x));
@@ -605,9 +605,9 @@ namespace alrato
         volume = 0.0f;
       float mediumVolume = volume * alrato.Audio.backgroundVolume * volumeFactor;
       this.m_windMediumSource.volume = Mathf.Lerp(this.m_windMediumSource.volume, mediumVolume, CoreManager.deltaTime * VOLUME_SPEED);
-      if (this.m_windMediumSource.isPlaying && (double) this.m_windMediumSource.volume <= 1.0 / 1000.0)
+      if (this.m_windMediumSource.isPlaying && this.m_windMediumSource.volume <= 1.0 / 1000.0)
         this.m_windMediumSource.Stop();
-      else if (!this.m_windMediumSource.isPlaying && (double) this.m_windMediumSource.volume > 0.0)
+      else if (!this.m_windMediumSource.isPlaying && this.m_windMediumSource.volume > 0.0)
         this.m_windMediumSource.Play();
       if (Tools.ValueIn(this.m_phase, this.m_windHighPhaseTime))
         volume = this.m_windHigh.Evaluate((this.m_phase - this.m_windHighPhaseTime.x) / (this.m_windHighPhaseTime.y - this.m_windHighPhaseTime.x));
@@ -615,9 +615,9 @@ namespace alrato
         volume = 0.0f;
       float highVolume = volume * alrato.Audio.backgroundVolume * volumeFactor;
       this.m_windHighSource.volume = Mathf.Lerp(this.m_windHighSource.volume, highVolume, CoreManager.deltaTime * VOLUME_SPEED);
-      if (this.m_windHighSource.isPlaying && (double) this.m_windHighSource.volume <= 1.0 / 1000.0)
+      if (this.m_windHighSource.isPlaying && this.m_windHighSource.volume <= 1.0 / 1000.0)
         this.m_windHighSource.Stop();
-      else if (!this.m_windHighSource.isPlaying && (double) this.m_windHighSource.volume > 0.0)
+      else if (!this.m_windHighSource.isPlaying && this.m_windHighSource.volume > 0.0)
         this.m_windHighSource.Play();
     }
 
@@ -628,18 +628,18 @@ namespace alrato
       float dayDelta = CoreManager.logicDeltaTime / this.m_dayLength;
       this.m_time += dayDelta;
       float hours = this.m_time * 24f;
-      if ((double) hours >= 24.0)
+      if (hours >= 24.0)
       {
         this.m_time = 0.0f;
       }
       this.m_pGameTime += dayDelta;
-      if ((double) this.m_time < (double) this.m_sunDayStart)
+      if (this.m_time < this.m_sunDayStart)
       {
         this.m_pSunTime = 0.0f;
       }
       else
       {
-        if ((double) this.m_time > (double) this.m_sunDayEnd)
+        if (this.m_time > this.m_sunDayEnd)
           this.m_pSunTime = 1f;
         else
           this.m_pSunTime = (this.m_time - this.m_sunDayStart) / (this.m_sunDayEnd - this.m_sunDayStart);
