@@ -627,8 +627,8 @@ namespace alrato
         return;
       float dayDelta = CoreManager.logicDeltaTime / this.m_dayLength;
       this.m_time += dayDelta;
-      float hours = this.m_time * 24f;
-      if (hours >= 24.0)
+      float hours = this.m_time * Consts.C_HOUR_IN_DAY;
+      if (hours >= Consts.C_HOUR_IN_DAY)
       {
         this.m_time = 0.0f;
       }
@@ -648,7 +648,7 @@ namespace alrato
 
     public static float RealToWorldTime(float relativeTime)
     {
-      return relativeTime * WeatherManager.dayLength / 86400f;
+      return relativeTime * WeatherManager.dayLength / Consts.C_SECONDS_IN_DAY;
     }
 
     [Serializable]
