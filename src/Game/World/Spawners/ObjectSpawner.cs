@@ -92,7 +92,7 @@ namespace alrato
 
 				// The entity instance.
 				BaseEntity baseEntity = null;
-				ValueDictionary parameters2;
+				ValueDictionary properties;
 				bool saveable = true;
 				for (int i = 0; i < count; i++)
 				{
@@ -102,40 +102,40 @@ namespace alrato
 						continue;
 
 					// The properties dictionary.
-					parameters2 = new ValueDictionary ();
+					properties = new ValueDictionary ();
 					for (int j = 0; j < objectItem.parametersKeys.Count; j++)
 					{
 						switch (objectItem.parametersValues[j].type)
 						{
                             case (int)VariableType.Bool:
-							parameters2 [objectItem.parametersKeys [j]] = objectItem.parametersValues [j].b;
+							properties [objectItem.parametersKeys [j]] = objectItem.parametersValues [j].b;
 							break;
                             case (int)VariableType.Int:
-							parameters2 [objectItem.parametersKeys [j]] = objectItem.parametersValues [j].i;
+							properties [objectItem.parametersKeys [j]] = objectItem.parametersValues [j].i;
 							break;
                             case (int)VariableType.Float:
-							parameters2 [objectItem.parametersKeys [j]] = objectItem.parametersValues [j].f;
+							properties [objectItem.parametersKeys [j]] = objectItem.parametersValues [j].f;
 							break;
                             case (int)VariableType.String:
-							parameters2 [objectItem.parametersKeys [j]] = objectItem.parametersValues [j].s;
+							properties [objectItem.parametersKeys [j]] = objectItem.parametersValues [j].s;
 							break;
                             case (int)VariableType.Vector2:
-                            parameters2 [objectItem.parametersKeys [j]] = objectItem.parametersValues [j].v2;
+                            properties [objectItem.parametersKeys [j]] = objectItem.parametersValues [j].v2;
 							break;
                             case (int)VariableType.Vector3:
-                            parameters2 [objectItem.parametersKeys [j]] = objectItem.parametersValues [j].v3;
+                            properties [objectItem.parametersKeys [j]] = objectItem.parametersValues [j].v3;
 							break;
 						}
 					}
 
 					// saveable
 					saveable = m_spawnerType == SpawnerType.EveryLoad ? false : true;
-					parameters2 ["saveable"] = saveable;
+					properties ["saveable"] = saveable;
 
 					// Set bounds data for update.
 					List<Bounds> bounds = spawnItem.spawn.GetUpdateBounds ();
-					parameters2 ["update_path"] = objectItem.updatePath;
-					parameters2 ["update_bounds"] = new Value (bounds);
+					properties ["update_path"] = objectItem.updatePath;
+					properties ["update_bounds"] = new Value (bounds);
 
 					// spawn as prefab, if the object was simple object.
 					if (InfoManager.IsSimpleObject (objectItem.id))
@@ -144,7 +144,7 @@ namespace alrato
 						if (info == null)
 							continue;
 
-						ObjectTools.SpawnObject (info, spawnItem.spawn, parameters2, floor);
+						ObjectTools.SpawnObject (info, spawnItem.spawn, properties, floor);
 					}
 					else
 					{
@@ -200,7 +200,7 @@ namespace alrato
 									}
 								}
 							}
-							baseEntity.Setup (parameters2);
+							baseEntity.Setup (properties);
 						}
 					}
 
