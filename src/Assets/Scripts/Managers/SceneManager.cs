@@ -27,7 +27,7 @@ namespace alrato {
         private Dictionary<string, BuildingFloor>   m_pBuildingFloorByUid = new Dictionary<string, BuildingFloor>();
         private HashSet<AI>                         m_pAI = new HashSet<AI>();
 
-        private Coroutine m_pUpadateAI;
+        private Coroutine m_pUpdateAI;
 
         // ===============================================================================
         // PUBLIC
@@ -51,7 +51,7 @@ namespace alrato {
         protected override void Start() {
             base.Start();
 
-            m_pUpadateAI = Coroutine.StartCoroutineWithResult(this, UpdateAI());
+            m_pUpdateAI = Coroutine.StartCoroutineWithResult(this, UpdateAI());
         }
 
         private void Update() {
@@ -133,9 +133,9 @@ namespace alrato {
                 if (entryPoint != null) { return ActivateSceneEntryPoint(entryPoint); }
 
             } else if (entry.entryType == EntryType.Portal) {
-                IEntry entry2 = instance.GetEntry(entry.outEntryUid);
-                if (entry2 != null) {
-                    TeleportationData data = new TeleportationData(entry2);
+                IEntry outEntry = instance.GetEntry(entry.outEntryUid);
+                if (outEntry != null) {
+                    TeleportationData data = new TeleportationData(outEntry);
                     return instance.StartTeleportation(data);
                 }
             }
