@@ -22,7 +22,7 @@ namespace alrato
 
 		// Constants
 		protected const float C_SWEEP_DISTANCE = 0.3f;
-		protected const float C_WAIT_AFHTER_COLLISION = 0.5f;
+		protected const float C_WAIT_AFTER_COLLISION = 0.5f;
 
 		// Fields
 		public Material m_material;
@@ -312,19 +312,19 @@ namespace alrato
 
 			if (m_pFracturedObject)
 			{
-				foreach (FracturedChunk chuck in m_pFracturedChunks)
+				foreach (FracturedChunk chunk in m_pFracturedChunks)
 				{
-					chuck.gameObject.SetActive(true);
-					chuck.collider.enabled = true;
+					chunk.gameObject.SetActive(true);
+					chunk.collider.enabled = true;
 					
-					chuck.ListAdjacentChunks.Clear();
+					chunk.ListAdjacentChunks.Clear();
 					
-					if (chuck.IsDestructibleChunk() && !chuck.IsDetachedChunk)
+					if (chunk.IsDestructibleChunk() && !chunk.IsDetachedChunk)
 					{
-						chuck.DetachFromObject(false);
+						chunk.DetachFromObject(false);
 					}
 					
-					chuck.transform.parent = transform;
+					chunk.transform.parent = transform;
 				}
 				
 				Collider[] colliders = Physics.OverlapSphere(hit.point, hit.pushBodyRadius, Consts.LM_PLAYER_MELEE);
