@@ -9,7 +9,7 @@ public sealed class InfoManager : Manager {
 	public static InfoManager instance { get { return s_instance; } }
 	public static Dictionary<int, BulletInfo> bulletsInfo { get { return s_instance.m_pBullets; } }
 	public static Dictionary<int, EffectInfo> impactsInfo { get { return s_instance.m_pImpacts; } }
-	public static Dictionary<int, EffectInfo> muzzlessInfo { get { return s_instance.m_pMuzzles; } }
+	public static Dictionary<int, EffectInfo> muzzlesInfo { get { return s_instance.m_pMuzzles; } }
 	public static WorldInfo worldInfo { get { return s_instance.m_pWorldInfo; } }
 	public override int type { get { return Types.InfoManager; } }
 
