@@ -14,7 +14,7 @@ namespace alrato
 
 		public override int type
 		{
-			get { return (int)EntityType.SnowDust; }
+			get { return EntityType.SnowDust; }
 		}
 
 		protected override void Awake()

@@ -12,7 +12,7 @@ namespace alrato
 
 		public override int type
 		{
-			get { return (int)ManagerType.SnowDustManager; }
+			get { return ManagerType.SnowDustManager; }
 		}
 
 		public static SnowDustManager instance

@@ -177,7 +177,7 @@ namespace alrato
 		/// </summary>
 		public override int type
 		{
-			get { return (int)alrato.Type.DoorSpawner; }
+			get { return alrato.Type.DoorSpawner; }
 		}
 		#endregion
 

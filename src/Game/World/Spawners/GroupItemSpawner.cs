@@ -43,7 +43,7 @@ namespace alrato
 		/// </summary>
 		public override int type
 		{
-			get { return (int)alrato.Type.GroupItemSpawner; }
+			get { return alrato.Type.GroupItemSpawner; }
 		}
 		#endregion
 

@@ -84,7 +84,7 @@ namespace alrato
 		/// </summary>
 		public override int type
 		{
-			get { return (int)alrato.Type.GroupSpawner; }
+			get { return alrato.Type.GroupSpawner; }
 		}
 		#endregion
 

@@ -152,17 +152,17 @@ namespace alrato
 						int subType = InfoManager.GetObjectSubType (objectItem.id);
 						switch (type)
 						{
-                            case (int)alrato.Type.Item:
+                            case alrato.Type.Item:
 							{
 								ItemData itemData = ObjectTools.CreateBaseEntityData (objectItem.id) as ItemData;
 								baseEntity = alrato.Item.Spawn (itemData, spawnItem.spawn, m_floor);
 							}
 							break;
                             // Entity
-                            case (int)alrato.Type.Props:
+                            case alrato.Type.Props:
 							switch (subType)
 							{
-                                case (int)alrato.SubType.Props.Container:
+                                case alrato.SubType.Props.Container:
 								{
 									ContainerData containerData = ObjectTools.CreateBaseEntityData (objectItem.id) as ContainerData;
 									containerData.lockType = objectItem.lockType;
@@ -225,7 +225,7 @@ namespace alrato
 		/// </summary>
 		public override int type
 		{
-			get { return (int)alrato.Type.ObjectSpawner; }
+			get { return alrato.Type.ObjectSpawner; }
 		}
 		#endregion
 

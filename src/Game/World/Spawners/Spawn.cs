@@ -88,7 +88,7 @@ namespace alrato
 		/// <value>返回值为Type.Spawn。</value>
 		public override int type
 		{
-			get { return (int)alrato.Type.Spawn; }
+			get { return alrato.Type.Spawn; }
 		}
 
 		/// <summary>

@@ -97,7 +97,7 @@ namespace alrato
 		#region Extends virtual functions from Props class members.
 		public override int subType
 		{
-			get { return (int)global::alrato.SubType.Props.Container; }
+			get { return global::alrato.SubType.Props.Container; }
 		}
 		#endregion
 

@@ -18,7 +18,7 @@ namespace alrato
 		#region Extends virtual functions from Props class members.
 		public override int subType
 		{
-			get { return (int)global::alrato.SubType.Props.HiddenPlace; }
+			get { return global::alrato.SubType.Props.HiddenPlace; }
 		}
 
 		public override bool canHighlight

@@ -17,7 +17,7 @@ namespace alrato
 		#region Extends from Entity class members.
 		public override int type
 		{
-			get { return (int)global::alrato.Type.Props; }
+			get { return global::alrato.Type.Props; }
 		}
 
 		public override bool canHighlight

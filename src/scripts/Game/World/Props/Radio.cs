@@ -116,7 +116,7 @@ namespace alrato
 		/// </summary>
 		public override int subType
 		{ 
-			get { return (int)global::alrato.SubType.Props.Radio; }
+			get { return global::alrato.SubType.Props.Radio; }
 		}
 
 		/// <summary>

@@ -18,7 +18,7 @@ namespace alrato
 		#region Extends virtual functions from Props class members.
 		public override int subType
 		{
-			get { return (int)global::alrato.SubType.Props.RestingPlace; }
+			get { return global::alrato.SubType.Props.RestingPlace; }
 		}
 
 		public override bool canHighlight
