@@ -556,7 +556,7 @@ namespace alrato
                 return null;
             }
 
-            BaseObject obj = Spawn((ObjectInfo)data.baseEntityInfo,pos,rot);
+            BaseObject obj = Spawn(data.baseEntityInfo,pos,rot);
             if(obj == null) {
                 return null;
             }
