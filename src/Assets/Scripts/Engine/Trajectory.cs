@@ -58,9 +58,7 @@ namespace alrato
 	        float addedTerm = squaredTerm + linearTerm;
 	        float root = Mathf.Sqrt(addedTerm);
 	
-	        float timeToReachTarget = (-root - initial_velocity_B) / -Physics.gravity.magnitude;
-			
-	        return timeToReachTarget;
+	        return (-root - initial_velocity_B) / -Physics.gravity.magnitude;
 	    }
 	
 	    // Returns the initial velocity that the object has to be projected

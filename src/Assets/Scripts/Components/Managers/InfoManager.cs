@@ -103,8 +103,7 @@ public sealed class InfoManager : Manager {
 	// item>>
 	
 	public static MaterialInfo GetMaterialInfo(MaterialType type) { 
-		MaterialInfo info = s_instance.m_pMaterials.TryGetValue(type);
-		return info;
+		return s_instance.m_pMaterials.TryGetValue(type);
 	}
 
 	public static MaterialInfo GetMaterialInfo(PhysicMaterial physicMaterial) { 
@@ -156,28 +155,24 @@ public sealed class InfoManager : Manager {
 	
 	public static ItemRandomElement GetItemRandomElement(int id)
 	{
-		ItemRandomElement info = s_instance.m_pItemRandomElements.TryGetValue(id);
-		return info;
+		return s_instance.m_pItemRandomElements.TryGetValue(id);
 	}
 
 	public static ItemRandomScheme GetItemRandomScheme(int id)
 	{
-		ItemRandomScheme info = s_instance.m_pItemRandomSchemes.TryGetValue(id);
-		return info;
+		return s_instance.m_pItemRandomSchemes.TryGetValue(id);
 	}
 
 	public static ItemRandomSchemeSelector GetItemRandomSchemeSelector(int id)
 	{
-		ItemRandomSchemeSelector info = s_instance.m_pItemRandomSchemeSelectors.TryGetValue(id);
-		return info;
+		return s_instance.m_pItemRandomSchemeSelectors.TryGetValue(id);
 	}
 	
 	// crafting>>
 	
 	public static CraftingRecipe GetCraftingRecipe(int id)
 	{
-		CraftingRecipe recipe = s_instance.m_pCraftingRecipes.TryGetValue(id);
-		return recipe;
+		return s_instance.m_pCraftingRecipes.TryGetValue(id);
 	}
 
 	public static List<CraftingRecipe> GetCraftingRecipes()
