@@ -77,8 +77,8 @@ namespace alrato {
 				SetShader(true, true, m_pState == ActivationType.Inactive, 1f);
 
 				m_pState = data.type;
-				if((m_pCoroutine == null || !m_pCoroutine.isInProccess))
-					m_pCoroutine = Coroutine.StartCoroutineWithResult(this, Proccess());
+				if((m_pCoroutine == null || !m_pCoroutine.isInProcess))
+					m_pCoroutine = Coroutine.StartCoroutineWithResult(this, Process());
 			}
 			else if(data.type == ActivationType.Active) {
 				SetShader(true, true, true, m_alpha);
@@ -140,7 +140,7 @@ namespace alrato {
 		}
 
 
-		private IEnumerator Proccess() {
+		private IEnumerator Process() {
 			bool deferred = false;
 
 			while(true) {

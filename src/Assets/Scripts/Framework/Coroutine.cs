@@ -9,7 +9,7 @@ namespace alrato
 	/// </summary>
 	public class Coroutine
 	{
-		private bool m_pIsInProccess = false;
+		private bool m_pIsInProcess = false;
 
 		public Coroutine()
 		{
@@ -17,7 +17,7 @@ namespace alrato
 
 		private IEnumerator Run(IEnumerator target)
 		{
-			m_pIsInProccess = true;
+			m_pIsInProcess = true;
 
 			try
 			{
@@ -26,7 +26,7 @@ namespace alrato
 			}
 			finally
 			{
-				m_pIsInProccess = false;
+				m_pIsInProcess = false;
 			}
 		}
 
@@ -38,7 +38,7 @@ namespace alrato
 			MonoBehaviour behaviour = owner as MonoBehaviour;
 			if (behaviour != null)
 			{
-				coroutine.m_pIsInProccess = true;
+				coroutine.m_pIsInProcess = true;
 				behaviour.StartCoroutine(coroutine.Run(target));
 			}
 
@@ -53,6 +53,6 @@ namespace alrato
 		}
 
 		// Fields
-		public bool isInProccess { get { return m_pIsInProccess; } }
+		public bool isInProcess { get { return m_pIsInProcess; } }
 	}
 }

@@ -368,11 +368,11 @@ namespace alrato {
         }
 
         public bool StartDie() {
-                Coroutine.StartCoroutineWithResult(this, DieProccess());
+                Coroutine.StartCoroutineWithResult(this, DieProcess());
                 return true;
             }
 
-            private IEnumerator DieProccess() {
+            private IEnumerator DieProcess() {
                 UIManager.instance.ActivateFade(true, Consts.C_DIE_FADE_TIME);
                 yield return StartCoroutine(Coroutine.WaitForRealSeconds(5.01f));
 
@@ -389,13 +389,13 @@ namespace alrato {
 
             m_pAction = SceneAction.Resting;
             m_pCancelOperationFlag = false;
-            Coroutine.StartCoroutineWithResult(this, RestingProccess(data));
+            Coroutine.StartCoroutineWithResult(this, RestingProcess(data));
 
             EmitSignal(ON_RESTING_STARTED);
             return true;
         }
 
-        private IEnumerator RestingProccess(RestingData data) {
+        private IEnumerator RestingProcess(RestingData data) {
             UIManager.instance.ActivateFade(true, Consts.C_RESTING_FADE_TIME);
             yield return StartCoroutine(Coroutine.WaitForRealSeconds(1.01f));
 
@@ -442,13 +442,13 @@ namespace alrato {
 
             m_pAction = SceneAction.Teleportation;
             m_pCancelOperationFlag = false;
-            Coroutine.StartCoroutineWithResult(this, TeleportationProccess(data));
+            Coroutine.StartCoroutineWithResult(this, TeleportationProcess(data));
 
             EmitSignal(ON_TELEPORTATION_STARTED);
             return true;
         }
 
-        private IEnumerator TeleportationProccess(TeleportationData data) {
+        private IEnumerator TeleportationProcess(TeleportationData data) {
             UIManager.instance.ActivateFade(true, Consts.C_TELEPORTATION_FADE_TIME);
             yield return StartCoroutine(Coroutine.WaitForRealSeconds(0.26f));
 
