@@ -27,7 +27,7 @@ namespace alrato {
         private Dictionary<string, BuildingFloor>   m_pBuildingFloorByUid = new Dictionary<string, BuildingFloor>();
         private HashSet<AI>                         m_pAI = new HashSet<AI>();
 
-        private Coroutine m_pUpadateAI;
+        private Coroutine m_pUpdateAI;
 
         // ===============================================================================
         // PUBLIC
@@ -45,13 +45,13 @@ namespace alrato {
             s_instance = this;
 
             Tools.CreateLink(this, LoadManager.instance);
-            Tools.ConnectSignal(LoadManager.instance, 1, this, OnLoadSceneCompleted);
+            Tools.ConnectSignal(LoadManager.instance, LoadManager.ON_LOAD_SCENE_COMPLETED, this, OnLoadSceneCompleted);
         }
 
         protected override void Start() {
             base.Start();
 
-            m_pUpadateAI = Coroutine.StartCoroutineWithResult(this, UpdateAI());
+            m_pUpdateAI = Coroutine.StartCoroutineWithResult(this, UpdateAI());
         }
 
         private void Update() {
@@ -66,7 +66,7 @@ namespace alrato {
                 if (!m_pAI.IsEmpty() && PlayerCamera.instance != null) {
                     Vector3 center = PlayerCamera.instance.center;
                     foreach (AI ai in m_pAI) {
-                        if (Vector3.Distance(ai.center, center) > 40f) { ai.enable = false; }
+                        if (Vector3.Distance(ai.center, center) > Consts.C_AI_MAX_ACTIVE_DISTANCE) { ai.enable = false; }
                         else if (!ai.gameObject.activeSelf) { ai.enable = true; }
                     }
                 } yield return new WaitForSeconds(1f);
@@ -133,9 +133,9 @@ namespace alrato {
                 if (entryPoint != null) { return ActivateSceneEntryPoint(entryPoint); }
 
             } else if (entry.entryType == EntryType.Portal) {
-                IEntry entry2 = instance.GetEntry(entry.outEntryUid);
-                if (entry2 != null) {
-                    TeleportationData data = new TeleportationData(entry2);
+                IEntry outEntry = instance.GetEntry(entry.outEntryUid);
+                if (outEntry != null) {
+                    TeleportationData data = new TeleportationData(outEntry);
                     return instance.StartTeleportation(data);
                 }
             }
@@ -162,31 +162,31 @@ namespace alrato {
                 if (!entity.isSaveable) { continue; }
                 if (entity.embeddedId >= 0) { continue; } // It mean that entity is embedded in other entity
                 switch (entity.type) {
-                    case 4:
+                    case BaseEntity.Vehicle:
                         val = entity.Serialize();
                         if (val.isValid) { vehicles.Add(val); }
                         break;
 
-                    case 8:
+                    case BaseEntity.Props:
                         val = entity.Serialize();
                         if (val.isValid) { props.Add(val); }
                         break;
 
-                    case 3:
+                    case BaseEntity.Enemy:
                         Enemy enemy = entity as Enemy;
                         if (enemy.isDead) { break; }
                         val = entity.Serialize();
                         if (val.isValid) { enemies.Add(val); }
                         break;
 
-                    case 6:
+                    case BaseEntity.Item_t:
                         Item item = entity as Item;
                         if (item.isEquiped) { break; }
                         val = entity.Serialize();
                         if (val.isValid) { items.Add(val); }
                         break;
 
-                    case 9: {
+                    case BaseEntity.BaseEntity_t: {
                         switch (entity.subType) {
                             case (int)Mechanism.Type.Door: {
                                 Door door = entity as Door;
@@ -368,35 +368,35 @@ namespace alrato {
         }
 
         public bool StartDie() {
-                Coroutine.StartCoroutineWithResult(this, DieProccess());
+                Coroutine.StartCoroutineWithResult(this, DieProcess());
                 return true;
             }
 
-            private IEnumerator DieProccess() {
-                UIManager.instance.ActivateFade(true, 5f);
+            private IEnumerator DieProcess() {
+                UIManager.instance.ActivateFade(true, Consts.C_DIE_FADE_TIME);
                 yield return StartCoroutine(Coroutine.WaitForRealSeconds(5.01f));
 
                 if (Player.instance != null) { Player.instance.Despawn(); }
                 PlayerProfile.Deactivate();
-                PlayerProfile.Remove("ad967a28-7610-41fb-94df-b74712940875");
+                PlayerProfile.Remove(PlayerProfile.C_DEFAULT_PROFILE_ID);
 
                 LoadManager.instance.StartLoadMainScene();
                 yield break;
             }
 
         public bool StartResting(RestingData data) {
-            if (m_pAction != SceneAction.None || Player.instance.health <= 5f) { return false; }
+            if (m_pAction != SceneAction.None || Player.instance.health <= Consts.C_CRITICAL_HEALTH_LEVEL) { return false; }
 
             m_pAction = SceneAction.Resting;
             m_pCancelOperationFlag = false;
-            Coroutine.StartCoroutineWithResult(this, RestingProccess(data));
+            Coroutine.StartCoroutineWithResult(this, RestingProcess(data));
 
             EmitSignal(ON_RESTING_STARTED);
             return true;
         }
 
-        private IEnumerator RestingProccess(RestingData data) {
-            UIManager.instance.ActivateFade(true, 1f);
+        private IEnumerator RestingProcess(RestingData data) {
+            UIManager.instance.ActivateFade(true, Consts.C_RESTING_FADE_TIME);
             yield return StartCoroutine(Coroutine.WaitForRealSeconds(1.01f));
 
             // 1. Ожидаем отдыха; Processing ...
@@ -412,7 +412,7 @@ namespace alrato {
                 restingTime += CoreManager.realDeltaTime;
                 if (restingTime > 0.5f * data.duration) { break; }
 
-                if (playerHealth / startPlayerHealth <= 0.5f || playerHealth <= 5f) {     // Прерывать отдых только если игрока повредили, т.е. здоровье уменьшилось. Регенерация здоровья в рассчет не берется!
+                if (playerHealth / startPlayerHealth <= Consts.C_MAX_RESTING_HEALTH_LOSS || playerHealth <= Consts.C_CRITICAL_HEALTH_LEVEL) {     // Прерывать отдых только если игрока повредили, т.е. здоровье уменьшилось. Регенерация здоровья в рассчет не берется!
                     canceled = true;
                     break;
                 }
@@ -427,7 +427,7 @@ namespace alrato {
             } CoreManager.logicTimeScale = 1;
 
             // 2. Отдых закончен с любым исходом ...
-            UIManager.instance.ActivateFade(false, 1f);
+            UIManager.instance.ActivateFade(false, Consts.C_RESTING_FADE_TIME);
             yield return null;
 
             m_pAction = SceneAction.None;
@@ -442,14 +442,14 @@ namespace alrato {
 
             m_pAction = SceneAction.Teleportation;
             m_pCancelOperationFlag = false;
-            Coroutine.StartCoroutineWithResult(this, TeleportationProccess(data));
+            Coroutine.StartCoroutineWithResult(this, TeleportationProcess(data));
 
             EmitSignal(ON_TELEPORTATION_STARTED);
             return true;
         }
 
-        private IEnumerator TeleportationProccess(TeleportationData data) {
-            UIManager.instance.ActivateFade(true, 0.25f);
+        private IEnumerator TeleportationProcess(TeleportationData data) {
+            UIManager.instance.ActivateFade(true, Consts.C_TELEPORTATION_FADE_TIME);
             yield return StartCoroutine(Coroutine.WaitForRealSeconds(0.26f));
 
             // Перемещаем игрока в случайное место точки входа
@@ -459,7 +459,7 @@ namespace alrato {
                 Player.instance.rotation = spawn.rotation;
             }
 
-            UIManager.instance.ActivateFade(false, 0.25f);
+            UIManager.instance.ActivateFade(false, Consts.C_TELEPORTATION_FADE_TIME);
             yield return null;
             m_pAction = SceneAction.None;
             m_pCancelOperationFlag = false;
@@ -590,7 +590,7 @@ namespace alrato {
 
         #endregion
         // Переопределенные свойства
-        public override int type { get { return 2; } }
+        public override int type { get { return alrato.Manager.Scene; } }
         #endregion
     }
 }

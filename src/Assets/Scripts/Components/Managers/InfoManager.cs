@@ -9,7 +9,7 @@ public sealed class InfoManager : Manager {
 	public static InfoManager instance { get { return s_instance; } }
 	public static Dictionary<int, BulletInfo> bulletsInfo { get { return s_instance.m_pBullets; } }
 	public static Dictionary<int, EffectInfo> impactsInfo { get { return s_instance.m_pImpacts; } }
-	public static Dictionary<int, EffectInfo> muzzlessInfo { get { return s_instance.m_pMuzzles; } }
+	public static Dictionary<int, EffectInfo> muzzlesInfo { get { return s_instance.m_pMuzzles; } }
 	public static WorldInfo worldInfo { get { return s_instance.m_pWorldInfo; } }
 	public override int type { get { return Types.InfoManager; } }
 
@@ -103,8 +103,7 @@ public sealed class InfoManager : Manager {
 	// item>>
 	
 	public static MaterialInfo GetMaterialInfo(MaterialType type) { 
-		MaterialInfo info = s_instance.m_pMaterials.TryGetValue(type);
-		return info;
+		return s_instance.m_pMaterials.TryGetValue(type);
 	}
 
 	public static MaterialInfo GetMaterialInfo(PhysicMaterial physicMaterial) { 
@@ -156,28 +155,24 @@ public sealed class InfoManager : Manager {
 	
 	public static ItemRandomElement GetItemRandomElement(int id)
 	{
-		ItemRandomElement info = s_instance.m_pItemRandomElements.TryGetValue(id);
-		return info;
+		return s_instance.m_pItemRandomElements.TryGetValue(id);
 	}
 
 	public static ItemRandomScheme GetItemRandomScheme(int id)
 	{
-		ItemRandomScheme info = s_instance.m_pItemRandomSchemes.TryGetValue(id);
-		return info;
+		return s_instance.m_pItemRandomSchemes.TryGetValue(id);
 	}
 
 	public static ItemRandomSchemeSelector GetItemRandomSchemeSelector(int id)
 	{
-		ItemRandomSchemeSelector info = s_instance.m_pItemRandomSchemeSelectors.TryGetValue(id);
-		return info;
+		return s_instance.m_pItemRandomSchemeSelectors.TryGetValue(id);
 	}
 	
 	// crafting>>
 	
 	public static CraftingRecipe GetCraftingRecipe(int id)
 	{
-		CraftingRecipe recipe = s_instance.m_pCraftingRecipes.TryGetValue(id);
-		return recipe;
+		return s_instance.m_pCraftingRecipes.TryGetValue(id);
 	}
 
 	public static List<CraftingRecipe> GetCraftingRecipes()
@@ -434,7 +429,7 @@ public sealed class InfoManager : Manager {
 			case Kind.VEHICLE:
 				return GetVehiclePrefab(info);
 			case Kind.CHR:
-			case 2:
+			case BaseEntity.Npc:
 				return GetChrPrefab(info);
 			case Kind.ENEMY:
 				return GetChrPrefab(info);
